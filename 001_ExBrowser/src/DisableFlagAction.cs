@@ -1,0 +1,17 @@
+using ExBrowser.webdriver;
+
+internal sealed class DisableFlagAction : ScriptActionBase
+{
+    private StateFlags _flags;
+
+    public DisableFlagAction(StateFlags flags)
+    {
+        this._flags = flags;
+    }
+
+    protected override object Perform(IWebDriver driver, string locator, string value)
+    {
+        this._flags.SetActive(false);
+        return null;
+    }
+}

@@ -1,0 +1,20 @@
+using ExBrowser.webdriver;
+namespace ExBrowser
+{
+    internal sealed class CaptureScreenshotCommand2 : ScriptActionBase
+    {
+        public CaptureScreenshotCommand2()
+        {
+        }
+        protected override object Invoke(IWebDriver driver, string locator, string value)
+        {
+            string result = string.Empty;
+            ITakesScreenshot webDriver = driver as ITakesScreenshot;
+            if (webDriver != null)
+            {
+                result = webDriver.GetScreenshot().AsBase64EncodedString;
+            }
+            return result;
+        }
+    }
+}

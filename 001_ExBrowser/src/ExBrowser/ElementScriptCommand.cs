@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using UBotPlugin;
+using ExBrowser.webdriver;
+namespace ExBrowser
+{
+    internal sealed class ElementScriptCommand : IUBotCommand
+    {
+        private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
+        public ElementScriptCommand()
+        {
+            this.parameterDefinitions.Add(new UBotParameterDefinition("xpath", UBotType.String));
+            this.parameterDefinitions.Add(new UBotParameterDefinition("value", UBotType.String));
+            this.parameterDefinitions.Add(new UBotParameterDefinition("attribute", UBotType.String));
+        }
+        public string Category
+        {
+            get
+            {
+                return "Data";
+            }
+        }
+        public string CommandName
+        {
+            get
+            {
+                return "SetHTMLAttribute";
+            }
+        }
+        public bool IsContainer
+        {
+            get
+            {
+                return false;
+            }
+        }
+        public IEnumerable<UBotParameterDefinition> ParameterDefinitions
+        {
+            get
+            {
+                return this.parameterDefinitions;
+            }
+        }
+        public UBotVersion UBotVersion
+        {
+            get
+            {
+                return UBotVersion.Standard;
+            }
+        }
+        public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
+        {
+            int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
+            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            {
+                return;
+            }
+            IWebDriver driver = DriverRegistry.GetDriver(ManagedThreadId);
+            IWebElement iWebElement = ElementFinder2.FindElement(driver, parameters["xpath"]);
+            string str = parameters["value"];
+            string str2 = parameters["attribute"];
+            try
+            {
+                if (str.ToLower() == "false" || str.ToLower() == "true")
+                {
+                    string script = "arguments[0][arguments[1]] = arguments[2];";
+                    ((IJavaScriptExecutor)driver).ExecuteScript(script, new object[]
+                {
+                    iWebElement,
+                    str2,
+                    str.ToLower() == "true"
+                });
+                }
+                else
+                {
+                    ((IJavaScriptExecutor)driver).ExecuteScript("arguments[0].setAttribute(arguments[1], arguments[2]);", new object[]
+                {
+                    iWebElement,
+                    str2,
+                    str
+                });
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorLogger.LogError(ManagedThreadId, "Could not set Attribute of " + iWebElement + "." + Environment.NewLine + string.Empty + ex);
+            }
+        }
+    }
+}

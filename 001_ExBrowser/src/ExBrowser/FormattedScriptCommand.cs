@@ -1,0 +1,26 @@
+using System.Globalization;
+using ExBrowser.webdriver;
+namespace ExBrowser
+{
+    internal sealed class FormattedScriptCommand : ScriptActionBase
+    {
+        private ScriptMutationCommand scriptCommand;
+        public FormattedScriptCommand(ScriptMutationCommand scriptCommand)
+        {
+            this.scriptCommand = scriptCommand;
+        }
+        protected override object Invoke(IWebDriver driver, string locator, string value)
+        {
+            string[] arguments = new string[1]
+            {
+                string.Format(CultureInfo.InvariantCulture, "isContentEditable.js", new object[2]
+            {
+                    locator,
+                    value
+            })
+            };
+            this.scriptCommand.Execute(driver, arguments);
+            return null;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using UBotPlugin;
+using ExBrowser.webdriver;
+namespace ExBrowser
+{
+    internal sealed class PreviousWindowCommand : IUBotCommand
+    {
+        private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
+        public PreviousWindowCommand()
+        {
+        }
+        public string Category
+        {
+            get
+            {
+                return "Tab\\Window";
+            }
+        }
+        public string CommandName
+        {
+            get
+            {
+                return "CloseCurrentWindow";
+            }
+        }
+        public bool IsContainer
+        {
+            get
+            {
+                return false;
+            }
+        }
+        public IEnumerable<UBotParameterDefinition> ParameterDefinitions
+        {
+            get
+            {
+                return this.parameterDefinitions;
+            }
+        }
+        public UBotVersion UBotVersion
+        {
+            get
+            {
+                return UBotVersion.Standard;
+            }
+        }
+        public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
+        {
+            int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
+            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            {
+                return;
+            }
+            IWebDriver webDriver = DriverRegistry.GetDriver(ManagedThreadId);
+            webDriver.SwitchTo().DefaultContent();
+            try
+            {
+                webDriver.FindElement(By.TagName("html")).SendKeys(Keys.Control + Keys.Shift + Keys.Tab);
+                Thread.Sleep(TimeSpan.FromMilliseconds(250.0));
+            }
+            catch (Exception exception)
+            {
+                ErrorLogger.LogError(ManagedThreadId, "Could not find window to close." + Environment.NewLine + string.Empty + exception);
+            }
+        }
+    }
+}

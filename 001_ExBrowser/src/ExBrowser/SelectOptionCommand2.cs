@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using UBotPlugin;
+using ExBrowser.support.UI;
+using ExBrowser.webdriver;
+namespace ExBrowser
+{
+    internal sealed class SelectOptionCommand2 : IUBotCommand
+    {
+        private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
+        public SelectOptionCommand2()
+        {
+            this.parameterDefinitions.Add(new UBotParameterDefinition("xpath", UBotType.String));
+            this.parameterDefinitions.Add(new UBotParameterDefinition("selection", UBotType.String));
+        }
+        public string Category
+        {
+            get
+            {
+                return "Data";
+            }
+        }
+        public string CommandName
+        {
+            get
+            {
+                return "SelectListItem";
+            }
+        }
+        public bool IsContainer
+        {
+            get
+            {
+                return false;
+            }
+        }
+        public IEnumerable<UBotParameterDefinition> ParameterDefinitions
+        {
+            get
+            {
+                return this.parameterDefinitions;
+            }
+        }
+        public UBotVersion UBotVersion
+        {
+            get
+            {
+                return UBotVersion.Standard;
+            }
+        }
+        public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
+        {
+            int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
+            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            {
+                return;
+            }
+            IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(ManagedThreadId), parameters["xpath"]);
+            try
+            {
+                SelectElement selectElement = new SelectElement(element);
+                selectElement.SelectByText(parameters["selection"], false);
+            }
+            catch (Exception ex)
+            {
+                ErrorLogger.LogError(ManagedThreadId, "Could not select value in list (via attributes) for element " + element + "." + Environment.NewLine + string.Empty + ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using ExBrowser.webdriver;
+
+/// <summary>
+/// Ignores driver, selector and argument; the result comes only from the session.
+/// </summary>
+internal sealed class FixedValueStep : ScriptActionBase
+{
+    private BrowserSession session;
+
+    public FixedValueStep(BrowserSession session)
+    {
+        this.session = session;
+    }
+
+    protected override object Evaluate(IWebDriver driver, string selector, string argument)
+    {
+        return this.session.GetValue();
+    }
+}

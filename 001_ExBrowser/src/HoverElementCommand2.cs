@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using ExBrowser.webdriver;
+using ExBrowser.webdriver.Interactions;
+using UBotPlugin;
+using IWebElement = ExBrowser.webdriver.IWebElement;
+
+/// <summary>
+/// Fires the element's onmouseover handler, then moves the real pointer onto the element.
+/// </summary>
+internal sealed class HoverElementCommand2 : UBotPlugin.IUBotCommand
+{
+	public HoverElementCommand2()
+	{
+		parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("Xpath", UBotPlugin.UBotType.String));
+	}
+
+
+	public string Category => "Hidden Commands > Html Handling";
+
+	public string CommandName => "Mouse Over On";
+
+	public bool IsContainer => false;
+
+	public IEnumerable<UBotPlugin.UBotParameterDefinition> ParameterDefinitions => parameterDefinitions;
+
+	public UBotPlugin.UBotVersion UBotVersion => UBotPlugin.UBotVersion.All;
+
+	public void Execute(UBotPlugin.IUBotStudio iUBotStudio, Dictionary<string, string> dictionary)
+	{
+		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
+		if (!ThreadRegistry.gaq(managedThreadId))
+		{
+			return;
+		}
+
+		IWebDriver driver = DriverRegistry.GetDriver(managedThreadId);
+
+		try
+		{
+			// If the element has no onmouseover handler, the script throws. The catch logs it and
+			// the pointer move below never runs.
+			IWebElement element = ElementFinder2.FindElement(driver, dictionary["Xpath"]);
+			((IJavaScriptExecutor) driver).ExecuteScript("arguments[0].onmouseover();", new object[]
+			{
+				element
+			});
+			// The 250 ms pause gives the page time to react to the handler before the pointer
+			// moves.
+			Thread.Sleep(250);
+			new Actions(driver).MoveToElement(element).Perform();
+		}
+		catch (Exception ex)
+		{
+			ErrorLogger.gkp(managedThreadId, string.Concat(
+				new object[]
+				{
+					"Something went wrong while trying mouse over on element ",
+					dictionary["Xpath"],
+					" ." + Environment.NewLine, ex
+				}));
+		}
+	}
+
+	private readonly List<UBotPlugin.UBotParameterDefinition> parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
+}

@@ -1,0 +1,18 @@
+using System;
+
+/// <summary>
+/// At most one may be applied to a given class or interface. The alias overload passes the name to
+/// the base.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = false)]
+internal sealed class MetadataAttribute : MetadataBase
+{
+	public MetadataAttribute()
+	{
+	}
+
+	public MetadataAttribute(string alias) : base(alias)
+	{
+
+	}
+}

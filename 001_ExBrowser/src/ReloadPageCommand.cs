@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using ExBrowser.webdriver;
+using UBotPlugin;
+
+internal sealed class ReloadPageCommand : global::UBotPlugin.IUBotCommand {
+    private readonly global::System.Collections.Generic.List<global::UBotPlugin.UBotParameterDefinition> parameters = new global::System.Collections.Generic.List<global::UBotPlugin.UBotParameterDefinition>();
+
+    public global::System.Collections.Generic.IEnumerable<global::UBotPlugin.UBotParameterDefinition> ParameterDefinitions {
+        get {
+            return parameters;
+        }
+    }
+
+    public global::UBotPlugin.UBotVersion UBotVersion {
+        get {
+            return global::UBotPlugin.UBotVersion.Standard;
+        }
+    }
+
+    public string Category {
+        get {
+            return ResourceStringLoader.ResolveString(2017481121);
+        }
+    }
+
+    public string CommandName {
+        get {
+            return ResourceStringLoader.ResolveString(2017482017);
+        }
+    }
+
+    public bool IsContainer {
+        get {
+            return false;
+        }
+    }
+
+    public void Execute(global::UBotPlugin.IUBotStudio studio, global::System.Collections.Generic.Dictionary<string, string> parameterValues) {
+        int threadId = global::System.Threading.Thread.CurrentThread.ManagedThreadId;
+        if (!ThreadRegistry.gaq(threadId)) {
+            return;
+        }
+        global::ExBrowser.webdriver.IWebDriver driver = DriverRegistry.esn(threadId);
+        // Drivers whose type name contains the resolved marker are refused with a logged message,
+        // since the title-and-keys sequence below does not apply to them.
+        if (driver.GetType().ToString().Contains(ResourceStringLoader.ResolveString(2017481992))) {
+            ErrorLogger.gkp(threadId, ResourceStringLoader.ResolveString(2017482102));
+            return;
+        }
+        try {
+            // The current title is kept so it can be restored once the keys are sent.
+            string originalTitle = driver.Title;
+            string tempTitle = PageTitleHelper.gau(10);
+            // A random 10-character title lets the keyboard helper pick out this browser window
+            // among others.
+            PageTitleHelper.gav(driver, tempTitle);
+            // The pauses give the window time to take the new title before keys go to it, and to
+            // handle the keys before the title changes back.
+            global::System.Threading.Thread.Sleep(250);
+            KeyboardInput.fak(tempTitle, string.Empty);
+            global::System.Threading.Thread.Sleep(250);
+            PageTitleHelper.gav(driver, originalTitle);
+        }
+        catch (global::System.Exception ex) {
+            ErrorLogger.gkp(threadId, ResourceStringLoader.ResolveString(2017482162) + global::System.Environment.NewLine + ex);
+        }
+    }
+}

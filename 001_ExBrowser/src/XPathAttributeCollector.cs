@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using JetBrains.Annotations;
+using ExBrowser.webdriver;
+using System.Linq;
+
+internal sealed class XPathAttributeCollector : ScriptActionBase
+{
+	public XPathAttributeCollector()
+	{
+	}
+
+    [NotNull]
+    protected override object CollectAttributeValues([NotNull] IWebDriver driver, [NotNull] string xpath, [NotNull] string attributeName)
+    {
+        // Returns the href of every a element on the page, one entry per anchor.
+        ReadOnlyCollection<ExBrowser.webdriver.IWebElement> webElements = driver.FindElements(By.XPath("//a"));
+        List<string> urlList = new List<string>();
+
+        foreach (IWebElement ele in webElements)
+        {
+            string urlToGet = ele.GetAttribute("href");
+            // A missing href becomes an empty entry, so positions still match the anchors.
+            if (String.IsNullOrEmpty(urlToGet))
+            {
+              urlList.Add(string.Empty);
+            }
+            else
+            {
+                urlList.Add(urlToGet);
+            }
+        };
+
+        return urlList.ToArray();
+    }
+}

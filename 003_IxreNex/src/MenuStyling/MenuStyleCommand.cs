@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using UBotPlugin;
+
+namespace MenuStyling
+{
+    /// <summary>Command that applies font and colour settings to the main window's menu.</summary>
+    internal partial class MenuStyleCommand : IUBotCommand
+    {
+        // Value returned by GetTarget.
+        object target;
+
+        /// <summary>Font size parameter value.</summary>
+        object fontSize;
+
+        /// <summary>Font family parameter value.</summary>
+        object fontFamilyName;
+
+        /// <summary>Foreground colour parameter value.</summary>
+        object foregroundColor;
+
+        /// <summary>Background colour parameter value.</summary>
+        object backgroundColor;
+
+        /// <summary>Returns the name of the function used to invoke this command.</summary>
+        public string FunctionName { [MethodImpl(MethodImplOptions.NoInlining)] get { return LookupString(25314) as string; } }
+
+        /// <summary>Returns the name of the command.</summary>
+        public string CommandName { [MethodImpl(MethodImplOptions.NoInlining)] get { return LookupString(25270) as string; } }
+
+        /// <summary>Returns the category to which belongs this command.</summary>
+        public string Category { [MethodImpl(MethodImplOptions.NoInlining)] get { return LookupString(7254) as string + (GetType().GetInterface(LookupString(7318) as string) == null ? LookupString(7372) : LookupString(7348)); } }
+
+        /// <summary>Returns a value indicating whether this command is a container.</summary>
+        public bool IsContainer { [MethodImpl(MethodImplOptions.NoInlining)] get { return false; } }
+
+        /// <summary>Returns the stored target value.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public object GetTarget() { return target; }
+
+        /// <summary>Returns a value indicating the command return type.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public UBotType GetCommandType() { if (((string)target.GetType().Name).Contains(LookupString(7500) as string)) return UBotType.UBotVariable; if (target.GetType().Name.Contains((LookupString(7522) as string))) return UBotType.Boolean; return UBotType.String; }
+        readonly List<UBotParameterDefinition> parameterDefinitions;
+        /// <summary>Returns an IEnumerable with parameters definitions. (Optional)</summary>
+        public IEnumerable<UBotParameterDefinition> ParameterDefinitions { [MethodImpl(MethodImplOptions.NoInlining)] get { return parameterDefinitions; } }
+
+        /// <summary>Represents the UBot Version required by the command.</summary>
+        public UBotVersion UBotVersion { [MethodImpl(MethodImplOptions.NoInlining)] get { return UBotVersion.Developer; } }
+        /// <summary>Initializes a new instance of class.</summary>
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MenuStyleCommand()
+        {
+            InitializeHost();
+            // Every parameter starts as an empty string so the casts in ApplyStyle never see null
+            // before Execute has run.
+            target = (string)"";
+            {
+                fontSize = (string)"";
+                fontFamilyName = "";	//Initialize this parameter as empty string
+                foregroundColor = "";
+                backgroundColor = "";
+                parameterDefinitions = new List<UBotParameterDefinition>();
+                RfdZiujrVjdbJ0eibat(this);
+                {
+                    {
+                        // The names given to these definitions are the same keys that Execute
+                        // reads from the parameter dictionary, so changing one requires changing
+                        // the other.
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25070) as string, UBotType.String)
+                        {
+                            Options = new string[] { LookupString((int)25096) as string },
+                            DefaultValue = LookupString((int)25096)
+                        });
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25116) as string, UBotType.String)
+                        {
+                            Options = new string[] { LookupString((int)25138) as string },
+                            DefaultValue = LookupString((int)25138)
+                        });
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25146) as string, UBotType.String)
+                        {
+                            Options = new string[] { LookupString((int)25170) as string },
+                            DefaultValue = LookupString((int)25170)
+                        });
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25186) as string, UBotType.String)
+                        {
+                            // This is the only parameter that offers an empty choice; the chosen
+                            // default is the second listed option.
+                            Options = new string[] { "", LookupString((int)25222) as string, LookupString((int)25238) as string, LookupString((int)25254) as string },
+                            DefaultValue = LookupString((int)25238)
+                        });
+                    }
+                }
+            }
+        }
+
+        /// <summary>Executes the command.</summary>
+        /// <param name="a">An IUBotStudio instance.</param>
+        /// <param name="b">Parameters dictionary.</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+#pragma warning disable 1591
+        public void Execute(IUBotStudio a, Dictionary<string, string> b)
+        {
+            // When the guard returns true the command does nothing, and the fields keep the values
+            // from the previous run.
+            if (Guards.UpdateManager.Jywfl2sgo())
+                return;
+            try
+            {
+                // Indexing the dictionary throws KeyNotFoundException when a parameter name is
+                // absent, which goes to the catch block and leaves the fields partly updated.
+                fontFamilyName = b[LookupString(25070) as string];
+                fontSize = b[LookupString(25116) as string];
+                foregroundColor = b[LookupString(25146) as string];
+                backgroundColor = b[LookupString(25186) as string];
+                // Only the four values are read here; the menu is restyled later by ApplyStyle on
+                // the dispatcher, so errors raised while styling are not caught by this try block.
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(ApplyStyle));
+            }
+            catch (Exception ex)
+            {
+                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+            }
+        }
+        // Converts a colour string to a frozen Brush.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        Brush ToBrush(string a)
+        {
+            // The lookup string is put in front of the raw value before conversion, so callers
+            // pass the colour without that leading part. Freezing makes the brush read-only and
+            // shareable across elements.
+            BrushConverter b = new BrushConverter(); Brush c = (Brush)b.ConvertFrom((string)LookupString(8950) + a); if (c != null) c.Freeze(); return c;
+        }
+        #pragma warning restore 1591
+        /// <summary>
+        /// This must run on the UI thread because it sets properties on WPF elements owned by the
+        /// main window.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ApplyStyle()
+        {
+            // FindName looks the menu up by its registered name in the main window. If nothing is
+            // found, or the element is not a Menu, the method does nothing.
+            Menu a = System.Windows.Application.Current.MainWindow.FindName(LookupString(24610) as string) as Menu;
+            if (a != null)
+            {
+                // int.Parse throws on an empty or non-numeric size, so the default empty size
+                // stops styling here. The System.Drawing font is built only to take its Name,
+                // which becomes the WPF family below.
+                System.Drawing.Font b = new System.Drawing.Font(new System.Drawing.FontFamily((string)fontFamilyName), int.Parse((string)fontSize)); //'Create New Font
+                FontFamily c = new FontFamily(b.Name);
+                a.FontFamily = c;
+                // The size is parsed again for every element and applied in device-independent
+                // units, so "12" gives a FontSize of 12.0.
+                a.FontSize = int.Parse((string)fontSize);
+                a.Foreground = ToBrush((string)foregroundColor);
+                // The border and background both come from the background parameter, so the border
+                // blends into the fill.
+                a.BorderBrush = ToBrush((string)backgroundColor);
+                a.Background = ToBrush((string)backgroundColor);
+                // Only two levels are styled: top-level items and their direct children. Deeper
+                // submenus keep their existing look, and separators or other non-MenuItem entries
+                // are skipped.
+                foreach (object a1 in a.Items)
+                {
+                    MenuItem item = a1 as MenuItem;
+                    if (item != null)
+                    {
+                        item.FontFamily = c;
+                        item.FontSize = int.Parse((string)fontSize);
+                        item.Foreground = ToBrush((string)foregroundColor);
+                        item.BorderBrush = ToBrush((string)backgroundColor);
+                        item.Background = ToBrush((string)backgroundColor);
+                        foreach (object a2 in item.Items)
+                        {
+                            MenuItem w = a2 as MenuItem;
+                            if (w != null)
+                            {
+                                w.FontFamily = c;
+                                w.FontSize = int.Parse((string)fontSize);
+                                w.Foreground = ToBrush((string)foregroundColor);
+                                w.BorderBrush = ToBrush((string)backgroundColor);
+                                w.Background = ToBrush((string)backgroundColor);
+                            }
+                        }
+                    }
+                }
+            }
+        }		//Method for Main Thread!
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static MenuStyleCommand() { InitializeDependencies(); }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeHost()
+        {
+            Startup.Bootstrapper.lWhtXs6zTtnrk();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object LookupString(int a)
+        {
+            return StringResources.StringTable.bdmqNkb7Cc(a);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeDependencies()
+        {
+            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+        }
+    }
+}

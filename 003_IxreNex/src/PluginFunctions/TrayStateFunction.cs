@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using UBotPlugin;
+using App.TrayMinimizer;
+using Licensing;
+using StringResources;
+
+namespace PluginFunctions
+{
+    /// <summary>
+    /// Plugin function that reports the tray notification state as a true/false value.
+    /// </summary>
+    class TrayStateFunction : UBotPlugin.IUBotFunction
+    {
+        /// <summary>
+        /// Static, so the last value read is shared by every instance and kept between runs.
+        /// </summary>
+        public static bool IsVisible;
+
+        private readonly List<UBotParameterDefinition>
+        _parameterDefinitions = new List<UBotParameterDefinition>();
+        
+        public void Execute(IUBotStudio uBotStudio, Dictionary<string, string> parameters)
+        {
+        	
+        	// When blocked, IsVisible keeps whatever the previous run left in it.
+        	if (UpdateManager.IsBlocked()) return;
+            try
+            {
+                // Any exception while reading the state is reported as not visible instead of
+                // being passed on.
+                IsVisible = TrayController.IsNotified;
+            }
+            catch
+            {
+                IsVisible = false;
+            }
+        }
+        
+        public string Category
+        {
+            get
+            {
+                return (string)StringTable.GetString(9240) + (this.GetType().GetInterface((string)StringTable.GetString(7318)) != null ? (string)StringTable.GetString(7348) : (string)StringTable.GetString(7372));
+            }
+        }
+        public string CommandName
+        {
+            get { return (string)StringTable.GetString(9822); }
+        }
+        public string FunctionName
+        {
+            get { return (string)StringTable.GetString(9884); }
+        }
+        public object ReturnValue
+        {
+            // Always a bool, so the value handed back is true or false, not text.
+            get { return IsVisible; }
+        }
+        public bool IsContainer
+        {
+            get { return false; }
+        }
+        public IEnumerable<UBotParameterDefinition> ParameterDefinitions
+        {
+            get { return this._parameterDefinitions; }
+        }
+        public UBotVersion UBotVersion
+        {
+            get { return UBotVersion.Standard; }
+        }
+        public UBotType ReturnValueType
+        {
+            get
+            {
+                // IsVisible is a bool, so its type name is fixed and the same branch is taken on
+                // every call.
+                var typeName = IsVisible.GetType().Name;
+                if (typeName.Contains((string)StringTable.GetString(7500)))
+                    return UBotType.UBotTable;
+                if (typeName.Contains((string)StringTable.GetString(7522)))
+                    return UBotType.UBotList;
+                return UBotType.String;
+            }
+        }
+    }
+}

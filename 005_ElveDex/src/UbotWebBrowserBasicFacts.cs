@@ -1,0 +1,9 @@
+using CefSharp;
+
+namespace ElveDex
+{
+    public class UbotWebBrowserBasicFacts
+    {
+
+    }
+}
