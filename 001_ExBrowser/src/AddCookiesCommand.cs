@@ -30,7 +30,7 @@ internal sealed class AddCookiesCommand : UBotPlugin.IUBotCommand
 	public void Execute(UBotPlugin.IUBotStudio iUBotStudio, Dictionary<string, string> dictionary)
 	{
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
-		if (!ThreadRegistry.gaq(managedThreadId))
+		if (!ThreadRegistry.HasBrowser(managedThreadId))
 		{
 			return;
 		}
@@ -41,7 +41,7 @@ internal sealed class AddCookiesCommand : UBotPlugin.IUBotCommand
 		// parse errors fall outside the try below, so they leave Execute.
 		foreach (string cookie in (List<string>)JsonListParser.gjk(File.ReadAllText(dictionary["File Path"])))
 		{
-			Cookie cookie2 = new Cookie(cookie);
+			Cookie cookie2 = CookieStore.FromText(cookie);
 			// Each cookie gets its own try, so one rejected cookie is logged and the rest are
 			// still added.
 			try
@@ -50,7 +50,7 @@ internal sealed class AddCookiesCommand : UBotPlugin.IUBotCommand
 			}
 			catch (Exception ex)
 			{
-				ErrorLogger.gkp(managedThreadId, "Something went wrong while trying to add a cookie." + Environment.NewLine + ex);
+				ErrorLogger.Log(managedThreadId, "Something went wrong while trying to add a cookie." + Environment.NewLine + ex);
 			}
 		}
 	}

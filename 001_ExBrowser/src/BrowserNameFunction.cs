@@ -33,19 +33,19 @@ internal sealed class BrowserNameFunction : IUBotFunction
     {
         int currentManagedThreadId = Thread.CurrentThread.ManagedThreadId;
 
-        if (!ThreadRegistry.gaq(currentManagedThreadId))
+        if (!ThreadRegistry.HasBrowser(currentManagedThreadId))
         {
             // An unaccepted thread returns an empty string rather than the previous result.
             this.returnValue = string.Empty;
             return;
         }
 
-        ExBrowser.webdriver.IWebDriver browser = DriverRegistry.GetDriver(currentManagedThreadId);
+        OpenQA.Selenium.IWebDriver browser = DriverRegistry.GetDriver(currentManagedThreadId);
 
         try
         {
             // The driver must be a RemoteWebDriver. A failed cast goes to the catch.
-            var capabilities = ((ExBrowser.webdriver.Remote.RemoteWebDriver)browser).Capabilities;
+            var capabilities = ((OpenQA.Selenium.Remote.RemoteWebDriver)browser).Capabilities;
 
             this.returnValue = capabilities.GetCapability("version").ToString();
             // "version" is tried first, and "browserVersion" only when that value is empty.
@@ -58,7 +58,7 @@ internal sealed class BrowserNameFunction : IUBotFunction
         {
             // Any failure above retries with "browserVersion". An exception thrown here is not
             // caught.
-            this.returnValue = ((ExBrowser.webdriver.Remote.RemoteWebDriver)browser).Capabilities.GetCapability("browserVersion").ToString();
+            this.returnValue = ((OpenQA.Selenium.Remote.RemoteWebDriver)browser).Capabilities.GetCapability("browserVersion").ToString();
         }
     }
 

@@ -65,7 +65,7 @@ internal sealed class CaptureScreenshotCommand : IUBotCommand
 
         // Only active threads have a driver. On any other thread the command returns without doing
         // anything.
-        if (!ThreadRegistry.IsThreadActive(threadId))
+        if (!ThreadRegistry.HasBrowser(threadId))
         {
             return;
         }
@@ -121,7 +121,7 @@ internal sealed class CaptureScreenshotCommand : IUBotCommand
                 }
                 catch (Exception)
                 {
-                    ErrorReporter.ShowError(ResourceStringLoader.ResolveString(2017488129));
+                    ErrorReporter.Report(ResourceStringLoader.ResolveString(2017488129));
                     ErrorLogger.Log(threadId,
                         ResourceStringLoader.ResolveString(2017488129));
                 }

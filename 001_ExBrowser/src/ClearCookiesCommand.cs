@@ -43,15 +43,15 @@ internal sealed class ClearCookiesCommand : global::UBotPlugin.IUBotCommand {
     public void Execute(global::UBotPlugin.IUBotStudio studio, global::System.Collections.Generic.Dictionary<string, string> parameterValues) {
         int threadId = global::System.Threading.Thread.CurrentThread.ManagedThreadId;
         // A thread with no registered browser returns silently and logs nothing.
-        if (!ThreadRegistry.gaq(threadId)) {
+        if (!ThreadRegistry.HasBrowser(threadId)) {
             return;
         }
-        global::ExBrowser.webdriver.IWebDriver driver = DriverRegistry.esn(threadId);
+        OpenQA.Selenium.IWebDriver driver = DriverRegistry.GetDriver(threadId);
         try {
             driver.Manage().Cookies.DeleteAllCookies();
         }
         catch (global::System.Exception ex) {
-            ErrorLogger.gkp(threadId, ResourceStringLoader.ResolveString(2017489292) + global::System.Environment.NewLine + ex);
+            ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017489292) + global::System.Environment.NewLine + ex);
         }
     }
 }

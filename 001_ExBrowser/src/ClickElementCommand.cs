@@ -28,7 +28,7 @@ internal sealed class ClickElementCommand : UBotPlugin.IUBotCommand
 	public void Execute(UBotPlugin.IUBotStudio iUBotStudio, System.Collections.Generic.Dictionary<string, string> dictionary)
 	{
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
-		if (!ThreadRegistry.gaq(managedThreadId))
+		if (!ThreadRegistry.HasBrowser(managedThreadId))
 		{
 			return;
 		}
@@ -44,7 +44,7 @@ internal sealed class ClickElementCommand : UBotPlugin.IUBotCommand
 		}
 		catch (Exception ex)
 		{
-			ErrorLogger.gkp(managedThreadId, "Something went wrong while trying to select a random option for selector " + ex);
+			ErrorLogger.Log(managedThreadId, "Something went wrong while trying to select a random option for selector " + ex);
 		}
 	}
 

@@ -28,7 +28,7 @@ sealed class CloseExtraWindowsCommand : IUBotCommand
         // Drivers are keyed by managed thread id, so only the driver started on this thread is
         // touched. On a thread with no registration the command does nothing.
         var instance = Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.IsRegistered(instance)) 
+        if (!ThreadRegistry.HasBrowser(instance)) 
             return;
         IWebDriver driver = DriverRegistry.GetDriver(instance);
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using UBotPlugin;
 
 sealed class CollectionJoinFunction : IUBotFunction
@@ -50,9 +51,9 @@ sealed class CollectionJoinFunction : IUBotFunction
 
     public void Execute(IUBotStudio studio, Dictionary<string, string> inputValues)
     {
-        IEnumerable<SchemaValue> matches = SchemaValue.Parse(inputValues["Pattern"]).Match(inputValues["Customstring"]);
+        MatchCollection matches = new Regex(inputValues["Pattern"]).Matches(inputValues["Customstring"]);
         StringBuilder builder = new StringBuilder();
-        foreach (SchemaValue match in matches)
+        foreach (Match match in matches)
         {
             builder.Append(match);
         }

@@ -52,7 +52,7 @@ internal sealed class ConcatenateStringsFunction : UBotPlugin.IUBotFunction
         // ReturnValue then keeps the previous call's result, or null on the first call.
         if (parameters[ResourceStringLoader.ResolveString(2017462151)].Contains(ResourceStringLoader.ResolveString(2017462220)))
         {
-            ErrorReporter.ShowError(ResourceStringLoader.ResolveString(2017461812));
+            ErrorReporter.Report(ResourceStringLoader.ResolveString(2017461812));
             return;
         }
         returnValue = ResourceStringLoader.ResolveString(2017479079) + parameters[ResourceStringLoader.ResolveString(2017462151)] + ResourceStringLoader.ResolveString(2017479573) + parameters[ResourceStringLoader.ResolveString(2017462267)];

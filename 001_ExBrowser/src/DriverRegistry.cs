@@ -21,8 +21,8 @@ internal static class DriverRegistry {
     }
     #region Fields
 
-    static readonly Dictionary<int, IWebDriver> webDriversInternal;
-    static readonly object WebDriversLock;
+    internal static readonly Dictionary<int, IWebDriver> webDriversInternal;
+    internal static readonly object WebDriversLock;
 
     #endregion
     /// <summary>
@@ -37,8 +37,7 @@ internal static class DriverRegistry {
             // without blocking.
             CloseDriver(bid);
         }
-        ErrorLogger.ClearBrowserLog(bid);
-        ErrorLogger.ClearBotLog(bid);
+        ErrorLogger.Clear(bid);
         // With an empty string this gives a single empty entry, so none of the prefix branches
         // match.
         var extensions = extension.Split(new[] { "|AND|" }, StringSplitOptions.None);

@@ -21,12 +21,12 @@ sealed class ElementCheckCommand : IUBotCommand
     public void Execute(IUBotStudio studio, Dictionary<string, string> inputValues)
     {
         int threadid = Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.IsActivedUBotDriver(threadid))
+        if (!ThreadRegistry.HasBrowser(threadid))
         {
             return;
         }
 
-        ExBrowser.webdriver.IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(threadid), inputValues["Required to operate elements"]);
+        OpenQA.Selenium.IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(threadid), inputValues["Required to operate elements"]);
         try
         {
             if(inputValues["Checked"]== "Checked" && !element.Selected)
@@ -36,7 +36,7 @@ sealed class ElementCheckCommand : IUBotCommand
         }
         catch (Exception exception)
         {
-            ErrorLogger.LogErr(threadid, "CheckElement函数错误"+element + ResourceStringLoader.ResolveString(2017480815) + Environment.NewLine + exception);
+            ErrorLogger.Log(threadid, "CheckElement函数错误"+element + ResourceStringLoader.ResolveString(2017480815) + Environment.NewLine + exception);
         }
     }
 

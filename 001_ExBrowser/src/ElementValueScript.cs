@@ -9,7 +9,7 @@ internal sealed class ElementValueScript : ScriptActionBase {
         elementFinder = finder;
     }
 
-    protected override object SetElementValue(global::ExBrowser.webdriver.IWebDriver driver, string locator, string value) {
+    protected override object SetElementValue(OpenQA.Selenium.IWebDriver driver, string locator, string value) {
         // The located element and the value are handed to the script as its arguments, so the
         // value is never spliced into the script text itself.
         global::ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation.JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017500723), new object[] {elementFinder.dsj(driver, locator), value});

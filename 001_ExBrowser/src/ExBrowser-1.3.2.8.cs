@@ -304,158 +304,6 @@ internal static class FileSystemHelpers
         }
     }
 };
-internal sealed class ScrapeTableCommand : UBotPlugin.IUBotCommand
-{
-    private readonly List<UBotPlugin.UBotParameterDefinition> parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
-
-    public ScrapeTableCommand()
-    {
-        // These names must match the keys Execute reads from the parameters dictionary.
-        parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("XPath", UBotPlugin.UBotType.String));
-        parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("Result", UBotPlugin.UBotType.UBotTable));
-        UBotPlugin.UBotParameterDefinition direction = new UBotPlugin.UBotParameterDefinition("Direction", UBotPlugin.UBotType.String)
-        {
-            Options = new string[]
-            {
-            "horizontal",
-            "vertical"
-            }
-        };
-        direction.DefaultValue = "horizontal";
-        UBotPlugin.UBotParameterDefinition directionDefinition = direction;
-        parameterDefinitions.Add(directionDefinition);
-    }
-
-    public string Category
-    {
-        get
-        {
-            return "Browser Interaction";
-        }
-    }
-
-    public string CommandName
-    {
-        get
-        {
-            return "TableGetContent";
-        }
-    }
-
-    public void Execute(UBotPlugin.IUBotStudio ubotStudio, Dictionary<string, string> parameters)
-    {
-        int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.gaq(threadId))
-            return;
-        ExBrowser.webdriver.IWebDriver driver = DriverRegistry.esn(threadId);
-
-        string xpath = parameters["XPath"];
-        string resultName = parameters["Result"];
-        string direction = parameters["Direction"];
-        if (xpath.StartsWith("//"))
-            xpath = xpath.Remove(0, 2);
-
-        int row = 0;
-
-        int column = 0;
-        int columnCount = 0;
-        ExBrowser.webdriver.IWebElement table;
-        try
-        {
-            table = driver.FindElement(ExBrowser.webdriver.By.XPath(xpath));
-        }
-        catch (Exception)
-        {
-            ErrorLogger.gkp(threadId, "Element not found");
-            return;
-        }
-        // The tag search also reaches rows and cells of any nested table, and they are counted and
-        // read like the outer ones.
-        System.Collections.ObjectModel.ReadOnlyCollection<ExBrowser.webdriver.IWebElement> rows = table.FindElements(ExBrowser.webdriver.By.TagName("tr"));
-        int rowCount = rows.Count;
-        // First pass only sizes the array. Each row counts as max(td, th), so a header row of 3 th
-        // and body rows of 2 td give 3 columns, and the body rows leave their last column null.
-        foreach (ExBrowser.webdriver.IWebElement tableRow in rows)
-        {
-            System.Collections.ObjectModel.ReadOnlyCollection<ExBrowser.webdriver.IWebElement> cells = tableRow.FindElements(ExBrowser.webdriver.By.TagName("td"));
-            System.Collections.ObjectModel.ReadOnlyCollection<ExBrowser.webdriver.IWebElement> headers = tableRow.FindElements(ExBrowser.webdriver.By.TagName("th"));
-            int cellCount = cells.Count > headers.Count ? cells.Count : headers.Count;
-            if (cellCount > columnCount)
-                columnCount = cellCount;
-        }
-        string[,] content = new string[rowCount, columnCount];
-        // A row with any td is read from its td cells alone, and its th cells are skipped. Only a
-        // row with no td is read from its th cells.
-        foreach (ExBrowser.webdriver.IWebElement tableRow in rows)
-        {
-            System.Collections.ObjectModel.ReadOnlyCollection<ExBrowser.webdriver.IWebElement> cells = tableRow.FindElements(ExBrowser.webdriver.By.TagName("td"));
-            System.Collections.ObjectModel.ReadOnlyCollection<ExBrowser.webdriver.IWebElement> headers = tableRow.FindElements(ExBrowser.webdriver.By.TagName("th"));
-            if (cells.Count != 0)
-            {
-                foreach (ExBrowser.webdriver.IWebElement cell in cells)
-                {
-                    // The direction only picks the attribute: "vertical" reads innerText, any
-                    // other value reads innerHTML. Rows of the page stay rows of the result either
-                    // way.
-                    if (direction == "vertical")
-                    {
-                        content[row, column] = cell.GetAttribute("innerText");
-                    }
-                    else
-                    {
-                        content[row, column] = cell.GetAttribute("innerHTML");
-                    }
-                    column++;
-                }
-            }
-            else
-            {
-                foreach (ExBrowser.webdriver.IWebElement header in headers)
-                {
-                    if (direction == "vertical")
-                    {
-                        content[row, column] = header.GetAttribute("innerText");
-                    }
-                    else
-                    {
-                        content[row, column] = header.GetAttribute("innerHTML");
-                    }
-                    column++;
-                }
-            }
-            // The column resets per row, so short rows are padded with nulls at the end.
-            column = 0;
-            row++;
-        }
-        // A table with no tr still sets the result, as a 0 by 0 table. A failed lookup returns
-        // earlier and leaves the result untouched.
-        ubotStudio.SetTable(resultName, content);
-    }
-
-    public IEnumerable<UBotPlugin.UBotParameterDefinition> ParameterDefinitions
-    {
-        get
-        {
-            return parameterDefinitions;
-        }
-    }
-
-    public bool IsContainer
-    {
-        get
-        {
-            return false;
-        }
-    }
-
-    public UBotPlugin.UBotVersion UBotVersion
-    {
-        get
-        {
-            return UBotPlugin.UBotVersion.Standard;
-        }
-    }
-};
 internal sealed class ToggleAction : ScriptActionBase
 {
     private za target;
@@ -465,7 +313,7 @@ internal sealed class ToggleAction : ScriptActionBase
         this.target = target;
     }
 
-    protected override object Perform(global::ExBrowser.webdriver.IWebDriver driver, string locator, string value)
+    protected override object Perform(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
         target.gom(false);
         return null;
@@ -480,7 +328,7 @@ internal sealed class SwitchWindowAction : ScriptActionBase
         this.windowSelector = windowSelector;
     }
 
-    protected override object Perform(global::ExBrowser.webdriver.IWebDriver driver, string locator, string value)
+    protected override object Perform(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
         string message = string.Format(CultureInfo.InvariantCulture, "The window/tab '{0}' did not appear in {1} seconds.", new object[] { locator, value });
         WindowReadyCondition condition = new WindowReadyCondition(driver, locator, windowSelector);
@@ -502,9 +350,9 @@ internal sealed class SwitchWindowAction : ScriptActionBase
     {
         private readonly string windowName;
         private readonly amv windowSelector;
-        private readonly global::ExBrowser.webdriver.IWebDriver driver;
+        private readonly OpenQA.Selenium.IWebDriver driver;
 
-        public WindowReadyCondition(global::ExBrowser.webdriver.IWebDriver driver, string windowName, amv windowSelector)
+        public WindowReadyCondition(OpenQA.Selenium.IWebDriver driver, string windowName, amv windowSelector)
         {
             this.driver = driver;
             this.windowName = windowName;
@@ -526,7 +374,7 @@ internal sealed class SwitchWindowAction : ScriptActionBase
                     {
                         driver.SwitchTo().Window(windowName);
                     }
-                    catch (global::ExBrowser.webdriver.NoSuchWindowException)
+                    catch (OpenQA.Selenium.NoSuchWindowException)
                     {
                         return false;
                     }
@@ -552,7 +400,7 @@ internal sealed class ClickElementAction : ScriptActionBase
         this.browserState = browserState;
     }
 
-    protected override object Perform(global::ExBrowser.webdriver.IWebDriver driver, string locator, string value)
+    protected override object Perform(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
         browserState.fse();
         elementFinder.dsj(driver, locator).Click();

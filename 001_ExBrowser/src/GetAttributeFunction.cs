@@ -34,11 +34,11 @@ internal sealed class GetAttributeFunction : IUBotFunction
     public void Execute(IUBotStudio studio, System.Collections.Generic.Dictionary<string, string> arguments)
     {
         int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.gaq(threadId))
+        if (!ThreadRegistry.HasBrowser(threadId))
         {
             return;
         }
-        ExBrowser.webdriver.IWebDriver driver = DriverRegistry.GetDriver(threadId);
+        OpenQA.Selenium.IWebDriver driver = DriverRegistry.GetDriver(threadId);
         try
         {
             // The attribute name is a fixed resource string, not a script parameter; only the

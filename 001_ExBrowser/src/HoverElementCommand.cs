@@ -59,13 +59,13 @@ internal sealed class HoverElementCommand : IUBotCommand
         int currentManagedThreadId = Thread.CurrentThread.ManagedThreadId;
 
         // Does nothing unless ThreadRegistry.gaq accepts this thread id.
-        if (!ThreadRegistry.gaq(currentManagedThreadId))
+        if (!ThreadRegistry.HasBrowser(currentManagedThreadId))
         {
             return;
         }
 
         // The driver is looked up per managed thread, so commands act on this thread's browser.
-        ExBrowser.webdriver.IWebDriver browser = DriverRegistry.GetDriver(currentManagedThreadId);
+        OpenQA.Selenium.IWebDriver browser = DriverRegistry.GetDriver(currentManagedThreadId);
 
         try
         {
@@ -82,7 +82,7 @@ internal sealed class HoverElementCommand : IUBotCommand
         {
             // Any exception from lookup, scrolling or hovering is logged for this thread instead
             // of reaching the caller.
-            ErrorLogger.gkp(currentManagedThreadId, "Failed to scroll the element into view." + Environment.NewLine + ex.ToString());
+            ErrorLogger.Log(currentManagedThreadId, "Failed to scroll the element into view." + Environment.NewLine + ex.ToString());
         }
     }
 }

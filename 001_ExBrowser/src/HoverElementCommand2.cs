@@ -4,7 +4,7 @@ using System.Threading;
 using ExBrowser.webdriver;
 using ExBrowser.webdriver.Interactions;
 using UBotPlugin;
-using IWebElement = ExBrowser.webdriver.IWebElement;
+using IWebElement = OpenQA.Selenium.IWebElement;
 
 /// <summary>
 /// Fires the element's onmouseover handler, then moves the real pointer onto the element.
@@ -30,7 +30,7 @@ internal sealed class HoverElementCommand2 : UBotPlugin.IUBotCommand
 	public void Execute(UBotPlugin.IUBotStudio iUBotStudio, Dictionary<string, string> dictionary)
 	{
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
-		if (!ThreadRegistry.gaq(managedThreadId))
+		if (!ThreadRegistry.HasBrowser(managedThreadId))
 		{
 			return;
 		}
@@ -53,7 +53,7 @@ internal sealed class HoverElementCommand2 : UBotPlugin.IUBotCommand
 		}
 		catch (Exception ex)
 		{
-			ErrorLogger.gkp(managedThreadId, string.Concat(
+			ErrorLogger.Log(managedThreadId, string.Concat(
 				new object[]
 				{
 					"Something went wrong while trying mouse over on element ",

@@ -71,13 +71,13 @@ internal sealed class HttpRequestFunction : UBotPlugin.IUBotFunction
 		try
 		{
 			int managedThreadId2 = Thread.CurrentThread.ManagedThreadId;
-			if (!ThreadRegistry.gaq(managedThreadId2))
+			if (!ThreadRegistry.HasBrowser(managedThreadId2))
 			{
 				return;
 			}
 			// If gaq is false, Execute returns before sending anything and ReturnValue keeps its
 			// previous value.
-			foreach (ExBrowser.webdriver.Cookie cookie in DriverRegistry.GetDriver(managedThreadId2).Manage().Cookies.AllCookies)
+			foreach (OpenQA.Selenium.Cookie cookie in DriverRegistry.GetDriver(managedThreadId2).Manage().Cookies.AllCookies)
 			{
 				// A cookie the container rejects is skipped, so one bad cookie does not stop the
 				// rest.

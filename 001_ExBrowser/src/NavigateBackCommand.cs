@@ -11,19 +11,19 @@ sealed class NavigateBackCommand : IUBotCommand
     public void Execute(IUBotStudio studio, Dictionary<string, string> inputValues)
     {
         int threadid = Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.IsActivedUBotDriver(threadid))
+        if (!ThreadRegistry.HasBrowser(threadid))
         {
             return;
         }
 
-        ExBrowser.webdriver.IWebDriver driver = DriverRegistry.GetDriver(threadid);
+        OpenQA.Selenium.IWebDriver driver = DriverRegistry.GetDriver(threadid);
         try
         {
             driver.Navigate().Back();
         }
         catch (Exception exception)
         {
-            ErrorLogger.LogErr(threadid, "goBack函数错误" + Environment.NewLine + exception);
+            ErrorLogger.Log(threadid, "goBack函数错误" + Environment.NewLine + exception);
         }
     }
 

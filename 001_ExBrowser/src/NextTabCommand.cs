@@ -59,7 +59,7 @@ internal sealed class NextTabCommand : IUBotCommand
         int managedThreadId = global::System.Threading.Thread.CurrentThread.ManagedThreadId;
         // Drivers are kept per managed thread, so a thread with no registered driver gets a silent
         // no-op.
-        if (!ThreadRegistry.IsRegistered(managedThreadId))
+        if (!ThreadRegistry.HasBrowser(managedThreadId))
         {
             return;
         }

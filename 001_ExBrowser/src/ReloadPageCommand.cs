@@ -39,14 +39,14 @@ internal sealed class ReloadPageCommand : global::UBotPlugin.IUBotCommand {
 
     public void Execute(global::UBotPlugin.IUBotStudio studio, global::System.Collections.Generic.Dictionary<string, string> parameterValues) {
         int threadId = global::System.Threading.Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.gaq(threadId)) {
+        if (!ThreadRegistry.HasBrowser(threadId)) {
             return;
         }
-        global::ExBrowser.webdriver.IWebDriver driver = DriverRegistry.esn(threadId);
+        OpenQA.Selenium.IWebDriver driver = DriverRegistry.GetDriver(threadId);
         // Drivers whose type name contains the resolved marker are refused with a logged message,
         // since the title-and-keys sequence below does not apply to them.
         if (driver.GetType().ToString().Contains(ResourceStringLoader.ResolveString(2017481992))) {
-            ErrorLogger.gkp(threadId, ResourceStringLoader.ResolveString(2017482102));
+            ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017482102));
             return;
         }
         try {
@@ -64,7 +64,7 @@ internal sealed class ReloadPageCommand : global::UBotPlugin.IUBotCommand {
             PageTitleHelper.gav(driver, originalTitle);
         }
         catch (global::System.Exception ex) {
-            ErrorLogger.gkp(threadId, ResourceStringLoader.ResolveString(2017482162) + global::System.Environment.NewLine + ex);
+            ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017482162) + global::System.Environment.NewLine + ex);
         }
     }
 }

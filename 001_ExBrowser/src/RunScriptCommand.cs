@@ -38,7 +38,7 @@ internal sealed class RunScriptCommand : IUBotCommand
     {
         var currentWindowId = Thread.CurrentThread.ManagedThreadId;
         // On a thread with no registered window, the command does nothing and logs nothing.
-        if (!ThreadRegistry.IsRegistered(currentWindowId))
+        if (!ThreadRegistry.HasBrowser(currentWindowId))
         {
             return;
         }
@@ -55,7 +55,7 @@ internal sealed class RunScriptCommand : IUBotCommand
         {
             // Script failures are logged to the window's file and not rethrown, so the command
             // never fails visibly.
-            ErrorLogger.LogToFile(currentWindowId, "Error" + Environment.NewLine + e);
+            ErrorLogger.Log(currentWindowId, "Error" + Environment.NewLine + e);
         }
     }
 

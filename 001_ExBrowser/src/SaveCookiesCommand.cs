@@ -58,16 +58,16 @@ internal sealed class SaveCookiesCommand : IUBotCommand
         int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
         // If this thread fails the registry check, the command returns without touching the
         // browser or the file.
-        if (!ThreadRegistry.gaq(threadId))
+        if (!ThreadRegistry.HasBrowser(threadId))
         {
             return;
         }
-        ExBrowser.webdriver.IWebDriver driver = DriverRegistry.GetDriver(threadId);
+        OpenQA.Selenium.IWebDriver driver = DriverRegistry.GetDriver(threadId);
         try
         {
             // Each cookie is turned into a string on its own, and the resulting list is serialized
             // as a whole.
-            string json = JsonListParser.gjj(System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Select<ExBrowser.webdriver.Cookie, string>(driver.Manage().Cookies.AllCookies, cookie => cookie.ToString())));
+            string json = JsonListParser.gjj(System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Select<OpenQA.Selenium.Cookie, string>(driver.Manage().Cookies.AllCookies, cookie => cookie.ToString())));
             // This overwrites any existing file at the given path.
             System.IO.File.WriteAllText(arguments[ResourceStringLoader.ResolveString(2017488895)], json);
         }
@@ -75,7 +75,7 @@ internal sealed class SaveCookiesCommand : IUBotCommand
         {
             // Failures are logged against this thread and not rethrown, so the script goes on even
             // when no file was written.
-            ErrorLogger.gkp(threadId, ResourceStringLoader.ResolveString(2017489142) + System.Environment.NewLine + ex);
+            ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017489142) + System.Environment.NewLine + ex);
         }
     }
 }

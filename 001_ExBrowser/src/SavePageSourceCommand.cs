@@ -39,7 +39,7 @@ internal sealed class SavePageSourceCommand : IUBotCommand
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
 		// The thread id keys both this check and the driver lookup. A false result ends the
 		// command without writing or logging anything.
-		bool flag = !ThreadRegistry.gaq(managedThreadId);
+		bool flag = !ThreadRegistry.HasBrowser(managedThreadId);
 		if (flag)
 		{
 			return;
@@ -62,7 +62,7 @@ internal sealed class SavePageSourceCommand : IUBotCommand
 			}
 			catch (Exception Exception)
 			{
-				ErrorLogger.gkp(managedThreadId, ResourceStringLoader.ResolveString(2017482423) + Environment.NewLine + path + Environment.NewLine + Exception);
+				ErrorLogger.Log(managedThreadId, ResourceStringLoader.ResolveString(2017482423) + Environment.NewLine + path + Environment.NewLine + Exception);
 			}
 		}
 	}

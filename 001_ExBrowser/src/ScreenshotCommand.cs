@@ -40,7 +40,7 @@ sealed class ScreenshotCommand : IUBotCommand
         // get driver
         int workflowId = Thread.CurrentThread.ManagedThreadId;
 
-        if (!ThreadRegistry.DoesWorkFlowExist(workflowId))
+        if (!ThreadRegistry.HasBrowser(workflowId))
         {
             return;
         }
@@ -66,7 +66,7 @@ sealed class ScreenshotCommand : IUBotCommand
         catch (Exception e)
         {
             // Capture and file-write errors, such as a bad path, are logged instead of propagated.
-            ErrorLogger.LogLine(workflowId, ResourceStringLoader.ResolveString(2017488626) + Environment.NewLine + e);
+            ErrorLogger.Log(workflowId, ResourceStringLoader.ResolveString(2017488626) + Environment.NewLine + e);
         }
     }
 }

@@ -41,7 +41,7 @@ internal sealed class SelectOptionCommand : UBotPlugin.IUBotCommand
     public void Execute(UBotPlugin.IUBotStudio uBotStudio, Dictionary<string, string> parameters)
     {
         int threadId = Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.IsRegistered(threadId))
+        if (!ThreadRegistry.HasBrowser(threadId))
         {
             return;
         }

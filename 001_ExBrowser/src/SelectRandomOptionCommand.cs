@@ -3,7 +3,7 @@ using ExBrowser.support.UI;
 using System.Threading;
 using ExBrowser.webdriver;
 using UBotPlugin;
-using IWebElement = ExBrowser.webdriver.IWebElement;
+using IWebElement = OpenQA.Selenium.IWebElement;
 
 /// <summary>
 /// Picks a random option from the select element found by the XPath and selects it by its value.
@@ -31,7 +31,7 @@ internal sealed class SelectRandomOptionCommand : UBotPlugin.IUBotCommand
 		// Next(0, Count) never returns Count, so with 3 options the index is 0, 1 or 2.
 		System.Random random = new System.Random();
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
-		if (!ThreadRegistry.gaq(managedThreadId))
+		if (!ThreadRegistry.HasBrowser(managedThreadId))
 		{
 			return;
 		}
@@ -52,7 +52,7 @@ internal sealed class SelectRandomOptionCommand : UBotPlugin.IUBotCommand
 		}
 		catch (Exception ex)
 		{
-			ErrorLogger.gkp(managedThreadId, string.Concat(new object[]
+			ErrorLogger.Log(managedThreadId, string.Concat(new object[]
 			{
 				"Something went wrong while trying to select a random option for element with xpath ",
 				element,

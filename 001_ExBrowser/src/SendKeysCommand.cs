@@ -53,7 +53,7 @@ sealed class SendKeysCommand : IUBotCommand
 
         // With no registered workflow there is no driver for this thread, so the command does
         // nothing.
-        if (!ThreadRegistry.DoesWorkFlowExist(workflowId))
+        if (!ThreadRegistry.HasBrowser(workflowId))
         {
             return;
         }
@@ -70,7 +70,7 @@ sealed class SendKeysCommand : IUBotCommand
         {
             if (element != string.Empty)
             {
-                focused_element = IBrowserExtensions.GetElementByPropertyType(driver, element);
+                focused_element = ElementFinder2.FindElement(driver, element);
 
                 // The hover-and-click step is skipped for drivers whose type name contains this
                 // marker string. For those drivers, keys go to the located element without
@@ -217,7 +217,7 @@ sealed class SendKeysCommand : IUBotCommand
         {
             // Lookup, click and send failures are logged against the workflow rather than thrown,
             // so the bot run continues.
-            ErrorLogger.LogLine(workflowId, ResourceStringLoader.ResolveString(2017486959) + Environment.NewLine + e);
+            ErrorLogger.Log(workflowId, ResourceStringLoader.ResolveString(2017486959) + Environment.NewLine + e);
         }
     }
 }

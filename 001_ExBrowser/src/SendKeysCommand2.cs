@@ -31,7 +31,7 @@ internal sealed class SendKeysCommand2 : UBotPlugin.IUBotCommand
     {
         int threadId = Thread.CurrentThread.ManagedThreadId;
         // Threads without a registered browser return at once, and nothing is logged.
-        if (!ThreadRegistry.IsRegistered(threadId))
+        if (!ThreadRegistry.HasBrowser(threadId))
         {
             return;
         }

@@ -77,56 +77,6 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 	}
 }
 
-internal sealed class EmptyUBotFunction : IUBotFunction
-{
-	private string _returnValue;
-	private readonly List<UBotParameterDefinition> _parameters = new List<UBotParameterDefinition>();
-
-	public UBotType ReturnValueType {
-		get {
-			return UBotType.String;
-		}
-	}
-
-	public string Category {
-		get {
-			return ResourceStringLoader.ResolveString(2017492155);
-		}
-	}
-
-	public string FunctionName {
-		get {
-			return ResourceStringLoader.ResolveString(2017460762);
-		}
-	}
-
-	public object ReturnValue {
-		get {
-			return _returnValue;
-		}
-	}
-
-	public IEnumerable<UBotParameterDefinition> ParameterDefinitions {
-		get {
-			return _parameters;
-		}
-	}
-
-	public UBotVersion UBotVersion {
-		get {
-			return UBotVersion.Standard;
-		}
-	}
-
-	/// <summary>
-	/// Takes no parameters and always sets the same fixed string.
-	/// </summary>
-	public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
-	{
-		_returnValue = ResourceStringLoader.ResolveString(2017460858);
-	}
-}
-
 /// <summary>
 /// Parses a fixed-layout "yyyy-MM-ddTHH:mm:ss[.fraction][zone]" from a slice of a char array
 /// without throwing. Fields are filled as parsing proceeds, so after a false return they may hold
@@ -318,123 +268,11 @@ internal struct IsoDateTimeParser
 	}
 }
 
-internal sealed class PageDownloadFunction : IUBotFunction
-{
-	private string _returnValue;
-	private readonly List<UBotParameterDefinition> _parameters = new List<UBotParameterDefinition>();
-
-	public PageDownloadFunction()
-	{
-		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017482528), UBotType.String));
-		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017491167), UBotType.String));
-	}
-
-	public string Category {
-		get {
-			return ResourceStringLoader.ResolveString(2017488914);
-		}
-	}
-
-	public string FunctionName {
-		get {
-			return ResourceStringLoader.ResolveString(2017492279);
-		}
-	}
-
-	public IEnumerable<UBotParameterDefinition> ParameterDefinitions {
-		get {
-			return _parameters;
-		}
-	}
-
-	public object ReturnValue {
-		get {
-			return _returnValue;
-		}
-	}
-
-	public UBotType ReturnValueType {
-		get {
-			return UBotType.String;
-		}
-	}
-
-	public UBotVersion UBotVersion {
-		get {
-			return UBotVersion.Standard;
-		}
-	}
-
-	public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
-	{
-		int threadId = Thread.CurrentThread.ManagedThreadId;
-		string url = parameters[ResourceStringLoader.ResolveString(2017482528)];
-		string userAgent = parameters[ResourceStringLoader.ResolveString(2017491167)];
-		// Only an exact empty string is caught here. Whitespace or other text goes on to the
-		// prefix check.
-		if (url == string.Empty) {
-			ErrorReporter.Report(ResourceStringLoader.ResolveString(2017492247));
-			ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017492247));
-			_returnValue = string.Empty;
-			return;
-		}
-		if (!url.StartsWith(ResourceStringLoader.ResolveString(2017479353))) {
-			ErrorReporter.Report(ResourceStringLoader.ResolveString(2017492330));
-			ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017492330));
-			_returnValue = string.Empty;
-			return;
-		}
-		// If getting the thread's driver or reading from it throws, the page is fetched again
-		// without browser cookies or browser user agent.
-		try {
-			IWebDriver driver = DriverRegistry.GetDriver(threadId);
-			Download(driver, url, userAgent);
-		} catch (Exception) {
-			Download(null, url, userAgent);
-		}
-	}
-
-	private void Download(IWebDriver driver, string url, string userAgent)
-	{
-		System.Net.WebClient client = new System.Net.WebClient();
-		if (driver != null) {
-			// Sends the browser's cookies so the request carries the same session as the automated
-			// browser.
-			client.Headers[System.Net.HttpRequestHeader.Cookie] = GetCookieHeader(driver);
-			if (userAgent == string.Empty) {
-				// An empty user-agent parameter means: take the browser's own value. If that is
-				// also empty, the fixed default below is used.
-				userAgent = (string)((IJavaScriptExecutor)driver).ExecuteScript(ResourceStringLoader.ResolveString(2017482684), new object[0]);
-			}
-		}
-		if (userAgent == string.Empty) {
-			userAgent = ResourceStringLoader.ResolveString(2017482653);
-		}
-		try {
-			client.Encoding = Encoding.UTF8;
-			client.Headers.Add(ResourceStringLoader.ResolveString(2017482280), userAgent);
-			_returnValue = client.DownloadString(url);
-		} catch (Exception) {
-			_returnValue = string.Empty;
-		}
-	}
-
-	private static string GetCookieHeader(IWebDriver driver)
-	{
-		try {
-			ReadOnlyCollection<Cookie> cookies = driver.Manage().Cookies.AllCookies;
-			return string.Join(ResourceStringLoader.ResolveString(2017482357), cookies.Select(cookie => cookie.Name + ResourceStringLoader.ResolveString(2017482552) + cookie.Value));
-		} catch (Exception) {
-			return string.Empty;
-		}
-	}
-}
-
 internal sealed class RemoteOptions : IOptions
 {
-	private ExBrowser.webdriver.Remote.RemoteWebDriver _driver;
+	private OpenQA.Selenium.Remote.RemoteWebDriver _driver;
 
-	public RemoteOptions(ExBrowser.webdriver.Remote.RemoteWebDriver driver)
+	public RemoteOptions(OpenQA.Selenium.Remote.RemoteWebDriver driver)
 	{
 		_driver = driver;
 	}
@@ -456,7 +294,7 @@ internal sealed class RemoteOptions : IOptions
 
 	public ILogs Logs {
 		get {
-			return new ExBrowser.webdriver.Remote.RemoteLogs(_driver);
+			return new OpenQA.Selenium.Remote.RemoteLogs(_driver);
 		}
 	}
 
@@ -503,71 +341,9 @@ internal sealed class DragAndDropCommand : ScriptActionBase
 		// without moving the mouse.
 		IWebElement source = _finder.Find(driver, locator);
 		IWebElement target = _finder.Find(driver, value);
-		ExBrowser.webdriver.Interactions.Actions actions = new ExBrowser.webdriver.Interactions.Actions(driver);
+		OpenQA.Selenium.Interactions.Actions actions = new OpenQA.Selenium.Interactions.Actions(driver);
 		actions.DragAndDrop(source, target).Perform();
 		return null;
-	}
-}
-
-internal sealed class AddCookieCommand2 : IUBotCommand
-{
-	private readonly List<UBotParameterDefinition> _parameters = new List<UBotParameterDefinition>();
-
-	public AddCookieCommand2()
-	{
-		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017489389), UBotType.String));
-		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017485108), UBotType.String));
-		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017490725), UBotType.String));
-	}
-
-	public string Category {
-		get {
-			return ResourceStringLoader.ResolveString(2017489225);
-		}
-	}
-
-	public string CommandName {
-		get {
-			return ResourceStringLoader.ResolveString(2017490706);
-		}
-	}
-
-	public bool IsContainer {
-		get {
-			return false;
-		}
-	}
-
-	public IEnumerable<UBotParameterDefinition> ParameterDefinitions {
-		get {
-			return _parameters;
-		}
-	}
-
-	public UBotVersion UBotVersion {
-		get {
-			return UBotVersion.Standard;
-		}
-	}
-
-	public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
-	{
-		int threadId = Thread.CurrentThread.ManagedThreadId;
-		// Does nothing when the calling thread has no active session. Errors from the driver are
-		// logged and not rethrown.
-		if (!ThreadRegistry.IsActive(threadId)) {
-			return;
-		}
-		IWebDriver driver = DriverRegistry.GetDriver(threadId);
-		DateTime today = DateTime.Today;
-		// Expiry is ten days after midnight of the local current day. A cookie added at any hour
-		// on a given day therefore expires at the same moment.
-		Cookie cookie = new Cookie(parameters[ResourceStringLoader.ResolveString(2017489389)], parameters[ResourceStringLoader.ResolveString(2017485108)], parameters[ResourceStringLoader.ResolveString(2017490725)], ResourceStringLoader.ResolveString(2017490807), today.AddDays(10d));
-		try {
-			driver.Manage().Cookies.AddCookie(cookie);
-		} catch (Exception ex) {
-			ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017490815) + Environment.NewLine + ex);
-		}
 	}
 }
 
@@ -611,56 +387,6 @@ internal sealed class ReadSessionCommand : ScriptActionBase
 	protected override object Run(IWebDriver driver, string locator, string value)
 	{
 		return _session.ReadValue();
-	}
-}
-
-internal sealed class DismissAlertCommand : IUBotCommand
-{
-	private readonly List<UBotParameterDefinition> _parameters = new List<UBotParameterDefinition>();
-
-	public string Category {
-		get {
-			return ResourceStringLoader.ResolveString(2017481121);
-		}
-	}
-
-	public string CommandName {
-		get {
-			return ResourceStringLoader.ResolveString(2017481875);
-		}
-	}
-
-	public bool IsContainer {
-		get {
-			return false;
-		}
-	}
-
-	public IEnumerable<UBotParameterDefinition> ParameterDefinitions {
-		get {
-			return _parameters;
-		}
-	}
-
-	public UBotVersion UBotVersion {
-		get {
-			return UBotVersion.Standard;
-		}
-	}
-
-	public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
-	{
-		int threadId = Thread.CurrentThread.ManagedThreadId;
-		if (!ThreadRegistry.IsActive(threadId)) {
-			return;
-		}
-		IWebDriver driver = DriverRegistry.GetDriver(threadId);
-		try {
-			// Throws when no alert is open. That case is logged like any other failure.
-			driver.SwitchTo().Alert().Dismiss();
-		} catch (Exception ex) {
-			ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017481970) + Environment.NewLine + ex);
-		}
 	}
 }
 
@@ -738,51 +464,6 @@ internal readonly struct ReadOnlySequence<T> : ISequence<T>, IEnumerable<T>, IEn
 			return 0;
 		}
 		return _source.GetHashCode();
-	}
-}
-
-internal sealed class ShowMessageCommand : IUBotCommand
-{
-	private readonly List<UBotParameterDefinition> _parameters = new List<UBotParameterDefinition>();
-
-	public ShowMessageCommand()
-	{
-		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017483912), UBotType.String));
-	}
-
-	public string Category {
-		get {
-			return ResourceStringLoader.ResolveString(2017484640);
-		}
-	}
-
-	public string CommandName {
-		get {
-			return ResourceStringLoader.ResolveString(2017484023);
-		}
-	}
-
-	public bool IsContainer {
-		get {
-			return false;
-		}
-	}
-
-	public IEnumerable<UBotParameterDefinition> ParameterDefinitions {
-		get {
-			return _parameters;
-		}
-	}
-
-	public UBotVersion UBotVersion {
-		get {
-			return UBotVersion.Standard;
-		}
-	}
-
-	public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
-	{
-		MessageHelper.Show(parameters[ResourceStringLoader.ResolveString(2017483912)]);
 	}
 }
 

@@ -50,7 +50,7 @@ internal sealed class SwitchToLastWindowCommand
 		} catch (Exception ex) {
 			// Any exception is logged against the thread id and not rethrown, so the script
 			// carries on.
-			ErrorLogger.LogError(id, ResourceStringLoader.ResolveString(2017483575) + Environment.NewLine + ex);
+			ErrorLogger.Log(id, ResourceStringLoader.ResolveString(2017483575) + Environment.NewLine + ex);
 		}
 	}
 }

@@ -44,7 +44,7 @@ internal sealed class ToggleOptionCommand : global::UBotPlugin.IUBotCommand {
     public void Execute(global::UBotPlugin.IUBotStudio studio, global::System.Collections.Generic.Dictionary<string, string> parameterValues) {
         // The same steps run whatever option is chosen; only the matching option adds the final
         // step.
-        DriverRegistry.esp();
+        DriverRegistry.CloseAllDrivers();
         StepRunner.cmh();
         StepRunner.cmi();
         StepRunner.cmj();

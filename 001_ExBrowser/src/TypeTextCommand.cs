@@ -71,7 +71,7 @@ internal sealed class TypeTextCommand : IUBotCommand
     public void Execute(IUBotStudio sender, Dictionary<string, string> parameters)
     {
         int managedThreadId = global::System.Threading.Thread.CurrentThread.ManagedThreadId;
-        if (!ThreadRegistry.IsRegistered(managedThreadId))
+        if (!ThreadRegistry.HasBrowser(managedThreadId))
         {
             return;
         }

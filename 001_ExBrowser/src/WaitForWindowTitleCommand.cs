@@ -55,7 +55,7 @@ internal sealed class WaitForWindowTitleCommand
 			// would stay on whichever window was checked last.
 			browser.SwitchTo().Window(originalWindow);
 		} catch (Exception ex) {
-			ErrorLogger.LogError(id, ResourceStringLoader.ResolveString(2017463224) + Environment.NewLine + ex);
+			ErrorLogger.Log(id, ResourceStringLoader.ResolveString(2017463224) + Environment.NewLine + ex);
 		}
 	}
 

@@ -46,16 +46,16 @@ internal sealed class WebPageDownloadFunction : IUBotFunction
 
         if (url == string.Empty)
         {
-            ErrorReporter.PrintWarning("the url is empty");
-            ErrorLogger.LogToFile(currentWindowId, "the url is empty");
+            ErrorReporter.Report("the url is empty");
+            ErrorLogger.Log(currentWindowId, "the url is empty");
             _returnValue = string.Empty;
             return;
         }
 
         if (!url.StartsWith("http"))
         {
-            ErrorReporter.PrintWarning("the url must start with 'http'");
-            ErrorLogger.LogToFile(currentWindowId, "the url must start with 'http'");
+            ErrorReporter.Report("the url must start with 'http'");
+            ErrorLogger.Log(currentWindowId, "the url must start with 'http'");
             _returnValue = string.Empty;
             return;
         }

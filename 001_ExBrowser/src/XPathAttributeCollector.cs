@@ -15,7 +15,7 @@ internal sealed class XPathAttributeCollector : ScriptActionBase
     protected override object CollectAttributeValues([NotNull] IWebDriver driver, [NotNull] string xpath, [NotNull] string attributeName)
     {
         // Returns the href of every a element on the page, one entry per anchor.
-        ReadOnlyCollection<ExBrowser.webdriver.IWebElement> webElements = driver.FindElements(By.XPath("//a"));
+        ReadOnlyCollection<OpenQA.Selenium.IWebElement> webElements = driver.FindElements(By.XPath("//a"));
         List<string> urlList = new List<string>();
 
         foreach (IWebElement ele in webElements)

@@ -51,7 +51,7 @@ namespace ExBrowser
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
             int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
-            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            if (!ThreadRegistry.HasBrowser(ManagedThreadId))
             {
                 return;
             }
@@ -70,7 +70,7 @@ namespace ExBrowser
             }
             catch (Exception ex)
             {
-                ErrorLogger.LogError(ManagedThreadId, "Coud not move Element to Parent " + webElement + "." + Environment.NewLine + string.Empty + ex);
+                ErrorLogger.Log(ManagedThreadId, "Coud not move Element to Parent " + webElement + "." + Environment.NewLine + string.Empty + ex);
             }
         }
     }

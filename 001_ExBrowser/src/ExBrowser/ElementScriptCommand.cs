@@ -52,7 +52,7 @@ namespace ExBrowser
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
             int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
-            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            if (!ThreadRegistry.HasBrowser(ManagedThreadId))
             {
                 return;
             }
@@ -84,7 +84,7 @@ namespace ExBrowser
             }
             catch (Exception ex)
             {
-                ErrorLogger.LogError(ManagedThreadId, "Could not set Attribute of " + iWebElement + "." + Environment.NewLine + string.Empty + ex);
+                ErrorLogger.Log(ManagedThreadId, "Could not set Attribute of " + iWebElement + "." + Environment.NewLine + string.Empty + ex);
             }
         }
     }

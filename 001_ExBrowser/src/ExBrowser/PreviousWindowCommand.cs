@@ -49,7 +49,7 @@ namespace ExBrowser
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
             int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
-            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            if (!ThreadRegistry.HasBrowser(ManagedThreadId))
             {
                 return;
             }
@@ -62,7 +62,7 @@ namespace ExBrowser
             }
             catch (Exception exception)
             {
-                ErrorLogger.LogError(ManagedThreadId, "Could not find window to close." + Environment.NewLine + string.Empty + exception);
+                ErrorLogger.Log(ManagedThreadId, "Could not find window to close." + Environment.NewLine + string.Empty + exception);
             }
         }
     }

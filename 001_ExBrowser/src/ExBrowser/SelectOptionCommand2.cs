@@ -52,7 +52,7 @@ namespace ExBrowser
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
             int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
-            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            if (!ThreadRegistry.HasBrowser(ManagedThreadId))
             {
                 return;
             }
@@ -64,7 +64,7 @@ namespace ExBrowser
             }
             catch (Exception ex)
             {
-                ErrorLogger.LogError(ManagedThreadId, "Could not select value in list (via attributes) for element " + element + "." + Environment.NewLine + string.Empty + ex);
+                ErrorLogger.Log(ManagedThreadId, "Could not select value in list (via attributes) for element " + element + "." + Environment.NewLine + string.Empty + ex);
             }
         }
     }

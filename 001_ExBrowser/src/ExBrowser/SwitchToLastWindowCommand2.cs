@@ -51,7 +51,7 @@ namespace ExBrowser
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
             int ManagedThreadId = Thread.CurrentThread.ManagedThreadId;
-            if (!ThreadRegistry.HasDriver(ManagedThreadId))
+            if (!ThreadRegistry.HasBrowser(ManagedThreadId))
             {
                 return;
             }

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+/// <summary>
+/// A list of strings to and from JSON, as the cookie files hold them.
+/// </summary>
+internal static class JsonListParser
+{
+    public static string gjj(List<string> values) => JsonConvert.SerializeObject(values);
+
+    public static object gjk(string json) => JsonConvert.DeserializeObject<List<string>>(json);
+}

@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// The clean-up steps that follow closing every browser: the throwaway proxy extensions that
+/// StartDriver leaves in the temp folder, the threads' logs and HTTP cookies, and the memory of
+/// the closed drivers.
+/// </summary>
+internal static class StepRunner
+{
+    public static void cmh()
+    {
+        foreach (string file in Directory.GetFiles(Path.GetTempPath(), "*.zip"))
+            if (Regex.IsMatch(Path.GetFileNameWithoutExtension(file), "^[0-9a-f]{8}(-[0-9a-f]{4}){3}-[0-9a-f]{12}$"))
+                try { File.Delete(file); } catch (IOException) { }
+    }
+
+    public static void cmi() => ErrorLogger.ClearAll();
+
+    public static void cmj() => CookieStore.Clear();
+
+    public static void cml() => GC.Collect();
+
+    /// <summary>The optional last step: waits until the closed drivers are finalized.</summary>
+    public static void cmg() => GC.WaitForPendingFinalizers();
+}
