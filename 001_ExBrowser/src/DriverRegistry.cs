@@ -8,7 +8,7 @@ using ExBrowser.webdriver;
 using ExBrowser.webdriver.Chrome;
 using ExBrowser.webdriver.Firefox;
 using ExBrowser.webdriver.Remote;
-using MessageBox = System.Windows.MessageBox;
+using MessageBox = MessageHelper;
 
 /// <summary>
 /// Keeps one driver per session number. Every access to the dictionary goes through WebDriversLock
@@ -191,7 +191,7 @@ internal static class DriverRegistry {
                     // ChromeDriver derives from RemoteWebDriver, so this cast gives access to the
                     // negotiated capabilities.
                     var capabilities = ((RemoteWebDriver)driver).Capabilities;
-                    if (capabilities.GetCapability("webdriver.remote.sessionid").ToString() != "n/a")
+                    if ((capabilities.GetCapability("webdriver.remote.sessionid") ?? "n/a").ToString() != "n/a")
                         ErrorReporter.Report("Remote via driver", 2);
                 }
                 break;
@@ -347,7 +347,7 @@ internal static class DriverRegistry {
                 lock (WebDriversLock) {
                     driver = new FirefoxDriver(service, firefoxOptions, new TimeSpan(0, 0, 300));
                     var capabilities = ((RemoteWebDriver)driver).Capabilities;
-                    if (capabilities.GetCapability(ResourceStringLoader.ResolveString(2017481669)).ToString() != ResourceStringLoader.ResolveString(2017481274))
+                    if ((capabilities.GetCapability(ResourceStringLoader.ResolveString(2017481669)) ?? ResourceStringLoader.ResolveString(2017481274)).ToString() != ResourceStringLoader.ResolveString(2017481274))
                         ErrorReporter.Report("Remote via driver", 3);
                 }
                 break;

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
@@ -12,8 +14,19 @@ internal static class StepRunner
     public static void cmh()
     {
         foreach (string file in Directory.GetFiles(Path.GetTempPath(), "*.zip"))
-            if (Regex.IsMatch(Path.GetFileNameWithoutExtension(file), "^[0-9a-f]{8}(-[0-9a-f]{4}){3}-[0-9a-f]{12}$"))
-                try { File.Delete(file); } catch (IOException) { }
+        {
+            if (!Regex.IsMatch(Path.GetFileNameWithoutExtension(file), "^[0-9a-f]{8}(-[0-9a-f]{4}){3}-[0-9a-f]{12}$"))
+                continue;
+            try
+            {
+                bool proxyExtension;
+                using (ZipArchive zip = ZipFile.OpenRead(file))
+                    proxyExtension = string.Join(",", zip.Entries.Select(entry => entry.FullName)) == "background.js,manifest.json";
+                if (proxyExtension)
+                    File.Delete(file);
+            }
+            catch (Exception) { }
+        }
     }
 
     public static void cmi() => ErrorLogger.ClearAll();

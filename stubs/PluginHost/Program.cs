@@ -2,7 +2,8 @@
 // had. It loads the plug-in assemblies named on the command line, creates every command and
 // function in them, then reads script lines "name|param=value|param=value" from standard input and
 // runs each on one script thread, printing a function's return value or an exception's message.
-// A line "?" lists what was loaded; lines starting with "#" are comments.
+// A "|" inside a value is kept where what follows it names no parameter. A line "?" lists what
+// was loaded; lines starting with "#" are comments.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,17 +71,24 @@ namespace PluginHost
             var parameters = new Dictionary<string, string>();
             foreach (UBotParameterDefinition definition in ParametersOf(plugin))
                 parameters[definition.Name] = definition.DefaultValue?.ToString() ?? "";
+            string last = null;
             foreach (string part in parts.Skip(1))
             {
                 int equals = part.IndexOf('=');
-                parameters[equals < 0 ? part : part.Substring(0, equals)] = equals < 0 ? "" : part.Substring(equals + 1);
+                string name = equals < 0 ? part : part.Substring(0, equals);
+                // A part that names no parameter belongs to the previous value, '|' and all.
+                if (last != null && !ParametersOf(plugin).Any(d => d.Name == name))
+                    parameters[last] += "|" + part;
+                else
+                    parameters[last = name] = equals < 0 ? "" : part.Substring(equals + 1);
             }
             try
             {
                 if (plugin is IUBotFunction function)
                 {
                     function.Execute(this, parameters);
-                    return Convert.ToString(function.ReturnValue);
+                    return function.ReturnValue is IEnumerable<string> list
+                        ? "[" + string.Join(", ", list) + "]" : Convert.ToString(function.ReturnValue);
                 }
                 ((IUBotCommand)plugin).Execute(this, parameters);
                 return null;

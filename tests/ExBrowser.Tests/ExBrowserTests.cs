@@ -1,0 +1,284 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using PluginHost;
+using Xunit;
+
+/// <summary>
+/// Pages for the browser on a loopback port: a test page, a second page, a page that opens an
+/// alert, and /echo, which answers with the cookies, user agent, method and body it was sent.
+/// </summary>
+public sealed class PageServer : IDisposable
+{
+    private readonly HttpListener listener = new HttpListener();
+    public readonly string Url;
+
+    public PageServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        listener.Prefixes.Add(Url + "/");
+        listener.Start();
+        new Thread(Serve) { IsBackground = true }.Start();
+    }
+
+    private void Serve()
+    {
+        while (listener.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = listener.GetContext(); } catch (Exception) { return; }
+            HttpListenerRequest request = context.Request;
+            string body;
+            switch (request.Url.AbsolutePath)
+            {
+                case "/echo":
+                    body = "cookie=" + request.Headers["Cookie"] + ";ua=" + request.UserAgent + ";method=" + request.HttpMethod
+                        + ";body=" + new StreamReader(request.InputStream).ReadToEnd();
+                    break;
+                case "/alert.html":
+                    body = "<html><head><title>Alert</title></head><body><script>alert('hi')</script></body></html>";
+                    break;
+                case "/page2.html":
+                    body = "<html><head><title>Second</title></head><body><p>two</p></body></html>";
+                    break;
+                default:
+                    body = "<html><head><title>Test page</title></head><body><h1>Hello</h1>"
+                        + "<table><tr><th>h1</th><th>h2</th></tr><tr><td><b>a</b></td><td>b</td></tr></table></body></html>";
+                    break;
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            context.Response.ContentType = "text/html";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+    }
+
+    public void Dispose() => listener.Close();
+}
+
+/// <summary>A host with the plug-in whose script thread has headless Chromium on the test page.</summary>
+public sealed class BrowserFixture : IDisposable
+{
+    public readonly PageServer Server = new PageServer();
+    public readonly Host Host = ExBrowserTests.NewHost();
+    public readonly string Folder = Path.Combine(Path.GetTempPath(), "exbrowser-tests-" + Guid.NewGuid().ToString("N"));
+
+    public BrowserFixture()
+    {
+        Directory.CreateDirectory(Folder);
+        Start("/page.html");
+    }
+
+    /// <summary>Starts the thread's browser anew on a page, as a script does.</summary>
+    public void Start(string page)
+    {
+        string token = Host.Run("Open Browser|Browser Type=Chromium|Url=" + Server.Url + page);
+        Assert.Equal("<Browser:Chromium><Address:" + Server.Url + page + ">", token);
+        Assert.Null(Host.Run("Start Browser|Browser=" + token + "|Options=BROWSEREXECUTABLELOCATION_" + ExBrowserTests.Launcher));
+    }
+
+    public string File(string name) => Path.Combine(Folder, name);
+
+    public void Dispose()
+    {
+        Host.Run("2017481762");
+        Server.Dispose();
+        Directory.Delete(Folder, true);
+    }
+}
+
+/// <summary>The jobs that need a browser, run from the host as script lines on one browser.</summary>
+public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
+{
+    public static readonly Assembly Plugin = Assembly.Load("ExBrowser");
+
+    /// <summary>001_ExBrowser/chromium-headless: Debian's Chromium, headless, as root may run it.</summary>
+    public static readonly string Launcher = FindLauncher();
+
+    private readonly BrowserFixture browser;
+    private readonly Host host;
+
+    public ExBrowserTests(BrowserFixture browser)
+    {
+        this.browser = browser;
+        host = browser.Host;
+    }
+
+    public static Host NewHost() => new Host(Plugin) { Output = TextWriter.Null };
+
+    private static string FindLauncher()
+    {
+        DirectoryInfo folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!File.Exists(Path.Combine(folder.FullName, "Projects.slnx")))
+            folder = folder.Parent;
+        return Path.Combine(folder.FullName, "001_ExBrowser", "chromium-headless");
+    }
+
+    private string SavedCookies()
+    {
+        string file = browser.File("saved.json");
+        Assert.Null(host.Run("2017489049|2017488895=" + file));
+        return File.ReadAllText(file);
+    }
+
+    private string Log() => host.Run("2017490489");
+
+    [Fact]
+    public void StartBrowserOpensTheTokensAddressAndTheVersionIsRead()
+    {
+        Assert.Matches(@"^\d+\.\d+", host.Run("Get ChromeDriver Version"));
+        string source = browser.File("source.html");
+        Assert.Null(host.Run("2017482330|2017482366=" + source));
+        Assert.Contains("<title>Test page</title>", File.ReadAllText(source));
+    }
+
+    [Fact]
+    public void CookiesAreAddedSavedClearedAndImportedFromTheSavedFile()
+    {
+        host.Run("2017489321");
+        host.Run("Add Cookie|Name=flavour|Value=oat");
+        string saved = SavedCookies();
+        Assert.Equal("[\"flavour=oat; path=/; domain=127.0.0.1\"]", saved);
+        File.WriteAllText(browser.File("cookies.json"), saved);
+        host.Run("2017489321");
+        Assert.Equal("[]", SavedCookies());
+        host.Run("Import Cookies From File|File Path=" + browser.File("cookies.json"));
+        Assert.Equal(saved, SavedCookies());
+    }
+
+    [Fact]
+    public void ImportFromAMissingFileFailsAndAddsNothing()
+    {
+        host.Run("2017489321");
+        Assert.Contains("missing.json", host.Run("Import Cookies From File|File Path=" + browser.File("missing.json")));
+        Assert.Equal("[]", SavedCookies());
+    }
+
+    [Fact]
+    public void CreateCookieByScriptIsSentByTheHttpFunctionsWithTheBrowsersCookies()
+    {
+        host.Run("2017489321");
+        host.Run("CreateCookie|Name and Value=jar=full|Options=path=/|max_age=3600");
+        Assert.Contains("jar=full", SavedCookies());
+        string echo = host.Run("Get Http Content|Url=" + browser.Server.Url + "/echo|User Agent=agent|Request Method=Post|Payload=p=1|Follow Redirects=");
+        Assert.Equal("cookie=jar=full;ua=agent;method=POST;body=p=1", echo);
+        echo = host.Run("GetPageSourceWith|URL=" + browser.Server.Url + "/echo|Headers=");
+        Assert.StartsWith("cookie=jar=full;ua=Mozilla/", echo);
+        Assert.Contains("HeadlessChrome", echo);
+    }
+
+    [Fact]
+    public void PageScreenshotAndCroppedRegionAreSavedAsPng()
+    {
+        string page = browser.File("page.png"), part = browser.File("part.png");
+        host.Run("2017488530|2017488895=" + page + "|2017488443=2017488405");
+        host.Run("2017488185|2017488592=0|2017488600=0|2017488576=100|2017488588=50|2017488895=" + part + "|2017488443=2017488405");
+        using (var image = new System.Drawing.Bitmap(page))
+            Assert.True(image.Width > 100);
+        using (var image = new System.Drawing.Bitmap(part))
+            Assert.Equal(new System.Drawing.Size(100, 50), image.Size);
+    }
+
+    [Fact]
+    public void ACropPastThePageIsLoggedAndSavesNothing()
+    {
+        string part = browser.File("outside.png");
+        host.Run("2017488185|2017488592=0|2017488600=0|2017488576=100000|2017488588=50|2017488895=" + part + "|2017488443=2017488405");
+        Assert.False(File.Exists(part));
+        Assert.Contains("2017488129", Log());
+    }
+
+    [Fact]
+    public void TableRowsAndCellsBecomeAHostTableAsTextOrMarkup()
+    {
+        host.Run("TableGetContent|XPath=/html/body/table|Result=t|Direction=vertical");
+        Assert.Equal(new[,] { { "h1", "h2" }, { "a", "b" } }, host.Tables["t"]);
+        host.Run("TableGetContent|XPath=/html/body/table|Result=m|Direction=horizontal");
+        Assert.Equal("<b>a</b>", host.Tables["m"][1, 0]);
+        host.Run("TableGetContent|XPath=/html/body/nothing|Result=n|Direction=vertical");
+        Assert.False(host.Tables.ContainsKey("n"));
+        Assert.Contains("Element not found", Log());
+    }
+
+    [Fact]
+    public void WindowsAreOpenedSwitchedAndFoundByTitle()
+    {
+        string source = browser.File("window.html");
+        host.Run("SwitchToLastWindow");
+        host.Run("2017482330|2017482366=" + source);
+        Assert.DoesNotContain("Test page", File.ReadAllText(source));
+        int logged = Log().Length;
+        host.Run("2017463121|2017463162=Test page|2017490265=5");
+        Assert.Equal(logged, Log().Length);
+        host.Run("2017463121|2017463162=No such title|2017490265=1");
+        Assert.Contains("2017463224", Log());
+        host.Run("2017481967");
+        host.Run("2017482330|2017482366=" + source);
+        Assert.DoesNotContain("Test page", File.ReadAllText(source));
+        host.Run("Swap Frames");
+        host.Run("CloseCurrentWindow");
+        browser.Start("/page.html");
+    }
+
+    [Fact]
+    public void HoverFindsItsElementByPathAndAMissingElementIsLoggedOrReported()
+    {
+        Assert.Null(host.Run("NavigateOrHoverToFocused|action=HoverOverFocued|xpath=//h1"));
+        Assert.Contains("no such element", host.Run("NavigateOrHoverToFocused|action=HoverOverFocued|xpath=//p"));
+        // Selectors go through ElementFinder2, whose prefixes are hidden strings: none is found.
+        host.Run("Select Random Option|Selector=//h1");
+        Assert.Contains("Something went wrong", Log());
+    }
+
+    [Fact]
+    public void AlertIsDismissedAndAMissingAlertIsLogged()
+    {
+        browser.Start("/alert.html");
+        host.Run("2017481875");
+        Assert.Equal("[]", Log());
+        host.Run("2017481875");
+        Assert.Contains("2017481970", Log());
+        browser.Start("/page.html");
+    }
+
+    [Fact]
+    public void BackGoesToThePreviousPage()
+    {
+        string source = browser.File("back.html");
+        browser.Start("/page2.html");
+        host.Run("浏览器返回");
+        host.Run("2017482330|2017482366=" + source);
+        Assert.DoesNotContain("Second", File.ReadAllText(source));
+        browser.Start("/page.html");
+    }
+
+    [Fact]
+    public void ClosingTheThreadsBrowserOrAllBrowsersLeavesTheThreadWithNone()
+    {
+        host.Run("2017481762");
+        Assert.Equal("", host.Run("Get ChromeDriver Version"));
+        browser.Start("/page.html");
+        host.Run("2017482220|2017482135=2017482211");
+        Assert.Equal("", host.Run("Get ChromeDriver Version"));
+        browser.Start("/page.html");
+    }
+
+    [Fact]
+    public void WithoutABrowserTheJobsDoNothing()
+    {
+        Host other = NewHost();
+        string file = browser.File("none.json");
+        Assert.Equal("", other.Run("Get ChromeDriver Version"));
+        Assert.Null(other.Run("2017489049|2017488895=" + file));
+        Assert.Null(other.Run("Add Cookie|Name=a|Value=b"));
+        Assert.False(File.Exists(file));
+    }
+}
