@@ -53,7 +53,7 @@ class CalculationFunction : UBotPlugin.IUBotFunction
     }
     public void Execute(UBotPlugin.IUBotStudio ubotStudio, Dictionary<string, string> variables)
     {
-        if (Guards.UpdateManager.Jywfl2sgo())
+        if (Guards.UpdateManager.WarnIfNotActivated())
             return;
         try
         {

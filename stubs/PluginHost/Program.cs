@@ -28,10 +28,14 @@ namespace PluginHost
         {
             foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
             {
-                if (type.IsAbstract || type.ContainsGenericParameters || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
-                    || !(typeof(IUBotCommand).IsAssignableFrom(type) || typeof(IUBotFunction).IsAssignableFrom(type)))
-                    continue;
-                try { Plugins.Add(Activator.CreateInstance(type, true)); }
+                try
+                {
+                    // A type whose fields need an assembly this system lacks fails already here.
+                    if (type.IsAbstract || type.ContainsGenericParameters || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
+                        || !(typeof(IUBotCommand).IsAssignableFrom(type) || typeof(IUBotFunction).IsAssignableFrom(type)))
+                        continue;
+                    Plugins.Add(Activator.CreateInstance(type, true));
+                }
                 catch (Exception e) { Console.Error.WriteLine(type.FullName + ": " + (e.InnerException ?? e).Message); }
             }
             scriptThread = new Thread(() => { foreach (Action action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };

@@ -31,7 +31,7 @@ namespace BooleanLogicPlugins
         {
             // When an update is required, nothing is evaluated and ReturnValue keeps whatever the
             // last run left.
-            if (Guards.UpdateManager.IsUpdateRequired()) { return; }
+            if (Guards.UpdateManager.WarnIfNotActivated()) { return; }
             try
             {
                 string wbname = parameters["Bitte WörterbuchName Eingeben"];

@@ -18,7 +18,7 @@ namespace BooleanSelectFunctions
             InvokeStartup();
             _returnValue = "";
             _parameters = new List<global::UBotPlugin.UBotParameterDefinition>();
-            EbfcEqCVgGdXX4qxxsW(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
             _returnValue = "";
 
             // The first parameter is a variable reference, not text. Its name is resolved to a
@@ -45,31 +45,31 @@ namespace BooleanSelectFunctions
         public void Execute(global::UBotPlugin.IUBotStudio uBotStudio, Dictionary<string, string> parameters)
         {
             // When this check returns true, no branch runs and the previous result is kept.
-            if (global::Guards.UpdateManager.Jywfl2sgo()) return;
+            if (global::Guards.UpdateManager.WarnIfNotActivated()) return;
             try
             {
-                string variableValue = uBotStudio.GetVariable(parameters[global::StringResources.StringTable.bdmqNkb7Cc(16596)]);
+                string variableValue = uBotStudio.GetVariable(parameters[global::StringResources.StringTable.Get(16596)]);
 
                 // A variable that is null or empty skips parsing and returns the fallback text
                 // directly.
                 if (string.IsNullOrEmpty(variableValue))
                 {
-                    _returnValue = parameters[global::StringResources.StringTable.bdmqNkb7Cc(16936)];
+                    _returnValue = parameters[global::StringResources.StringTable.Get(16936)];
                 }
 
                 else if (bool.Parse(variableValue))
                 {
-                    _returnValue = parameters[global::StringResources.StringTable.bdmqNkb7Cc(16636)];
+                    _returnValue = parameters[global::StringResources.StringTable.Get(16636)];
                 }
 
                 else
                 {
-                    _returnValue = parameters[global::StringResources.StringTable.bdmqNkb7Cc(16786)];
+                    _returnValue = parameters[global::StringResources.StringTable.Get(16786)];
                 }
             }
             catch
             {
-                _returnValue = parameters[global::StringResources.StringTable.bdmqNkb7Cc(16936)];
+                _returnValue = parameters[global::StringResources.StringTable.Get(16936)];
             }
         }
 
@@ -144,17 +144,17 @@ namespace BooleanSelectFunctions
 
         internal static void InvokeStartup()
         {
-            global::Startup.Bootstrapper.lWhtXs6zTtnrk();
+            global::Startup.Bootstrapper.Initialize();
         }
 
         internal static string GetString(int id)
         {
-            return global::StringResources.StringTable.bdmqNkb7Cc(id);
+            return global::StringResources.StringTable.Get(id);
         }
 
         internal static void RunModuleInit()
         {
-            global::Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            global::Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

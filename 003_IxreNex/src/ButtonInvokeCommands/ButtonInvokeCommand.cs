@@ -37,7 +37,7 @@ namespace ButtonInvokeCommands
 			// is replaced.
 			target = "";
 			parameterDefinitions = new List<UBotParameterDefinition>();
-			p8jxGiEGYyh9KyxyYvt(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			List<UBotParameterDefinition> list = parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetResourceString(9350), UBotType.String);
 			uBotParameterDefinition.Options = new string[4]
@@ -54,40 +54,40 @@ namespace ButtonInvokeCommands
 		public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
 		{
 			// Execute does nothing at all when this check returns true.
-			if (Guards.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
 			try
 			{
-				string text = parameters[StringResources.StringTable.bdmqNkb7Cc(9350)];
+				string text = parameters[StringResources.StringTable.Get(9350)];
 				// Only the first four option values are offered in the parameter's Options list;
 				// the last two branches match values outside that list. If no branch matches,
 				// buttonName keeps its value from the previous run (null on the first run), and
 				// the lookup below then finds no button.
-				if (text == StringResources.StringTable.bdmqNkb7Cc(9366))
+				if (text == StringResources.StringTable.Get(9366))
 				{
-					buttonName = StringResources.StringTable.bdmqNkb7Cc(9464);
+					buttonName = StringResources.StringTable.Get(9464);
 				}
-				else if (text == StringResources.StringTable.bdmqNkb7Cc(9376))
+				else if (text == StringResources.StringTable.Get(9376))
 				{
-					buttonName = StringResources.StringTable.bdmqNkb7Cc(9486);
+					buttonName = StringResources.StringTable.Get(9486);
 				}
-				else if (text == StringResources.StringTable.bdmqNkb7Cc(9390))
+				else if (text == StringResources.StringTable.Get(9390))
 				{
-					buttonName = StringResources.StringTable.bdmqNkb7Cc(9512);
+					buttonName = StringResources.StringTable.Get(9512);
 				}
-				else if (text == StringResources.StringTable.bdmqNkb7Cc(9402))
+				else if (text == StringResources.StringTable.Get(9402))
 				{
-					buttonName = StringResources.StringTable.bdmqNkb7Cc(9548);
+					buttonName = StringResources.StringTable.Get(9548);
 				}
-				else if (text == StringResources.StringTable.bdmqNkb7Cc(9436))
+				else if (text == StringResources.StringTable.Get(9436))
 				{
-					buttonName = StringResources.StringTable.bdmqNkb7Cc(9590);
+					buttonName = StringResources.StringTable.Get(9590);
 				}
-				else if (text == StringResources.StringTable.bdmqNkb7Cc(9448))
+				else if (text == StringResources.StringTable.Get(9448))
 				{
-					buttonName = StringResources.StringTable.bdmqNkb7Cc(9614);
+					buttonName = StringResources.StringTable.Get(9614);
 				}
 				// Button lookup and click are queued on the WPF UI thread because WPF elements can
 				// only be touched from the thread that owns them. The call returns before the
@@ -96,7 +96,7 @@ namespace ButtonInvokeCommands
 			}
 			catch (Exception ex)
 			{
-				ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -150,12 +150,12 @@ namespace ButtonInvokeCommands
 
 		internal static void InitializeDependencies()
 		{
-			Startup.Bootstrapper.lWhtXs6zTtnrk();
+			Startup.Bootstrapper.Initialize();
 		}
 
 		internal static object GetResourceString(int A_0)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(A_0);
+			return StringResources.StringTable.Get(A_0);
 		}
 
 		internal static void SetDefaultValue(object A_0, object A_1)
@@ -225,7 +225,7 @@ namespace ButtonInvokeCommands
 
 		internal static void RunStartupTasks()
 		{
-			Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+			Bootstrap.ModuleInitializer.Initialize();
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace Calculation
         public void Execute(IUBotStudio uBotStudio, Dictionary<string, string> parameters)
         {
             // When blocked, lresult keeps the value from the previous run.
-            if (Guards.UpdateManager.IsBlocked())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -50,7 +50,7 @@ namespace Calculation
             {
                 // Any failure yields an empty string rather than propagating to the host.
                 lresult = "";
-                 ErrorReporter.ErrorReporter.LogExceptionAndContinue(this, ex, "", true);
+                 ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 

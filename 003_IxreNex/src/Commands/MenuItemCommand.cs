@@ -19,19 +19,19 @@ namespace Commands
 			this.currentMenuItem = new MenuItem();
 			this.lastSeparator = new Separator();
 			this.parameters = new List<UBotParameterDefinition>();
-			this.parameters.Add(new UBotParameterDefinition(StringTable.GetString(24630), UBotType.String)
+			this.parameters.Add(new UBotParameterDefinition(StringTable.Get(24630), UBotType.String)
 			{
 				Options = new string[]
 				{
-					StringTable.GetString(25502),
-					StringTable.GetString(25554),
-					StringTable.GetString(25584),
-					StringTable.GetString(25598),
-					StringTable.GetString(25638),
-					StringTable.GetString(25690),
-					StringTable.GetString(4200),
-					StringTable.GetString(25726),
-					StringTable.GetString(25748)
+					StringTable.Get(25502),
+					StringTable.Get(25554),
+					StringTable.Get(25584),
+					StringTable.Get(25598),
+					StringTable.Get(25638),
+					StringTable.Get(25690),
+					StringTable.Get(4200),
+					StringTable.Get(25726),
+					StringTable.Get(25748)
 				},
 				DefaultValue = ""
 			});
@@ -39,13 +39,13 @@ namespace Commands
 
 		public void Execute(IUBotStudio Studio, Dictionary<string, string> parameters)
 		{
-			if (Guards.UpdateManager.IsBlocked())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
 			try
 			{
-				this.menuHeader = parameters[StringTable.GetString(24630)];
+				this.menuHeader = parameters[StringTable.Get(24630)];
 				// BeginInvoke queues the click on the UI thread and returns at once, so Execute
 				// finishes before the menu entry is clicked, and errors from the click are
 				// reported by ClickMenuItem, not here.
@@ -61,7 +61,7 @@ namespace Commands
 		{
 			get
 			{
-				return StringTable.GetString(9240) + (base.GetType().GetInterface(StringTable.GetString(7318)) == null ? StringTable.GetString(7372) : StringTable.GetString(7348));
+				return StringTable.Get(9240) + (base.GetType().GetInterface(StringTable.Get(7318)) == null ? StringTable.Get(7372) : StringTable.Get(7348));
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Commands
 		{
 			get
 			{
-				return StringTable.GetString(25770);
+				return StringTable.Get(25770);
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace Commands
 		{
 			get
 			{
-				return StringTable.GetString(25804);
+				return StringTable.Get(25804);
 			}
 		}
 
@@ -115,11 +115,11 @@ namespace Commands
 			// The result depends on the runtime type name of returnValue. As a plain string it
 			// gives UBotType.String.
 			string name = this.returnValue.GetType().Name;
-			if (name.Contains(StringTable.GetString(7500)))
+			if (name.Contains(StringTable.Get(7500)))
 			{
 				return UBotType.UBotList;
 			}
-			if (name.Contains(StringTable.GetString(7522)))
+			if (name.Contains(StringTable.Get(7522)))
 			{
 				return UBotType.UBotVariable;
 			}
@@ -151,7 +151,7 @@ namespace Commands
 							// When the current item is a Separator, currentMenuItem still holds
 							// the last MenuItem seen, so that item is compared again. Before any
 							// MenuItem is found, it is the empty one made in the constructor.
-							if (this.menuHeader != this.currentMenuItem.Header.ToString().Replace(StringTable.GetString(2546), "").Replace(StringTable.GetString(2552), ""))
+							if (this.menuHeader != this.currentMenuItem.Header.ToString().Replace(StringTable.Get(2546), "").Replace(StringTable.Get(2552), ""))
 							{
 								continue;
 							}

@@ -135,18 +135,18 @@ namespace DragCursorPlugin
 		{
 			// When this check is true, the command does nothing at all, not even parameter
 			// handling.
-			if (Guards.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
 			try
 			{
 				// Nothing is attached when the current process name matches the looked-up name.
-				if (System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToLower() != StringResources.StringTable.bdmqNkb7Cc(7228))
+				if (System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToLower() != StringResources.StringTable.Get(7228))
 				{
 					// The chosen option goes into a static field, so all instances share the most
 					// recent value. It is parsed only on the next mouse press, not here.
-					intervalText = parameters[StringResources.StringTable.bdmqNkb7Cc(8030)];
+					intervalText = parameters[StringResources.StringTable.Get(8030)];
 					// The handlers must be attached on the WPF dispatcher thread that owns the
 					// main window.
 					System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(AttachMouseHandlers), new object[0]);
@@ -156,7 +156,7 @@ namespace DragCursorPlugin
 			{
 				// Any exception from reading parameters or queuing the attach is reported here
 				// instead of propagating to the studio.
-				ErrorReporter.ErrorReporter.eUHydQsaXn(this, value, "", true);
+				ErrorReporter.ErrorReporter.Report(this, value, "", true);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace DragCursorPlugin
 			ResetHelperState();
 			payload = "";
 			parameterDefinitions = new List<UBotParameterDefinition>();
-			v42saLPLRYDxNnvoI9f(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			// The interval is offered as a string with fixed options, and ParseInt turns it into a
 			// number only when the timer is built.
 			UBotParameterDefinition intervalDefinition = new UBotParameterDefinition((string)LookUpString(8030), UBotType.String);
@@ -239,9 +239,9 @@ namespace DragCursorPlugin
 					// and then an up through ApplyCursor, with isDragging cleared only after the
 					// pair completes.
 					SleepMilliseconds(50);
-					ApplyCursor(cX2hUwy5BaZRE3UsViP.TaKsISy6ONOi68UbBxS.CursorKind.down);
+					ApplyCursor(MouseInput.CursorKind.down);
 					SleepMilliseconds(50);
-					ApplyCursor(cX2hUwy5BaZRE3UsViP.TaKsISy6ONOi68UbBxS.CursorKind.up);
+					ApplyCursor(MouseInput.CursorKind.up);
 					SleepMilliseconds(50);
 					isDragging = false;
 				}
@@ -294,13 +294,13 @@ namespace DragCursorPlugin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void ResetHelperState()
 		{
-			Startup.Bootstrapper.lWhtXs6zTtnrk();
+			Startup.Bootstrapper.Initialize();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static object LookUpString(int id)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(id);
+			return StringResources.StringTable.Get(id);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -384,7 +384,7 @@ namespace DragCursorPlugin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void RunModuleInitializer()
 		{
-			Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+			Bootstrap.ModuleInitializer.Initialize();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -418,9 +418,9 @@ namespace DragCursorPlugin
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void ApplyCursor(cX2hUwy5BaZRE3UsViP.TaKsISy6ONOi68UbBxS.CursorKind kind)
+		internal static void ApplyCursor(MouseInput.CursorKind kind)
 		{
-			cX2hUwy5BaZRE3UsViP.TaKsISy6ONOi68UbBxS.Ktvdh6SqIN(kind);
+			MouseInput.MouseButton.Send(kind);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

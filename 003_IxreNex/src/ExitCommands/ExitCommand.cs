@@ -12,7 +12,7 @@ namespace ExitCommands
     {
         public void Execute(IUBotStudio uBotStudio, Dictionary<string, string> parameters)
         {
-            if (Guards.UpdateManager.IsBlocked())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }

@@ -27,28 +27,28 @@ namespace Functions
 
             // The first four options share the same two choices and default. Execute reads each of
             // them with bool.Parse.
-            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(18858), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.bdmqNkb7Cc(7086), StringResources.StringTable.bdmqNkb7Cc(7098) }, DefaultValue = StringResources.StringTable.bdmqNkb7Cc(7086) });
-            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(18886), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.bdmqNkb7Cc(7086), StringResources.StringTable.bdmqNkb7Cc(7098) }, DefaultValue = StringResources.StringTable.bdmqNkb7Cc(7086) });
-            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(18914), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.bdmqNkb7Cc(7086), StringResources.StringTable.bdmqNkb7Cc(7098) }, DefaultValue = StringResources.StringTable.bdmqNkb7Cc(7086) });
-            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(18944), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.bdmqNkb7Cc(7086), StringResources.StringTable.bdmqNkb7Cc(7098) }, DefaultValue = StringResources.StringTable.bdmqNkb7Cc(7086) });
+            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.Get(18858), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.Get(7086), StringResources.StringTable.Get(7098) }, DefaultValue = StringResources.StringTable.Get(7086) });
+            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.Get(18886), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.Get(7086), StringResources.StringTable.Get(7098) }, DefaultValue = StringResources.StringTable.Get(7086) });
+            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.Get(18914), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.Get(7086), StringResources.StringTable.Get(7098) }, DefaultValue = StringResources.StringTable.Get(7086) });
+            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.Get(18944), UBotPlugin.UBotType.String) { Options = new string[] { StringResources.StringTable.Get(7086), StringResources.StringTable.Get(7098) }, DefaultValue = StringResources.StringTable.Get(7086) });
             // The prefix option may be empty, and an empty prefix matches every registered thread.
-            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(18696), UBotPlugin.UBotType.String) { Options = new string[] { "", StringResources.StringTable.bdmqNkb7Cc(18728) }, DefaultValue = StringResources.StringTable.bdmqNkb7Cc(18728) });
+            _parameters.Add(new UBotPlugin.UBotParameterDefinition(StringResources.StringTable.Get(18696), UBotPlugin.UBotType.String) { Options = new string[] { "", StringResources.StringTable.Get(18728) }, DefaultValue = StringResources.StringTable.Get(18728) });
         }
         public void Execute(UBotPlugin.IUBotStudio UBotStudioObject, Dictionary<string, string> parameters)
         {
             // When the guard returns early, _returnValue keeps the result of the previous call.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {
                 // A parameter value that is not "True" or "False" makes bool.Parse throw. Control
                 // then goes to the catch below, and the result becomes the single error entry.
-                bool LUoShowReadyThreads = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(18858)]);
+                bool LUoShowReadyThreads = bool.Parse(parameters[StringResources.StringTable.Get(18858)]);
                 // A null prefix makes StartsWith throw, and that also ends in the error entry.
-                var threadsPrefix = parameters[StringResources.StringTable.bdmqNkb7Cc(18696)];
-                bool LUoShowPendingThreads = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(18886)]);
-                bool LUoShowStopThreads = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(18914)]);
-                bool LUoConvertIntToString = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(18944)]);
+                var threadsPrefix = parameters[StringResources.StringTable.Get(18696)];
+                bool LUoShowPendingThreads = bool.Parse(parameters[StringResources.StringTable.Get(18886)]);
+                bool LUoShowStopThreads = bool.Parse(parameters[StringResources.StringTable.Get(18914)]);
+                bool LUoConvertIntToString = bool.Parse(parameters[StringResources.StringTable.Get(18944)]);
                 // A fresh list is used on each call, so ReturnValue never mixes results from two
                 // runs.
                 _returnValue = new List<string>();
@@ -110,13 +110,13 @@ namespace Functions
                 if (LUoConvertIntToString)
                 {
                     if(LUoShowReadyThreads)
-                        _returnValue.Add(StringResources.StringTable.bdmqNkb7Cc(18968) + NodeThread.ThreadsRuninglList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
+                        _returnValue.Add(StringResources.StringTable.Get(18968) + NodeThread.ThreadsRuninglList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
 
                     if (LUoShowPendingThreads)
-                        _returnValue.Add(StringResources.StringTable.bdmqNkb7Cc(18988) + NodeThread.ThreadsPauseList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
+                        _returnValue.Add(StringResources.StringTable.Get(18988) + NodeThread.ThreadsPauseList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
 
                     if (LUoShowStopThreads)
-                        _returnValue.Add( StringResources.StringTable.bdmqNkb7Cc(19008) + NodeThread.ThreadsStopList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
+                        _returnValue.Add( StringResources.StringTable.Get(19008) + NodeThread.ThreadsStopList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
                 }
                 else
                 {
@@ -156,7 +156,7 @@ namespace Functions
             catch
             {
                 // The error result replaces any partial counts that were already added.
-                _returnValue = new List<string> {  StringResources.StringTable.bdmqNkb7Cc(19030) };
+                _returnValue = new List<string> {  StringResources.StringTable.Get(19030) };
             }
         }
         private void ClickWindowButton()
@@ -165,7 +165,7 @@ namespace Functions
             // has been invoked.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (Application.Current.MainWindow.FindName(StringResources.StringTable.bdmqNkb7Cc(9512)) is System.Windows.Controls.Button button)
+                if (Application.Current.MainWindow.FindName(StringResources.StringTable.Get(9512)) is System.Windows.Controls.Button button)
                 {
                     ButtonAutomationPeer peer = new ButtonAutomationPeer(button);
                     // The button is clicked through its automation Invoke pattern, which raises
@@ -181,7 +181,7 @@ namespace Functions
             {
                 // The category suffix depends on whether this type implements the interface with
                 // the looked-up name.
-                return StringResources.StringTable.bdmqNkb7Cc(18754) + (this.GetType().GetInterface(StringResources.StringTable.bdmqNkb7Cc(7318)) == null ? StringResources.StringTable.bdmqNkb7Cc(7372) : StringResources.StringTable.bdmqNkb7Cc(7348));
+                return StringResources.StringTable.Get(18754) + (this.GetType().GetInterface(StringResources.StringTable.Get(7318)) == null ? StringResources.StringTable.Get(7372) : StringResources.StringTable.Get(7348));
             }
         }
 
@@ -189,7 +189,7 @@ namespace Functions
         {
             get
             {
-                return StringResources.StringTable.bdmqNkb7Cc(19048);
+                return StringResources.StringTable.Get(19048);
             }
         }
 
@@ -197,7 +197,7 @@ namespace Functions
         {
             get
             {
-                return StringResources.StringTable.bdmqNkb7Cc(19098);
+                return StringResources.StringTable.Get(19098);
             }
         }
 
@@ -242,10 +242,10 @@ namespace Functions
                 // always a List<string> here.
                 string type = _returnValue.GetType().Name;
 
-                if (type.Contains(StringResources.StringTable.bdmqNkb7Cc(7500)))
+                if (type.Contains(StringResources.StringTable.Get(7500)))
                     return UBotPlugin.UBotType.UBotList;
 
-                if (type.Contains(StringResources.StringTable.bdmqNkb7Cc(7522)))
+                if (type.Contains(StringResources.StringTable.Get(7522)))
                     return UBotPlugin.UBotType.UBotVariable;
 
                 return UBotPlugin.UBotType.String;

@@ -28,7 +28,7 @@ namespace GridVisibilityPlugin
         }
         public void Execute(IUBotStudio proceso, Dictionary<string, string> args)
         {
-            if (global::Guards.UpdateManager.IsBlocked()) return;
+            if (global::Guards.UpdateManager.WarnIfNotActivated()) return;
             try
             {
                 // Comparison is case-insensitive by lowering the running process name.
@@ -60,7 +60,7 @@ namespace GridVisibilityPlugin
             get
             {
                 return "System,Window"
- + (((object)this.GetType()).GetInterface("IntelliSenseExtender") == null ? "\u0023" : "\u0023\u0023\u0023"
+ + (this.GetType().GetInterface("IntelliSenseExtender") == null ? "\u0023" : "\u0023\u0023\u0023"
 );
             }
         }

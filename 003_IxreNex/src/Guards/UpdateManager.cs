@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Reflection;
-using System.Securrity;
+using System.Security;
 using System.Threading;
 using System.Windows;
 using System.Windows.Automation.Peers;

@@ -53,7 +53,7 @@ namespace MainMenuPlugin
 
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -64,12 +64,12 @@ namespace MainMenuPlugin
                 MenuBuilder menuBuilder = new MenuBuilder();
                 // For this process name, execution returns before any menu is built and before any
                 // script is registered.
-                if (Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.bdmqNkb7Cc(7228))
+                if (Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.Get(7228))
                 {
                     return;
                 }
-                menuBuilder.addMainMenu = parameters[StringResources.StringTable.bdmqNkb7Cc(24206)].Replace(StringResources.StringTable.bdmqNkb7Cc(24260), StringResources.StringTable.bdmqNkb7Cc(24528));
-                string[] array = parameters[StringResources.StringTable.bdmqNkb7Cc(24354)].Split('\n');
+                menuBuilder.addMainMenu = parameters[StringResources.StringTable.Get(24206)].Replace(StringResources.StringTable.Get(24260), StringResources.StringTable.Get(24528));
+                string[] array = parameters[StringResources.StringTable.Get(24354)].Split('\n');
                 menuBuilder.menuItemsList = new List<MenuItem>();
                 string[] array2 = array;
                 foreach (string value2 in array2)
@@ -81,9 +81,9 @@ namespace MainMenuPlugin
                     string[] array3 = value2.Split(',');
                     string text = array3[0];
                     string text2 = array3[1];
-                    if (!text2.EndsWith(StringResources.StringTable.bdmqNkb7Cc(9226)))
+                    if (!text2.EndsWith(StringResources.StringTable.Get(9226)))
                     {
-                        text2 += StringResources.StringTable.bdmqNkb7Cc(9226);
+                        text2 += StringResources.StringTable.Get(9226);
                     }
                     MenuItem menuItem = new MenuItem();
                     menuItem.Foreground = new SolidColorBrush(Color.FromRgb(0, 0, 0));
@@ -107,7 +107,7 @@ namespace MainMenuPlugin
                 // The error is shown to the user before it is reported, so the report runs only
                 // after the message box is closed.
                 MessageBox.Show(ex.ToString());
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -221,17 +221,17 @@ namespace MainMenuPlugin
 
         internal static void RunInitializer()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         internal static void RunBootstrap()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
 
         internal static object GetString(int id)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(id);
+            return StringResources.StringTable.Get(id);
         }
 
         internal static void SetDefaultValue(object definition, object value)
@@ -330,11 +330,11 @@ namespace MainMenuPlugin
                 }
                 catch (ThreadAbortException threadAbortException)
                 {
-                    ErrorReporter.ErrorReporter.eUHydQsaXn(owner, threadAbortException, "", true);
+                    ErrorReporter.ErrorReporter.Report(owner, threadAbortException, "", true);
                 }
                 catch (Exception ex)
                 {
-                    ErrorReporter.ErrorReporter.eUHydQsaXn(owner, ex, "", true);
+                    ErrorReporter.ErrorReporter.Report(owner, ex, "", true);
                 }
             }
         }

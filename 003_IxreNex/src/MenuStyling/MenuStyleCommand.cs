@@ -66,7 +66,7 @@ namespace MenuStyling
                 foregroundColor = "";
                 backgroundColor = "";
                 parameterDefinitions = new List<UBotParameterDefinition>();
-                RfdZiujrVjdbJ0eibat(this);
+                global::Startup.Bootstrapper.InitializeInstance(this);
                 {
                     {
                         // The names given to these definitions are the same keys that Execute
@@ -108,7 +108,7 @@ namespace MenuStyling
         {
             // When the guard returns true the command does nothing, and the fields keep the values
             // from the previous run.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {
@@ -124,7 +124,7 @@ namespace MenuStyling
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
         // Converts a colour string to a frozen Brush.
@@ -197,19 +197,19 @@ namespace MenuStyling
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeHost()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int a)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(a);
+            return StringResources.StringTable.Get(a);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeDependencies()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Threading;
 using App.TrayMinimizer;
 using TrayNotifications;
-using Licensing;
+using Guards;
 using StringResources;
 
 namespace PluginCommands
@@ -21,7 +21,7 @@ namespace PluginCommands
 		public void Execute(UBotPlugin.IUBotStudio uBotStudio, Dictionary<string, string> parameters)
         {
         	
-        	if (UpdateManager.IsBlocked()) return;
+        	if (UpdateManager.WarnIfNotActivated()) return;
             try
             {
                 // The icons belong to the UI thread; Invoke blocks this call until the delegate
@@ -41,14 +41,14 @@ namespace PluginCommands
                         // run.
                         TrayController.TrayIcon = null;
                     }
-                    if (BalloonTipCommand.BalloonIcon != null)
+                    if (BalloonTipCommand.ActiveTrayIcon != null)
                     {
                         // Its cleanup handler runs before the icon is hidden and disposed, while
                         // BalloonIcon is still set.
                         BalloonTipCommand.DisposeTrayIcon(null, EventArgs.Empty);
-                        BalloonTipCommand.BalloonIcon.Visible = false;
-                        BalloonTipCommand.BalloonIcon.Dispose();
-                        BalloonTipCommand.BalloonIcon = null;
+                        BalloonTipCommand.ActiveTrayIcon.Visible = false;
+                        BalloonTipCommand.ActiveTrayIcon.Dispose();
+                        BalloonTipCommand.ActiveTrayIcon = null;
                     }
                 }), DispatcherPriority.ContextIdle);
             }
@@ -63,7 +63,7 @@ namespace PluginCommands
         {
             get
             {
-                return (string)StringTable.GetString(9240) + (this.GetType().GetInterface((string)StringTable.GetString(7318)) != null ? (string)StringTable.GetString(7348) : (string)StringTable.GetString(7372));
+                return (string)StringTable.Get(9240) + (this.GetType().GetInterface((string)StringTable.Get(7318)) != null ? (string)StringTable.Get(7348) : (string)StringTable.Get(7372));
             }
         }
         
@@ -71,7 +71,7 @@ namespace PluginCommands
         {
             get
             {
-                return (string)StringTable.GetString(9720);
+                return (string)StringTable.Get(9720);
             }
         }
         
@@ -79,7 +79,7 @@ namespace PluginCommands
         {
             get
             {
-                return (string)StringTable.GetString(9770);
+                return (string)StringTable.Get(9770);
             }
         }
         
@@ -121,9 +121,9 @@ namespace PluginCommands
         {
             // The value is always a string, so the same branch is taken on every call.
             var typeName = this.latestReturnValue.GetType().Name;
-            if (typeName.Contains((string)StringTable.GetString(7500)))
+            if (typeName.Contains((string)StringTable.Get(7500)))
                 return UBotPlugin.UBotType.UBotTable;
-            if (typeName.Contains((string)StringTable.GetString(7522)))
+            if (typeName.Contains((string)StringTable.Get(7522)))
                 return UBotPlugin.UBotType.UBotList;
             return UBotPlugin.UBotType.String;
         }

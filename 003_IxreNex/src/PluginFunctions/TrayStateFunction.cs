@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UBotPlugin;
 using App.TrayMinimizer;
-using Licensing;
+using Guards;
 using StringResources;
 
 namespace PluginFunctions
@@ -24,7 +24,7 @@ namespace PluginFunctions
         {
         	
         	// When blocked, IsVisible keeps whatever the previous run left in it.
-        	if (UpdateManager.IsBlocked()) return;
+        	if (UpdateManager.WarnIfNotActivated()) return;
             try
             {
                 // Any exception while reading the state is reported as not visible instead of
@@ -41,16 +41,16 @@ namespace PluginFunctions
         {
             get
             {
-                return (string)StringTable.GetString(9240) + (this.GetType().GetInterface((string)StringTable.GetString(7318)) != null ? (string)StringTable.GetString(7348) : (string)StringTable.GetString(7372));
+                return (string)StringTable.Get(9240) + (this.GetType().GetInterface((string)StringTable.Get(7318)) != null ? (string)StringTable.Get(7348) : (string)StringTable.Get(7372));
             }
         }
         public string CommandName
         {
-            get { return (string)StringTable.GetString(9822); }
+            get { return (string)StringTable.Get(9822); }
         }
         public string FunctionName
         {
-            get { return (string)StringTable.GetString(9884); }
+            get { return (string)StringTable.Get(9884); }
         }
         public object ReturnValue
         {
@@ -76,9 +76,9 @@ namespace PluginFunctions
                 // IsVisible is a bool, so its type name is fixed and the same branch is taken on
                 // every call.
                 var typeName = IsVisible.GetType().Name;
-                if (typeName.Contains((string)StringTable.GetString(7500)))
+                if (typeName.Contains((string)StringTable.Get(7500)))
                     return UBotType.UBotTable;
-                if (typeName.Contains((string)StringTable.GetString(7522)))
+                if (typeName.Contains((string)StringTable.Get(7522)))
                     return UBotType.UBotList;
                 return UBotType.String;
             }

@@ -14,7 +14,7 @@ namespace ProcessMemory
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
         {
-            if (Licensing.UpdateManager.Jywfl2sgo()) return;
+            if (Guards.UpdateManager.WarnIfNotActivated()) return;
             try
             {
                 // parameters["bla"] and the other keys throw if they are missing, and bool.Parse
@@ -47,7 +47,7 @@ namespace ProcessMemory
             }
             catch (Exception exception1)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, exception1, "", true);
+                ErrorReporter.ErrorReporter.Report(this, exception1, "", true);
             }
         }
 
@@ -318,7 +318,7 @@ namespace ProcessMemory
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static string GetString(int id)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(id);
+            return StringResources.StringTable.Get(id);
         }
 
 	[DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
@@ -332,5 +332,12 @@ namespace ProcessMemory
 
 	[DllImport("kernel32.dll", EntryPoint = "OpenProcess")]
 	public static extern IntPtr OpenProcess(MemoryTrimCommand.ProcessAccessFlags dwDesiredAccess, bool bInheritHandle, int dwProcessId);
+
+        /// <summary>Access rights for OpenProcess; SetQuota is what SetProcessWorkingSetSize needs.</summary>
+        [Flags]
+        public enum ProcessAccessFlags : uint
+        {
+            SetQuota = 0x0100
+        }
     }
 }

@@ -32,7 +32,7 @@ namespace ScriptCommands
         //void Execute will be executed when users run their command
         public void Execute(IUBotStudio _studio, Dictionary<String, String> _parameters)
         {
-            if (Guards.UpdateManager.IsRestricted()) return;
+            if (Guards.UpdateManager.WarnIfNotActivated()) return;
 
             try
             {
@@ -61,13 +61,13 @@ namespace ScriptCommands
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.ReportException(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
         static string LookupString(int id)
         {
-            return StringResources.StringTable.GetString(id);
+            return StringResources.StringTable.Get(id);
         }
 
 

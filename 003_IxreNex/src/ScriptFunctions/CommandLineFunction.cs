@@ -25,7 +25,7 @@ namespace ScriptFunctions
 		{
 			// Returns before storing studio or parameters, leaving ReturnValue unchanged from the
 			// prior call.
-			if (Guards.UpdateManager.IsUpdateRequired())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -177,7 +177,7 @@ namespace ScriptFunctions
 			InitializeDependencies();
 			returnValue = "";
 			parameterDefinitions = new List<UBotParameterDefinition>();
-			InitializeInstance(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -36,7 +36,7 @@ namespace ScriptFunctions2
         //void Execute will be executed when users run their command
         public void Execute(IUBotStudio _studio, Dictionary<String, String> _parameters)
         {
-            if (Guards.UpdateManager.IsRestricted()) return;
+            if (Guards.UpdateManager.WarnIfNotActivated()) return;
 
             try
             {
@@ -65,13 +65,13 @@ namespace ScriptFunctions2
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.ReportException(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
         static string GetString(int id)
         {
-            return StringResources.StringTable.GetString(id);
+            return StringResources.StringTable.Get(id);
         }
 
 

@@ -45,7 +45,7 @@ namespace ScriptMenuPlugin
 
 		public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
 		{
-			if (Guards.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -85,7 +85,7 @@ namespace ScriptMenuPlugin
 			}
 			catch (Exception caught)
 			{
-				ErrorReporter.ErrorReporter.eUHydQsaXn(this, caught, "", true);
+				ErrorReporter.ErrorReporter.Report(this, caught, "", true);
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace ScriptMenuPlugin
 
 		internal static string GetLocalizedString(int id)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(id);
+			return StringResources.StringTable.Get(id);
 		}
 
 		private sealed class MenuBuildContext
@@ -266,11 +266,11 @@ namespace ScriptMenuPlugin
 				}
 				catch (ThreadAbortException caught)
 				{
-					ErrorReporter.ErrorReporter.eUHydQsaXn(this.Owner, caught, "", true);
+					ErrorReporter.ErrorReporter.Report(this.Owner, caught, "", true);
 				}
 				catch (Exception caught2)
 				{
-					ErrorReporter.ErrorReporter.eUHydQsaXn(this.Owner, caught2, "", true);
+					ErrorReporter.ErrorReporter.Report(this.Owner, caught2, "", true);
 				}
 			}
 

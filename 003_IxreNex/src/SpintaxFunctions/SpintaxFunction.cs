@@ -23,7 +23,7 @@ namespace SpintaxFunctions
             _parameters = new List<global::UBotPlugin.UBotParameterDefinition>();
             // _returnValue is reset to "" after this call, so whatever the call leaves there is
             // overwritten.
-            N8EECSCQudhavkOrMLq(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
             _returnValue = "";
 
             global::UBotPlugin.UBotParameterDefinition inputParameter = new global::UBotPlugin.UBotParameterDefinition(GetString(13998), global::UBotPlugin.UBotType.String);
@@ -40,18 +40,18 @@ namespace SpintaxFunctions
         {
             // When this check returns true, the call returns without setting _returnValue, and the
             // previous result stays in place.
-            if (global::Guards.UpdateManager.Jywfl2sgo()) return;
+            if (global::Guards.UpdateManager.WarnIfNotActivated()) return;
             try
             {
-                string input = parameters[global::StringResources.StringTable.bdmqNkb7Cc(13998)];
-                string randomType = parameters[global::StringResources.StringTable.bdmqNkb7Cc(16280)];
+                string input = parameters[global::StringResources.StringTable.Get(13998)];
+                string randomType = parameters[global::StringResources.StringTable.Get(16280)];
 
                 MatchCollection matches = null;
 
                 // Matched regions have three character sequences swapped for placeholders. This
                 // keeps escaped characters from being read as group syntax by Spin, and they are
                 // swapped back afterwards.
-                Regex regex = new Regex(global::StringResources.StringTable.bdmqNkb7Cc(16326));
+                Regex regex = new Regex(global::StringResources.StringTable.Get(16326));
                 matches = regex.Matches(input);
 
                 if (matches.Count > 0)
@@ -59,9 +59,9 @@ namespace SpintaxFunctions
                     for (int h = 0; h < matches.Count; h++)
                     {
                         string currentvalue = matches[h].Value;
-                        string escaped = currentvalue.Replace(global::StringResources.StringTable.bdmqNkb7Cc(16434), global::StringResources.StringTable.bdmqNkb7Cc(16440));
-                        escaped = escaped.Replace(global::StringResources.StringTable.bdmqNkb7Cc(16462), global::StringResources.StringTable.bdmqNkb7Cc(16468));
-                        escaped = escaped.Replace(global::StringResources.StringTable.bdmqNkb7Cc(16492), global::StringResources.StringTable.bdmqNkb7Cc(16498));
+                        string escaped = currentvalue.Replace(global::StringResources.StringTable.Get(16434), global::StringResources.StringTable.Get(16440));
+                        escaped = escaped.Replace(global::StringResources.StringTable.Get(16462), global::StringResources.StringTable.Get(16468));
+                        escaped = escaped.Replace(global::StringResources.StringTable.Get(16492), global::StringResources.StringTable.Get(16498));
 
                         // Replace changes every copy of the matched text in the input, not only
                         // this match. Repeated identical matches are therefore already handled
@@ -74,9 +74,9 @@ namespace SpintaxFunctions
                     input = Spin(_random, randomType, input);
 
                     // will be replaced back after the Random commands were processed
-                    input = input.Replace(global::StringResources.StringTable.bdmqNkb7Cc(16440), global::StringResources.StringTable.bdmqNkb7Cc(16434));
-                    input = input.Replace(global::StringResources.StringTable.bdmqNkb7Cc(16468), global::StringResources.StringTable.bdmqNkb7Cc(16462));
-                    input = input.Replace(global::StringResources.StringTable.bdmqNkb7Cc(16498), global::StringResources.StringTable.bdmqNkb7Cc(16492));
+                    input = input.Replace(global::StringResources.StringTable.Get(16440), global::StringResources.StringTable.Get(16434));
+                    input = input.Replace(global::StringResources.StringTable.Get(16468), global::StringResources.StringTable.Get(16462));
+                    input = input.Replace(global::StringResources.StringTable.Get(16498), global::StringResources.StringTable.Get(16492));
                 }
 
                 else
@@ -90,7 +90,7 @@ namespace SpintaxFunctions
             {
                 // On failure _returnValue is left as it was, either the previous result or "" from
                 // construction.
-                global::ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                global::ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -199,17 +199,17 @@ namespace SpintaxFunctions
 
         internal static void InvokeStartup()
         {
-            global::Startup.Bootstrapper.lWhtXs6zTtnrk();
+            global::Startup.Bootstrapper.Initialize();
         }
 
         internal static string GetString(int id)
         {
-            return global::StringResources.StringTable.bdmqNkb7Cc(id);
+            return global::StringResources.StringTable.Get(id);
         }
 
         internal static void RunModuleInit()
         {
-            global::Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            global::Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

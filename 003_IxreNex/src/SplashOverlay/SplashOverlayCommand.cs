@@ -68,43 +68,43 @@ namespace SplashOverlay
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public SplashOverlayCommand()
 		{
-			global::Startup.Bootstrapper.lWhtXs6zTtnrk();
+			global::Startup.Bootstrapper.Initialize();
 			this.returnValue = "";
 			this.parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
 
-			this.parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18036), global::UBotPlugin.UBotType.String));
-			UBotPlugin.UBotParameterDefinition vs = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18098), global::UBotPlugin.UBotType.String);
-			vs.Options = new string[] { "", global::StringResources.StringTable.bdmqNkb7Cc(18126) };
-			vs.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(18126);
+			this.parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18036), global::UBotPlugin.UBotType.String));
+			UBotPlugin.UBotParameterDefinition vs = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18098), global::UBotPlugin.UBotType.String);
+			vs.Options = new string[] { "", global::StringResources.StringTable.Get(18126) };
+			vs.DefaultValue = global::StringResources.StringTable.Get(18126);
 			this.parameterDefinitions.Add(vs);
 
-			UBotPlugin.UBotParameterDefinition vs1 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18138), global::UBotPlugin.UBotType.String);
-			vs1.Options = new string[] { "", global::StringResources.StringTable.bdmqNkb7Cc(18126) };
-			vs1.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(18126);
+			UBotPlugin.UBotParameterDefinition vs1 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18138), global::UBotPlugin.UBotType.String);
+			vs1.Options = new string[] { "", global::StringResources.StringTable.Get(18126) };
+			vs1.DefaultValue = global::StringResources.StringTable.Get(18126);
 			this.parameterDefinitions.Add(vs1);
 
-			UBotPlugin.UBotParameterDefinition vs3 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18168), global::UBotPlugin.UBotType.String);
-			vs3.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(10328);
+			UBotPlugin.UBotParameterDefinition vs3 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18168), global::UBotPlugin.UBotType.String);
+			vs3.DefaultValue = global::StringResources.StringTable.Get(10328);
 			this.parameterDefinitions.Add(vs3);
 
-			UBotPlugin.UBotParameterDefinition vs4 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18198), global::UBotPlugin.UBotType.String);
-			vs4.Options = new string[] { global::StringResources.StringTable.bdmqNkb7Cc(7086), global::StringResources.StringTable.bdmqNkb7Cc(7098) };
-			vs4.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(7086);
+			UBotPlugin.UBotParameterDefinition vs4 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18198), global::UBotPlugin.UBotType.String);
+			vs4.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			vs4.DefaultValue = global::StringResources.StringTable.Get(7086);
 			this.parameterDefinitions.Add(vs4);
 
-			UBotPlugin.UBotParameterDefinition vs2 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18242), global::UBotPlugin.UBotType.String);
-			vs2.Options = new string[] { global::StringResources.StringTable.bdmqNkb7Cc(7086), global::StringResources.StringTable.bdmqNkb7Cc(7098) };
-			vs2.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(7098);
+			UBotPlugin.UBotParameterDefinition vs2 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18242), global::UBotPlugin.UBotType.String);
+			vs2.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			vs2.DefaultValue = global::StringResources.StringTable.Get(7098);
 			this.parameterDefinitions.Add(vs2);
 
-			UBotPlugin.UBotParameterDefinition vs5 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(18282), global::UBotPlugin.UBotType.String);
-			vs5.Options = new string[] { global::StringResources.StringTable.bdmqNkb7Cc(7086), global::StringResources.StringTable.bdmqNkb7Cc(7098) };
-			vs5.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(7098);
+			UBotPlugin.UBotParameterDefinition vs5 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18282), global::UBotPlugin.UBotType.String);
+			vs5.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			vs5.DefaultValue = global::StringResources.StringTable.Get(7098);
 			this.parameterDefinitions.Add(vs5);
 
-			UBotPlugin.UBotParameterDefinition vs6 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.bdmqNkb7Cc(7058), global::UBotPlugin.UBotType.String);
-			vs6.Options = new string[] { global::StringResources.StringTable.bdmqNkb7Cc(7086), global::StringResources.StringTable.bdmqNkb7Cc(7098) };
-			vs6.DefaultValue = global::StringResources.StringTable.bdmqNkb7Cc(7098);
+			UBotPlugin.UBotParameterDefinition vs6 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(7058), global::UBotPlugin.UBotType.String);
+			vs6.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			vs6.DefaultValue = global::StringResources.StringTable.Get(7098);
 			this.parameterDefinitions.Add(vs6);
 		}
 
@@ -112,9 +112,9 @@ namespace SplashOverlay
 		/// The category suffix depends on whether this type implements the interface named by the
 		/// table entry.
 		/// </summary>
-		public string Category => global::StringResources.StringTable.bdmqNkb7Cc(9240) + (GetType().GetInterface(global::StringResources.StringTable.bdmqNkb7Cc(7318)) == null ? global::StringResources.StringTable.bdmqNkb7Cc(7372) : global::StringResources.StringTable.bdmqNkb7Cc(7348));
-		public string CommandName => global::StringResources.StringTable.bdmqNkb7Cc(18386);
-		public string FunctionName => global::StringResources.StringTable.bdmqNkb7Cc(18416);
+		public string Category => global::StringResources.StringTable.Get(9240) + (GetType().GetInterface(global::StringResources.StringTable.Get(7318)) == null ? global::StringResources.StringTable.Get(7372) : global::StringResources.StringTable.Get(7348));
+		public string CommandName => global::StringResources.StringTable.Get(18386);
+		public string FunctionName => global::StringResources.StringTable.Get(18416);
 		public object GetCommandValue() => this.returnValue;
 		public bool IsContainer => false;
 		public IEnumerable<UBotPlugin.UBotParameterDefinition> ParameterDefinitions => this.parameterDefinitions;
@@ -127,12 +127,12 @@ namespace SplashOverlay
 			// Anything that matches neither entry is reported as String.
 			String typeName = ((Type)this.returnValue.GetType()).Name;
 
-			if ((typeName.Contains((String)(global::StringResources.StringTable.bdmqNkb7Cc(7500)))))
+			if ((typeName.Contains((String)(global::StringResources.StringTable.Get(7500)))))
 			{
 				return global::UBotPlugin.UBotType.UBotList;
 			}
 
-			if ((typeName.Contains((String)(global::StringResources.StringTable.bdmqNkb7Cc(7522)))))
+			if ((typeName.Contains((String)(global::StringResources.StringTable.Get(7522)))))
 			{
 				return global::UBotPlugin.UBotType.UBotVariable;
 			}
@@ -143,7 +143,7 @@ namespace SplashOverlay
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Execute(UBotPlugin.IUBotStudio ubotStudio, Dictionary<string, string> parameters)
 		{
-			if (global::Guards.UpdateManager.Jywfl2sgo())
+			if (global::Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -152,16 +152,16 @@ namespace SplashOverlay
 				// When this flag is false and the lowercased current process name equals the table
 				// entry, the command returns before reading any other parameter, so nothing is
 				// shown or timed.
-				if ((!Boolean.Parse(parameters[global::StringResources.StringTable.bdmqNkb7Cc(7058)]) && Process.GetCurrentProcess().ProcessName.ToLower() == global::StringResources.StringTable.bdmqNkb7Cc(7228)))
+				if ((!Boolean.Parse(parameters[global::StringResources.StringTable.Get(7058)]) && Process.GetCurrentProcess().ProcessName.ToLower() == global::StringResources.StringTable.Get(7228)))
 				{
 					return;
 				}
-				this.imageSource = (String)parameters[global::StringResources.StringTable.bdmqNkb7Cc(18036)];
-				this.widthText = (String)parameters[global::StringResources.StringTable.bdmqNkb7Cc(18098)];
-				this.heightText = (String)parameters[global::StringResources.StringTable.bdmqNkb7Cc(18138)];
-				SplashOverlayCommand.IsPreviewMode = Boolean.Parse(parameters[global::StringResources.StringTable.bdmqNkb7Cc(18242)]);
-				bool splashTopMost = Boolean.Parse(parameters[global::StringResources.StringTable.bdmqNkb7Cc(18198)]);
-				this.fullScreen = Boolean.Parse(parameters[global::StringResources.StringTable.bdmqNkb7Cc(18282)]);
+				this.imageSource = (String)parameters[global::StringResources.StringTable.Get(18036)];
+				this.widthText = (String)parameters[global::StringResources.StringTable.Get(18098)];
+				this.heightText = (String)parameters[global::StringResources.StringTable.Get(18138)];
+				SplashOverlayCommand.IsPreviewMode = Boolean.Parse(parameters[global::StringResources.StringTable.Get(18242)]);
+				bool splashTopMost = Boolean.Parse(parameters[global::StringResources.StringTable.Get(18198)]);
+				this.fullScreen = Boolean.Parse(parameters[global::StringResources.StringTable.Get(18282)]);
 				// Full screen overrides any custom width or height, and ShowSplash also skips its
 				// image-size fallback in this mode.
 				if (this.fullScreen)
@@ -174,11 +174,11 @@ namespace SplashOverlay
 					// Choosing the table option instead of a number leaves formWidth unset here.
 					// ShowSplash later fills it from the image width, so an image 640 wide gives a
 					// 640-pixel window.
-					if ((String)this.widthText != global::StringResources.StringTable.bdmqNkb7Cc(18126))
+					if ((String)this.widthText != global::StringResources.StringTable.Get(18126))
 					{
 						this.formWidth = Convert.ToInt32((String)this.widthText);
 					}
-					if ((String)this.heightText != global::StringResources.StringTable.bdmqNkb7Cc(18126))
+					if ((String)this.heightText != global::StringResources.StringTable.Get(18126))
 					{
 						this.formHeight = Convert.ToInt32((String)this.heightText);
 					}
@@ -187,14 +187,14 @@ namespace SplashOverlay
 				// Whole seconds only. CloseAfterDelay sleeps displaySeconds * 1000 ms, so 5 closes
 				// the window after about 5000 ms. Non-numeric text throws here and goes to the
 				// error reporter below.
-				this.displaySeconds = Convert.ToInt32(parameters[global::StringResources.StringTable.bdmqNkb7Cc(18168)]);
+				this.displaySeconds = Convert.ToInt32(parameters[global::StringResources.StringTable.Get(18168)]);
 
 				if (!File.Exists((String)this.imageSource))
 				{
 					// When the source is not an existing file, only the first regex match is
 					// decoded. No match, or invalid base64, throws and is reported by the catch
 					// below rather than showing anything.
-					Match image64 = new Regex(global::StringResources.StringTable.bdmqNkb7Cc(18322)).Matches((String)this.imageSource)[0];
+					Match image64 = new Regex(global::StringResources.StringTable.Get(18322)).Matches((String)this.imageSource)[0];
 					this.base64Data = image64.Value;
 					Byte[] veryimportant = Convert.FromBase64String((String)this.base64Data);
 					// The MemoryStream is not disposed because a GDI+ image built with
@@ -237,7 +237,7 @@ namespace SplashOverlay
 			}
 			catch (Exception ex)
 			{
-				global::ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+				global::ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -246,11 +246,11 @@ namespace SplashOverlay
 		{
 			if (!this.fullScreen)
 			{
-				if ((String)this.widthText == global::StringResources.StringTable.bdmqNkb7Cc(18126))
+				if ((String)this.widthText == global::StringResources.StringTable.Get(18126))
 				{
 					this.formWidth = (Int32)((Image)LoadedImage).Width;
 				}
-				if ((String)this.heightText == global::StringResources.StringTable.bdmqNkb7Cc(18126))
+				if ((String)this.heightText == global::StringResources.StringTable.Get(18126))
 				{
 					this.formHeight = (Int32)((Image)LoadedImage).Height;
 				}
@@ -383,7 +383,7 @@ namespace SplashOverlay
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public FrameAnimator()
 			{
-				global::Startup.Bootstrapper.lWhtXs6zTtnrk();
+				global::Startup.Bootstrapper.Initialize();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -413,15 +413,15 @@ namespace SplashOverlay
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			static FrameAnimator()
 			{
-				global::Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+				global::Bootstrap.ModuleInitializer.Initialize();
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static SplashOverlayCommand()
 		{
-			global::Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
-			global::Startup.Bootstrapper.lWhtXs6zTtnrk();
+			global::Bootstrap.ModuleInitializer.Initialize();
+			global::Startup.Bootstrapper.Initialize();
 
 			SplashOverlayCommand.IsPreviewMode = false;
 

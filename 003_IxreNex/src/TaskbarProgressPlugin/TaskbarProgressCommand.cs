@@ -18,7 +18,7 @@ namespace TaskbarProgressPlugin
 			TaskbarProgressCommand.InitializeHost();
 			this.returnValue = "";
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
-			pd3a20Zv1Xgvj7P48Sc(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			this.parameterDefinitions.Add(new UBotParameterDefinition((string)TaskbarProgressCommand.LookupString(17168), UBotType.UBotVariable));
 			this.parameterDefinitions.Add(new UBotParameterDefinition((string)TaskbarProgressCommand.LookupString(17182), UBotType.String)
 			{
@@ -60,7 +60,7 @@ namespace TaskbarProgressPlugin
 
 		public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
 		{
-			if (Guards.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -100,7 +100,7 @@ namespace TaskbarProgressPlugin
 			}
 			catch (Exception ex)
 			{
-				ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -315,13 +315,13 @@ namespace TaskbarProgressPlugin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InitializeHost()
 		{
-			Startup.Bootstrapper.lWhtXs6zTtnrk();
+			Startup.Bootstrapper.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object LookupString(int a)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(a);
+			return StringResources.StringTable.Get(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -447,7 +447,7 @@ namespace TaskbarProgressPlugin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InitializeHooks()
 		{
-			Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+			Bootstrap.ModuleInitializer.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

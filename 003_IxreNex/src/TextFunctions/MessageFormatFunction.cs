@@ -26,7 +26,7 @@ namespace TextFunctions
 
         public void Execute(IUBotStudio instance, Dictionary<string, string> parts)
         {
-            if (Guards.UpdateManager.Jywfl2sgo()) return;  
+            if (Guards.UpdateManager.WarnIfNotActivated()) return;  
 
             // The local names are swapped against the keys, but the text below swaps them back, so
             // "X" still comes first: X=80, Y=40 yields WindowDelta("80", "40", ...).

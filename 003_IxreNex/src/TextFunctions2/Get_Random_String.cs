@@ -28,7 +28,7 @@ namespace TextFunctions2
         {
             // When this check is true, nothing is assigned, so ReturnValue keeps the previous
             // call's result, or the empty string before any successful run.
-            if (UpdateManager.Jywfl2sgo()) { }
+            if (UpdateManager.WarnIfNotActivated()) { }
             else
             {
                 string getType = values["آدرس"];
@@ -89,9 +89,9 @@ namespace TextFunctions2
             {
                 var cascadeType = this.GetType().GetInterface("IUBotStudio");
                 if (cascadeType == null)
-                    return StringTable.bdmqNkb7Cc(20036) + "mXparser";
+                    return StringTable.Get(20036) + "mXparser";
                 else
-                    return StringTable.bdmqNkb7Cc(20036) + "Template Functions";
+                    return StringTable.Get(20036) + "Template Functions";
             }
         }
 
@@ -149,7 +149,7 @@ namespace TextFunctions2
         {
             // The number is written in decimal between the fixed prefix and suffix, for example 73
             // for 'I'.
-            return StringTable.bdmqNkb7Cc(21448) + counter + StringTable.bdmqNkb7Cc(21456);
+            return StringTable.Get(21448) + counter + StringTable.Get(21456);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace ThreadCleanup
         public void Execute(IUBotStudio uBotStudio, Dictionary<string, string> parameters)
         {
             // A stop request ends the command before it waits or removes anything.
-            if (Guards.UpdateManager.ShouldStop())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {

@@ -39,7 +39,7 @@ namespace ThreadControlPlugin
 			// type name.
 			target = "";
 			parameterDefinitions = new List<UBotParameterDefinition>();
-			InitializeInstance(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 
 			UBotParameterDefinition behaviorParameter = new UBotParameterDefinition((string)LookupString(BehaviorParameterId), UBotType.String);
 			behaviorParameter.Options = new[]
@@ -67,7 +67,7 @@ namespace ThreadControlPlugin
 		{
 			ThreadControlCommand.PrefixFilter filter = new ThreadControlCommand.PrefixFilter();
 			// When this check returns true, the command does nothing, whatever the parameters.
-			if (Guards.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -136,7 +136,7 @@ namespace ThreadControlPlugin
 			}
 			catch (Exception ex)
 			{
-				global::ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+				global::ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -212,7 +212,7 @@ namespace ThreadControlPlugin
 
 		internal static object LookupString(int id)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(id);
+			return StringResources.StringTable.Get(id);
 		}
 
 		internal static void SetDefaultValue(object parameter, object value)

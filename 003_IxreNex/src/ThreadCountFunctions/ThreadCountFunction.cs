@@ -21,7 +21,7 @@ namespace ThreadCountFunctions
 			ThreadCountFunction.Initialize();
 			this.returnValue = "";
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
-			ThreadCountFunction.InitializeInstance(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition("Type", UBotType.String);
 			uBotParameterDefinition.Options = new string[]
@@ -39,7 +39,7 @@ namespace ThreadCountFunctions
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
 		{
-			if (UpdateManager.IsBlocked())
+			if (UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -177,7 +177,7 @@ namespace ThreadCountFunctions
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void Initialize()
 		{
-			Bootstrapper.Run();
+			Bootstrapper.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

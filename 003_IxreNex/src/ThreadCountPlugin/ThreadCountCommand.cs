@@ -20,7 +20,7 @@ namespace ThreadCountPlugin
 		{
 			ThreadCountCommand.Initialize();
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
-			ThreadCountCommand.InitializeInstance(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition("Type", UBotType.String);
 			uBotParameterDefinition.Options = new string[]
@@ -36,7 +36,7 @@ namespace ThreadCountPlugin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
 		{
-			if (UpdateManager.IsBlocked())
+			if (UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -165,7 +165,7 @@ namespace ThreadCountPlugin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void Initialize()
 		{
-			Bootstrapper.Run();
+			Bootstrapper.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -21,7 +21,7 @@ namespace ThreadPriorityPlugins
             InitializeRuntime();
             storedValue = "";
             parameters = new List<UBotPlugin.UBotParameterDefinition>();
-            InitializeInstance(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
             List<UBotPlugin.UBotParameterDefinition> param = parameters;
             // The options array and the default below must use the same string keys that Execute
             // compares against, so the dropdown choices map one-to-one onto priorities.
@@ -44,7 +44,7 @@ namespace ThreadPriorityPlugins
         {
             // When this check returns true the command does nothing, so the thread priority is
             // left unchanged.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -53,25 +53,25 @@ namespace ThreadPriorityPlugins
                 // The lookup key must match the name the constructor gave the parameter, or the
                 // indexer throws KeyNotFoundException, which the catch below hands to the error
                 // reporter.
-                string text = Arguments[StringResources.StringTable.bdmqNkb7Cc(8498)];
+                string text = Arguments[StringResources.StringTable.Get(8498)];
                 ThreadPriority priority;
-                if (text == StringResources.StringTable.bdmqNkb7Cc(10510))
+                if (text == StringResources.StringTable.Get(10510))
                 {
                     priority = ThreadPriority.Normal;
                 }
-                else if (text == StringResources.StringTable.bdmqNkb7Cc(19718))
+                else if (text == StringResources.StringTable.Get(19718))
                 {
                     priority = ThreadPriority.Lowest;
                 }
-                else if (text == StringResources.StringTable.bdmqNkb7Cc(19734))
+                else if (text == StringResources.StringTable.Get(19734))
                 {
                     priority = ThreadPriority.Highest;
                 }
-                else if (text == StringResources.StringTable.bdmqNkb7Cc(19752))
+                else if (text == StringResources.StringTable.Get(19752))
                 {
                     priority = ThreadPriority.BelowNormal;
                 }
-                else if (text == StringResources.StringTable.bdmqNkb7Cc(19780))
+                else if (text == StringResources.StringTable.Get(19780))
                 {
                     priority = ThreadPriority.AboveNormal;
                 }
@@ -88,7 +88,7 @@ namespace ThreadPriorityPlugins
             }
             catch (Exception e)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, e, "", true);
+                ErrorReporter.ErrorReporter.Report(this, e, "", true);
             }
         }
 
@@ -186,13 +186,13 @@ namespace ThreadPriorityPlugins
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeRuntime()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int A_0)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(A_0);
+            return StringResources.StringTable.Get(A_0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -234,7 +234,7 @@ namespace ThreadPriorityPlugins
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeStatics()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

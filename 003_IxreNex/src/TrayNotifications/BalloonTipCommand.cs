@@ -22,7 +22,7 @@ namespace TrayNotifications
         /// Shared across all command instances, so only the most recent notification's icon is
         /// tracked.
         /// </summary>
-        public static object ActiveTrayIcon;
+        public static NotifyIcon ActiveTrayIcon;
 
         private readonly List<UBotParameterDefinition> parameterDefinitions;
 
@@ -47,30 +47,30 @@ namespace TrayNotifications
         public void Execute(IUBotStudio a, Dictionary<string, string> b)
         {
             // Execution stops silently when this check returns true.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
 
             try
             {
                 // A missing key throws KeyNotFoundException, which is reported the same way.
-                title = b[StringResources.StringTable.bdmqNkb7Cc(9948)];
-                message = b[StringResources.StringTable.bdmqNkb7Cc(10070)];
-                toolTipText = b[StringResources.StringTable.bdmqNkb7Cc(10168)];
+                title = b[StringResources.StringTable.Get(9948)];
+                message = b[StringResources.StringTable.Get(10070)];
+                toolTipText = b[StringResources.StringTable.Get(10168)];
                 // Double.Parse uses the current culture and throws on empty or non-numeric text;
                 // the exception goes to the error reporter and no balloon is shown.
-                timeoutSeconds = Double.Parse(b[StringResources.StringTable.bdmqNkb7Cc(10284)]);
-                iconType = b[StringResources.StringTable.bdmqNkb7Cc(10380)];
-                iconPath = b[StringResources.StringTable.bdmqNkb7Cc(10566)];
+                timeoutSeconds = Double.Parse(b[StringResources.StringTable.Get(10284)]);
+                iconType = b[StringResources.StringTable.Get(10380)];
+                iconPath = b[StringResources.StringTable.Get(10566)];
                 // An empty title, or one equal to the shared default value, is replaced with the
                 // title's option value so the balloon never shows a blank heading.
-                if (string.IsNullOrEmpty((string)title) || (string)title == StringResources.StringTable.bdmqNkb7Cc(10050))
+                if (string.IsNullOrEmpty((string)title) || (string)title == StringResources.StringTable.Get(10050))
                 {
-                    title = StringResources.StringTable.bdmqNkb7Cc(11048);
+                    title = StringResources.StringTable.Get(11048);
                 }
                 // The message gets the same substitution, using the message's option value.
-                if (string.IsNullOrEmpty((string)message) || (string)message == StringResources.StringTable.bdmqNkb7Cc(10050))
+                if (string.IsNullOrEmpty((string)message) || (string)message == StringResources.StringTable.Get(10050))
                 {
-                    message = StringResources.StringTable.bdmqNkb7Cc(11132);
+                    message = StringResources.StringTable.Get(11132);
                 }
 
                 // The balloon is shown on the WPF application dispatcher rather than the calling
@@ -80,7 +80,7 @@ namespace TrayNotifications
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -149,13 +149,13 @@ namespace TrayNotifications
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeHost()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int X)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(X);
+            return StringResources.StringTable.Get(X);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -339,7 +339,7 @@ namespace TrayNotifications
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static ToolTipIcon ConvertToToolTipIcon(object iconName)
         {
-            return App.TrayMinimizer.TrayController.UoIEVO91uf(iconName);
+            return App.TrayMinimizer.TrayController.GetTYpe(iconName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -351,7 +351,7 @@ namespace TrayNotifications
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializePlugin()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

@@ -128,11 +128,11 @@ namespace TrayNotifications2
 					TrayNotificationCommand.DisposeComponent(TrayController.TrayIcon);
 					TrayController.TrayIcon = null;
 				}
-				if (BalloonTipCommand.HsYEingZil != null)
+				if (BalloonTipCommand.ActiveTrayIcon != null)
 				{
-					TrayNotificationCommand.SetIconVisible(BalloonTipCommand.HsYEingZil, false);
-					TrayNotificationCommand.DisposeComponent(BalloonTipCommand.HsYEingZil);
-					BalloonTipCommand.HsYEingZil = null;
+					TrayNotificationCommand.SetIconVisible(BalloonTipCommand.ActiveTrayIcon, false);
+					TrayNotificationCommand.DisposeComponent(BalloonTipCommand.ActiveTrayIcon);
+					BalloonTipCommand.ActiveTrayIcon = null;
 				}
 			}));
 		}
@@ -141,7 +141,7 @@ namespace TrayNotifications2
 		{
 			// When this check is true the command returns silently, shows nothing and reports no
 			// error.
-			if (Licensing.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -149,34 +149,34 @@ namespace TrayNotifications2
 			{
 				// This switch is read first. When it is false and the process name, lower-cased,
 				// equals the looked-up name, nothing else is parsed or shown.
-				bool flag = bool.Parse(b[StringResources.StringTable.bdmqNkb7Cc(7058)]);
-				if (!flag && Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.bdmqNkb7Cc(7228))
+				bool flag = bool.Parse(b[StringResources.StringTable.Get(7058)]);
+				if (!flag && Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.Get(7228))
 				{
 					return;
 				}
-				this.title = b[StringResources.StringTable.bdmqNkb7Cc(9948)];
-				this.message = b[StringResources.StringTable.bdmqNkb7Cc(10070)];
-				this.detail = b[StringResources.StringTable.bdmqNkb7Cc(10168)];
-				this.mode = b[StringResources.StringTable.bdmqNkb7Cc(10566)];
+				this.title = b[StringResources.StringTable.Get(9948)];
+				this.message = b[StringResources.StringTable.Get(10070)];
+				this.detail = b[StringResources.StringTable.Get(10168)];
+				this.mode = b[StringResources.StringTable.Get(10566)];
 				// double.Parse uses the current culture, so "2.5" can fail or read differently
 				// under a comma-decimal locale. A failed parse lands in the catch below and
 				// nothing is shown.
-				this.duration = double.Parse(b[StringResources.StringTable.bdmqNkb7Cc(10284)]);
-				this.iconKind = b[StringResources.StringTable.bdmqNkb7Cc(10380)];
+				this.duration = double.Parse(b[StringResources.StringTable.Get(10284)]);
+				this.iconKind = b[StringResources.StringTable.Get(10380)];
 				// An empty title, or one still equal to the default text, is replaced with a
 				// fallback so the popup never shows an empty or placeholder heading. The message
 				// gets the same treatment below.
-				if (string.IsNullOrEmpty((string)this.title) || (string)this.title == StringResources.StringTable.bdmqNkb7Cc(10050))
+				if (string.IsNullOrEmpty((string)this.title) || (string)this.title == StringResources.StringTable.Get(10050))
 				{
-					this.title = StringResources.StringTable.bdmqNkb7Cc(11048);
+					this.title = StringResources.StringTable.Get(11048);
 				}
-				if (string.IsNullOrEmpty((string)this.message) || (string)this.message == StringResources.StringTable.bdmqNkb7Cc(10050))
+				if (string.IsNullOrEmpty((string)this.message) || (string)this.message == StringResources.StringTable.Get(10050))
 				{
-					this.message = StringResources.StringTable.bdmqNkb7Cc(11132);
+					this.message = StringResources.StringTable.Get(11132);
 				}
-				this.firstOption = bool.Parse(b[StringResources.StringTable.bdmqNkb7Cc(10900)]);
-				this.secondOption = bool.Parse(b[StringResources.StringTable.bdmqNkb7Cc(11006)]);
-				this.placement = b[StringResources.StringTable.bdmqNkb7Cc(10450)];
+				this.firstOption = bool.Parse(b[StringResources.StringTable.Get(10900)]);
+				this.secondOption = bool.Parse(b[StringResources.StringTable.Get(11006)]);
+				this.placement = b[StringResources.StringTable.Get(10450)];
 				// BeginInvoke only queues the call and returns at once. The popup reads these
 				// fields when the call runs, so a second Execute before then overwrites the values
 				// the first call would show.
@@ -186,7 +186,7 @@ namespace TrayNotifications2
 			{
 				// Any missing key, bad bool or bad number ends here. The fields set before the
 				// failure keep their new values.
-				ErrorReporter.ErrorReporter.eUHydQsaXn(this, e, "", true);
+				ErrorReporter.ErrorReporter.Report(this, e, "", true);
 			}
 		}
 
@@ -281,12 +281,12 @@ namespace TrayNotifications2
 
 		internal static void PrepareRuntime()
 		{
-			Startup.Bootstrapper.lWhtXs6zTtnrk();
+			Startup.Bootstrapper.Initialize();
 		}
 
 		internal static object LookupText(int id)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(id);
+			return StringResources.StringTable.Get(id);
 		}
 
 		internal static void SetDefaultValue(object definition, object value)
@@ -346,7 +346,7 @@ namespace TrayNotifications2
 
 		internal static void LoadLibrary()
 		{
-			Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+			Bootstrap.ModuleInitializer.Initialize();
 		}
 
 		/// <summary>

@@ -61,7 +61,7 @@ namespace UBotDialogCommands
         {
             // When this check returns true the command does nothing: the variable is not set and
             // no buttons are hooked.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {
@@ -81,7 +81,7 @@ namespace UBotDialogCommands
             catch (Exception ex)
             {
                 // Any exception here goes to the error reporter rather than out to the host.
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -122,7 +122,7 @@ namespace UBotDialogCommands
 
         internal static string LookupString(int id)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(id);
+            return StringResources.StringTable.Get(id);
         }
     }
 }

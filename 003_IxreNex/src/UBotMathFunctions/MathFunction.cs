@@ -109,7 +109,7 @@ namespace UBotMathFunctions
 		{
 			// While blocked, the call does nothing, so ReturnValue still holds the previous result
 			// (or "" before the first run).
-			if (UpdateManager.IsBlocked())
+			if (UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -120,21 +120,21 @@ namespace UBotMathFunctions
 				double num = 0.0;
 				double num2 = 0.0;
 				int num3 = 0;
-				string text = parameters[StringTable.GetString(11812)];
-				string format = parameters[StringTable.GetString(14898)];
+				string text = parameters[StringTable.Get(11812)];
+				string format = parameters[StringTable.Get(14898)];
 				// Parse failures are swallowed on purpose, so an empty or non-numeric field acts
 				// as 0. Parsing uses the current culture while output uses the invariant one, so
 				// "1,5" may read differently from how results are written.
 				try
 				{
-					num = double.Parse(parameters[StringTable.GetString(11794)]);
+					num = double.Parse(parameters[StringTable.Get(11794)]);
 				}
 				catch
 				{
 				}
 				try
 				{
-					num2 = double.Parse(parameters[StringTable.GetString(11834)]);
+					num2 = double.Parse(parameters[StringTable.Get(11834)]);
 				}
 				catch
 				{
@@ -142,86 +142,86 @@ namespace UBotMathFunctions
 				// An unparsed precision stays 0, so rounding then gives a whole number.
 				try
 				{
-					num3 = int.Parse(parameters[StringTable.GetString(14784)]);
+					num3 = int.Parse(parameters[StringTable.Get(14784)]);
 				}
 				catch
 				{
 				}
 				// Some operations accept a second name. If none matches, nothing is assigned and
 				// the previous result is returned again.
-				if (text == StringTable.GetString(14438) || text == StringTable.GetString(15198))
+				if (text == StringTable.Get(14438) || text == StringTable.Get(15198))
 				{
 					// An empty format string falls back to general ("G") formatting.
 					this.returnValue = (num + num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14450) || text == StringTable.GetString(15218))
+				else if (text == StringTable.Get(14450) || text == StringTable.Get(15218))
 				{
 					this.returnValue = (num - num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14470) || text == StringTable.GetString(15250))
+				else if (text == StringTable.Get(14470) || text == StringTable.Get(15250))
 				{
 					this.returnValue = (num * num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14490))
+				else if (text == StringTable.Get(14490))
 				{
 					// Dividing by zero does not throw: 1/0 gives Infinity and 0/0 gives NaN, and
 					// these are formatted like any other value.
 					this.returnValue = (num / num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14506))
+				else if (text == StringTable.Get(14506))
 				{
 					// The sign follows the dividend: -7 % 3 is -1, not 2.
 					this.returnValue = (num % num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14524))
+				else if (text == StringTable.Get(14524))
 				{
 					this.returnValue = Math.Ceiling(num).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14542))
+				else if (text == StringTable.Get(14542))
 				{
 					this.returnValue = Math.Floor(num).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14556))
+				else if (text == StringTable.Get(14556))
 				{
 					// Math.Round rounds midpoints to even by default: 2.5 with 0 digits gives 2,
 					// and 3.5 gives 4.
 					this.returnValue = Math.Round(num, num3).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14570))
+				else if (text == StringTable.Get(14570))
 				{
 					this.returnValue = Math.Pow(num, num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14580))
+				else if (text == StringTable.Get(14580))
 				{
 					this.returnValue = Math.Max(num, num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14590))
+				else if (text == StringTable.Get(14590))
 				{
 					this.returnValue = Math.Min(num, num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14600))
+				else if (text == StringTable.Get(14600))
 				{
 					// The second number is the base. When it is left empty it parses as 0, and log
 					// to base 0 is NaN for most inputs. Log of a negative number is also NaN.
 					this.returnValue = Math.Log(num, num2).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14610))
+				else if (text == StringTable.Get(14610))
 				{
 					this.returnValue = Math.Log10(num).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14624))
+				else if (text == StringTable.Get(14624))
 				{
 					this.returnValue = Math.Abs(num).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14634))
+				else if (text == StringTable.Get(14634))
 				{
 					this.returnValue = Math.Sqrt(num).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14646))
+				else if (text == StringTable.Get(14646))
 				{
 					this.returnValue = Math.Sin(num).ToString(format, CultureInfo.InvariantCulture);
 				}
-				else if (text == StringTable.GetString(14656))
+				else if (text == StringTable.Get(14656))
 				{
 					this.returnValue = Math.Cos(num).ToString(format, CultureInfo.InvariantCulture);
 				}
@@ -324,7 +324,7 @@ namespace UBotMathFunctions
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object LookupString(int a)
 		{
-			return StringTable.GetString(a);
+			return StringTable.Get(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -366,7 +366,7 @@ namespace UBotMathFunctions
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void RunStaticInitializer()
 		{
-			ModuleInitializer.Run();
+			ModuleInitializer.Initialize();
 		}
 	}
 }

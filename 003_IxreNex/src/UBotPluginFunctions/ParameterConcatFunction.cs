@@ -112,7 +112,7 @@ namespace UBotPluginFunctions
 			this.returnValue = "";
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
 			// Runs before any definitions are added, so the list is still empty at that point.
-			InitializeInstance(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			// Definitions are added in the order the script author sees them; Execute reads them
 			// back by the same names, not by position.
 			UBotParameterDefinition item = new UBotParameterDefinition((string)ParameterConcatFunction.LookupString(20160), UBotType.String);
@@ -159,7 +159,7 @@ namespace UBotPluginFunctions
 		{
 			// While the guard blocks use, returnValue keeps its previous value ("" on a new
 			// instance), so the command yields an empty or stale string rather than failing.
-			bool flag = Guards.UpdateManager.IsBlocked();
+			bool flag = Guards.UpdateManager.WarnIfNotActivated();
 			if (!flag)
 			{
 				// Each lookup uses the same string-table index as the matching definition in the

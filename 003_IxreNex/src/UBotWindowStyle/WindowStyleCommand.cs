@@ -14,7 +14,7 @@ namespace UBotWindowStyle
         public WindowStyleCommand()
         {
             parameterDefinitions = new List<UBotParameterDefinition>();
-            vsgtMA2FInLoZNejchA(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
             var parameter = new UBotParameterDefinition(LookupString(7832), UBotType.String)
             {
                 Options = new string[4] { LookupString(7846), LookupString(7890), LookupString(7934), LookupString(7960) }
@@ -28,7 +28,7 @@ namespace UBotWindowStyle
         public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
         {
             // When this check is true, the command does nothing and reports nothing.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {
@@ -45,7 +45,7 @@ namespace UBotWindowStyle
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -159,7 +159,7 @@ namespace UBotWindowStyle
 
         internal static string LookupString(int id)
         {
-            return (string)StringResources.StringTable.bdmqNkb7Cc(id);
+            return (string)StringResources.StringTable.Get(id);
         }
     }
 }

@@ -7,7 +7,7 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Securrity;
+using System.Security;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -166,7 +166,7 @@ namespace Updater
         public PluginUpdater(string a, Assembly b)
         {
             this.responseLog = (object)"";
-            PluginUpdater.SetAppUserAgent(new aMHq5SqB96tR9iQOUi.EAWDZZdNbwBRroKUbB().HHDfzJxfps());
+            PluginUpdater.SetAppUserAgent(new ClientIdGenerator().Generate());
             PluginUpdater.StoreAppName(PluginUpdater.GetFileStem(PluginUpdater.GetAssemblyNameText(PluginUpdater.GetAssemblyName((object)b))));
             string str = (string)PluginUpdater.ConcatFourStrings(PluginUpdater.GetSpecialFolderPath(Environment.SpecialFolder.ApplicationData), PluginUpdater.GetLocalizedString(0), PluginUpdater.GetAppNameValue(), PluginUpdater.GetLocalizedString(46));
             PluginUpdater.SetUpdateFilePath(PluginUpdater.ChangeFileExtension(str, PluginUpdater.GetLocalizedString(2562)));
@@ -431,7 +431,7 @@ namespace Updater
                 string str = (string)PluginUpdater.GetLocalizedString(3812);
                 if (PluginUpdater.FileExists((object)a))
                     return (string)PluginUpdater.InvokeLicenseDecoder((object)PluginUpdater.TrimText(PluginUpdater.ReadAllText((object)a)), (object)str, PluginUpdater.GetLocalizedString(3944));
-                Guards.UpdateManager.mJHqFHSVS = false;
+                Guards.UpdateManager.IsActivated = false;
                 this.DispatchUpdateButtonClick();
                 Thread thread = new Thread(new ThreadStart(PluginUpdater.CenterInputWindow));
                 PluginUpdater.StartThread((object)thread);
@@ -481,7 +481,7 @@ namespace Updater
 
         internal static object GetSpecialFolderPath(Environment.SpecialFolder a) => (object)Environment.GetFolderPath(a);
 
-        internal static object GetLocalizedString(int a) => StringResources.StringTable.bdmqNkb7Cc(a);
+        internal static object GetLocalizedString(int a) => StringResources.StringTable.Get(a);
 
         internal static object GetAppNameValue() => (object)PluginUpdater.GetAppName();
 
@@ -625,11 +625,11 @@ namespace Updater
 
         internal static object TrimText(object a) => (object)((string)a).Trim();
 
-        internal static object InvokeLicenseDecoder(object a, object b, object c) => (object)TS2Ka90UaWJDHsfQvu.OKT813RGc335C172TH.k0hys7qD2y(a, b, c);
+        internal static object InvokeLicenseDecoder(object a, object b, object c) => (object)LicenseKeyCipher.Decrypt(a, b, c);
 
         internal static void StartThread(object a) => ((Thread)a).Start();
 
-        internal static void SetInputWindowActive(bool a) => Guards.UpdateManager.kCRywREJf(a);
+        internal static void SetInputWindowActive(bool a) => Guards.UpdateManager.LockMainWindow(a);
 
         internal static object ShowInputBox(
           object a,
@@ -643,7 +643,7 @@ namespace Updater
 
         internal static bool IsNullOrEmptyText(object a) => string.IsNullOrEmpty((string)a);
 
-        internal static object InvokeLicenseEncoder(object a, object b, object c) => (object)TS2Ka90UaWJDHsfQvu.OKT813RGc335C172TH.duWyh5Y6Aj(a, b, c);
+        internal static object InvokeLicenseEncoder(object a, object b, object c) => (object)LicenseKeyCipher.Encrypt(a, b, c);
 
         internal static void WriteTextFile(object a, object b) => File.WriteAllText((string)a, (string)b);
 
@@ -701,7 +701,7 @@ namespace Updater
 
             internal static object GetUiLocalizedString(int a)
             {
-                return StringResources.StringTable.bdmqNkb7Cc(a);
+                return StringResources.StringTable.Get(a);
             }
 
             internal static object FindElementByName(object a, object b)

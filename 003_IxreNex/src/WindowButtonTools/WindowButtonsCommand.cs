@@ -22,7 +22,7 @@ namespace WindowButtonTools
             InitializeHost();
             resultValue = "";
             parameterDefinitions = new System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition>();
-            CallBaseConstructor(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
 
             System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> o = parameterDefinitions;
             // The three parameters are matched by these same string keys in Execute, so the keys
@@ -51,16 +51,16 @@ namespace WindowButtonTools
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Execute(UBotPlugin.IUBotStudio a, System.Collections.Generic.Dictionary<string, string> b)
         {
-            if (global::Guards.UpdateManager.IsBlocked()) { return; }
+            if (global::Guards.UpdateManager.WarnIfNotActivated()) { return; }
             studio = a;
             parameters = b;
             try
             {
                 // Each value must be the text "True" or "False" (any case); a missing key or other
                 // text throws, and the catch below then skips every later button change.
-                bool c = bool.Parse(b[global::StringResources.StringTable.GetString(22300)]);
-                bool a1 = bool.Parse(b[global::StringResources.StringTable.GetString(22342)]);
-                bool a2 = bool.Parse(b[global::StringResources.StringTable.GetString(22384)]);
+                bool c = bool.Parse(b[global::StringResources.StringTable.Get(22300)]);
+                bool a1 = bool.Parse(b[global::StringResources.StringTable.Get(22342)]);
+                bool a2 = bool.Parse(b[global::StringResources.StringTable.Get(22384)]);
                 if (c)
                 {
                     // The handle is read again for each call; if the process has no main window it
@@ -209,12 +209,12 @@ namespace WindowButtonTools
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeHost()
         {
-            global::Startup.Bootstrapper.Run();
+            global::Startup.Bootstrapper.Initialize();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object LookupString(int a)
         {
-            return global::StringResources.StringTable.GetString(a);
+            return global::StringResources.StringTable.Get(a);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void SetDefaultValue(object a, object b)

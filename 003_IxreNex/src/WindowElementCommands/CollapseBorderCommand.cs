@@ -23,7 +23,7 @@ namespace WindowElementCommands
             this.parameters = new List<UBotParameterDefinition>();
             // Runs on the empty parameter list. This command defines no parameters of its own, so
             // the dictionary passed to Execute is never read.
-            CollapseBorderCommand.Rr5vB3PFWIPrHBxbE2X(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -31,7 +31,7 @@ namespace WindowElementCommands
         {
             // When this check returns true the command returns at once, without reporting
             // anything.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -39,7 +39,7 @@ namespace WindowElementCommands
             {
                 // The process name is compared lower-cased, so the command never acts inside that
                 // host.
-                if (StringResources.StringTable.bdmqNkb7Cc(7228) == Process.GetCurrentProcess().ProcessName.ToLower())
+                if (StringResources.StringTable.Get(7228) == Process.GetCurrentProcess().ProcessName.ToLower())
                 {
                     return;
                 }
@@ -63,7 +63,7 @@ namespace WindowElementCommands
             {
                 // Only errors raised before the action is queued land here. Errors from the queued
                 // action surface on the UI thread instead.
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -156,13 +156,13 @@ namespace WindowElementCommands
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void Initialize()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int A_0)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(A_0);
+            return StringResources.StringTable.Get(A_0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -198,7 +198,7 @@ namespace WindowElementCommands
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeStatics()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

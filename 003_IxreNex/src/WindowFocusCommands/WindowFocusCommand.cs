@@ -41,7 +41,7 @@ namespace WindowFocusCommands
 
 		public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameterValues)
 		{
-			if (Guards.UpdateManager.Jywfl2sgo())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -86,7 +86,7 @@ namespace WindowFocusCommands
 			}
 			catch (Exception ex)
 			{
-				ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace WindowFocusCommands
 			}
 			if (handle == IntPtr.Zero)
 			{
-				WindowText.WindowTextNative.WindowEnumProc enumProc = new WindowText.WindowTextNative.WindowEnumProc(WindowText.WindowTextNative.CnLyug1VG2);
+				WindowText.WindowTextNative.WindowEnumProc enumProc = new WindowText.WindowTextNative.WindowEnumProc(WindowText.WindowTextNative.ReadWindowText);
 				handle = new IntPtr(WindowText.WindowTextNative.FindWindow(null, matcher.dialogTitle));
 				if ((int)handle != 0)
 				{
@@ -288,7 +288,7 @@ namespace WindowFocusCommands
 
 		internal static string LookupString(int id)
 		{
-			return StringResources.StringTable.bdmqNkb7Cc(id);
+			return StringResources.StringTable.Get(id);
 		}
 	}
 }

@@ -48,28 +48,28 @@ namespace WindowLayoutPlugin
 
         static string GetResourceString(int id)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(id);
+            return StringResources.StringTable.Get(id);
         }
 
         /// <param name="studio">Represents the UBotStudio used to send the commands in the executed script.</param>
         /// <param name="parameters">Contains the values for the parameters defined for the method.</param>
         public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)
         {
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {
                 // bool.Parse accepts only "true" or "false", in any letter case. Other text, or a
                 // missing key, throws and is reported by the catch below.
-                ShowCanvas = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(19898)]);
-                ShowContextMenu = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(19922)]);
-                CanvasWidth = parameters[StringResources.StringTable.bdmqNkb7Cc(19960)];
-                CanvasHeight = parameters[StringResources.StringTable.bdmqNkb7Cc(19984)];
+                ShowCanvas = bool.Parse(parameters[StringResources.StringTable.Get(19898)]);
+                ShowContextMenu = bool.Parse(parameters[StringResources.StringTable.Get(19922)]);
+                CanvasWidth = parameters[StringResources.StringTable.Get(19960)];
+                CanvasHeight = parameters[StringResources.StringTable.Get(19984)];
                 Execute_Action();
             }
             catch (Exception exc)
             {
-                global::ErrorReporter.ErrorReporter.eUHydQsaXn(this, exc, "", true);
+                global::ErrorReporter.ErrorReporter.Report(this, exc, "", true);
             }
         }
 

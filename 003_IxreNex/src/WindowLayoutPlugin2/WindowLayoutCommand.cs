@@ -56,7 +56,7 @@ namespace WindowLayoutPlugin2 {
         public void Execute(IUBotStudio studio, Dictionary<string, string> arguments) {
             // The command does nothing while the update guard blocks. Studio and Arguments then
             // keep the values from the last run.
-            if (Guards.UpdateManager.IsBlocked()) {
+            if (Guards.UpdateManager.WarnIfNotActivated()) {
                 return;
             }
 
@@ -165,7 +165,7 @@ namespace WindowLayoutPlugin2 {
         }
 
         internal static string ResolveString(int id) {
-            return StringResources.StringTable.GetString(id);
+            return StringResources.StringTable.Get(id);
         }
         #endregion
     }

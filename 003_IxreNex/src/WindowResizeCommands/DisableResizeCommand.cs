@@ -28,7 +28,7 @@ namespace WindowResizeCommands
 
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
-            if (UpdateManager.IsBlocked())
+            if (UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -36,7 +36,7 @@ namespace WindowResizeCommands
             {
                 // Only the process name is lowercased, so the comparison matches only if the
                 // looked-up string is itself lowercase.
-                if (Process.GetCurrentProcess().ProcessName.ToLower() == StringTable.GetString(7228))
+                if (Process.GetCurrentProcess().ProcessName.ToLower() == StringTable.Get(7228))
                 {
                     return;
                 }
@@ -114,7 +114,7 @@ namespace WindowResizeCommands
 
         internal static string GetString(int id)
         {
-            return StringTable.GetString(id);
+            return StringTable.Get(id);
         }
     }
 }

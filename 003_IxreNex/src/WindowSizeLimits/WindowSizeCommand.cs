@@ -36,22 +36,22 @@ namespace WindowSizeLimits
             // Each default is the working area of the first screen, so with a 1920x1040 working
             // area both minimum and maximum default to 1920 wide and 1040 high, fixing the window
             // at that size.
-            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(21462), UBotType.String)
+            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.Get(21462), UBotType.String)
             {
                 DefaultValue = Screen.AllScreens[0].WorkingArea.Size.Width
             });
 
-            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(21498), UBotType.String)
+            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.Get(21498), UBotType.String)
             {
                 DefaultValue = Screen.AllScreens[0].WorkingArea.Size.Height
             });
 
-            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(21536), UBotType.String)
+            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.Get(21536), UBotType.String)
             {
                 DefaultValue = Screen.AllScreens[0].WorkingArea.Size.Width
             });
 
-            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(21572), UBotType.String)
+            parameterDefinitions.Add(new UBotParameterDefinition(StringResources.StringTable.Get(21572), UBotType.String)
             {
                 DefaultValue = Screen.AllScreens[0].WorkingArea.Size.Height
             });
@@ -61,34 +61,34 @@ namespace WindowSizeLimits
         {
             // Returning here skips the whole command, including the error reporter, so nothing is
             // shown to the user.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
 
             try
             {
                 if (System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToLower() ==
-                    StringResources.StringTable.bdmqNkb7Cc(7228))
+                    StringResources.StringTable.Get(7228))
                     return;
 
                 // All four values must be present as keys and parse as whole numbers; a missing
                 // key or text like "12.5" throws, is passed to the reporter below, and leaves the
                 // window unchanged.
-                minWidth = Convert.ToInt32(parameters[StringResources.StringTable.bdmqNkb7Cc(21462)]);
-                minHeight = Convert.ToInt32(parameters[StringResources.StringTable.bdmqNkb7Cc(21498)]);
-                maxWidth = Convert.ToInt32(parameters[StringResources.StringTable.bdmqNkb7Cc(21536)]);
-                maxHeight = Convert.ToInt32(parameters[StringResources.StringTable.bdmqNkb7Cc(21572)]);
+                minWidth = Convert.ToInt32(parameters[StringResources.StringTable.Get(21462)]);
+                minHeight = Convert.ToInt32(parameters[StringResources.StringTable.Get(21498)]);
+                maxWidth = Convert.ToInt32(parameters[StringResources.StringTable.Get(21536)]);
+                maxHeight = Convert.ToInt32(parameters[StringResources.StringTable.Get(21572)]);
                 // A minimum above its maximum would leave the window with no valid size, so the
                 // command shows a message and stops before changing anything. Width is checked
                 // before height, so only the first conflict is reported.
                 if (minWidth > maxWidth)
                 {
-                    System.Windows.Forms.MessageBox.Show(StringResources.StringTable.bdmqNkb7Cc(21610));
+                    System.Windows.Forms.MessageBox.Show(StringResources.StringTable.Get(21610));
                     return;
                 }
 
                 if (minHeight > maxHeight)
                 {
-                    System.Windows.Forms.MessageBox.Show(StringResources.StringTable.bdmqNkb7Cc(21778));
+                    System.Windows.Forms.MessageBox.Show(StringResources.StringTable.Get(21778));
                     return;
                 }
                 // WPF window properties may only be changed on the dispatcher thread, so the
@@ -98,7 +98,7 @@ namespace WindowSizeLimits
             }
             catch (Exception exception)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, exception, "", true);
+                ErrorReporter.ErrorReporter.Report(this, exception, "", true);
             }
         }
 
@@ -106,8 +106,8 @@ namespace WindowSizeLimits
         {
             get
             {
-                return (string) ConcatStrings(StringResources.StringTable.bdmqNkb7Cc(7254),
-                    AreSameType(GetObjectType(this).GetInterface(StringResources.StringTable.bdmqNkb7Cc(7318)), null) ? StringResources.StringTable.bdmqNkb7Cc(7372) : StringResources.StringTable.bdmqNkb7Cc(7348));
+                return (string) ConcatStrings(StringResources.StringTable.Get(7254),
+                    AreSameType(GetObjectType(this).GetInterface(StringResources.StringTable.Get(7318)), null) ? StringResources.StringTable.Get(7372) : StringResources.StringTable.Get(7348));
             }
         }
 
@@ -115,7 +115,7 @@ namespace WindowSizeLimits
         {
             get
             {
-                return StringResources.StringTable.bdmqNkb7Cc(21950);
+                return StringResources.StringTable.Get(21950);
             }
         }
 
@@ -123,7 +123,7 @@ namespace WindowSizeLimits
         {
             get
             {
-                return StringResources.StringTable.bdmqNkb7Cc(22012);
+                return StringResources.StringTable.Get(22012);
             }
         }
 
@@ -163,10 +163,10 @@ namespace WindowSizeLimits
             // string type's name matches one of those texts.
             string typeName = (string) GetMemberName(returnValue.GetType());
 
-            if (ContainsText(typeName, StringResources.StringTable.bdmqNkb7Cc(7500)))
+            if (ContainsText(typeName, StringResources.StringTable.Get(7500)))
                 return UBotType.UBotList;
 
-            if (ContainsText(typeName, StringResources.StringTable.bdmqNkb7Cc(7522)))
+            if (ContainsText(typeName, StringResources.StringTable.Get(7522)))
                 return UBotType.UBotVariable;
 
             return UBotType.String;
@@ -217,7 +217,7 @@ namespace WindowSizeLimits
 
         internal static void InitializeRuntime()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         internal static Type GetObjectType(object a)
@@ -312,7 +312,7 @@ namespace WindowSizeLimits
 
         internal static void InitializeStatics()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

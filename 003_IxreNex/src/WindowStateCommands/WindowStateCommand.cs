@@ -115,7 +115,7 @@ namespace WindowStateCommands
 
         public void Execute(UBotPlugin.IUBotStudio activity, Dictionary<string, string> inputs)
         {
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
 
             try
@@ -189,7 +189,7 @@ namespace WindowStateCommands
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 

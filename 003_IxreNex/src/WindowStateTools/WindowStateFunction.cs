@@ -11,7 +11,7 @@ namespace WindowStateTools
         {
             // When the guard reports blocked, the call returns at once and the studio and
             // parameters fields keep their values from the previous call.
-            if (global::Guards.UpdateManager.IsBlocked()) { return; }
+            if (global::Guards.UpdateManager.WarnIfNotActivated()) { return; }
             studio = a;
             parameters = b;
             try
@@ -115,7 +115,7 @@ namespace WindowStateTools
             returnValue = "";
             // This function defines no parameters, so the list stays empty.
             parameterDefinitions = new System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition>();
-            CallBaseConstructor(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ReadWindowState()
@@ -143,7 +143,7 @@ namespace WindowStateTools
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object LookupString(int a)
         {
-            return global::StringResources.StringTable.GetString(a);
+            return global::StringResources.StringTable.Get(a);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static System.Type GetObjectType(object a)
@@ -173,7 +173,7 @@ namespace WindowStateTools
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeHost()
         {
-            global::Startup.Bootstrapper.Run();
+            global::Startup.Bootstrapper.Initialize();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetCurrentApplication()

@@ -20,14 +20,14 @@ namespace WindowStyleCommands
             parameters = new List<UBotParameterDefinition>
             {
                 {
-                    new UBotParameterDefinition(StringResources.StringTable.bdmqNkb7Cc(8232), UBotType.String)
+                    new UBotParameterDefinition(StringResources.StringTable.Get(8232), UBotType.String)
                     {
                         Options = new string[]
                         {
-                            StringResources.StringTable.bdmqNkb7Cc(7086),
-                            StringResources.StringTable.bdmqNkb7Cc(7098)
+                            StringResources.StringTable.Get(7086),
+                            StringResources.StringTable.Get(7098)
                         },
-                        DefaultValue = StringResources.StringTable.bdmqNkb7Cc(7086)
+                        DefaultValue = StringResources.StringTable.Get(7086)
                     }
                 }
             };
@@ -35,7 +35,7 @@ namespace WindowStyleCommands
 
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameterValues)
         {
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -43,14 +43,14 @@ namespace WindowStyleCommands
             {
                 // The name is lowercased before the comparison, so the process name matches in any
                 // letter case.
-                if (Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.bdmqNkb7Cc(7228))
+                if (Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.Get(7228))
                 {
                     return;
                 }
                 // bool.Parse accepts only "true" or "false" in any letter case, after the Trim;
                 // any other text, or a missing key, throws and goes to the error reporter without
                 // changing the window.
-                hideWindowBorder = bool.Parse(parameterValues[StringResources.StringTable.bdmqNkb7Cc(8232)].Trim());
+                hideWindowBorder = bool.Parse(parameterValues[StringResources.StringTable.Get(8232)].Trim());
                 // Runs on the WPF dispatcher because the main window can only be changed on the UI
                 // thread; BeginInvoke queues the work and returns without waiting, so Execute
                 // completes before the style changes.
@@ -58,15 +58,15 @@ namespace WindowStyleCommands
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
-        public string Category => StringResources.StringTable.bdmqNkb7Cc(7254) + ((GetType().GetInterface(StringResources.StringTable.bdmqNkb7Cc(7318)) == null) ? StringResources.StringTable.bdmqNkb7Cc(7372) : StringResources.StringTable.bdmqNkb7Cc(7348));
+        public string Category => StringResources.StringTable.Get(7254) + ((GetType().GetInterface(StringResources.StringTable.Get(7318)) == null) ? StringResources.StringTable.Get(7372) : StringResources.StringTable.Get(7348));
 
-        public string CommandName => StringResources.StringTable.bdmqNkb7Cc(8432);
+        public string CommandName => StringResources.StringTable.Get(8432);
 
-        public string FunctionName => StringResources.StringTable.bdmqNkb7Cc(8464);
+        public string FunctionName => StringResources.StringTable.Get(8464);
 
         public object GetStoredValue()
         {
@@ -84,11 +84,11 @@ namespace WindowStyleCommands
             // Only the runtime type name of the stored value decides the reported type; anything
             // unmatched is reported as a string.
             string text = script.GetType().Name;
-            if (text.Contains(StringResources.StringTable.bdmqNkb7Cc(7500)))
+            if (text.Contains(StringResources.StringTable.Get(7500)))
             {
                 return UBotType.UBotList;
             }
-            if (text.Contains(StringResources.StringTable.bdmqNkb7Cc(7522)))
+            if (text.Contains(StringResources.StringTable.Get(7522)))
             {
                 return UBotType.UBotVariable;
             }

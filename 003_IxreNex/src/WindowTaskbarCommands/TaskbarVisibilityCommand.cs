@@ -23,7 +23,7 @@ namespace WindowTaskbarCommands
             this.parameters = new List<UBotParameterDefinition>();
             // Runs after the parameter list exists and before the option is added, so it sees an
             // empty list.
-            TaskbarVisibilityCommand.k72UFjPtfrmT7uYfFea(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
             List<UBotParameterDefinition> definitions = this.parameters;
             // The parameter name must be the same string Execute uses as its dictionary key, or
             // the lookup there throws.
@@ -44,7 +44,7 @@ namespace WindowTaskbarCommands
         {
             // When this check returns true the command returns before the try block, so nothing
             // runs and no error is reported.
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -52,13 +52,13 @@ namespace WindowTaskbarCommands
             {
                 // The current process name is lower-cased before the comparison, so the stored
                 // name must be lower case to ever match. On a match the command does nothing.
-                if (StringResources.StringTable.bdmqNkb7Cc(7228) == Process.GetCurrentProcess().ProcessName.ToLower())
+                if (StringResources.StringTable.Get(7228) == Process.GetCurrentProcess().ProcessName.ToLower())
                 {
                     return;
                 }
                 // bool.Parse accepts only "true" or "false" in any letter case, so an option value
                 // outside that pair, or a missing key, throws and goes to the error report below.
-                this.hideFromTaskbar = bool.Parse(parameters[StringResources.StringTable.bdmqNkb7Cc(8232)].Trim());
+                this.hideFromTaskbar = bool.Parse(parameters[StringResources.StringTable.Get(8232)].Trim());
                 // Window properties may only be touched on the UI thread. BeginInvoke queues the
                 // change and returns at once, so the window updates after Execute has finished.
                 Application.Current.Dispatcher.BeginInvoke(new Action(this.ApplyTaskbarVisibility), new object[0]);
@@ -67,7 +67,7 @@ namespace WindowTaskbarCommands
             {
                 // Any failure while parsing or queuing is handed to the reporter. A failure inside
                 // the queued action happens later on the UI thread and is not caught here.
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -169,13 +169,13 @@ namespace WindowTaskbarCommands
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void Initialize()
         {
-            Startup.Bootstrapper.lWhtXs6zTtnrk();
+            Startup.Bootstrapper.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int A_0)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(A_0);
+            return StringResources.StringTable.Get(A_0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -235,7 +235,7 @@ namespace WindowTaskbarCommands
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeStatics()
         {
-            Bootstrap.ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrap.ModuleInitializer.Initialize();
         }
     }
 }

@@ -15,6 +15,9 @@ namespace WindowText
 		[DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
 		public static extern int SetForegroundWindow(int p0);
 
+		/// <summary>The callback EnumChildWindows calls for each child window.</summary>
+		public delegate int WindowEnumProc(int windowHandle, int reserved);
+
 		[DllImport("user32.dll", EntryPoint = "EnumChildWindows")]
 		public static extern bool EnumChildWindows(int p0, Delegate p1, int p2);
 

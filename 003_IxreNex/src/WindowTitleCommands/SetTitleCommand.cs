@@ -41,7 +41,7 @@ namespace WindowTitleCommands
 
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
-            if (UpdateManager.IsBlocked())
+            if (UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -53,7 +53,7 @@ namespace WindowTitleCommands
             {
                 // A missing key throws KeyNotFoundException, which is reported below and leaves
                 // Title holding the value from the previous run.
-                Title = parameters[StringTable.GetString(22154)];
+                Title = parameters[StringTable.Get(22154)];
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     // Title is read when the queued action runs, not when it is queued, so a later
@@ -132,7 +132,7 @@ namespace WindowTitleCommands
 
         internal static string GetString(int id)
         {
-            return StringTable.GetString(id);
+            return StringTable.Get(id);
         }
     }
 }

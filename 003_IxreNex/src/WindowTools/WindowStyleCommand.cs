@@ -27,7 +27,7 @@ namespace WindowTools {
 
         public void Execute(IUBotStudio instance, Dictionary<string, string> parts) {
 
-            if(Guards.UpdateManager.Jywfl2sgo()) return;  
+            if(Guards.UpdateManager.WarnIfNotActivated()) return;  
 
             try {
 
@@ -46,7 +46,7 @@ namespace WindowTools {
 
             }
             catch (Exception ex) {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
 
         }

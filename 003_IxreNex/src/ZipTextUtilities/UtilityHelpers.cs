@@ -359,7 +359,7 @@ namespace ZipTextUtilities
             T result;
             try
             {
-                result = ((a2 == "") ? ((T)Enum.Parse(typeof(T), ((string)a).Replace(StringResources.StringTable.bdmqNkb7Cc(5136), ""), true)) : ((T)Enum.Parse(typeof(T), string.Concat(a2, ((string)a).Replace(StringResources.StringTable.bdmqNkb7Cc(5136), "")), true)));
+                result = ((a2 == "") ? ((T)Enum.Parse(typeof(T), ((string)a).Replace(StringResources.StringTable.Get(5136), ""), true)) : ((T)Enum.Parse(typeof(T), string.Concat(a2, ((string)a).Replace(StringResources.StringTable.Get(5136), "")), true)));
             }
             catch (Exception)
             {
@@ -432,7 +432,7 @@ namespace ZipTextUtilities
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookUpString(int a)
         {
-            return StringResources.StringTable.bdmqNkb7Cc(a);
+            return StringResources.StringTable.Get(a);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

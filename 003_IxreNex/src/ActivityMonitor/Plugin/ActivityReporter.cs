@@ -77,7 +77,7 @@ namespace ActivityMonitor.Plugin
 			InitializeRuntime();
 			_children = new List<string>();
 			_parameters = new List<UBotParameterDefinition>();
-			InitializeInstance(this);
+			global::Startup.Bootstrapper.InitializeInstance(this);
 			List<UBotParameterDefinition> list = _parameters;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)LookupString(8498), UBotType.String);
 			uBotParameterDefinition.Options = new string[2]
@@ -102,7 +102,7 @@ namespace ActivityMonitor.Plugin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Execute(IUBotStudio studio, Dictionary<string, string> arguments)
 		{
-			if (Guards.UpdateManager.IsBlocked())
+			if (Guards.UpdateManager.WarnIfNotActivated())
 			{
 				return;
 			}
@@ -349,7 +349,7 @@ namespace ActivityMonitor.Plugin
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void RunCleanup()
 		{
-			Bootstrap.ModuleInitializer.Run();
+			Bootstrap.ModuleInitializer.Initialize();
 		}
 	}
 }

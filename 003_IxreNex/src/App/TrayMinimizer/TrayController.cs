@@ -14,7 +14,7 @@ namespace App.TrayMinimizer
         #region Private Fields
 
         private static object main;
-        public static object TrayIcon;
+        public static NotifyIcon TrayIcon;
         static WindowState mainState;
         public static bool IsNotified = false;
         static object balloonTitle = "";

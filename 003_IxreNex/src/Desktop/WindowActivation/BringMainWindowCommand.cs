@@ -14,7 +14,7 @@ namespace Desktop.WindowActivation
         }
         public void Execute(UBotPlugin.IUBotStudio ubotStudio, System.Collections.Generic.Dictionary<string, string> variables)
         {
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
             try
             {
@@ -34,7 +34,7 @@ namespace Desktop.WindowActivation
             }
             catch (Exception e)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, e, "", true);
+                ErrorReporter.ErrorReporter.Report(this, e, "", true);
             }
         }
         public string Category

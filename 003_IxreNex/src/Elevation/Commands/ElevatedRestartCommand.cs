@@ -19,9 +19,9 @@ namespace Elevation.Commands
             parameterDefinitions = new List<UBotParameterDefinition>();
         }
 
-        public void Execute(IBriroTia briroTia, Dictionary<string, string> parameters)
+        public void Execute(IUBotStudio briroTia, Dictionary<string, string> parameters)
         {
-if (Guards.UpdateManager.IsUpdateRequired())
+if (Guards.UpdateManager.WarnIfNotActivated())
 return;
 
 try

@@ -27,7 +27,7 @@ namespace PreviewCleanup.Commands
         {
             // A true result from this guard ends the command before Studio and Parameters are
             // stored and before anything is closed.
-            if (UpdateManager.Jywfl2sgo())
+            if (UpdateManager.WarnIfNotActivated())
             {
                 return;
             }
@@ -53,7 +53,7 @@ namespace PreviewCleanup.Commands
             {
                 // Any exception from closing or disposing goes to the shared reporter instead of
                 // escaping to the host.
-                global::ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                global::ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -117,7 +117,7 @@ namespace PreviewCleanup.Commands
             ResetState();
             sourceValue = "";
             parameterDefinitions = new List<UBotParameterDefinition>();
-            InitializeInstance(this);
+            global::Startup.Bootstrapper.InitializeInstance(this);
         }
 
         static ClosePreviewCommand()
@@ -127,7 +127,7 @@ namespace PreviewCleanup.Commands
 
         internal static object LookupString(int id)
         {
-            return StringTable.bdmqNkb7Cc(id);
+            return StringTable.Get(id);
         }
 
         internal static Type GetObjectType(object value)
@@ -157,12 +157,12 @@ namespace PreviewCleanup.Commands
 
         internal static void ResetState()
         {
-            Bootstrapper.lWhtXs6zTtnrk();
+            Bootstrapper.Initialize();
         }
 
         internal static void InitializeStatics()
         {
-            ModuleInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            ModuleInitializer.Initialize();
         }
     }
 }

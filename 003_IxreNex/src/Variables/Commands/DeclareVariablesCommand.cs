@@ -20,9 +20,9 @@ namespace Variables.Commands
             parameterDefinitions.Add(new UBotParameterDefinition("Create", UBotType.String));
         }
 
-        public void Execute(IBriroTia briroTia, Dictionary<string, string> parameters)
+        public void Execute(IUBotStudio briroTia, Dictionary<string, string> parameters)
         {
-            if (Guards.UpdateManager.IsUpdateRequired())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
 
             try
