@@ -26,7 +26,7 @@ namespace PluginHost
 
         public Host(params Assembly[] assemblies)
         {
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
                 try
                 {
@@ -41,6 +41,12 @@ namespace PluginHost
             scriptThread = new Thread(() => { foreach (Action action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
             scriptThread.SetApartmentState(ApartmentState.STA);
             scriptThread.Start();
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(type => type != null); }
         }
 
         public static string NameOf(object plugin) => (plugin as IUBotCommand)?.CommandName ?? ((IUBotFunction)plugin).FunctionName;

@@ -25,6 +25,11 @@ namespace Guards
         private static MenuItem lastMenuItem = new MenuItem();
         private static Separator lastSeparator = new Separator();
 
+        static UpdateManager()
+        {
+            CheckLicense();
+        }
+
         public static bool WarnIfNotActivated()
         {
             if (IsActivated == false)

@@ -119,28 +119,27 @@ namespace ProcessInfo
                     return;
 
                 case "!Allocated Memory (B)":
-                    this.returnValue = ProcessInfoFunction.GetProcessCpuPercent(Process.GetCurrentProcess().Id).ToString("0", CultureInfo.InvariantCulture);
+                    this.returnValue = ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id).ToString("0", CultureInfo.InvariantCulture);
                     return;
 
                 case "!Allocated Memory (MB)":
-                    // Worked example: 52,428,800 from the counter divided by 1024 prints as
-                    // "51200.00".
-                    this.returnValue = (ProcessInfoFunction.GetProcessCpuPercent(Process.GetCurrentProcess().Id) / num).ToString("0.00", CultureInfo.InvariantCulture);
+                    // Worked example: 52,428,800 from the counter divided twice by 1024 prints as
+                    // "50.00".
+                    this.returnValue = (ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id) / num / num).ToString("0.00", CultureInfo.InvariantCulture);
                     return;
 
                 case "!Allocated Memory (GB)":
-                    // Dividing twice by 1024 turns 52,428,800 into "50.0000000"; the seven
+                    // Dividing three times by 1024 turns 52,428,800 into "0.0488281"; the seven
                     // decimals keep small values from showing as zero.
-                    this.returnValue = (ProcessInfoFunction.GetProcessCpuPercent(Process.GetCurrentProcess().Id) / num / num).ToString("0.0000000", CultureInfo.InvariantCulture);
+                    this.returnValue = (ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id) / num / num / num).ToString("0.0000000", CultureInfo.InvariantCulture);
                     return;
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static float GetProcessCpuPercent(int processId)
+        public static float GetProcessWorkingSet(int processId)
         {
-            // This reads the "Working Set" counter, so the memory cases below report this value
-            // even though the method name mentions CPU.
+            // This reads the "Working Set" counter: the process's memory in bytes.
             PerformanceCounter performanceCounter = new PerformanceCounter();
             performanceCounter.CategoryName = "Process";
             performanceCounter.CounterName = "Working Set";

@@ -33,7 +33,7 @@ namespace TextFunctions2
             {
                 string getType = values["آدرس"];
                 string prepared = values["دسترآ ددحprepared"];
-                if (bool.Parse(prepared))
+                if (prepared == "Yes")
                 {
                     List<string> sb = new List<string>();
                     // Each char becomes its UTF-16 code unit as an int, so "IPv4" yields four
