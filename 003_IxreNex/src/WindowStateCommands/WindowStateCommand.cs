@@ -120,10 +120,10 @@ namespace WindowStateCommands
 
             try
             {
-                bool isActivityMode = bool.Parse(inputs["Activate On Mode"]);
+                bool isActivityMode = inputs["Activate On Mode"] == "Any";
 
-                // Skips the command only when the flag is false and the current process name is
-                // "chrome", compared case-insensitively.
+                // Skips the command only when the option is "Windows Mode Only" and the current
+                // process name is "chrome", compared case-insensitively.
                 if (!isActivityMode && Process.GetCurrentProcess().ProcessName.ToLower() == "chrome")
                     return;
 
