@@ -27,17 +27,27 @@ namespace PluginHost
 
         public Host(params Assembly[] assemblies)
         {
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
-                if (type.IsAbstract || type.ContainsGenericParameters || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
-                    || !(typeof(IUBotCommand).IsAssignableFrom(type) || typeof(IUBotFunction).IsAssignableFrom(type)))
-                    continue;
-                try { Plugins.Add(Activator.CreateInstance(type, true)); }
+                try
+                {
+                    // A type whose fields need an assembly this system lacks fails already here.
+                    if (type.IsAbstract || type.ContainsGenericParameters || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
+                        || !(typeof(IUBotCommand).IsAssignableFrom(type) || typeof(IUBotFunction).IsAssignableFrom(type)))
+                        continue;
+                    Plugins.Add(Activator.CreateInstance(type, true));
+                }
                 catch (Exception e) { Console.Error.WriteLine(type.FullName + ": " + (e.InnerException ?? e).Message); }
             }
             scriptThread = new Thread(() => { foreach (Action action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
             scriptThread.SetApartmentState(ApartmentState.STA);
             scriptThread.Start();
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(type => type != null); }
         }
 
         public static string NameOf(object plugin) => (plugin as IUBotCommand)?.CommandName ?? ((IUBotFunction)plugin).FunctionName;

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Reflection;
-using System.Securrity;
+using System.Security;
 using System.Threading;
 using System.Windows;
 using System.Windows.Automation.Peers;
@@ -24,6 +24,11 @@ namespace Guards
         private static bool firstCheck = true;
         private static MenuItem lastMenuItem = new MenuItem();
         private static Separator lastSeparator = new Separator();
+
+        static UpdateManager()
+        {
+            CheckLicense();
+        }
 
         public static bool WarnIfNotActivated()
         {

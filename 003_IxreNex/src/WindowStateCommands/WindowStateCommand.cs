@@ -115,15 +115,15 @@ namespace WindowStateCommands
 
         public void Execute(UBotPlugin.IUBotStudio activity, Dictionary<string, string> inputs)
         {
-            if (Guards.UpdateManager.Jywfl2sgo())
+            if (Guards.UpdateManager.WarnIfNotActivated())
                 return;
 
             try
             {
-                bool isActivityMode = bool.Parse(inputs["Activate On Mode"]);
+                bool isActivityMode = inputs["Activate On Mode"] == "Any";
 
-                // Skips the command only when the flag is false and the current process name is
-                // "chrome", compared case-insensitively.
+                // Skips the command only when the option is "Windows Mode Only" and the current
+                // process name is "chrome", compared case-insensitively.
                 if (!isActivityMode && Process.GetCurrentProcess().ProcessName.ToLower() == "chrome")
                     return;
 
@@ -189,7 +189,7 @@ namespace WindowStateCommands
             }
             catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.eUHydQsaXn(this, ex, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
