@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class AttributeCollector : ScriptActionBase
 {
-    protected override object Perform(IWebDriver driver, string target, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string target, string value)
     {
         var xpath = ResourceStringLoader.ResolveString(2017501900);
         ReadOnlyCollection<IWebElement> links = driver.FindElements(By.XPath(xpath));

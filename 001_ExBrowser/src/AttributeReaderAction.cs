@@ -13,7 +13,7 @@ internal sealed class AttributeReaderAction : ScriptActionBase
         this._attributeName = attributeName;
     }
 
-    protected override object Perform(IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
     {
         SeleniumElementWrapper wrapper = new SeleniumElementWrapper(this._finder, driver, locator);
         ReadOnlyCollection<IWebElement> options = wrapper.GetSelectedOptions();

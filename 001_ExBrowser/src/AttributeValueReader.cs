@@ -17,7 +17,7 @@ internal sealed class AttributeValueReader : ScriptActionBase
     /// Returns a string array with one entry per element, in the order GetSelectedOptions yields
     /// them. When nothing matches, the array is empty rather than null.
     /// </summary>
-    protected override object ReadAttributeValues(IWebDriver browserInstance, string cachePath, string sourceCode)
+    protected override object ExecuteSeleniumCommand(IWebDriver browserInstance, string cachePath, string sourceCode)
     {
         SeleniumElementWrapper operation = new SeleniumElementWrapper(elementFinder, browserInstance, cachePath);
         ReadOnlyCollection<IWebElement> elements = operation.GetSelectedOptions();

@@ -9,7 +9,7 @@ internal sealed class ClickIfSelectedAction : ScriptActionBase
         this._finder = finder;
     }
 
-    protected override object Perform(IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
     {
         IWebElement element = this._finder.FindElement(driver, locator);
         if (element.Selected)

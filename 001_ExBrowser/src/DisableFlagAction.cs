@@ -9,7 +9,7 @@ internal sealed class DisableFlagAction : ScriptActionBase
         this._flags = flags;
     }
 
-    protected override object Perform(IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
     {
         this._flags.SetActive(false);
         return null;

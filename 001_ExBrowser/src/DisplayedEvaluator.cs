@@ -11,7 +11,7 @@ sealed class DisplayedEvaluator : ScriptActionBase
 		this.finder = elementFinder;
 	}
 
-	protected override object Evaluate(OpenQA.Selenium.IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
 	{
 		return this.finder.FindElement(driver, locator).Displayed;
 	}

@@ -17,8 +17,8 @@ internal sealed class ElementComparisonCommand : ScriptActionBase
     /// </summary>
     protected override object ExecuteSeleniumCommand(IWebDriver driver, string firstLocator, string secondLocator)
     {
-        IWebElement firstElement = _elementFinder.GetWebElementAtLocator(driver, firstLocator);
-        IWebElement secondElement = _elementFinder.GetWebElementAtLocator(driver, secondLocator);
+        IWebElement firstElement = _elementFinder.FindElement(driver, firstLocator);
+        IWebElement secondElement = _elementFinder.FindElement(driver, secondLocator);
         bool result = (bool)JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017502906), new object[] { firstElement, secondElement });
         return result;
     }

@@ -16,7 +16,7 @@ sealed class ElementScriptAction : ScriptActionBase
         script = ResourceStringLoader.ResolveString(2017502117) + JavaScriptLibrary.GetSeleniumScript(ResourceStringLoader.ResolveString(2017501877)) + ResourceStringLoader.ResolveString(2017501864);
     }
 
-    protected override object PerformAction(IWebDriver driver, string locator, string optionLocator)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string optionLocator)
     {
         var element = finder.FindElement(driver, locator);
         JavaScriptLibrary.ExecuteScript(driver, script, element, value);

@@ -12,8 +12,8 @@ internal sealed class ElementTopPositionReader : ScriptActionBase
         _finder = finder;
     }
 
-    protected override object ReadTop(IWebDriver driver, string selector, string argument)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string selector, string argument)
     {
-        return _finder.Find(driver, selector).Location.Y;
+        return _finder.FindElement(driver, selector).Location.Y;
     }
 }

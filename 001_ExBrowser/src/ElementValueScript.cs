@@ -9,10 +9,10 @@ internal sealed class ElementValueScript : ScriptActionBase {
         elementFinder = finder;
     }
 
-    protected override object SetElementValue(OpenQA.Selenium.IWebDriver driver, string locator, string value) {
+    protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value) {
         // The located element and the value are handed to the script as its arguments, so the
         // value is never spliced into the script text itself.
-        global::ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation.JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017500723), new object[] {elementFinder.dsj(driver, locator), value});
+        global::ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation.JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017500723), new object[] {elementFinder.FindElement(driver, locator), value});
         return null;
     }
 }

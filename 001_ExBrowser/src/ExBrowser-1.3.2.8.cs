@@ -313,7 +313,7 @@ internal sealed class ToggleAction : ScriptActionBase
         this.target = target;
     }
 
-    protected override object Perform(OpenQA.Selenium.IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
         target.gom(false);
         return null;
@@ -328,7 +328,7 @@ internal sealed class SwitchWindowAction : ScriptActionBase
         this.windowSelector = windowSelector;
     }
 
-    protected override object Perform(OpenQA.Selenium.IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
         string message = string.Format(CultureInfo.InvariantCulture, "The window/tab '{0}' did not appear in {1} seconds.", new object[] { locator, value });
         WindowReadyCondition condition = new WindowReadyCondition(driver, locator, windowSelector);
@@ -400,10 +400,10 @@ internal sealed class ClickElementAction : ScriptActionBase
         this.browserState = browserState;
     }
 
-    protected override object Perform(OpenQA.Selenium.IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
         browserState.fse();
-        elementFinder.dsj(driver, locator).Click();
+        elementFinder.FindElement(driver, locator).Click();
         return null;
     }
 };

@@ -202,7 +202,7 @@ internal sealed class ElementTextGetter : ScriptActionBase
         return new Regex(ResourceStringLoader.ResolveString(2017501338));
     }
 
-    protected override object Evaluate(IWebDriver driver, string locator, string options)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string options)
     {
         string text = string.Empty;
         if (!ElementTextGetter.CreateLocatorRegex().IsMatch(locator))
@@ -214,7 +214,7 @@ internal sealed class ElementTextGetter : ScriptActionBase
         // int.Parse throws on values outside Int32; the result is then widened to long.
         long x = (long)int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture);
         long y = (long)int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
-        IWebElement webElement = this.elementFinder.dsj(driver, id);
+        IWebElement webElement = this.elementFinder.FindElement(driver, id);
         object obj = JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017503037), new object[]
         {
             webElement,
@@ -996,9 +996,9 @@ internal sealed class EditableCheck : ScriptActionBase
         this.elementFinder = elementFinder;
     }
 
-    protected override object Evaluate(IWebDriver driver, string locator, string options)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string options)
     {
-        IWebElement element = this.elementFinder.dsj(driver, locator);
+        IWebElement element = this.elementFinder.FindElement(driver, locator);
         string tagName = element.TagName.ToUpperInvariant();
         // The tag is upper-cased invariantly before comparing. Only the first tag reads the
         // attribute, and one particular value of it counts as unset.
@@ -1024,7 +1024,7 @@ internal sealed class BusyOverlayAction : ScriptActionBase
         this.windowDomain = windowDomain;
     }
 
-    protected override object Evaluate(IWebDriver driver, string locator, string options)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string options)
     {
         // Only sets the lock; nothing here clears it. The action returns null.
         this.windowDomain.SetLocked(true);

@@ -12,8 +12,8 @@ internal sealed class FixedValueStep : ScriptActionBase
         this.session = session;
     }
 
-    protected override object Evaluate(IWebDriver driver, string selector, string argument)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string selector, string argument)
     {
-        return this.session.GetValue();
+        return this.session.ReadValue();
     }
 }

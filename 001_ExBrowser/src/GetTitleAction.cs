@@ -2,7 +2,7 @@ using ExBrowser.webdriver;
 
 internal sealed class GetTitleAction : ScriptActionBase
 {
-    protected override object Perform(IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
     {
         return driver.Title;
     }

@@ -29,11 +29,11 @@ internal sealed class JavaScriptTextGetter : ScriptActionBase
         }
         catch (WebDriverException)
         {
-            return _elementFinder.GetWebElementAtLocator(driver, target).Text;
+            return _elementFinder.FindElement(driver, target).Text;
         }
         catch (InvalidOperationException)
         {
-            return _elementFinder.GetWebElementAtLocator(driver, target).Text;
+            return _elementFinder.FindElement(driver, target).Text;
         }
     }
 }

@@ -17,7 +17,7 @@ internal sealed class ScriptEmbedCommand : ScriptActionBase
     /// </summary>
     protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
     {
-        JavaScriptLibrary.CallEmbeddedHtmlUtilities(driver, ResourceStringLoader.ResolveString(2017502818), _elementFinder.GetWebElementAtLocator(driver, locator), new object[0]);
+        JavaScriptLibrary.CallEmbeddedHtmlUtilities(driver, ResourceStringLoader.ResolveString(2017502818), _elementFinder.FindElement(driver, locator), new object[0]);
 
         return null;
     }

@@ -11,7 +11,7 @@ sealed class ScriptLibraryInjector : ScriptActionBase
 	{
 	}
 
-	protected override object Evaluate(OpenQA.Selenium.IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
 	{
 		JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017503441), new object[0]);
 		return null;

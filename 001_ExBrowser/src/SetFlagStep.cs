@@ -12,7 +12,7 @@ internal sealed class SetFlagStep : ScriptActionBase
     /// <summary>
     /// Ignores the driver, target and value. It only marks the shared flags visible.
     /// </summary>
-    protected override object Perform(IWebDriver driver, string target, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string target, string value)
     {
         flags.SetVisible(true);
         return null;

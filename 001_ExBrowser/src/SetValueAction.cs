@@ -10,7 +10,7 @@ internal sealed class SetValueAction : ScriptActionBase
         this._finder = finder;
     }
 
-    protected override object Perform(IWebDriver driver, string locator, string value)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
     {
         string formatted = string.Format(CultureInfo.InvariantCulture, ResourceStringLoader.ResolveString(2017501095), value);
         this._finder.AddStrategy(locator, formatted);

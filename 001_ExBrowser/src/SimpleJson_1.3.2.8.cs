@@ -315,7 +315,7 @@ internal sealed class LocatorInputCommand : ScriptActionBase
 		_session = session;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		// The session check runs before the element is located, so an inactive session stops the
 		// command before any page access.
@@ -335,12 +335,12 @@ internal sealed class DragAndDropCommand : ScriptActionBase
 		_finder = finder;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		// Both elements are looked up before any action is built, so a missing target fails
 		// without moving the mouse.
-		IWebElement source = _finder.Find(driver, locator);
-		IWebElement target = _finder.Find(driver, value);
+		IWebElement source = _finder.FindElement(driver, locator);
+		IWebElement target = _finder.FindElement(driver, value);
 		OpenQA.Selenium.Interactions.Actions actions = new OpenQA.Selenium.Interactions.Actions(driver);
 		actions.DragAndDrop(source, target).Perform();
 		return null;
@@ -384,7 +384,7 @@ internal sealed class ReadSessionCommand : ScriptActionBase
 		_session = session;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		return _session.ReadValue();
 	}
@@ -399,7 +399,7 @@ internal sealed class MutateScriptCommand : ScriptActionBase
 		_mutator = mutator;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		StringBuilder script = new StringBuilder();
 		// Only the locator feeds the script. The value argument is not used.

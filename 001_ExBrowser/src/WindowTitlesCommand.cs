@@ -10,7 +10,7 @@ internal sealed class WindowTitlesCommand : ScriptActionBase
     /// Each window must be switched to before its title can be read. The original window is
     /// restored afterwards, but not if a switch throws.
     /// </summary>
-    protected override object Evaluate(IWebDriver driver, string value, string e)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string value, string e)
     {
         string currentWindowHandle = driver.CurrentWindowHandle;
         System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();

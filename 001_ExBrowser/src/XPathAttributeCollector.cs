@@ -12,7 +12,7 @@ internal sealed class XPathAttributeCollector : ScriptActionBase
 	}
 
     [NotNull]
-    protected override object CollectAttributeValues([NotNull] IWebDriver driver, [NotNull] string xpath, [NotNull] string attributeName)
+    protected override object ExecuteSeleniumCommand([NotNull] IWebDriver driver, [NotNull] string xpath, [NotNull] string attributeName)
     {
         // Returns the href of every a element on the page, one entry per anchor.
         ReadOnlyCollection<OpenQA.Selenium.IWebElement> webElements = driver.FindElements(By.XPath("//a"));

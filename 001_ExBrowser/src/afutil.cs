@@ -14,7 +14,7 @@ internal sealed class ScriptOnElementCommand : ScriptActionBase
     /// command is the element locator. The || also falls back to textContent when innerText is an
     /// empty string.
     /// </summary>
-    protected override object Evaluate(IWebDriver driver, string command, string e)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string command, string e)
     {
         IWebElement we = elementFinder.FindElement(driver, command);
         return JavaScriptLibrary.ExecuteScript(driver, "return (arguments[0].innerText || arguments[0].textContent)", new object[] { we });
@@ -30,7 +30,7 @@ internal sealed class SetTimeoutCommand : ScriptActionBase
         invoker = h;
     }
 
-    protected override object Evaluate(IWebDriver driver, string waitTime, string e)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string waitTime, string e)
     {
         // The sentinel maps to int.MaxValue ms, about 24.8 days. Other values must be
         // invariant-culture integer milliseconds; anything else throws from int.Parse to the

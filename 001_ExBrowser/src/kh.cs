@@ -746,8 +746,8 @@ internal sealed class FormFieldValueReader : ScriptActionBase {
 	/// whether a further attribute is present. For every other element, a single attribute value is
 	/// returned as is.
 	/// </summary>
-	protected override object ReadFieldValue(IWebDriver a, string e, string @as) {
-		IWebElement element = finder.dsj(a, e);
+	protected override object ExecuteSeleniumCommand(IWebDriver a, string e, string @as) {
+		IWebElement element = finder.FindElement(a, e);
 		if (element.TagName == ResourceStringLoader.ResolveString(2017502758) && element.GetAttribute(ResourceStringLoader.ResolveString(2017512665)) == ResourceStringLoader.ResolveString(2017502738)) {
 			if (element.GetAttribute(ResourceStringLoader.ResolveString(2017502721)) == null) {
 				return ResourceStringLoader.ResolveString(2017502735);

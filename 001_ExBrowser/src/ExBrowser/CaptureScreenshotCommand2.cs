@@ -6,7 +6,7 @@ namespace ExBrowser
         public CaptureScreenshotCommand2()
         {
         }
-        protected override object Invoke(IWebDriver driver, string locator, string value)
+        protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
         {
             string result = string.Empty;
             ITakesScreenshot webDriver = driver as ITakesScreenshot;

@@ -9,7 +9,7 @@ namespace ExBrowser
         {
             this.scriptCommand = scriptCommand;
         }
-        protected override object Invoke(IWebDriver driver, string locator, string value)
+        protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
         {
             string[] arguments = new string[1]
             {

@@ -10,7 +10,7 @@ namespace ExBrowser
         {
             this.mutator = mutator;
         }
-        protected override object Invoke(IWebDriver driver, string locator, string value)
+        protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
         {
             StringBuilder stringBuilder = new StringBuilder();
             this.mutator.Mutate(locator, stringBuilder);

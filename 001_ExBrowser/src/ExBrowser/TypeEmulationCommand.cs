@@ -17,9 +17,9 @@ namespace ExBrowser
             this.state = state;
             this.typeScript = "if(isContentEditable(arguments[0]))" + JavaScriptLibrary.GetSeleniumScript("isContentEditable.js") + ";var win = !(window.document.parentWindow && typeof window.document.parentWindow.scrollX == 'number') ? window : window.document.parentWindow;var input = arguments[0];input.focus();if (input.value != undefined) {bot.events.fire(input, bot.events.EventType.KEYDOWN);if (input.value == undefined) input.value = '';input.value = input.value + arguments[1];bot.events.fire(input, bot.events.EventType.KEYPRESS); bot.events.fire(input, bot.events.EventType.INPUT); bot.events.fire(input, bot.events.EventType.KEYUP);return;}if(input.textContent !== undefined) {input.textContent = input.textContent + arguments[1];return;}input.innerText = input.innerText + arguments[1];}";
         }
-        protected override object Invoke(IWebDriver driver, string locator, string value)
+        protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
         {
-            this.session.Validate();
+            this.session.EnsureActive();
             if ((this.state.IsVisible() || this.state.IsActive()) || this.state.IsRecording())
             {
                 throw new SeleniumException("typeKeys keyboard event emulation is not supported by this browser");

@@ -1,0 +1,104 @@
+// Stand-in for the internals of Selenium's WebDriver-backed Selenium emulation (its command base
+// class, element finder, exception, alert session and script library), which no registry serves.
+// Compiled into 001_ExBrowser; only the members its files use.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using OpenQA.Selenium;
+
+/// <summary>One emulated Selenium command: runs with a locator and a value taken from its arguments.</summary>
+internal abstract class ScriptActionBase
+{
+    public object Execute(IWebDriver driver, string[] arguments)
+    {
+        string locator = arguments != null && arguments.Length > 0 ? arguments[0] : null;
+        string value = arguments != null && arguments.Length > 1 ? arguments[1] : null;
+        return ExecuteSeleniumCommand(driver, locator, value);
+    }
+
+    protected abstract object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value);
+}
+
+/// <summary>Finds an element by locator: a strategy added by name ("name=argument"), else ElementFinder2.</summary>
+internal sealed class ElementFinder
+{
+    private readonly Dictionary<string, string> strategies = new Dictionary<string, string>();
+
+    public void AddStrategy(string name, string script)
+    {
+        strategies[name] = script;
+    }
+
+    public IWebElement FindElement(IWebDriver driver, string locator)
+    {
+        int separator = locator.IndexOf('=');
+        if (separator > 0 && strategies.TryGetValue(locator.Substring(0, separator), out string script))
+        {
+            object found = ((IJavaScriptExecutor)driver).ExecuteScript(script, locator.Substring(separator + 1));
+            return found as IWebElement ?? throw new SeleniumException("Element " + locator + " not found");
+        }
+        return driver.FindElement(locator);
+    }
+}
+
+internal sealed class SeleniumException : Exception
+{
+    public SeleniumException(string message) : base(message) { }
+    public SeleniumException(string message, Exception innerException) : base(message, innerException) { }
+}
+
+/// <summary>The browser's alert dialog as a session: it must be open, and its text is read once.</summary>
+internal sealed class BrowserSession
+{
+    private readonly IWebDriver driver;
+
+    public BrowserSession(IWebDriver driver)
+    {
+        this.driver = driver;
+    }
+
+    public void EnsureActive()
+    {
+        if (driver == null || driver.WindowHandles.Count == 0)
+        {
+            throw new SeleniumException("No browser window is open");
+        }
+    }
+
+    public string ReadValue()
+    {
+        IAlert alert = driver.SwitchTo().Alert();
+        string text = alert.Text;
+        alert.Accept();
+        return text;
+    }
+}
+
+internal interface IScriptMutator
+{
+    void Mutate(string locator, StringBuilder script);
+}
+
+namespace ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation
+{
+    /// <summary>Selenium's bundled emulation scripts are not to be had: a named script is empty.</summary>
+    internal static class JavaScriptLibrary
+    {
+        public static string GetSeleniumScript(string name)
+        {
+            return string.Empty;
+        }
+
+        public static object ExecuteScript(IWebDriver driver, string script, params object[] args)
+        {
+            return ((IJavaScriptExecutor)driver).ExecuteScript(script, args);
+        }
+
+        public static object CallEmbeddedHtmlUtilities(IWebDriver driver, string functionName, IWebElement element, params object[] args)
+        {
+            List<object> all = new List<object> { element };
+            all.AddRange(args);
+            return ExecuteScript(driver, "return " + functionName + ".apply(null, arguments);", all.ToArray());
+        }
+    }
+}
