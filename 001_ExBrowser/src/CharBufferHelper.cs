@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 internal static class CharBufferHelper
 {
   public static char[] RentBuffer(IArrayPool<char> bufferPool, int minSize)

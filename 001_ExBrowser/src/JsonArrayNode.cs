@@ -196,7 +196,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 		return this.RemoveItem(item);
 	}
 
-	internal override int CountItems()
+	internal override int ComputeHashCode()
 	{
 		return this.ContentsHashCode();
 	}

@@ -51,7 +51,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     /// If writing the name has already succeeded, the value is written at once without an async
     /// state machine. Otherwise the name is awaited first, because the value must follow it.
     /// </summary>
-    public override Task ExecuteAsync(DataSetWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
+    public override Task WriteItemsAsync(DataSetWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
     {
         Task nameTask = writer.WritePropertyNameAsync(_name, cancellationToken);
         if (TaskExtensions.IsSuccessful(nameTask))
@@ -75,7 +75,7 @@ internal sealed class JsonPropertyNode : ItemGroup
         {
             return writer.WriteNullAsync(cancellationToken);
         }
-        return value.ExecuteAsync(writer, cancellationToken, converters);
+        return value.WriteItemsAsync(writer, cancellationToken, converters);
     }
 
     public static Task<JsonPropertyNode> ReadAsync(JsonReader reader, CancellationToken cancellationToken)
@@ -108,7 +108,7 @@ internal sealed class JsonPropertyNode : ItemGroup
         return property;
     }
 
-    protected override IList<SchemaValue> GetChildren()
+    protected override IList<SchemaValue> GetItemList()
     {
         return _content;
     }
@@ -142,7 +142,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     /// <summary>
     /// Index 0 is the only valid index; any other throws.
     /// </summary>
-    internal override SchemaValue GetValueAt(int index)
+    internal override SchemaValue GetItem(int index)
     {
         if (index != 0)
         {
@@ -151,7 +151,7 @@ internal sealed class JsonPropertyNode : ItemGroup
         return Value;
     }
 
-    internal override void SetValueAt(int index, SchemaValue item)
+    internal override void SetItem(int index, SchemaValue item)
     {
         if (index != 0)
         {
@@ -164,26 +164,26 @@ internal sealed class JsonPropertyNode : ItemGroup
         }
         ((JsonObjectNode)Parent)?.OnPropertyChanging(this);
         // The parent object is told before and after the swap, in that order.
-        base.SetValueAt(0, item);
+        base.SetItem(0, item);
         ((JsonObjectNode)Parent)?.OnPropertyChanged(this);
     }
 
-    internal override bool AddChild(SchemaValue item)
+    internal override bool RemoveItem(SchemaValue item)
     {
         throw new FormattedException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017528957), CultureInfo.InvariantCulture, typeof(JsonPropertyNode)));
     }
 
-    internal override void RemoveChildAt(int index)
+    internal override void RemoveItemAt(int index)
     {
         throw new FormattedException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017528957), CultureInfo.InvariantCulture, typeof(JsonPropertyNode)));
     }
 
-    internal override int IndexOfChild(SchemaValue item)
+    internal override int IndexOfItem(SchemaValue item)
     {
         return _content.IndexOf(item);
     }
 
-    internal override void InsertValueAt(int index, SchemaValue item, bool skipParentCheck)
+    internal override void InsertItem(int index, SchemaValue item, bool skipParentCheck)
     {
         // A comment is dropped without error and never becomes the value.
         if (item != null && item.Type == NodeType.Comment)
@@ -197,16 +197,16 @@ internal sealed class JsonPropertyNode : ItemGroup
         }
         // The slot is always index 0, and the parent check is never skipped, whatever the caller
         // passes.
-        base.InsertValueAt(0, item, false);
+        base.InsertItem(0, item, false);
     }
 
-    internal override bool ContainsChild(SchemaValue item)
+    internal override bool ContainsItem(SchemaValue item)
     {
         // Compares by reference identity, not by equivalence.
         return (object)Value == (object)item;
     }
 
-    internal override void AssignFrom(object content, MergeOptions settings)
+    internal override void PopulateFrom(object content, MergeSettings settings)
     {
         // During a merge, a missing source value or a JSON null leaves the current value
         // unchanged.
@@ -217,18 +217,18 @@ internal sealed class JsonPropertyNode : ItemGroup
         }
     }
 
-    internal override void ClearChildren()
+    internal override void ClearItems()
     {
         throw new FormattedException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017528957), CultureInfo.InvariantCulture, typeof(JsonPropertyNode)));
     }
 
-    internal override bool IsEquivalentTo(SchemaValue node)
+    internal override bool DeepEquals(SchemaValue node)
     {
         JsonPropertyNode other = node as JsonPropertyNode;
         return other != null && _name == other.Name && ContentsEqual(other);
     }
 
-    internal override SchemaValue Clone()
+    internal override SchemaValue DeepClone()
     {
         return new JsonPropertyNode(this);
     }
@@ -239,13 +239,13 @@ internal sealed class JsonPropertyNode : ItemGroup
         get { return NodeType.Property; }
     }
 
-    public override void Write(DataSetWriter writer, params JsonConverterBase[] converters)
+    public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
     {
         writer.WritePropertyName(_name);
         SchemaValue value = Value;
         if (value != null)
         {
-            value.Write(writer, converters);
+            value.WriteTo(writer, converters);
             return;
         }
         writer.WriteNull();

@@ -2,6 +2,7 @@
 // as ExBrowser.webdriver…; these declarations let their using lines stay, and import Selenium's.
 global using OpenQA.Selenium;
 global using OpenQA.Selenium.Interactions;
+global using OpenQA.Selenium.Interactions.Internal;
 global using OpenQA.Selenium.Remote;
 global using OpenQA.Selenium.Chrome;
 global using OpenQA.Selenium.Firefox;

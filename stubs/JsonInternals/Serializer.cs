@@ -1,0 +1,121 @@
+// Stand-in for Json.NET's serializer and converter bases as 001_ExBrowser's files name them (their
+// settings read and written through methods, which NuGet's Newtonsoft.Json does not have). Only the
+// members those files use. The serializing engine itself is not rebuilt: its entry points throw.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters;
+
+internal abstract class JsonConverterBase
+{
+    public abstract void WriteJson(DataSetWriter writer, object value, SerializerOptions options);
+
+    public abstract object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions options);
+
+    public abstract bool CanConvert(Type objectType);
+}
+
+internal class SerializerOptions
+{
+    public static SerializerOptions CreateDefault()
+    {
+        return new SerializerOptions();
+    }
+
+    private EventHandler<ResultEventArgs> _changeHandlers;
+    public virtual void AddChangeHandler(EventHandler<ResultEventArgs> handler) { _changeHandlers += handler; }
+    public virtual void RemoveChangeHandler(EventHandler<ResultEventArgs> handler) { _changeHandlers -= handler; }
+    private ReferenceCallback _callback;
+    public virtual ReferenceCallback Callback() { return _callback; }
+    public virtual void Callback(ReferenceCallback value) { _callback = value; }
+    private LoggerBase _scope;
+    public virtual LoggerBase Scope() { return _scope; }
+    public virtual void Scope(LoggerBase value) { _scope = value; }
+    private IEqualityComparer _comparer;
+    public virtual IEqualityComparer Comparer() { return _comparer; }
+    public virtual void Comparer(IEqualityComparer value) { _comparer = value; }
+    private ConverterCollection _converters;
+    public virtual ConverterCollection Resolver() { return _converters ?? (_converters = new ConverterCollection()); }
+    private ValueConverter _converter;
+    public virtual ValueConverter Converter() { return _converter; }
+    public virtual void Converter(ValueConverter value) { _converter = value; }
+    private PolicySettings _policy;
+    public virtual PolicySettings Policy() { return _policy; }
+    public virtual void Policy(PolicySettings value) { _policy = value; }
+    private MemberMapper _mapper;
+    public virtual MemberMapper Mapper() { return _mapper; }
+    public virtual void Mapper(MemberMapper value) { _mapper = value; }
+    private ContractProvider _provider;
+    public virtual ContractProvider Provider() { return _provider; }
+    public virtual void Provider(ContractProvider value) { _provider = value; }
+    private SelectorMode _selector;
+    public virtual SelectorMode Selector() { return _selector; }
+    public virtual void Selector(SelectorMode value) { _selector = value; }
+    private ValidationMode _validator;
+    public virtual ValidationMode Validator() { return _validator; }
+    public virtual void Validator(ValidationMode value) { _validator = value; }
+    private ObjectFactory _factory;
+    public virtual ObjectFactory Factory() { return _factory; }
+    public virtual void Factory(ObjectFactory value) { _factory = value; }
+    private ObjectBuilder _builder;
+    public virtual ObjectBuilder Builder() { return _builder; }
+    public virtual void Builder(ObjectBuilder value) { _builder = value; }
+    private LoaderMode _loader;
+    public virtual LoaderMode Loader() { return _loader; }
+    public virtual void Loader(LoaderMode value) { _loader = value; }
+    private FormatterAssemblyStyle _assemblyStyle;
+    public virtual FormatterAssemblyStyle AssemblyStyle() { return _assemblyStyle; }
+    public virtual void AssemblyStyle(FormatterAssemblyStyle value) { _assemblyStyle = value; }
+    private FilterMode _filter;
+    public virtual FilterMode Filter() { return _filter; }
+    public virtual void Filter(FilterMode value) { _filter = value; }
+    private ReaderMode _reader;
+    public virtual ReaderMode Reader() { return _reader; }
+    public virtual void Reader(ReaderMode value) { _reader = value; }
+    private SerializationBinder _binder;
+    public virtual SerializationBinder Binder() { return _binder; }
+    public virtual void Binder(SerializationBinder value) { _binder = value; }
+    private SerializationBinderBase _writer;
+    public virtual SerializationBinderBase Writer() { return _writer; }
+    public virtual void Writer(SerializationBinderBase value) { _writer = value; }
+    private StreamingContext _context;
+    public virtual StreamingContext Context() { return _context; }
+    public virtual void Context(StreamingContext value) { _context = value; }
+    private SurrogateMode _surrogate;
+    public virtual SurrogateMode Surrogate() { return _surrogate; }
+    public virtual void Surrogate(SurrogateMode value) { _surrogate = value; }
+    private DateFormatMode _materializer;
+    public virtual DateFormatMode Materializer() { return _materializer; }
+    public virtual void Materializer(DateFormatMode value) { _materializer = value; }
+    private DateKindMode _sorter;
+    public virtual DateKindMode Sorter() { return _sorter; }
+    public virtual void Sorter(DateKindMode value) { _sorter = value; }
+    private GroupingMode _grouper;
+    public virtual GroupingMode Grouper() { return _grouper; }
+    public virtual void Grouper(GroupingMode value) { _grouper = value; }
+    private IndexMode _indexer;
+    public virtual IndexMode Indexer() { return _indexer; }
+    public virtual void Indexer(IndexMode value) { _indexer = value; }
+    private TrackingMode _tracker;
+    public virtual TrackingMode Tracker() { return _tracker; }
+    public virtual void Tracker(TrackingMode value) { _tracker = value; }
+    private CacheMode _cache;
+    public virtual CacheMode Cache() { return _cache; }
+    public virtual void Cache(CacheMode value) { _cache = value; }
+    private string _label;
+    public virtual string Label() { return _label; }
+    public virtual void Label(string value) { _label = value; }
+    private CultureInfo _culture;
+    public virtual CultureInfo Culture() { return _culture; }
+    public virtual void Culture(CultureInfo value) { _culture = value; }
+    private int? _limit;
+    public virtual int? Limit() { return _limit; }
+    public virtual void Limit(int? value) { _limit = value; }
+    private bool _isEnabled;
+    public virtual bool IsEnabled() { return _isEnabled; }
+    public virtual void IsEnabled(bool value) { _isEnabled = value; }
+    internal virtual object ReadValue(JsonReader reader, Type objectType) { throw new NotSupportedException(); }
+    internal virtual void PopulateValue(JsonReader reader, object target) { }
+    internal virtual void WriteTypedValue(DataSetWriter writer, object value, Type objectType) { }
+}
