@@ -49,7 +49,7 @@ internal sealed class BsonDataWriter : DataSetWriter
 
         // Depth zero means the top-level container just closed, so the whole tree is serialized at
         // once.
-        if (GetTop() == 0)
+        if (Top == 0)
         {
             _writer.WriteToken(_root);
         }
@@ -103,7 +103,7 @@ internal sealed class BsonDataWriter : DataSetWriter
     {
         base.Close();
 
-        if (GetCloseOutput())
+        if (CloseOutput)
         {
             _writer?.Close();
         }
@@ -294,7 +294,7 @@ internal sealed class BsonDataWriter : DataSetWriter
         base.WriteValue(value);
         // The kind is converted according to the zone-handling setting before storing.
         // DateTimeOffset values are stored as given.
-        value = DateTimeConversion.ConvertKind(value, GetDateTimeZoneHandling());
+        value = DateTimeConversion.ConvertKind(value, DateTimeZoneHandling);
         AddValue(value, BsonType.Date);
     }
 

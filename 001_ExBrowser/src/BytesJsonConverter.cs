@@ -17,11 +17,11 @@ internal sealed class BytesJsonConverter : JsonConverterBase
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions options)
     {
-        if (reader.GetTokenType() != Newtonsoft.Json.JsonToken.Bytes)
+        if (reader.TokenType != Newtonsoft.Json.JsonToken.Bytes)
         {
-            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549741), CultureInfo.InvariantCulture, reader.GetTokenType()));
+            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549741), CultureInfo.InvariantCulture, reader.TokenType));
         }
-        return new ObjectIdValue((byte[])reader.GetValue());
+        return new ObjectIdValue((byte[])reader.Value);
     }
 
     public override bool CanConvert(Type objectType)

@@ -8,7 +8,7 @@ internal sealed class CommentWrapper : XNodeBase
 {
     private XComment Comment()
     {
-        return (XComment)base.WrappedNode();
+        return (XComment)base.GetWrappedNode();
     }
 
     public CommentWrapper(XComment comment) : base(comment)
@@ -16,19 +16,19 @@ internal sealed class CommentWrapper : XNodeBase
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string Text()
+    public override string GetValue()
     {
         return this.Comment().Value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override void Text(string value)
+    public override void SetValue(string value)
     {
         this.Comment().Value = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override IXmlNode Parent()
+    public override IXmlNode GetParent()
     {
         // A detached comment has no parent, so null is returned instead of a wrapper.
         if (this.Comment().Parent != null)

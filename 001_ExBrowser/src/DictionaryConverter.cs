@@ -125,7 +125,7 @@ internal sealed class DictionaryConverter : JsonPropertyOptions {
     internal CompiledInvoker<object> GetConstructorInvoker() {
         // Built on first use from the collection constructor and cached for later calls.
         if (constructorInvoker == null) {
-            constructorInvoker = CallSiteBinderFactory.GetInstance().CreateParameterizedConstructor(collectionConstructor);
+            constructorInvoker = DelegateFactoryProvider.GetFactory().CreateInvoker(collectionConstructor);
         }
         return constructorInvoker;
     }
@@ -156,7 +156,7 @@ internal sealed class DictionaryConverter : JsonPropertyOptions {
         if (genericWrapperCreator == null) {
             genericWrapperType = typeof(DictionaryWrapperImpl<,>).MakeGenericType(GetKeyType(), GetValueType());
             var wrapperConstructor = genericWrapperType.GetConstructor(new[] { genericCollectionDefinitionType });
-            genericWrapperCreator = CallSiteBinderFactory.GetInstance().CreateParameterizedConstructor(wrapperConstructor);
+            genericWrapperCreator = DelegateFactoryProvider.GetFactory().CreateInvoker(wrapperConstructor);
         }
         return (DictionaryWrapper)genericWrapperCreator.Invoke(new object[] { dictionary });
     }
@@ -166,7 +166,7 @@ internal sealed class DictionaryConverter : JsonPropertyOptions {
             // Missing key or value types fall back to object. For example, an untyped key with a
             // string value gives Dictionary<object, string>.
             var dictionaryType = typeof(Dictionary<,>).MakeGenericType(GetKeyType() ?? typeof(object), GetValueType() ?? typeof(object));
-            genericDictionaryCreator = CallSiteBinderFactory.GetInstance().CreateDefaultConstructor<object>(dictionaryType);
+            genericDictionaryCreator = DelegateFactoryProvider.GetFactory().CreateInstanceFactory<object>(dictionaryType);
         }
         return (IDictionary)genericDictionaryCreator.Invoke();
     }

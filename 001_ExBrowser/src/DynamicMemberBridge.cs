@@ -12,7 +12,7 @@ internal sealed class DynamicMemberBridge : JsonPropertyOptions
     public DynamicMemberBridge(Type type)
         : base(type)
     {
-        contractKind = ObjectKind.Dynamic;
+        ContractKind = ObjectKind.Dynamic;
         this._wrapper = new NamedItemCollection2(GetUnderlyingType());
     }
 

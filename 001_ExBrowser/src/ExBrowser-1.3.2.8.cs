@@ -32,7 +32,7 @@ internal static class TextHelpers
 
     private static string FormatWith(this string format, IFormatProvider provider, object[] args)
     {
-        mn.dzd(format, "format");
+        ArgumentGuard.ThrowIfNull(format, "format");
         return string.Format(provider, format, args);
     }
 
@@ -402,7 +402,7 @@ internal sealed class ClickElementAction : ScriptActionBase
 
     protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
-        browserState.fse();
+        browserState.EnsureActive();
         elementFinder.FindElement(driver, locator).Click();
         return null;
     }
@@ -413,7 +413,7 @@ internal sealed class MemberAccessor : aax
 
     public MemberAccessor(MemberInfo member)
     {
-        mn.dzd(member, "member");
+        ArgumentGuard.ThrowIfNull(member, "member");
         this.member = member;
     }
 

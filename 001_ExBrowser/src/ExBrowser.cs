@@ -45,6 +45,22 @@ internal abstract class FilterRule
     private ExecutionScope scope;
 }
 
+/// <summary>How a filter rule compares or combines what it tests.</summary>
+internal enum ExecutionScope
+{
+    None,
+    Equals,
+    NotEquals,
+    Exists,
+    LessThan,
+    LessThanOrEqualTo,
+    GreaterThan,
+    GreaterThanOrEqualTo,
+    And,
+    Or,
+    Matches
+}
+
 internal sealed class TagNode : TemplateNode
 {
     internal TagNode(TemplateReader reader) : base(reader, NodeKind.Tag)
@@ -258,14 +274,14 @@ internal sealed class FilterOperation : ParentNavigator
     /// candidates are flattened one level: their members are tested, but the group itself is never
     /// yielded.
     /// </summary>
-    public override IEnumerable<SchemaValue> __needa230ac72493b77d2e3ab5(SchemaValue elementMethodGrammarNode, IEnumerable<SchemaValue> parameters, bool spansMultipleLines)
+    public override IEnumerable<SchemaValue> Evaluate(SchemaValue elementMethodGrammarNode, IEnumerable<SchemaValue> parameters, bool spansMultipleLines)
     {
         foreach (SchemaValue candidate in parameters)
         {
             ItemGroup group = candidate as ItemGroup;
             if (group != null)
             {
-                foreach (SchemaValue member in group.fud())
+                foreach (SchemaValue member in group.Children())
                 {
                     if (this.GetRule().Matches(elementMethodGrammarNode, member))
                     {
@@ -312,7 +328,7 @@ internal static class DateTimeConversion
                 return XmlDateTimeSerializationMode.Utc;
             default:
                 // Kind values outside the enum throw.
-                throw ArgumentHelper.jst(ResourceStringLoader.ResolveString(2017577880), kind, ResourceStringLoader.ResolveString(2017577859));
+                throw ArgumentHelper.CreateArgumentOutOfRangeException(ResourceStringLoader.ResolveString(2017577880), kind, ResourceStringLoader.ResolveString(2017577859));
         }
     }
 

@@ -18,7 +18,7 @@ internal class FormattedException : Exception {
     /// Only builds the exception; the caller must throw it.
     /// </summary>
     internal static FormattedException CreateFormatted(SourceContext context, string detail, string message) {
-        message = MessageFormatter.Format(context, detail, message);
+        message = MessageFormatter.FormatMessage(context, detail, message);
         return new FormattedException(message);
     }
 }

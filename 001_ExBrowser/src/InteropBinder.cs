@@ -128,18 +128,18 @@ internal static class InteropBinder
 					InteropBinder.SetHostAssembly(a);
 					Type type = a.GetType(ResourceStringLoader.ResolveString(2017578026));
 					MethodInfo methodInfo = InteropBinder.FindMethod(type, ResourceStringLoader.ResolveString(2017578103), BindingFlags.Static | BindingFlags.Public);
-					InteropBinder.SetCreateInvoker(CallSiteBinderFactory.ili().__n1e84b130cdb4cd3338e9cdb6<object>(methodInfo));
+					InteropBinder.SetCreateInvoker(DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(methodInfo));
 					MethodInfo methodInfo2 = InteropBinder.FindMethod(type, ResourceStringLoader.ResolveString(2017578085), BindingFlags.Static | BindingFlags.Public);
-					InteropBinder.SetReadInvoker(CallSiteBinderFactory.ili().__n1e84b130cdb4cd3338e9cdb6<object>(methodInfo2));
+					InteropBinder.SetReadInvoker(DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(methodInfo2));
 					Type type2 = a.GetType(ResourceStringLoader.ResolveString(2017578073));
 					InteropBinder.SetFirstStaticInvoker(InteropBinder.CreateWrappedInvoker(type2, ResourceStringLoader.ResolveString(2017578151)));
 					InteropBinder.SetSecondStaticInvoker(InteropBinder.CreateWrappedInvoker(type2, ResourceStringLoader.ResolveString(2017578118)));
 					InteropBinder.SetThirdStaticInvoker(InteropBinder.CreateWrappedInvoker(type2, ResourceStringLoader.ResolveString(2017578210)));
 					Type type3 = a.GetType(ResourceStringLoader.ResolveString(2017578179));
-					InteropBinder.SetFirstPropertyGetter(CallSiteBinderFactory.ili().ito<object>(type3.GetProperty(ResourceStringLoader.ResolveString(2017489389))));
-					InteropBinder.SetSecondPropertyGetter(CallSiteBinderFactory.ili().ito<object>(type3.GetProperty(ResourceStringLoader.ResolveString(2017579795))));
-					InteropBinder.SetPropertySetter(CallSiteBinderFactory.ili().ito<object>(type3.GetProperty(ResourceStringLoader.ResolveString(2017579805))));
-					InteropBinder.SetMethodInvoker(CallSiteBinderFactory.ili().__n1e84b130cdb4cd3338e9cdb6<object>(type3.GetMethod(ResourceStringLoader.ResolveString(2017579889))));
+					InteropBinder.SetFirstPropertyGetter(DelegateFactoryProvider.GetFactory().CreateGetter<object>(type3.GetProperty(ResourceStringLoader.ResolveString(2017489389))));
+					InteropBinder.SetSecondPropertyGetter(DelegateFactoryProvider.GetFactory().CreateGetter<object>(type3.GetProperty(ResourceStringLoader.ResolveString(2017579795))));
+					InteropBinder.SetPropertySetter(DelegateFactoryProvider.GetFactory().CreateGetter<object>(type3.GetProperty(ResourceStringLoader.ResolveString(2017579805))));
+					InteropBinder.SetMethodInvoker(DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(type3.GetMethod(ResourceStringLoader.ResolveString(2017579889))));
 					Type type4 = a.GetType(ResourceStringLoader.ResolveString(2017579873));
 					InteropBinder.genericFactoryMethod = type4.GetMethod(ResourceStringLoader.ResolveString(2017579855));
 					InteropBinder.dictionaryType = a.GetType(ResourceStringLoader.ResolveString(2017579963));
@@ -177,8 +177,8 @@ internal static class InteropBinder
 	{
 		MethodInfo methodInfo = InteropBinder.FindMethod(a, name, BindingFlags.Static | BindingFlags.Public);
 		MethodInfo method = methodInfo.ReturnType.GetMethod(ResourceStringLoader.ResolveString(2017476897), BindingFlags.Instance | BindingFlags.Public);
-		FastInvoker<object, object> caller = CallSiteBinderFactory.ili().__n1e84b130cdb4cd3338e9cdb6<object>(methodInfo);
-		FastInvoker<object, object> wrapper = CallSiteBinderFactory.ili().__n1e84b130cdb4cd3338e9cdb6<object>(method);
+		FastInvoker<object, object> caller = DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(methodInfo);
+		FastInvoker<object, object> wrapper = DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(method);
 		return delegate(object target, object[] args)
 		{
 			return new BoundMethodInvoker(caller.Invoke(target, args), wrapper);
@@ -192,7 +192,7 @@ internal static class InteropBinder
 	public static CompiledInvoker<object> CreateGenericFactory(Type a)
 	{
 		MethodInfo method = InteropBinder.genericFactoryMethod.MakeGenericMethod(new Type[] { a });
-		return CallSiteBinderFactory.ili().__n9b78f1c7880a314bc7c21079(method);
+		return DelegateFactoryProvider.GetFactory().CreateInvoker(method);
 	}
 
 	/// <summary>
@@ -209,13 +209,23 @@ internal static class InteropBinder
 			typeof(TValue)
 		})
 		.GetConstructor(new Type[] { typeof(IEnumerable<Tuple<TKey, TValue>>) });
-		CompiledInvoker<object> factory = CallSiteBinderFactory.ili().__n9b78f1c7880a314bc7c21079(constructor);
+		CompiledInvoker<object> factory = DelegateFactoryProvider.GetFactory().CreateInvoker(constructor);
 		return (object[] a) =>
 		{
 			IEnumerable<Tuple<TKey, TValue>> arg = from pair in (IEnumerable<KeyValuePair<TKey, TValue>>)a[0]
 			select new Tuple<TKey, TValue>(pair.Key, pair.Value);
 			return factory.Invoke(new object[] { arg });
 		};
+	}
+
+	/// <summary>
+	/// The invoker that creates the host's map type from a KeyValuePair sequence of these key and
+	/// value types (CreateDictionaryFactory for them).
+	/// </summary>
+	public static CompiledInvoker<object> CreateMap(Type keyType, Type valueType)
+	{
+		MethodInfo factory = typeof(InteropBinder).GetMethod(nameof(CreateDictionaryFactory)).MakeGenericMethod(keyType, valueType);
+		return (CompiledInvoker<object>)factory.Invoke(null, null);
 	}
 
 	private static bool initialized;

@@ -36,7 +36,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	{
 		get
 		{
-			ArgumentGuard.ArgumentNotNull(key, ResourceStringLoader.ResolveString(2017477126));
+			ArgumentGuard.ThrowIfNull(key, ResourceStringLoader.ResolveString(2017477126));
 			// Only boxed int keys are accepted. A long or string key throws even if it holds a
 			// valid index.
 			if (!(key is int))
@@ -47,7 +47,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 		}
 		set
 		{
-			ArgumentGuard.ArgumentNotNull(key, ResourceStringLoader.ResolveString(2017477126));
+			ArgumentGuard.ThrowIfNull(key, ResourceStringLoader.ResolveString(2017477126));
 			if (!(key is int))
 			{
 				throw new ArgumentException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017526910), CultureInfo.InvariantCulture, ValueFormatter.FormatValue(key)));
@@ -243,16 +243,16 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	{
 		// A reader that has not started is advanced once. If nothing can be read, loading fails
 		// before any node is created.
-		if (reader.GetTokenType() == JsonToken.None && !(await reader.ReadAsync(cancellationToken).ConfigureAwait(false)))
+		if (reader.TokenType == JsonToken.None && !(await reader.ReadAsync(cancellationToken).ConfigureAwait(false)))
 		{
 			throw ReaderException.Create(reader, ResourceStringLoader.ResolveString(2017527049));
 		}
 		// Moves to the first content token, then requires StartArray. Any other token type is
 		// reported in the error.
 		await reader.MoveToContentAsync(cancellationToken).ConfigureAwait(false);
-		if (reader.GetTokenType() != JsonToken.StartArray)
+		if (reader.TokenType != JsonToken.StartArray)
 		{
-			throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017527125), CultureInfo.InvariantCulture, reader.GetTokenType()));
+			throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017527125), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		JsonArrayNode result = new JsonArrayNode();
 		// Line info is taken from the reader's position at the opening token, before any children
@@ -277,14 +277,14 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	{
 		// Same start-up rule as ReadAsync: an unstarted reader gets one Read, and empty input
 		// fails.
-		if (reader.GetTokenType() == JsonToken.None && !reader.Read())
+		if (reader.TokenType == JsonToken.None && !reader.Read())
 		{
 			throw ReaderException.Create(reader, ResourceStringLoader.ResolveString(2017527049));
 		}
 		reader.MoveToContent();
-		if (reader.GetTokenType() != JsonToken.StartArray)
+		if (reader.TokenType != JsonToken.StartArray)
 		{
-			throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017527125), CultureInfo.InvariantCulture, reader.GetTokenType()));
+			throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017527125), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		JsonArrayNode result = new JsonArrayNode();
 		result.SetLineInfo(reader as ILineInfo, settings);

@@ -87,7 +87,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     {
         // ReadAndAssert always moves past the current token, and the token after it must be a
         // property name. A reader that has not started is first moved onto its first token.
-        if (reader.GetTokenType() == Newtonsoft.Json.JsonToken.None)
+        if (reader.TokenType == Newtonsoft.Json.JsonToken.None)
         {
             if (!await reader.ReadAsync(cancellationToken).ConfigureAwait(false))
             {
@@ -97,14 +97,14 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         await reader.ReadAndAssertAsync(cancellationToken).ConfigureAwait(false);
 
-        if (reader.GetTokenType() != Newtonsoft.Json.JsonToken.PropertyName)
+        if (reader.TokenType != Newtonsoft.Json.JsonToken.PropertyName)
         {
-            throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017529311), CultureInfo.InvariantCulture, reader.GetTokenType()));
+            throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017529311), CultureInfo.InvariantCulture, reader.TokenType));
         }
 
-        JsonPropertyNode property = new JsonPropertyNode((string)reader.GetValue());
+        JsonPropertyNode property = new JsonPropertyNode((string)reader.Value);
         property.SetLineInfo(reader as SourceContext, settings);
-        await property.ReadContentFromAsync(reader, settings, cancellationToken).ConfigureAwait(false);
+        await property.ReadTokenFromAsync(reader, settings, cancellationToken).ConfigureAwait(false);
         return property;
     }
 
@@ -132,10 +132,10 @@ internal sealed class JsonPropertyNode : ItemGroup
             SchemaValue newValue = value ?? JsonValueNode.CreateNull();
             if (_content.item == null)
             {
-                InsertValueAt(0, newValue, false);
+                InsertItem(0, newValue, false);
                 return;
             }
-            SetValueAt(0, newValue);
+            SetItem(0, newValue);
         }
     }
 
@@ -267,21 +267,21 @@ internal sealed class JsonPropertyNode : ItemGroup
     /// </summary>
     public static JsonPropertyNode Read(JsonReader reader, ModeOptions settings)
     {
-        if (reader.GetTokenType() == Newtonsoft.Json.JsonToken.None && !reader.Read())
+        if (reader.TokenType == Newtonsoft.Json.JsonToken.None && !reader.Read())
         {
             throw ReaderException.Create(reader, ResourceStringLoader.ResolveString(2017529328));
         }
 
         reader.ReadAndAssert();
 
-        if (reader.GetTokenType() != Newtonsoft.Json.JsonToken.PropertyName)
+        if (reader.TokenType != Newtonsoft.Json.JsonToken.PropertyName)
         {
-            throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017529311), CultureInfo.InvariantCulture, reader.GetTokenType()));
+            throw ReaderException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017529311), CultureInfo.InvariantCulture, reader.TokenType));
         }
 
-        JsonPropertyNode property = new JsonPropertyNode((string)reader.GetValue());
+        JsonPropertyNode property = new JsonPropertyNode((string)reader.Value);
         property.SetLineInfo(reader as SourceContext, settings);
-        property.ReadContentFrom(reader, settings);
+        property.ReadTokenFrom(reader, settings);
         return property;
     }
 

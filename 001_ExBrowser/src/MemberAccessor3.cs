@@ -17,7 +17,7 @@ internal sealed class MemberAccessor3 : IMemberValueProvider
         this.member = member;
     }
 
-    public void SetMemberValue(object target, object value)
+    public void SetValue(object target, object value)
     {
         try
         {
@@ -35,7 +35,7 @@ internal sealed class MemberAccessor3 : IMemberValueProvider
         }
     }
 
-    public object GetMemberValue(object target)
+    public object GetValue(object target)
     {
         try
         {

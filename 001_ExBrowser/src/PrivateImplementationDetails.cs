@@ -24,7 +24,7 @@ internal sealed class ObjectJsonConverter : JsonConverterBase
         // With no options, nothing is written.
         if (options != null)
         {
-            options.evg(writer, value);
+            options.WriteInternal(writer, value);
         }
     }
 
@@ -37,24 +37,24 @@ internal sealed class ObjectJsonConverter : JsonConverterBase
         object result = null;
         if (reader != null)
         {
-            reader.cuz(nr.Read);
-            if (reader.__na3815b4179e04d2ec6584233() == JsonToken.StartObject)
+            reader.ReadAndAssert();
+            if (reader.TokenType == JsonToken.StartObject)
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                while (reader.__n9fa5818b0860a975562c5941() && reader.__na3815b4179e04d2ec6584233() != JsonToken.EndObject)
+                while (reader.Read() && reader.TokenType != JsonToken.EndObject)
                 {
-                    string key = reader.__nfb45e14f42e7cdae84766d70().ToString();
+                    string key = reader.Value.ToString();
                     // This moves off the property name onto its value before recursing.
-                    reader.__n9fa5818b0860a975562c5941();
+                    reader.Read();
                     // Dictionary.Add throws if one object repeats a property name.
                     dictionary.Add(key, ReadValue(reader));
                 }
                 result = dictionary;
             }
-            else if (reader.__na3815b4179e04d2ec6584233() == JsonToken.StartArray)
+            else if (reader.TokenType == JsonToken.StartArray)
             {
                 List<object> list = new List<object>();
-                while (reader.__n9fa5818b0860a975562c5941() && reader.__na3815b4179e04d2ec6584233() != JsonToken.EndArray)
+                while (reader.Read() && reader.TokenType != JsonToken.EndArray)
                 {
                     list.Add(ReadValue(reader));
                 }
@@ -62,7 +62,7 @@ internal sealed class ObjectJsonConverter : JsonConverterBase
             }
             else
             {
-                result = reader.__nfb45e14f42e7cdae84766d70();
+                result = reader.Value;
             }
         }
         return result;
@@ -73,7 +73,7 @@ internal abstract class TypedJsonConverter<T0> : JsonConverterBase
     public sealed override void WriteJson(DataSetWriter writer, object value, SerializerOptions options)
     {
         // A null value passes only when the check on T0 allows it; any other value must be a T0.
-        if (!(value != null ? value is T0 : TypeHelper.huj(typeof(T0))))
+        if (!(value != null ? value is T0 : TypeHelper.AllowsNull(typeof(T0))))
         {
             throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017553885), CultureInfo.InvariantCulture, typeof(T0)));
         }
@@ -149,7 +149,7 @@ internal sealed class NodeNameFilter : ParentNavigator
         nodeName = name;
     }
 
-    public override System.Collections.Generic.IEnumerable<SchemaValue> __needa230ac72493b77d2e3ab5(SchemaValue root, System.Collections.Generic.IEnumerable<SchemaValue> current, bool errorWhenNoMatch)
+    public override System.Collections.Generic.IEnumerable<SchemaValue> Evaluate(SchemaValue root, System.Collections.Generic.IEnumerable<SchemaValue> current, bool errorWhenNoMatch)
     {
         foreach (SchemaValue item in current)
         {
@@ -189,6 +189,6 @@ internal sealed class FixedSizeTypeConverter : ConverterSource
 {
     public FixedSizeTypeConverter(Type type) : base(type)
     {
-        glk = ObjectKind.StartObject;
+        ContractKind = ObjectKind.StartObject;
     }
 }

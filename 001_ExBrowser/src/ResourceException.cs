@@ -37,12 +37,12 @@ internal sealed class ResourceException : FormattedException
 
     internal static ResourceException Create(DataSetWriter writer, string description, Exception innerException)
     {
-        return Create(writer.cns(), description, innerException);
+        return Create(writer.Path, description, innerException);
     }
 
     internal static ResourceException Create(string resourceName, string description, Exception innerException)
     {
-        description = MessageFormatter.drh(null, resourceName, description);
+        description = MessageFormatter.FormatMessage(null, resourceName, description);
         // The raw resource name is kept as the detail, so callers can read it through GetDetail
         // without parsing the formatted message.
         return new ResourceException(description, resourceName, innerException);

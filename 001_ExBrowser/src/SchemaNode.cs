@@ -323,7 +323,7 @@ internal sealed class SchemaNode
       if (model.GetEnumValues() == null)
         model.SetEnumValues(new List<SchemaValue>());
 
-      ListHelper.AddRangeDistinct<SchemaValue>(model.GetEnumValues(), schema.GetEnumValues(), SchemaValue.EqualityComparer);
+      ListHelper.AddAllUnique<SchemaValue>(model.GetEnumValues(), schema.GetEnumValues(), SchemaValue.EqualityComparer);
     }
 
     // Disallowed types are unioned. A schema without any adds None and leaves the set as it was.
@@ -334,7 +334,7 @@ internal sealed class SchemaNode
       if (model.GetRequired() == null)
         model.SetRequired(new List<string>());
 
-      ListHelper.AddRange<string>(model.GetRequired(), schema.GetPattern());
+      ListHelper.TryAddUnique<string>(model.GetRequired(), schema.GetPattern());
     }
   }
 }

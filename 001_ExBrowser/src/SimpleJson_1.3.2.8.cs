@@ -48,7 +48,7 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions options) 
 	{
 		// A JSON null becomes null only when the target type can hold it.
-		if ((reader.GetTokenType() == Newtonsoft.Json.JsonToken.Null)) {
+		if ((reader.TokenType == Newtonsoft.Json.JsonToken.Null)) {
 			if ((!TypeHelper.AllowsNull(objectType))) {
 				throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549992), CultureInfo.InvariantCulture, objectType));
 			}
@@ -56,17 +56,17 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 		}
 		// The constructor name is compared ordinally, so a name that differs only in case is
 		// rejected.
-		if (((reader.GetTokenType() != Newtonsoft.Json.JsonToken.StartConstructor) || !string.Equals(reader.GetValue().ToString(), ResourceStringLoader.ResolveString(2017550793), StringComparison.Ordinal))) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550388), CultureInfo.InvariantCulture, reader.GetTokenType(), reader.GetValue()));
+		if (((reader.TokenType != Newtonsoft.Json.JsonToken.StartConstructor) || !string.Equals(reader.Value.ToString(), ResourceStringLoader.ResolveString(2017550793), StringComparison.Ordinal))) {
+			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550388), CultureInfo.InvariantCulture, reader.TokenType, reader.Value));
 		}
 		reader.Read();
-		if ((reader.GetTokenType() != Newtonsoft.Json.JsonToken.Integer)) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550462), CultureInfo.InvariantCulture, reader.GetTokenType()));
+		if ((reader.TokenType != Newtonsoft.Json.JsonToken.Integer)) {
+			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550462), CultureInfo.InvariantCulture, reader.TokenType));
 		}
-		DateTime d = DateTimeConversion.FromUnixMilliseconds((long)reader.GetValue());
+		DateTime d = DateTimeConversion.FromUnixMilliseconds((long)reader.Value);
 		reader.Read();
-		if ((reader.GetTokenType() != Newtonsoft.Json.JsonToken.EndConstructor)) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550526), CultureInfo.InvariantCulture, reader.GetTokenType()));
+		if ((reader.TokenType != Newtonsoft.Json.JsonToken.EndConstructor)) {
+			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550526), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		// Nullable targets are unwrapped so that DateTimeOffset? also yields a DateTimeOffset.
 		Type t = (TypeHelper.IsNullableType(objectType)) ? Nullable.GetUnderlyingType(objectType) : objectType;
@@ -780,7 +780,7 @@ internal static class DynamicMemberExtensions
 				argumentInfoEnumerableType
 			});
 
-			_getMemberFactory = CallSiteBinderFactory.GetInstance().CreateMethodCall<object>(getMemberMethod);
+			_getMemberFactory = DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(getMemberMethod);
 			MethodInfo setMemberMethod = binderType.GetMethod(ResourceStringLoader.ResolveString(2017578683), new[] {
 				binderFlagsType,
 				typeof(string),
@@ -788,7 +788,7 @@ internal static class DynamicMemberExtensions
 				argumentInfoEnumerableType
 			});
 
-			_setMemberFactory = CallSiteBinderFactory.GetInstance().CreateMethodCall<object>(setMemberMethod);
+			_setMemberFactory = DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(setMemberMethod);
 		}
 
 		public static CallSiteBinder CreateGetBinder(string name, Type context) 

@@ -80,7 +80,7 @@ internal abstract class StepBase
                 message = MessageFormatter.FormatMessage(lineInfo, path, message);
             }
 
-            this.logger.Trace(TraceLevel.Error, message, error);
+            this.logger.WriteTrace(TraceLevel.Error, message, error);
         }
 
         if (source != null && currentObject != null)

@@ -8,6 +8,8 @@ internal abstract class TemplateNode
     private int state;
     internal int depth;
     internal NodeKind kind;
+    internal int line;
+    internal int column;
 
     /// <summary>
     /// Construction registers the node with its reader. Every node goes into Nodes, Open nodes also
@@ -19,7 +21,7 @@ internal abstract class TemplateNode
         kind = nodeKind;
         if (nodeKind == NodeKind.Open)
         {
-            source.Opened.Add(this);
+            source.Elements.Add(this);
         }
         else if (nodeKind == NodeKind.Close)
         {

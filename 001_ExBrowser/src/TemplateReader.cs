@@ -38,7 +38,7 @@ internal sealed partial class TemplateReader
         int index = 0;
         foreach (TemplateNode node in Nodes)
         {
-            switch (node.Kind)
+            switch (node.GetKind())
             {
                 case NodeKind.Text:
                     text = text + ((TextNode)node).GetText() + ResourceStringLoader.ResolveString(2017521335);
@@ -138,8 +138,8 @@ internal sealed partial class TemplateReader
     /// </summary>
     public void Load(TextReader reader)
     {
-        Elements.Clear();
-        Pending.Clear();
+        Elements.ClearItems();
+        Pending.ClearItems();
         // The using disposes the reader only when it is a StreamReader, and other TextReaders stay
         // open.
         using (StreamReader streamReader = reader as StreamReader)
@@ -257,7 +257,7 @@ internal sealed partial class TemplateReader
                         _state = ParseState.Inside;
                         // The outside segment ends just before the delimiter, and BeginNode starts
                         // the inside node at the delimiter itself.
-                        _currentNode.Length = _position - 1 - _currentNode.StartIndex;
+                        _currentNode.length = _position - 1 - _currentNode.startIndex;
                         _currentNode = CreateCursor(NodeKind.Text);
                         BeginNode();
                     }
@@ -267,7 +267,7 @@ internal sealed partial class TemplateReader
                         && Source.Substring(_position - 1, EndDelimiter.Length) == EndDelimiter)
                     {
                         _state = ParseState.Outside;
-                        _currentNode.Length = _position + EndDelimiter.Length - _currentNode.StartIndex;
+                        _currentNode.length = _position + EndDelimiter.Length - _currentNode.startIndex;
                         // Skips past the end delimiter so it is not scanned again. _column is
                         // advanced by hand because TrackPosition does not run for skipped
                         // characters, which assumes the delimiter holds no line feed.
@@ -281,14 +281,14 @@ internal sealed partial class TemplateReader
         }
         // Closes the last segment at the end of Source. When no delimiter is found, the first
         // cursor spans the whole text.
-        _currentNode.Length = _position - _currentNode.StartIndex;
+        _currentNode.length = _position - _currentNode.startIndex;
     }
 
     private void BeginNode()
     {
-        _currentNode.SetLine(_line);
-        _currentNode.Column = _column;
-        _currentNode.StartIndex = _position - 1;
-        _currentNode.Length = 0;
+        _currentNode.line = _line;
+        _currentNode.column = _column;
+        _currentNode.startIndex = _position - 1;
+        _currentNode.length = 0;
     }
 }

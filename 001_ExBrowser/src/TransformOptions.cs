@@ -19,7 +19,7 @@ internal sealed class TransformOptions : NamingStrategyBase
     {
     }
 
-    protected override string Transform(string propName)
+    protected override string ResolvePropertyName(string propName)
     {
         return TextHelpers.ToSnakeCase(propName);
     }

@@ -47,7 +47,7 @@ internal sealed class UnixDateTimeConverter : JsonConverter
     {
         var isNullable = TypeHelper.IsNullableType(objectType);
 
-        if (reader.GetTokenType() == Newtonsoft.Json.JsonToken.Null)
+        if (reader.TokenType == Newtonsoft.Json.JsonToken.Null)
         {
             if (!isNullable)
             {
@@ -58,23 +58,23 @@ internal sealed class UnixDateTimeConverter : JsonConverter
         }
 
         long seconds;
-        if (reader.GetTokenType() == Newtonsoft.Json.JsonToken.Integer)
+        if (reader.TokenType == Newtonsoft.Json.JsonToken.Integer)
         {
             // Unboxing requires the reader to hold the integer as a boxed long. Any other boxed
             // type throws InvalidCastException.
-            seconds = (long)reader.GetValue();
+            seconds = (long)reader.Value;
         }
-        else if (reader.GetTokenType() == Newtonsoft.Json.JsonToken.String)
+        else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
         {
             // long.TryParse uses the current culture here.
-            if (!long.TryParse((string)reader.GetValue(), out seconds))
+            if (!long.TryParse((string)reader.Value, out seconds))
             {
                 throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017552083), CultureInfo.InvariantCulture, objectType));
             }
         }
         else
         {
-            throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith("Expected token date object but got {0}.", CultureInfo.InvariantCulture, reader.GetTokenType()));
+            throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith("Expected token date object but got {0}.", CultureInfo.InvariantCulture, reader.TokenType));
         }
 
         if (seconds >= 0)

@@ -11,7 +11,7 @@ internal sealed class XmlDocumentBuilder : XmlNodeConverter, IXmlDocumentFactory
 
     private XDocument GetDocument()
     {
-        return (XDocument)GetWrappedObject();
+        return (XDocument)GetWrappedNode();
     }
 
     /// <summary>

@@ -137,7 +137,7 @@ internal sealed class MemberAccessor2 : aax {
 	private Action<object, object> setter;
 
 	public MemberAccessor2(MemberInfo a) {
-		mn.dzd(a, ResourceStringLoader.ResolveString(2017535259));
+		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017535259));
 		member = a;
 	}
 	public void SetValue(object a, object e) {
@@ -145,7 +145,7 @@ internal sealed class MemberAccessor2 : aax {
 		// and the target type.
 		try {
 			if (setter == null) {
-				setter = pd.eja().CreateSetter<object>(member);
+				setter = DelegateFactoryProvider.GetFactory().CreateSetter<object>(member);
 			}
 			setter(a, e);
 		} catch (Exception ex) {
@@ -157,7 +157,7 @@ internal sealed class MemberAccessor2 : aax {
 	public object GetValue(object a) {
 		try {
 			if (getter == null) {
-				getter = pd.eja().CreateGetter<object>(member);
+				getter = DelegateFactoryProvider.GetFactory().CreateGetter<object>(member);
 			}
 			return getter(a);
 		} catch (Exception ex) {
@@ -187,7 +187,7 @@ internal sealed class CompositeCondition : qg {
 	}
 
 	public override bool Matches(SchemaValue a, SchemaValue e) {
-		afq mode = epy();
+		afq mode = GetScope();
 		switch (mode) {
 		case afq.And:
 			foreach (qg condition in GetConditions()) {
@@ -555,8 +555,8 @@ internal sealed class JsonSchema {
 	}
 
 	public static JsonSchema Load(gq a, acy e) {
-		mn.dzd(a, ResourceStringLoader.ResolveString(2017548566));
-		mn.dzd(e, ResourceStringLoader.ResolveString(2017532669));
+		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017548566));
+		ArgumentGuard.ThrowIfNull(e, ResourceStringLoader.ResolveString(2017532669));
 		hi builder = new hi(e);
 		return builder.dds(a);
 	}
@@ -567,7 +567,7 @@ internal sealed class JsonSchema {
 	/// The reader is disposed even when loading throws.
 	/// </summary>
 	public static JsonSchema Parse(string a, acy e) {
-		mn.dzd(a, ResourceStringLoader.ResolveString(2017552581));
+		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017552581));
 		gq reader = new ais(new StringReader(a));
 		try {
 			return Load(reader, e);
@@ -579,10 +579,10 @@ internal sealed class JsonSchema {
 		WriteTo(a, new acy());
 	}
 	public void WriteTo(DataSetWriter a, acy e) {
-		mn.dzd(a, ResourceStringLoader.ResolveString(2017548383));
-		mn.dzd(e, ResourceStringLoader.ResolveString(2017532669));
+		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017548383));
+		ArgumentGuard.ThrowIfNull(e, ResourceStringLoader.ResolveString(2017532669));
 		aib schemaWriter = new aib(a, e);
-		schemaWriter.iuu(this);
+		schemaWriter.WriteSchema(this);
 	}
 	/// <summary>
 	/// Writes indented output with invariant culture, so number formatting does not depend on the
@@ -597,8 +597,8 @@ internal sealed class JsonSchema {
 	}
 }
 internal abstract class MemberAccessFactory {
-	public abstract amk<T, object> CreateMethodCaller<T>(MethodBase p0);
-	public abstract ui<object> CreateInvoker(MethodBase p0);
+	public abstract FastInvoker<T, object> CreateMethodCaller<T>(MethodBase p0);
+	public abstract CompiledInvoker<object> CreateInvoker(MethodBase p0);
 	public abstract Func<T> CreateInstanceFactory<T>(Type p0);
 	public abstract Func<T, object> CreateGetter<T>(PropertyInfo p0);
 	public abstract Func<T, object> CreateGetter<T>(FieldInfo p0);
@@ -655,7 +655,7 @@ internal sealed class ConditionFilter : jw {
 	/// is deferred until the result is enumerated, and the current condition is read for every
 	/// candidate.
 	/// </summary>
-	public override IEnumerable<SchemaValue> __needa230ac72493b77d2e3ab5(SchemaValue a, IEnumerable<SchemaValue> e, bool option) {
+	public override IEnumerable<SchemaValue> Evaluate(SchemaValue a, IEnumerable<SchemaValue> e, bool option) {
 		foreach (SchemaValue container in e) {
 			foreach (SchemaValue candidate in (IEnumerable<SchemaValue>) container) {
 				if (GetCondition().Matches(a, candidate)) {

@@ -7,7 +7,7 @@ using System.Diagnostics;
 
 internal enum BsonType { Number = 1, String = 2, Object = 3, Array = 4, Binary = 5, Undefined = 6, Oid = 7, Boolean = 8, Date = 9, Null = 10, Regex = 11, Symbol = 14, Integer = 16, TimeStamp = 17, Long = 18 }
 internal enum DateFormatMode { Iso, Microsoft }
-internal enum DateKindMode { Local, Utc, Unspecified, RoundtripKind }
+
 internal enum NodeKind { Text, Tag, Open, Close }
 internal enum ValueKind { None, Object, Array, Constructor, Property, Comment, Integer, Float, String, Boolean, Null, Undefined, Date, Raw, Bytes, Guid, Uri, TimeSpan }
 internal enum OffsetKind { Utc, WestOfUtc, EastOfUtc, LocalWestOfUtc, LocalEastOfUtc }
@@ -20,12 +20,6 @@ internal interface LoggerBase
 {
     TraceLevel GetLevelFilter();
     void WriteTrace(TraceLevel level, string message, Exception exception);
-}
-
-internal interface IMemberValueProvider
-{
-    void SetMemberValue(object target, object value);
-    object GetMemberValue(object target);
 }
 
 internal interface SourceContext
@@ -60,12 +54,20 @@ internal enum MemberSerializationMode { }
 internal interface ReferenceCallback { }
 internal interface ContractProvider { }
 
-internal interface IXmlNode { }
+internal interface IXmlNode
+{
+    System.Xml.XmlNodeType GetNodeType();
+}
 internal interface IXmlElement : IXmlNode { }
 internal interface IXmlDocumentFactory : IXmlNode { }
 internal interface ICollectionWrapper { }
 internal interface ISequence<out T> : IEnumerable<T> { }
 
-internal sealed class LoadSettings
+
+// Settings of the component metadata attribute whose values these files only hold.
+internal enum fy { }
+internal enum qj { }
+internal enum xo { }
+internal sealed class ValueConverter
 {
 }

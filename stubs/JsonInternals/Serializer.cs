@@ -16,11 +16,57 @@ internal abstract class JsonConverterBase
     public abstract bool CanConvert(Type objectType);
 }
 
+/// <summary>Base of the date converters: they convert DateTime and DateTimeOffset, nullable or not.</summary>
+internal abstract class JsonConverter : JsonConverterBase
+{
+    public override bool CanConvert(Type objectType)
+    {
+        Type type = Nullable.GetUnderlyingType(objectType) ?? objectType;
+        return type == typeof(DateTime) || type == typeof(DateTimeOffset);
+    }
+}
+
+/// <summary>Turns a member name into the name written; the flags say where it applies.</summary>
+internal abstract class NamingStrategyBase
+{
+    private bool processDictionaryKeys;
+    private bool overrideSpecifiedNames;
+    private bool processExtensionDataNames;
+
+    public void SetProcessDictionaryKeys(bool value) { processDictionaryKeys = value; }
+    public void SetOverrideSpecifiedNames(bool value) { overrideSpecifiedNames = value; }
+    public void SetProcessExtensionDataNames(bool value) { processExtensionDataNames = value; }
+
+    protected abstract string ResolvePropertyName(string name);
+}
+
 internal class SerializerOptions
 {
+    internal HandlingMode handling;
+
     public static SerializerOptions CreateDefault()
     {
         return new SerializerOptions();
+    }
+
+    internal virtual void OnError(ResultEventArgs e)
+    {
+        _changeHandlers?.Invoke(this, e);
+    }
+
+    public object ReadInternal(JsonReader reader, Type objectType)
+    {
+        return ReadValue(reader, objectType);
+    }
+
+    public void PopulateInternal(JsonReader reader, object target)
+    {
+        PopulateValue(reader, target);
+    }
+
+    public void WriteInternal(DataSetWriter writer, object value)
+    {
+        WriteTypedValue(writer, value, null);
     }
 
     private EventHandler<ResultEventArgs> _changeHandlers;
@@ -115,7 +161,176 @@ internal class SerializerOptions
     private bool _isEnabled;
     public virtual bool IsEnabled() { return _isEnabled; }
     public virtual void IsEnabled(bool value) { _isEnabled = value; }
-    internal virtual object ReadValue(JsonReader reader, Type objectType) { throw new NotSupportedException(); }
-    internal virtual void PopulateValue(JsonReader reader, object target) { }
-    internal virtual void WriteTypedValue(DataSetWriter writer, object value, Type objectType) { }
+    internal virtual object ReadValue(JsonReader reader, Type objectType) { return new ReadStep(this).Read(reader, objectType, false); }
+    internal virtual void PopulateValue(JsonReader reader, object target) { new ReadStep(this).Populate(reader, target); }
+    internal virtual void WriteTypedValue(DataSetWriter writer, object value, Type objectType) { new WriteStep(this).Write(writer, value, objectType); }
+}
+
+/// <summary>What the serializer knows of a type: its kind, the type created for it, its error callbacks.</summary>
+internal class ConverterSource
+{
+    private readonly Type underlyingType;
+    private Type createdType;
+    internal ObjectKind ContractKind;
+    internal bool IsReadOnlyOrFixedSize;
+    private readonly System.Collections.Generic.List<Action<object, StreamingContext, ErrorContext>> errorCallbacks = new System.Collections.Generic.List<Action<object, StreamingContext, ErrorContext>>();
+
+    internal ConverterSource(Type underlyingType)
+    {
+        this.underlyingType = underlyingType;
+        createdType = underlyingType;
+    }
+
+    public Type GetUnderlyingType()
+    {
+        return underlyingType;
+    }
+
+    public Type GetCreatedType()
+    {
+        return createdType;
+    }
+
+    public void SetCreatedType(Type value)
+    {
+        createdType = value;
+    }
+
+    internal void InvokeOnError(object target, StreamingContext context, ErrorContext errorContext)
+    {
+        foreach (Action<object, StreamingContext, ErrorContext> callback in errorCallbacks)
+        {
+            callback(target, context, errorContext);
+        }
+    }
+}
+
+internal enum ObjectKind { Object, Array, Primitive, String, Dictionary, Dynamic, Serializable, StartObject }
+
+/// <summary>An error met while (de)serializing, whether it was traced and whether a handler took it.</summary>
+internal sealed class ErrorContext
+{
+    private readonly Exception error;
+    private bool traced;
+    private bool handled;
+
+    internal ErrorContext(object originalObject, object member, string path, Exception error)
+    {
+        OriginalObject = originalObject;
+        Member = member;
+        Path = path;
+        this.error = error;
+    }
+
+    public object OriginalObject { get; }
+
+    public object Member { get; }
+
+    public string Path { get; }
+
+    public Exception GetError() { return error; }
+
+    internal bool IsTraced() { return traced; }
+
+    internal void SetTraced(bool value) { traced = value; }
+
+    public bool IsHandled() { return handled; }
+
+    public void SetHandled(bool value) { handled = value; }
+}
+
+/// <summary>A serialized member: its name, whether it is left out, where it is declared, its handling.</summary>
+internal sealed class KeyedItem
+{
+    private readonly string name;
+    private readonly Type declaringType;
+    private bool ignored;
+    private HandlingMode? handling;
+
+    public KeyedItem(string name, Type declaringType)
+    {
+        this.name = name;
+        this.declaringType = declaringType;
+    }
+
+    public string fie() { return name; }
+
+    public bool fiw() { return ignored; }
+
+    public void SetIgnored(bool value) { ignored = value; }
+
+    public Type fig() { return declaringType; }
+
+    public HandlingMode? GetHandling() { return handling; }
+
+    public void SetHandling(HandlingMode? value) { handling = value; }
+}
+
+/// <summary>What a container says of its items' handling.</summary>
+internal sealed class ContainerInfo
+{
+    private HandlingMode? handling;
+
+    public HandlingMode? GetHandling() { return handling; }
+
+    public void SetHandling(HandlingMode? value) { handling = value; }
+}
+
+/// <summary>Reads values for the serializer: the reading engine is not rebuilt, so reading throws.</summary>
+internal sealed class ReadStep : StepBase
+{
+    public ReadStep(SerializerOptions options) : base(options)
+    {
+    }
+
+    public object Read(JsonReader reader, Type objectType, bool checkAdditionalContent)
+    {
+        throw new NotSupportedException("The serializer's reading engine is not part of this stand-in");
+    }
+
+    public void Populate(JsonReader reader, object target)
+    {
+        throw new NotSupportedException("The serializer's reading engine is not part of this stand-in");
+    }
+}
+
+/// <summary>Writes values for the serializer: the writing engine is not rebuilt, so writing throws.</summary>
+internal sealed class WriteStep : StepBase
+{
+    public WriteStep(SerializerOptions options) : base(options)
+    {
+    }
+
+    public void Write(DataSetWriter writer, object value, Type objectType)
+    {
+        throw new NotSupportedException("The serializer's writing engine is not part of this stand-in");
+    }
+}
+
+/// <summary>Options a container type declares for itself.</summary>
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface)]
+internal sealed class ContainerOptionsAttribute : Attribute
+{
+    public Type ConverterType { get; set; }
+
+    public object[] ConverterParameters { get; set; }
+
+    public bool? Ordered { get; set; }
+
+    public NullHandling? NullValueHandling { get; set; }
+
+    public MemberSerializationMode? MemberSerialization { get; set; }
+}
+
+internal static class TypeReflector
+{
+    public static T GetAttribute<T>(Type type) where T : Attribute
+    {
+        return (T)Attribute.GetCustomAttribute(type, typeof(T), true);
+    }
+
+    public static JsonConverterBase CreateConverterInstance(Type converterType, object[] parameters)
+    {
+        return (JsonConverterBase)Activator.CreateInstance(converterType, parameters ?? new object[0]);
+    }
 }

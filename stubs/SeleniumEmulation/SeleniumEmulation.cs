@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using OpenQA.Selenium;
+using ExBrowser.webdriverbackedselenium;
 
 /// <summary>One emulated Selenium command: runs with a locator and a value taken from its arguments.</summary>
 internal abstract class ScriptActionBase
@@ -41,10 +42,63 @@ internal sealed class ElementFinder
     }
 }
 
-internal sealed class SeleniumException : Exception
+namespace ExBrowser.webdriverbackedselenium
 {
-    public SeleniumException(string message) : base(message) { }
-    public SeleniumException(string message, Exception innerException) : base(message, innerException) { }
+    internal sealed class SeleniumException : Exception
+    {
+        public SeleniumException(string message) : base(message) { }
+        public SeleniumException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}
+
+/// <summary>Waits until a condition holds (named as the files call it), polling every half second.</summary>
+internal abstract class ny
+{
+    public abstract bool __n17b380feed328dd3a2f758c5();
+
+    public void ecu(string message)
+    {
+        ecu(message, 30000);
+    }
+
+    public void ecu(string message, long timeoutMilliseconds)
+    {
+        DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
+        while (!__n17b380feed328dd3a2f758c5())
+        {
+            if (DateTime.Now > end)
+            {
+                throw new SeleniumException(message);
+            }
+            System.Threading.Thread.Sleep(500);
+        }
+    }
+}
+
+/// <summary>Selects the browser window to act on when none is named: the last one opened.</summary>
+internal sealed class amv
+{
+    public void jvv(IWebDriver driver)
+    {
+        System.Collections.ObjectModel.ReadOnlyCollection<string> handles = driver.WindowHandles;
+        driver.SwitchTo().Window(handles[handles.Count - 1]);
+    }
+}
+
+/// <summary>A yes/no answer kept for the next confirmation the page asks for.</summary>
+internal sealed class za
+{
+    private bool answer = true;
+
+    public void gom(bool value)
+    {
+        answer = value;
+    }
+
+    public bool Answer()
+    {
+        return answer;
+    }
 }
 
 /// <summary>The browser's alert dialog as a session: it must be open, and its text is read once.</summary>
