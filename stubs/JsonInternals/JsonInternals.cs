@@ -68,6 +68,3 @@ internal interface ISequence<out T> : IEnumerable<T> { }
 internal enum fy { }
 internal enum qj { }
 internal enum xo { }
-internal sealed class ValueConverter
-{
-}
