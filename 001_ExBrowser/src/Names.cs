@@ -1,32 +1,36 @@
-// Names the files use for types declared elsewhere: the files' own namespace ExBrowser, and
-// Json.NET's public types (NuGet's Newtonsoft.Json) under other names with the same members.
+// Names the files use for types declared elsewhere.
+// The files' own namespaces, used without a using line:
 global using ExBrowser;
+global using ExBrowser.webdriverbackedselenium;
+
+// Json.NET's public types (NuGet's Newtonsoft.Json) under other names, with the same members:
 global using DataSetWriter = Newtonsoft.Json.JsonWriter;
-global using MetadataBase = Newtonsoft.Json.JsonContainerAttribute;
-global using SerializationBinderBase = Newtonsoft.Json.Serialization.ISerializationBinder;
-global using ItemGroup = global::SchemaContainer;
-global using NodeType = global::ValueKind;
-global using MergeOptions = global::MergeSettings;
 global using JsonReader = Newtonsoft.Json.JsonReader;
 global using TokenReader = Newtonsoft.Json.JsonReader;
 global using gq = Newtonsoft.Json.JsonReader;
 global using TextTokenReader = Newtonsoft.Json.JsonTextReader;
 global using ais = Newtonsoft.Json.JsonTextReader;
-global using WriterStep = global::WriteStep;
-global using qg = global::FilterRule;
-global using afq = global::ExecutionScope;
-global using jw = global::ParentNavigator;
+global using MetadataBase = Newtonsoft.Json.JsonContainerAttribute;
+global using SerializationBinderBase = Newtonsoft.Json.Serialization.ISerializationBinder;
 global using aax = Newtonsoft.Json.Serialization.IValueProvider;
 global using IMemberValueProvider = Newtonsoft.Json.Serialization.IValueProvider;
-global using ExBrowser.webdriverbackedselenium;
-global using tw = global::BrowserSession;
-global using nq = global::DuplicateKeyException;
 global using akh = Newtonsoft.Json.Formatting;
-global using PrimitiveValue = global::JsonValueNode;
+global using DateKindMode = Newtonsoft.Json.DateTimeZoneHandling;
+
+// One type of the files (or of their stand-ins in stubs/) under several names:
+global using ItemGroup = global::SchemaContainer;
 global using JsonContainerNode = global::SchemaContainer;
-global using acy = global::NamedItemCollection;
-global using aib = global::SchemaWriter;
+global using NodeType = global::ValueKind;
+global using PrimitiveValue = global::JsonValueNode;
+global using MergeOptions = global::MergeSettings;
 global using LoadSettings = global::ModeOptions;
 global using ILineInfo = global::SourceContext;
 global using ContractBase = global::ConverterSource;
-global using DateKindMode = Newtonsoft.Json.DateTimeZoneHandling;
+global using WriterStep = global::WriteStep;
+global using nq = global::DuplicateKeyException;
+global using qg = global::FilterRule;
+global using afq = global::ExecutionScope;
+global using jw = global::ParentNavigator;
+global using acy = global::NamedItemCollection;
+global using aib = global::SchemaWriter;
+global using tw = global::BrowserSession;

@@ -1,5 +1,6 @@
 // Stand-in for the internals of Selenium's WebDriver-backed Selenium emulation (its command base
-// class, element finder, exception, alert session and script library), which no registry serves.
+// class, element finder, exception, alert session, waiter, window selector, confirmation answer and
+// script library), which no registry serves.
 // Compiled into 001_ExBrowser; only the members its files use.
 using System;
 using System.Collections.Generic;
