@@ -45,6 +45,22 @@ internal abstract class FilterRule
     private ExecutionScope scope;
 }
 
+/// <summary>How a filter rule compares or combines what it tests.</summary>
+internal enum ExecutionScope
+{
+    None,
+    Equals,
+    NotEquals,
+    Exists,
+    LessThan,
+    LessThanOrEqualTo,
+    GreaterThan,
+    GreaterThanOrEqualTo,
+    And,
+    Or,
+    Matches
+}
+
 internal sealed class TagNode : TemplateNode
 {
     internal TagNode(TemplateReader reader) : base(reader, NodeKind.Tag)
@@ -202,7 +218,7 @@ internal sealed class ElementTextGetter : ScriptActionBase
         return new Regex(ResourceStringLoader.ResolveString(2017501338));
     }
 
-    protected override object Evaluate(IWebDriver driver, string locator, string options)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string options)
     {
         string text = string.Empty;
         if (!ElementTextGetter.CreateLocatorRegex().IsMatch(locator))
@@ -214,7 +230,7 @@ internal sealed class ElementTextGetter : ScriptActionBase
         // int.Parse throws on values outside Int32; the result is then widened to long.
         long x = (long)int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture);
         long y = (long)int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
-        IWebElement webElement = this.elementFinder.dsj(driver, id);
+        IWebElement webElement = this.elementFinder.FindElement(driver, id);
         object obj = JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017503037), new object[]
         {
             webElement,
@@ -258,14 +274,14 @@ internal sealed class FilterOperation : ParentNavigator
     /// candidates are flattened one level: their members are tested, but the group itself is never
     /// yielded.
     /// </summary>
-    public override IEnumerable<SchemaValue> __needa230ac72493b77d2e3ab5(SchemaValue elementMethodGrammarNode, IEnumerable<SchemaValue> parameters, bool spansMultipleLines)
+    public override IEnumerable<SchemaValue> Evaluate(SchemaValue elementMethodGrammarNode, IEnumerable<SchemaValue> parameters, bool spansMultipleLines)
     {
         foreach (SchemaValue candidate in parameters)
         {
             ItemGroup group = candidate as ItemGroup;
             if (group != null)
             {
-                foreach (SchemaValue member in group.fud())
+                foreach (SchemaValue member in group.Children())
                 {
                     if (this.GetRule().Matches(elementMethodGrammarNode, member))
                     {
@@ -312,7 +328,7 @@ internal static class DateTimeConversion
                 return XmlDateTimeSerializationMode.Utc;
             default:
                 // Kind values outside the enum throw.
-                throw ArgumentHelper.jst(ResourceStringLoader.ResolveString(2017577880), kind, ResourceStringLoader.ResolveString(2017577859));
+                throw ArgumentHelper.CreateArgumentOutOfRangeException(ResourceStringLoader.ResolveString(2017577880), kind, ResourceStringLoader.ResolveString(2017577859));
         }
     }
 
@@ -996,9 +1012,9 @@ internal sealed class EditableCheck : ScriptActionBase
         this.elementFinder = elementFinder;
     }
 
-    protected override object Evaluate(IWebDriver driver, string locator, string options)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string options)
     {
-        IWebElement element = this.elementFinder.dsj(driver, locator);
+        IWebElement element = this.elementFinder.FindElement(driver, locator);
         string tagName = element.TagName.ToUpperInvariant();
         // The tag is upper-cased invariantly before comparing. Only the first tag reads the
         // attribute, and one particular value of it counts as unset.
@@ -1024,7 +1040,7 @@ internal sealed class BusyOverlayAction : ScriptActionBase
         this.windowDomain = windowDomain;
     }
 
-    protected override object Evaluate(IWebDriver driver, string locator, string options)
+    protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string options)
     {
         // Only sets the lock; nothing here clears it. The action returns null.
         this.windowDomain.SetLocked(true);

@@ -48,7 +48,7 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions options) 
 	{
 		// A JSON null becomes null only when the target type can hold it.
-		if ((reader.GetTokenType() == Newtonsoft.Json.JsonToken.Null)) {
+		if ((reader.TokenType == Newtonsoft.Json.JsonToken.Null)) {
 			if ((!TypeHelper.AllowsNull(objectType))) {
 				throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549992), CultureInfo.InvariantCulture, objectType));
 			}
@@ -56,17 +56,17 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 		}
 		// The constructor name is compared ordinally, so a name that differs only in case is
 		// rejected.
-		if (((reader.GetTokenType() != Newtonsoft.Json.JsonToken.StartConstructor) || !string.Equals(reader.GetValue().ToString(), ResourceStringLoader.ResolveString(2017550793), StringComparison.Ordinal))) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550388), CultureInfo.InvariantCulture, reader.GetTokenType(), reader.GetValue()));
+		if (((reader.TokenType != Newtonsoft.Json.JsonToken.StartConstructor) || !string.Equals(reader.Value.ToString(), ResourceStringLoader.ResolveString(2017550793), StringComparison.Ordinal))) {
+			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550388), CultureInfo.InvariantCulture, reader.TokenType, reader.Value));
 		}
 		reader.Read();
-		if ((reader.GetTokenType() != Newtonsoft.Json.JsonToken.Integer)) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550462), CultureInfo.InvariantCulture, reader.GetTokenType()));
+		if ((reader.TokenType != Newtonsoft.Json.JsonToken.Integer)) {
+			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550462), CultureInfo.InvariantCulture, reader.TokenType));
 		}
-		DateTime d = DateTimeConversion.FromUnixMilliseconds((long)reader.GetValue());
+		DateTime d = DateTimeConversion.FromUnixMilliseconds((long)reader.Value);
 		reader.Read();
-		if ((reader.GetTokenType() != Newtonsoft.Json.JsonToken.EndConstructor)) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550526), CultureInfo.InvariantCulture, reader.GetTokenType()));
+		if ((reader.TokenType != Newtonsoft.Json.JsonToken.EndConstructor)) {
+			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550526), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		// Nullable targets are unwrapped so that DateTimeOffset? also yields a DateTimeOffset.
 		Type t = (TypeHelper.IsNullableType(objectType)) ? Nullable.GetUnderlyingType(objectType) : objectType;
@@ -315,7 +315,7 @@ internal sealed class LocatorInputCommand : ScriptActionBase
 		_session = session;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		// The session check runs before the element is located, so an inactive session stops the
 		// command before any page access.
@@ -335,12 +335,12 @@ internal sealed class DragAndDropCommand : ScriptActionBase
 		_finder = finder;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		// Both elements are looked up before any action is built, so a missing target fails
 		// without moving the mouse.
-		IWebElement source = _finder.Find(driver, locator);
-		IWebElement target = _finder.Find(driver, value);
+		IWebElement source = _finder.FindElement(driver, locator);
+		IWebElement target = _finder.FindElement(driver, value);
 		OpenQA.Selenium.Interactions.Actions actions = new OpenQA.Selenium.Interactions.Actions(driver);
 		actions.DragAndDrop(source, target).Perform();
 		return null;
@@ -384,7 +384,7 @@ internal sealed class ReadSessionCommand : ScriptActionBase
 		_session = session;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		return _session.ReadValue();
 	}
@@ -399,7 +399,7 @@ internal sealed class MutateScriptCommand : ScriptActionBase
 		_mutator = mutator;
 	}
 
-	protected override object Run(IWebDriver driver, string locator, string value)
+	protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)
 	{
 		StringBuilder script = new StringBuilder();
 		// Only the locator feeds the script. The value argument is not used.
@@ -780,7 +780,7 @@ internal static class DynamicMemberExtensions
 				argumentInfoEnumerableType
 			});
 
-			_getMemberFactory = CallSiteBinderFactory.GetInstance().CreateMethodCall<object>(getMemberMethod);
+			_getMemberFactory = DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(getMemberMethod);
 			MethodInfo setMemberMethod = binderType.GetMethod(ResourceStringLoader.ResolveString(2017578683), new[] {
 				binderFlagsType,
 				typeof(string),
@@ -788,7 +788,7 @@ internal static class DynamicMemberExtensions
 				argumentInfoEnumerableType
 			});
 
-			_setMemberFactory = CallSiteBinderFactory.GetInstance().CreateMethodCall<object>(setMemberMethod);
+			_setMemberFactory = DelegateFactoryProvider.GetFactory().CreateMethodCaller<object>(setMemberMethod);
 		}
 
 		public static CallSiteBinder CreateGetBinder(string name, Type context) 
