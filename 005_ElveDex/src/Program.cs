@@ -298,7 +298,7 @@ namespace ElveDex
         void IRenderProcessMessageHandler.OnFocusedNodeChanged(IWebBrowser browserControl, IBrowser browser, IFrame frame, IDomNode node)
         {
             var nodeInfo = node == null ? "lost focus" : node.ToString();
-            Console.WriteLine("OnFocusedNodeChanged() - " + nodeInfo);
+            Program.LogText("OnFocusedNodeChanged() - " + nodeInfo);
         }
 
         void IRenderProcessMessageHandler.OnContextCreated(IWebBrowser browserControl, IBrowser browser, IFrame frame)
@@ -313,7 +313,7 @@ namespace ElveDex
 
         public void OnUncaughtException(IWebBrowser browserControl, IBrowser browser, IFrame frame, JavascriptException exception)
         {
-            Console.WriteLine(exception.Message);
+            Program.LogText(exception.Message);
         }
     }
 
