@@ -177,7 +177,7 @@ namespace ElveDex
             string username = "";
             string password = "";
 
-            if (isProxy && !String.IsNullOrEmpty(UBotWebBrowser.ProxyUsername) && !String.IsNullOrEmpty(UBotWebBrowser.ProxyUsername))
+            if (isProxy && !String.IsNullOrEmpty(UBotWebBrowser.ProxyUsername) && !String.IsNullOrEmpty(UBotWebBrowser.ProxyPassword))
             {
                 username = UBotWebBrowser.ProxyUsername;
                 password = UBotWebBrowser.ProxyPassword;
