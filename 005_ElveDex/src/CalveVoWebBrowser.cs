@@ -133,13 +133,13 @@ namespace ElveDex
 
         public void KeyDown(int virtualKey)
         {
-            Keyboard.SetKey(KeyInterop.KeyFromVirtualKey(virtualKey), true);
+            Keyboard.SetKey(KeyOf(virtualKey), true);
             SendKey(KeyEventType.RawKeyDown, virtualKey);
         }
 
         public void KeyUp(int virtualKey)
         {
-            Keyboard.SetKey(KeyInterop.KeyFromVirtualKey(virtualKey), false);
+            Keyboard.SetKey(KeyOf(virtualKey), false);
             SendKey(KeyEventType.KeyUp, virtualKey);
         }
 
@@ -164,6 +164,26 @@ namespace ElveDex
             if (MouseState.RightButton)
                 flags |= CefEventFlags.RightMouseButton;
             return flags;
+        }
+
+        /// <summary>
+        /// The key of a Windows virtual-key code, for the modifiers, letters and digits (Mono's WindowsBase
+        /// leaves KeyInterop unimplemented).
+        /// </summary>
+        private static Key KeyOf(int virtualKey)
+        {
+            switch (virtualKey)
+            {
+                case 0x10: case 0xA0: return Key.LeftShift;
+                case 0xA1: return Key.RightShift;
+                case 0x11: case 0xA2: return Key.LeftCtrl;
+                case 0xA3: return Key.RightCtrl;
+                case 0x12: case 0xA4: return Key.LeftAlt;
+                case 0xA5: return Key.RightAlt;
+            }
+            if (virtualKey >= 0x41 && virtualKey <= 0x5A)
+                return Key.A + (virtualKey - 0x41);
+            return virtualKey >= 0x30 && virtualKey <= 0x39 ? Key.D0 + (virtualKey - 0x30) : Key.None;
         }
 
         private void SendKey(KeyEventType type, int code)

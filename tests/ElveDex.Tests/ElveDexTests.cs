@@ -18,7 +18,7 @@ public class ElveDexTests
     static readonly string LogDirectory = Path.Combine(Path.GetTempPath(), "elvedex-tests-" + Guid.NewGuid().ToString("N"));
     static readonly string Page = "<!DOCTYPE html><html><head><title>Test page</title></head><body style='margin:0;background:#c00'>"
         + "<script>document.cookie = 'flavour=oatmeal; path=/';</script>"
-        + "<input autofocus onkeypress='document.title = event.key'><div style='height:1500px' onclick='document.title = \"clicked\"'></div></body></html>";
+        + "<input autofocus onkeydown='document.title = event.shiftKey + event.key'><div style='height:1500px' onclick='document.title = \"clicked\"'></div></body></html>";
     static readonly HttpListener Server = new HttpListener();
     static readonly string Url;
     static NameValueCollection lastHeaders;
@@ -127,8 +127,13 @@ public class ElveDexTests
         using (var session = new Session())
         {
             session.Navigate();
-            session.Send("key_press", "0", "65");
-            Assert.Equal(new[] { "A" }, session.Ask("document.title"));
+            session.Send("key_down", "0", "16");
+            session.Send("key_down", "0", "65");
+            Assert.Equal(new[] { "trueA" }, session.Ask("document.title"));
+            session.Send("key_up", "0", "65");
+            session.Send("key_up", "0", "16");
+            session.Send("key_press", "0", "98");
+            Assert.Equal(new[] { "b" }, session.Ask("document.querySelector('input').value"));
             session.Send("mouse_move", "0", "20.4", "100");
             session.Send("mouse_down", "0");
             session.Send("mouse_up", "0");
