@@ -77,16 +77,16 @@ public class ElveDexTests
             throw new Xunit.Sdk.XunitException("no reply " + name);
         }
 
-        /// <summary>Runs script in view 0 that reports back through the page's bound object.</summary>
-        public string[] Ask(string values)
+        /// <summary>Runs script in a view that reports back through the page's bound object.</summary>
+        public string[] Ask(string values, string view = "0")
         {
-            Send("execute_javascript", "0", "boundObject.sendBrowserMessage('answer', [" + values + "])");
+            Send("execute_javascript", view, "boundObject.sendBrowserMessage('answer', [" + values + "])");
             return Expect("answer").Parameters.Skip(1).ToArray();
         }
 
-        public void Navigate()
+        public void Navigate(string view = "0")
         {
-            Send("navigate", "0", Url);
+            Send("navigate", view, Url);
             Expect("dom_became_ready");
         }
 
@@ -105,8 +105,11 @@ public class ElveDexTests
         {
             session.Send("add_webview");
             Assert.Equal(new[] { "1" }, session.Expect("ready").Parameters);
-            session.Send("execute_javascript", "1", "boundObject.sendBrowserMessage('from', ['one'])");
-            Assert.Equal(new[] { "1", "one" }, session.Expect("from").Parameters);
+            session.Navigate();
+            session.Send("execute_javascript", "0", "document.cookie = 'view=zero'");
+            // The views share one cookie store.
+            session.Navigate("1");
+            Assert.Contains("view=zero", session.Ask("document.cookie", "1")[0]);
         }
     }
 
