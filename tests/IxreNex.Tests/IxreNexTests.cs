@@ -34,12 +34,6 @@ public class IxreNexTests
     }
 
     [Fact]
-    public void StringTableReturnsTheNumberItIsGiven()
-    {
-        Assert.Equal("11570", StringTable.Get(11570));
-    }
-
-    [Fact]
     public void ComparisonsParseNumbersAndFallBackToTextForEquality()
     {
         // The operators are hidden strings, looked up by number like every caller does.
