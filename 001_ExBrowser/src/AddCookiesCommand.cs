@@ -7,7 +7,7 @@ using UBotPlugin;
 
 /// <summary>
 /// Imports cookies from a JSON file into the browser driver that belongs to the calling thread. It
-/// does nothing when gaq reports false for this thread.
+/// does nothing when ThreadRegistry.HasBrowser reports false for this thread.
 /// </summary>
 internal sealed class AddCookiesCommand : UBotPlugin.IUBotCommand
 {

@@ -77,7 +77,7 @@ internal sealed class ClearElementCommand : IUBotCommand
     {
         // Registration and the driver are both looked up by the calling thread's managed id.
         int manageThreadId = Thread.CurrentThread.ManagedThreadId;
-        // Returns silently when ThreadRegistry.gaq rejects this thread id.
+        // Returns silently when ThreadRegistry.HasBrowser rejects this thread id.
         if (!ThreadRegistry.HasBrowser(manageThreadId))
         {
             return;

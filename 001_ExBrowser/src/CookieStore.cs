@@ -37,7 +37,7 @@ internal static class CookieStore
 
     /// <summary>
     /// Reads a cookie from the text that Cookie.ToString gives:
-    /// "name=value; expires=ddd MM dd yyyy hh:mm:ss UTC; path=/; domain=host", the parts after the
+    /// "name=value; expires=ddd MM/dd/yyyy HH:mm:ss UTC; path=/; domain=host", the parts after the
     /// value each optional.
     /// </summary>
     public static OpenQA.Selenium.Cookie FromText(string text)
@@ -49,7 +49,7 @@ internal static class CookieStore
         foreach (string part in parts)
         {
             if (part.StartsWith("expires="))
-                expiry = DateTime.SpecifyKind(DateTime.ParseExact(part.Substring(8), "ddd MM dd yyyy hh:mm:ss 'UTC'", CultureInfo.InvariantCulture), DateTimeKind.Utc);
+                expiry = DateTime.SpecifyKind(DateTime.ParseExact(part.Substring(8), "ddd MM/dd/yyyy HH:mm:ss 'UTC'", CultureInfo.InvariantCulture), DateTimeKind.Utc);
             else if (part.StartsWith("path="))
                 path = part.Substring(5);
             else if (part.StartsWith("domain="))

@@ -58,7 +58,7 @@ internal sealed class HoverElementCommand : IUBotCommand
     {
         int currentManagedThreadId = Thread.CurrentThread.ManagedThreadId;
 
-        // Does nothing unless ThreadRegistry.gaq accepts this thread id.
+        // Does nothing unless ThreadRegistry.HasBrowser accepts this thread id.
         if (!ThreadRegistry.HasBrowser(currentManagedThreadId))
         {
             return;

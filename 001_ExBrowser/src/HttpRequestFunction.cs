@@ -75,7 +75,7 @@ internal sealed class HttpRequestFunction : UBotPlugin.IUBotFunction
 			{
 				return;
 			}
-			// If gaq is false, Execute returns before sending anything and ReturnValue keeps its
+			// If HasBrowser is false, Execute returns before sending anything and ReturnValue keeps its
 			// previous value.
 			foreach (OpenQA.Selenium.Cookie cookie in DriverRegistry.GetDriver(managedThreadId2).Manage().Cookies.AllCookies)
 			{

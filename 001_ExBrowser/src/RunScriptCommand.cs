@@ -53,7 +53,7 @@ internal sealed class RunScriptCommand : IUBotCommand
         }
         catch (Exception e)
         {
-            // Script failures are logged to the window's file and not rethrown, so the command
+            // Script failures are added to the thread's log and not rethrown, so the command
             // never fails visibly.
             ErrorLogger.Log(currentWindowId, "Error" + Environment.NewLine + e);
         }

@@ -56,8 +56,6 @@ internal sealed class ScrapeTableCommand : UBotPlugin.IUBotCommand
         string xpath = parameters["XPath"];
         string resultName = parameters["Result"];
         string direction = parameters["Direction"];
-        if (xpath.StartsWith("//"))
-            xpath = xpath.Remove(0, 2);
 
         int row = 0;
 

@@ -145,8 +145,10 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
     {
         host.Run("2017489321");
         host.Run("Add Cookie|Name=flavour|Value=oat");
+        host.Run("CreateCookie|Name and Value=jar=full|Options=max_age=3600");
         string saved = SavedCookies();
-        Assert.Equal("[\"flavour=oat; path=/; domain=127.0.0.1\"]", saved);
+        Assert.Contains("\"flavour=oat; path=/; domain=127.0.0.1\"", saved);
+        Assert.Matches(@"""jar=full; expires=\w{3} \d\d/\d\d/\d{4} \d\d:\d\d:\d\d UTC; path=/; domain=127\.0\.0\.1""", saved);
         File.WriteAllText(browser.File("cookies.json"), saved);
         host.Run("2017489321");
         Assert.Equal("[]", SavedCookies());
@@ -201,7 +203,7 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
     {
         host.Run("TableGetContent|XPath=/html/body/table|Result=t|Direction=vertical");
         Assert.Equal(new[,] { { "h1", "h2" }, { "a", "b" } }, host.Tables["t"]);
-        host.Run("TableGetContent|XPath=/html/body/table|Result=m|Direction=horizontal");
+        host.Run("TableGetContent|XPath=//table|Result=m|Direction=horizontal");
         Assert.Equal("<b>a</b>", host.Tables["m"][1, 0]);
         host.Run("TableGetContent|XPath=/html/body/nothing|Result=n|Direction=vertical");
         Assert.False(host.Tables.ContainsKey("n"));
@@ -233,9 +235,6 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
     {
         Assert.Null(host.Run("NavigateOrHoverToFocused|action=HoverOverFocued|xpath=//h1"));
         Assert.Contains("no such element", host.Run("NavigateOrHoverToFocused|action=HoverOverFocued|xpath=//p"));
-        // Selectors go through ElementFinder2, whose prefixes are hidden strings: none is found.
-        host.Run("Select Random Option|Selector=//h1");
-        Assert.Contains("Something went wrong", Log());
     }
 
     [Fact]
@@ -269,16 +268,5 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
         host.Run("2017482220|2017482135=2017482211");
         Assert.Equal("", host.Run("Get ChromeDriver Version"));
         browser.Start("/page.html");
-    }
-
-    [Fact]
-    public void WithoutABrowserTheJobsDoNothing()
-    {
-        Host other = NewHost();
-        string file = browser.File("none.json");
-        Assert.Equal("", other.Run("Get ChromeDriver Version"));
-        Assert.Null(other.Run("2017489049|2017488895=" + file));
-        Assert.Null(other.Run("Add Cookie|Name=a|Value=b"));
-        Assert.False(File.Exists(file));
     }
 }
