@@ -16,8 +16,7 @@ class CalculationFunction : UBotPlugin.IUBotFunction
         _returnValue = "";
         _parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
         _parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("DateFormat", UBotPlugin.UBotType.String));
-        // An empty default leaves the culture choice to the helper; the listed options only fill
-        // the picker.
+        // An empty default is the invariant culture; the listed options only fill the picker.
         _parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("Culture", UBotPlugin.UBotType.String) { Options = new[] { "en-us", "en-uk", "de-de", "fr-fr", "it-it", "es-es", "ru-ru", "zh-cn" }, DefaultValue = "" });
         _parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("Time", UBotPlugin.UBotType.String));
     }
@@ -60,9 +59,9 @@ class CalculationFunction : UBotPlugin.IUBotFunction
             var date = variables["DateFormat"];
             var culture = variables["Culture"];
             var time = variables["Time"];
-            // Every key is read before the helper runs, so a missing key throws and ends up as
+            // Every key is read before the time is parsed, so a missing key throws and ends up as
             // empty text.
-            _returnValue = ZipTextUtilities.UtilityHelpers.EvaluateComparison(culture, date, time).ToString();
+            _returnValue = DateTime.Parse(time).ToString(date, new System.Globalization.CultureInfo(culture));
         }
         catch (Exception)
         {

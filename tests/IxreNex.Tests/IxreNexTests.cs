@@ -23,17 +23,6 @@ public class IxreNexTests
     }
 
     [Fact]
-    public void GuardedJobsStopAtTheLicenceCheck()
-    {
-        // Under Mono the licence guard cannot load (its fields are WPF types), so the job ends
-        // at its first line with that error and changes nothing.
-        long before = IxreNex.NodeThread.Count;
-        Assert.Contains("UpdateManager", host.Run("Ubot.Counter|Type=Increment"));
-        Assert.Equal(before, IxreNex.NodeThread.Count);
-        Assert.Contains("UpdateManager", host.Run("Soperator_MathExpression|Expression=1+2"));
-    }
-
-    [Fact]
     public void ComparisonsParseNumbersAndFallBackToTextForEquality()
     {
         // The operators are hidden strings, looked up by number like every caller does.

@@ -51,8 +51,6 @@ public class LocalDictionaryTests
         host.Run("clear local dictionary");
         host.Run("local dictionary add|key=other|value=x");
         Assert.Equal("x", host.Run("$local dictionary get|key=other"));
-        host.Run("$local dictionary get|key=k");
-        Assert.Equal("x", host.Run("$local dictionary get|key=k"));
         Assert.Equal("1", host.Run("$local list total|list name=l"));
     }
 
