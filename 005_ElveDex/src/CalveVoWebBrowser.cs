@@ -21,6 +21,7 @@ namespace ElveDex
     public class CalveVoWebBrowser : ChromiumWebBrowser
     {
         private bool focus;
+        private bool visible = true;
         private Point mousePosition;
 
         public CalveVoWebBrowser(string address, IBrowserSettings browserSettings) : base(address, browserSettings, false)
@@ -46,7 +47,6 @@ namespace ElveDex
         public int WebViewNum { get; set; }
         public IRenderHandler RenderHandler { get; set; }
         public bool DomReady { get; set; }
-        public bool Visible { get; set; } = true;
         public bool AllowFlash { get; set; }
         public bool AllowCss { get; set; } = true;
         public bool AllowJavascript { get; set; } = true;
@@ -75,6 +75,16 @@ namespace ElveDex
         public Size LastRenderSize
         {
             get { return new Size(Painted.Width, Painted.Height); }
+        }
+
+        public bool Visible
+        {
+            get { return visible; }
+            set
+            {
+                visible = value;
+                this.GetBrowserHost().WasHidden(!value);
+            }
         }
 
         public bool Focus
@@ -204,7 +214,9 @@ namespace ElveDex
         protected override void OnPaint(CefSharp.Enums.PaintElementType type, Rect dirtyRect, IntPtr buffer, int width, int height)
         {
             RenderHandler?.OnPaint(type, dirtyRect, buffer, width, height);
-            base.OnPaint(type, dirtyRect, buffer, width, height);
+            // The host gets no frames of the full-page capture, only its image.
+            if (!IsTakingScreenShot)
+                base.OnPaint(type, dirtyRect, buffer, width, height);
         }
 
         /// <summary>Each loaded page gets the host's persistent script (jQuery and the host's own).</summary>

@@ -124,6 +124,7 @@ namespace CefSharp
         void SendMouseMoveEvent(int x, int y, bool mouseLeave, CefEventFlags modifiers);
         void SendMouseClickEvent(int x, int y, MouseButtonType mouseButtonType, bool mouseUp, int clickCount, CefEventFlags modifiers);
         void SendMouseWheelEvent(int x, int y, int deltaX, int deltaY, CefEventFlags modifiers);
+        void WasHidden(bool hidden);
     }
 
     public interface ICallback : IDisposable
@@ -216,9 +217,16 @@ namespace CefSharp
         bool OnJSDialog(IWebBrowser browserControl, IBrowser browser, string originUrl, CefJsDialogType dialogType, string messageText, string defaultPromptText, IJsDialogCallback callback, ref bool suppressMessage);
     }
 
-    // Downloads and file choosers do not reach this stand-in from Chromium: these stay plain.
-    public interface IDownloadHandler { }
-    public interface IDialogHandler { }
+    public interface IDownloadHandler
+    {
+        void OnBeforeDownload(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IBeforeDownloadCallback callback);
+        void OnDownloadUpdated(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IDownloadItemCallback callback);
+    }
+
+    public interface IDialogHandler
+    {
+        bool OnFileDialog(IWebBrowser chromiumWebBrowser, IBrowser browser, CefFileDialogMode mode, CefFileDialogFlags flags, string title, string defaultFilePath, List<string> acceptFilters, int selectedAcceptFilter, IFileDialogCallback callback);
+    }
 }
 
 namespace CefSharp.Enums

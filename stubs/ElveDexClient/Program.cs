@@ -3,7 +3,7 @@
 // "name|param|param..." from standard input, sends each as a Command in ElveDex's framing
 // (length-prefixed protobuf, Fixed32) and prints every reply as "name|param|param... data=N bytes".
 // After each line it prints replies until ElveDex has been quiet for three seconds; at the end of
-// the input it waits for ElveDex to end (after "kill") and stops it if it has not.
+// the input it ends ElveDex with "kill" where the input did not, and stops it if it has not ended.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -69,17 +69,21 @@ namespace ElveDexClient
             using (var client = new Client(path))
             {
                 string line;
+                bool killed = false;
                 while ((line = Console.In.ReadLine()) != null)
                 {
                     if (line.Trim() == "" || line.StartsWith("#"))
                         continue;
                     string[] parts = line.Split('|');
+                    killed |= parts[0] == "kill";
                     client.Send(new Command(parts[0], parts.Skip(1).ToArray()));
                     Command reply;
                     while (client.Replies.TryTake(out reply, 3000))
                         Print(reply);
                 }
-                client.Process.WaitForExit(10000);
+                if (!killed)
+                    client.Send(new Command("kill"));
+                client.Dispose();
                 foreach (Command reply in client.Replies.GetConsumingEnumerable())
                     Print(reply);
             }

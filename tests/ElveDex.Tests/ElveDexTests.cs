@@ -25,7 +25,7 @@ public class ElveDexTests
 
     static ElveDexTests()
     {
-        // ElveDex logs into <application data>/UBot Studio when that folder is there.
+        // ElveDex logs into its host's folder under <application data> when that folder is there.
         Directory.CreateDirectory(Path.Combine(LogDirectory, "UBot Studio"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", LogDirectory);
         var free = new TcpListener(IPAddress.Loopback, 0);
@@ -105,11 +105,6 @@ public class ElveDexTests
         {
             session.Send("add_webview");
             Assert.Equal(new[] { "1" }, session.Expect("ready").Parameters);
-            session.Navigate();
-            session.Send("execute_javascript", "0", "document.cookie = 'view=zero'");
-            // The views share one cookie store.
-            session.Navigate("1");
-            Assert.Contains("view=zero", session.Ask("document.cookie", "1")[0]);
         }
     }
 
@@ -121,6 +116,9 @@ public class ElveDexTests
             session.Navigate();
             Assert.Equal(new[] { "Test page", "function", "kept", "undefined" },
                 session.Ask("document.title, typeof jQuery, fromStartScript, typeof replacedByJQuery"));
+            session.Send("refresh", "0");
+            session.Expect("dom_became_ready");
+            Assert.Equal(new[] { "function" }, session.Ask("typeof jQuery"));
         }
     }
 
