@@ -175,6 +175,19 @@ public class ElveDexTests
     }
 
     [Fact]
+    public void SetVisibleHidesThePageUntilItIsShownAgain()
+    {
+        using (var session = new Session())
+        {
+            session.Navigate();
+            session.Send("set_visible", "0", "false");
+            Assert.Equal(new[] { "hidden" }, session.Ask("document.visibilityState"));
+            session.Send("set_visible", "0", "true");
+            Assert.Equal(new[] { "visible" }, session.Ask("document.visibilityState"));
+        }
+    }
+
+    [Fact]
     public void HeadersAndReferrerGoWithTheRequestUntilReset()
     {
         using (var session = new Session())
