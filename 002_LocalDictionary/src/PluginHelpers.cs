@@ -11,9 +11,9 @@ namespace LocalDictionary
         /// </summary>
         public static void ThreadIdGen()
         {
-            // A new Random per call seeds from the clock, so threads named at the same moment can
-            // get the same name.
-            var random = new Random();
+            // Seeded from a new Guid, not the clock, so threads named at the same moment get
+            // different names.
+            var random = new Random(Guid.NewGuid().GetHashCode());
             var lockit = new object();
 
             var length = 50;
@@ -55,9 +55,13 @@ namespace LocalDictionary
         public static void ClearVarsAndMemory()
         {
             var threadId = Thread.CurrentThread.Name;
-            if (Cocontainer.VarDictionary.ContainsKey(threadId))
+            // Other script threads use the store at the same time; a thread never named has none.
+            lock (Cocontainer.VarDictionary)
             {
-                Cocontainer.VarDictionary.SafeRemove(threadId);
+                if (threadId != null && Cocontainer.VarDictionary.ContainsKey(threadId))
+                {
+                    Cocontainer.VarDictionary.SafeRemove(threadId);
+                }
             }
         }
     }

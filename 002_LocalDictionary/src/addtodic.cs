@@ -43,26 +43,27 @@ namespace LocalDictionary
         /// </summary>
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
-            // The lock block runs first so that the thread name used as the store key exists.
-            lock (_lockit)
+            // One lock for all script threads, as they share the store; the thread is named first so
+            // that the name used as the store key exists.
+            lock (Cocontainer.VarDictionary)
             {
                 if (string.IsNullOrEmpty(Thread.CurrentThread.Name) || string.IsNullOrWhiteSpace(Thread.CurrentThread.Name))
                 {
                     PluginHelpers.ThreadIdGen();
                 }
                 PluginHelpers.InitDictionaries();
-            }
 
-            var threadId = Thread.CurrentThread.Name;
+                var threadId = Thread.CurrentThread.Name;
 
-            // The existence check keeps Add from throwing on a key that is already set.
-            if(Cocontainer.VarDictionary[threadId].ContainsKey(parameters["key"]))
-            {
-                Cocontainer.VarDictionary[threadId][parameters["key"]] = parameters["value"];
-            }
-            else
-            {
-                Cocontainer.VarDictionary[threadId].Add(parameters["key"], parameters["value"]);
+                // The existence check keeps Add from throwing on a key that is already set.
+                if(Cocontainer.VarDictionary[threadId].ContainsKey(parameters["key"]))
+                {
+                    Cocontainer.VarDictionary[threadId][parameters["key"]] = parameters["value"];
+                }
+                else
+                {
+                    Cocontainer.VarDictionary[threadId].Add(parameters["key"], parameters["value"]);
+                }
             }
 
         }

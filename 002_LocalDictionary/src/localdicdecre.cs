@@ -44,31 +44,32 @@ namespace LocalDictionary
         /// </summary>
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
-            // Names the thread and creates its store before the lookup below.
-            lock (_lockit)
+            // Names the thread and creates its store before the lookup below, under one lock for all
+            // script threads, as they share the store.
+            lock (Cocontainer.VarDictionary)
             {
                 if (string.IsNullOrEmpty(Thread.CurrentThread.Name) || string.IsNullOrWhiteSpace(Thread.CurrentThread.Name))
                 {
                     PluginHelpers.ThreadIdGen();
                 }
                 PluginHelpers.InitDictionaries();
-            }
 
-            var threadName = Thread.CurrentThread.Name;
-            int currentValue;
+                var threadName = Thread.CurrentThread.Name;
+                int currentValue;
 
 
-            if (Cocontainer.VarDictionary[threadName].ContainsKey(parameters["key"]))
-            {
-                // The stored text must parse as an int; text such as "abc" throws here and nothing
-                // is stored.
-                currentValue = Convert.ToInt32(Cocontainer.VarDictionary[threadName][parameters["key"]]) - 1;
-                Cocontainer.VarDictionary[threadName][parameters["key"]] = currentValue.ToString();
-            }
-            else
-            {
-                currentValue = -1;
-                Cocontainer.VarDictionary[threadName].Add(parameters["key"], currentValue.ToString());
+                if (Cocontainer.VarDictionary[threadName].ContainsKey(parameters["key"]))
+                {
+                    // The stored text must parse as an int; text such as "abc" throws here and nothing
+                    // is stored.
+                    currentValue = Convert.ToInt32(Cocontainer.VarDictionary[threadName][parameters["key"]]) - 1;
+                    Cocontainer.VarDictionary[threadName][parameters["key"]] = currentValue.ToString();
+                }
+                else
+                {
+                    currentValue = -1;
+                    Cocontainer.VarDictionary[threadName].Add(parameters["key"], currentValue.ToString());
+                }
             }
 
         }

@@ -52,12 +52,12 @@ namespace LocalDictionary
         }
 
         /// <summary>
-        /// Runs per call on the calling script thread; the lock block gives the thread a name
-        /// before the name is used as the store key.
+        /// Runs per call on the calling script thread; the lock, one for all script threads, gives
+        /// the thread a name before the name is used as the store key.
         /// </summary>
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
         {
-            lock (_lockit)
+            lock (Cocontainer.VarDictionary)
             {
                 // A thread that has no name yet gets one, so every later call from it reaches the
                 // same store.
@@ -68,27 +68,27 @@ namespace LocalDictionary
                 // Creates an empty store for this thread if none exists, so the lookup below finds
                 // an entry.
                 PluginHelpers.InitDictionaries();
-            }
 
-            string key = parameters["key"];
+                string key = parameters["key"];
 
-            try
-            {
-                var thread = Thread.CurrentThread.Name;
-
-                // A missing key leaves _returnValue unchanged, so the value from this instance's
-                // previous call is returned.
-                if (Cocontainer.VarDictionary[thread].ContainsKey(key))
+                try
                 {
-                    _returnValue = Cocontainer.VarDictionary[thread][key];
-                }
+                    var thread = Thread.CurrentThread.Name;
 
-            }
-            catch (Exception exc)
-            {
-                // Any failure is returned as the message text, so the script sees it as an
-                // ordinary value.
-                _returnValue = exc.Message;
+                    // A missing key returns empty text, not this instance's previous value.
+                    _returnValue = "";
+                    if (Cocontainer.VarDictionary[thread].ContainsKey(key))
+                    {
+                        _returnValue = Cocontainer.VarDictionary[thread][key];
+                    }
+
+                }
+                catch (Exception exc)
+                {
+                    // Any failure is returned as the message text, so the script sees it as an
+                    // ordinary value.
+                    _returnValue = exc.Message;
+                }
             }
 
 

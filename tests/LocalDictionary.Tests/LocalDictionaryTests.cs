@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using LocalDictionary;
 using PluginHost;
+using UBotPlugin;
 using Xunit;
 
 public class LocalDictionaryTests
@@ -18,11 +24,11 @@ public class LocalDictionaryTests
     }
 
     [Fact]
-    public void GetOfAMissingKeyKeepsThePreviousReturnValue()
+    public void GetOfAMissingKeyReturnsEmptyAfterAFoundOne()
     {
         host.Run("local dictionary add|key=k|value=v");
         Assert.Equal("v", host.Run("$local dictionary get|key=k"));
-        Assert.Equal("v", host.Run("$local dictionary get|key=missing"));
+        Assert.Equal("", host.Run("$local dictionary get|key=missing"));
     }
 
     [Fact]
@@ -52,6 +58,45 @@ public class LocalDictionaryTests
         host.Run("local dictionary add|key=other|value=x");
         Assert.Equal("x", host.Run("$local dictionary get|key=other"));
         Assert.Equal("1", host.Run("$local list total|list name=l"));
+    }
+
+    [Fact]
+    public void ClearOnAThreadThatNeverAddedDoesNothing()
+    {
+        Assert.Null(host.Run("clear local dictionary"));
+        host.Run("local dictionary add|key=k|value=v");
+        Assert.Equal("v", host.Run("$local dictionary get|key=k"));
+    }
+
+    [Fact]
+    public void ScriptThreadsAddingAndClearingAtOnceKeepTheirOwnStores()
+    {
+        // The host runs one instance of each command on all its script threads.
+        var add = (IUBotCommand)host.Plugins.Find(p => p is addtodic);
+        var increment = (IUBotCommand)host.Plugins.Find(p => p is localdicincre);
+        var clear = (IUBotCommand)host.Plugins.Find(p => p is ClearLocalDictionaryObjs);
+        var errors = new ConcurrentBag<Exception>();
+        var names = new ConcurrentBag<string>();
+        var threads = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+        {
+            try
+            {
+                for (int i = 0; i < 2000; i++)
+                {
+                    var value = new Dictionary<string, string> { ["key"] = "k", ["value"] = i.ToString() };
+                    add.Execute(host, value);
+                    clear.Execute(host, new Dictionary<string, string>());
+                    add.Execute(host, value);
+                    increment.Execute(host, new Dictionary<string, string> { ["key"] = "k" });
+                }
+                names.Add(Thread.CurrentThread.Name);
+            }
+            catch (Exception e) { errors.Add(e); }
+        }) { IsBackground = true }).ToList();
+        threads.ForEach(t => t.Start());
+        Assert.All(threads, t => Assert.True(t.Join(20000)));
+        Assert.Empty(errors);
+        Assert.All(names, name => Assert.Equal("2000", Cocontainer.VarDictionary[name]["k"]));
     }
 
     [Fact]
