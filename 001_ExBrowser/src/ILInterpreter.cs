@@ -244,7 +244,7 @@ internal sealed partial class ILInterpreter
 				}
 				Int32Value intEnumValue = new Int32Value();
 				intEnumValue.SetValue(Convert.ToInt32(right.ToObject()));
-				return SubtractInt64(left, intEnumValue, checkOverflow, unsignedOperation);
+				return Subtract(left, intEnumValue, checkOverflow, unsignedOperation);
 			}
 		}
 		// Doubles are only combined with doubles. Any other pairing not matched above ends in
@@ -562,7 +562,7 @@ internal sealed partial class ILInterpreter
 				}
 				Int32Value intEnumValue = new Int32Value();
 				intEnumValue.SetValue(Convert.ToInt32(right.ToObject()));
-				return AddValues(left, intEnumValue, checkOverflow, unsignedOperation);
+				return Add(left, intEnumValue, checkOverflow, unsignedOperation);
 			}
 		}
 		if (left.GetKind() == 19 && right.GetKind() == 19)

@@ -85,8 +85,8 @@ internal sealed class JsonPropertyNode : ItemGroup
 
     public static async Task<JsonPropertyNode> ReadAsync(JsonReader reader, ModeOptions settings, CancellationToken cancellationToken)
     {
-        // ReadAndAssert always moves past the current token, and the token after it must be a
-        // property name. A reader that has not started is first moved onto its first token.
+        // MoveToContent skips comments, and the token it stops on must be a property name. A reader
+        // that has not started is first moved onto its first token.
         if (reader.TokenType == Newtonsoft.Json.JsonToken.None)
         {
             if (!await reader.ReadAsync(cancellationToken).ConfigureAwait(false))
@@ -95,7 +95,7 @@ internal sealed class JsonPropertyNode : ItemGroup
             }
         }
 
-        await reader.ReadAndAssertAsync(cancellationToken).ConfigureAwait(false);
+        await reader.MoveToContentAsync(cancellationToken).ConfigureAwait(false);
 
         if (reader.TokenType != Newtonsoft.Json.JsonToken.PropertyName)
         {
@@ -272,7 +272,7 @@ internal sealed class JsonPropertyNode : ItemGroup
             throw ReaderException.Create(reader, ResourceStringLoader.ResolveString(2017529328));
         }
 
-        reader.ReadAndAssert();
+        reader.MoveToContent();
 
         if (reader.TokenType != Newtonsoft.Json.JsonToken.PropertyName)
         {

@@ -304,9 +304,9 @@ internal sealed class SchemaNode
     model.SetSchemaType(model.GetSchemaType() & (schema.GetSchemaType() ?? JsonSchemaType.Any));
     model.SetMinLength(NullableHelper.Max(model.GetMinLength(), schema.GetMinimumLength()));
     model.SetMaxLength(NullableHelper.Min(model.GetMaxLength(), schema.GetMaximumLength()));
-    model.SetMinimum(NullableHelper.Max(model.GetMinimum(), schema.GetDivisibleBy()));
-    model.SetMaximum(NullableHelper.Max(model.GetMaximum(), schema.GetMinimum()));
-    model.SetDivisibleBy(NullableHelper.Max(model.GetDivisibleBy(), schema.GetMaximum()));
+    model.SetMinimum(NullableHelper.Max(model.GetMinimum(), schema.GetMinimum()));
+    model.SetMaximum(NullableHelper.Min(model.GetMaximum(), schema.GetMaximum()));
+    model.SetDivisibleBy(NullableHelper.Max(model.GetDivisibleBy(), schema.GetDivisibleBy()));
     model.SetExclusiveMinimum(model.GetExclusiveMinimum() || (schema.GetExclusiveMinimum() ?? false));
     model.SetExclusiveMaximum(model.GetExclusiveMaximum() || (schema.GetExclusiveMaximum() ?? false));
     model.SetMinItems(NullableHelper.Max(model.GetMinItems(), schema.GetMinimumItems()));

@@ -116,7 +116,7 @@ internal sealed class SchemaWriter
         }
         if (ubotParameter.GetDisallow().HasValue)
         {
-            WriteType("AllowAdditionalProperties", writer, ubotParameter.GetDisallow().GetValueOrDefault());
+            WriteType("Disallow", writer, ubotParameter.GetDisallow().GetValueOrDefault());
         }
         // A single extended schema is written as one object and several as an array. Null or empty
         // writes nothing.

@@ -133,13 +133,14 @@ internal sealed partial class TemplateReader
     }
 
     /// <summary>
-    /// Elements and Pending are reset before reading. _encoding is updated only for StreamReader
-    /// input, so LoadString keeps the encoding from the previous load.
+    /// Elements, Pending and Nodes are reset before reading. _encoding is updated only for
+    /// StreamReader input, so LoadString keeps the encoding from the previous load.
     /// </summary>
     public void Load(TextReader reader)
     {
         Elements.ClearItems();
         Pending.ClearItems();
+        Nodes.ClearItems();
         // The using disposes the reader only when it is a StreamReader, and other TextReaders stay
         // open.
         using (StreamReader streamReader = reader as StreamReader)
@@ -172,14 +173,18 @@ internal sealed partial class TemplateReader
 
     public void Save(string path)
     {
-        StreamWriter writer = new StreamWriter(path, false, GetEffectiveEncoding());
-        Save(writer);
+        using (StreamWriter writer = new StreamWriter(path, false, GetEffectiveEncoding()))
+        {
+            Save(writer);
+        }
     }
 
     public void Save(string path, Encoding encoding)
     {
-        StreamWriter writer = new StreamWriter(path, false, encoding);
-        Save(writer);
+        using (StreamWriter writer = new StreamWriter(path, false, encoding))
+        {
+            Save(writer);
+        }
     }
 
     public void Save(StreamWriter writer)
@@ -263,18 +268,23 @@ internal sealed partial class TemplateReader
                     }
                     break;
                 case ParseState.Inside:
-                    if (_position + EndDelimiter.Length < Source.Length
+                    // The end delimiter may close the text.
+                    if (_position - 1 + EndDelimiter.Length <= Source.Length
                         && Source.Substring(_position - 1, EndDelimiter.Length) == EndDelimiter)
                     {
                         _state = ParseState.Outside;
-                        _currentNode.length = _position + EndDelimiter.Length - _currentNode.startIndex;
-                        // Skips past the end delimiter so it is not scanned again. _column is
-                        // advanced by hand because TrackPosition does not run for skipped
-                        // characters, which assumes the delimiter holds no line feed.
+                        _currentNode.length = _position - 1 + EndDelimiter.Length - _currentNode.startIndex;
+                        // Skips past the end delimiter so it is not scanned again, and BeginNode
+                        // starts the outside node just after it. _column is advanced by hand
+                        // because TrackPosition does not run for skipped characters, which
+                        // assumes the delimiter holds no line feed. Both then step back one, so
+                        // the loop reads that first character and a start delimiter there is found.
                         _position += EndDelimiter.Length;
                         _column += EndDelimiter.Length;
                         _currentNode = CreateCursor(NodeKind.Tag);
                         BeginNode();
+                        _position--;
+                        _column--;
                     }
                     break;
             }
