@@ -151,7 +151,7 @@ internal static class ElementFinder2
         {
             // For the tag name, the expression is tested against each element's TagName instead of
             // an attribute value.
-            return ElementFinder2.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + attribute));
+            return ElementFinder2.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + "*"));
         }
 
         return ElementFinder2.FindByAttributeMatch(driver, regex, attribute, By.XPath(ResourceStringLoader.ResolveString(2017463912) + attribute + ResourceStringLoader.ResolveString(2017463815)));
@@ -185,7 +185,7 @@ internal static class ElementFinder2
 
         if (attribute == ResourceStringLoader.ResolveString(2017464298))
         {
-            return ElementFinder2.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + attribute));
+            return ElementFinder2.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + "*"));
         }
 
         return ElementFinder2.FindByAttributeMatch(driver, regex, attribute, By.XPath(ResourceStringLoader.ResolveString(2017463912) + attribute + ResourceStringLoader.ResolveString(2017463815)));
@@ -320,11 +320,11 @@ internal static class ElementFinder2
             }
         }
 
-        // A failed search returns the driver to the top-level document, not to the parent frame as
-        // FindInFrames does.
+        // As in FindInFrames, a failed search returns the driver to the parent frame, so the
+        // caller's next frame element is used in the document that holds it.
         if ((element == null))
         {
-            driver.SwitchTo().DefaultContent();
+            driver.SwitchTo().ParentFrame();
         }
 
         return element;
@@ -339,9 +339,9 @@ internal static class ElementFinder2
             Console.WriteLine(candidates.Count);
             foreach (IWebElement candidate in candidates)
             {
-                // GetAttribute returns null for an absent attribute, and Regex.Match throws on
-                // null. That ends the scan of this document and moves the search on to its frames.
-                if (regex.Match(candidate.GetAttribute(attribute)).Success)
+                // GetAttribute returns null for an absent attribute, and such a candidate is skipped.
+                string value = candidate.GetAttribute(attribute);
+                if (value != null && regex.Match(value).Success)
                 {
                     // There is no break, so the last matching candidate wins, unlike in
                     // FindByAttributeValue.
@@ -379,7 +379,7 @@ internal static class ElementFinder2
 
         if ((element == null))
         {
-            driver.SwitchTo().DefaultContent();
+            driver.SwitchTo().ParentFrame();
         }
 
         return element;
@@ -432,7 +432,7 @@ internal static class ElementFinder2
 
         if ((element == null))
         {
-            driver.SwitchTo().DefaultContent();
+            driver.SwitchTo().ParentFrame();
         }
 
         return element;

@@ -15,23 +15,23 @@ internal static class WebDriverExtensions
     /// </summary>
     public static List<string> GetAttributeValues(this IWebDriver driver, string attribute, string selector)
     {
-        if (attribute.StartsWith("/r/n ") && attribute.EndsWith("/r/n "))
+        if (attribute.StartsWith("/") && attribute.EndsWith("/"))
         {
             return FindAttributeValueViaRegex(driver, attribute, selector);
         }
         if (attribute.StartsWith("xpath:"))
         {
-            attribute = attribute.Remove(0, 2);
+            attribute = attribute.Remove(0, 6);
             return FindAttributeValueViaXPathWithNested(driver, selector, By.XPath(attribute), false);
         }
         if (attribute.StartsWith("inner:"))
         {
-            attribute = attribute.Remove(0, 2);
+            attribute = attribute.Remove(0, 6);
             return FindAttributeInnerTextViaXPath(driver, selector, By.XPath(attribute));
         }
         if (attribute.StartsWith("innerxpath:"))
         {
-            attribute = attribute.Remove(0, 2);
+            attribute = attribute.Remove(0, 11);
             return FindAttributeValueViaXPathWithNested(driver, selector, By.XPath(attribute), false);
         }
         if (attribute.StartsWith("innerhtml:"))
@@ -40,6 +40,7 @@ internal static class WebDriverExtensions
         }
         if (attribute.StartsWith("innerhtml|xpath:"))
         {
+            attribute = attribute.Remove(0, 16);
             return FindAttributeValueViaXPathWithNested(driver, selector, By.XPath(attribute), false);
         }
 
@@ -97,7 +98,7 @@ internal static class WebDriverExtensions
                 return FindAttributeValueViaXPathWithNested(driver, attribute, By.TagName(selectorValue), false);
             default:
                 return FindAttributeValueViaXPathWithNested(driver, attribute,
-                    By.XPath(@"//*[@" + selectAttribute + @"=" + selectorValue + @"]"), false);
+                    By.XPath(@"//*[@" + selectAttribute + @"='" + selectorValue + @"']"), false);
         }
     }
 
@@ -121,7 +122,7 @@ internal static class WebDriverExtensions
                 return FindAttributeValueViaAttributeRegex(driver, selectRegex, "src", attribute, By.XPath("//*[@*]"), false);
             case "tag":
                 return FindTagAttributeValueViaAttributeRegex(driver, selectRegex, attribute,
-                    By.XPath("innerhtml|xpath:" + selectAttribute), false);
+                    By.XPath("//*"), false);
             default:
                 return FindAttributeValueViaAttributeRegex(driver, selectRegex, selectAttribute, attribute,
                     By.XPath(@"//*[@" + selectAttribute + ResourceStringLoader.ResolveString(2017463815)), false);
@@ -149,7 +150,7 @@ internal static class WebDriverExtensions
                 return FindAttributeValueViaAttributeRegex(driver, selectRegex, "src", scraping, By.XPath("//*[@*]"), false);
             case "tag":
                 return FindTagAttributeValueViaAttributeRegex(driver, selectRegex, scraping,
-                    By.XPath("innerhtml|xpath:" + attribute), false);
+                    By.XPath("//*"), false);
             default:
                 return FindAttributeValueViaAttributeRegex(driver, selectRegex, attribute, scraping,
                     By.XPath(@"//*[@" + attribute + ResourceStringLoader.ResolveString(2017463815)), false);
@@ -177,22 +178,21 @@ internal static class WebDriverExtensions
             {
                 var subresults = driver.SwitchTo().Frame(frame).FindAttributeValueViaXPathWithNested(attribute, by, true);
                 returnVal.AddRange(subresults);
-                // A recursive call returns to its parent frame and the top-level call returns to
-                // the top document, so the next frame element is looked up in the document that
-                // holds it. If a frame throws, the exception is swallowed and that frame's results
-                // are lost.
-                if (nested)
-                {
-                    driver.SwitchTo().ParentFrame();
-                }
-                else
-                {
-                    driver.SwitchTo().DefaultContent();
-                }
             }
             catch (Exception)
             {
                 // ignored
+            }
+            // A recursive call returns to its parent frame and the top-level call returns to the
+            // top document, so the next frame element is looked up in the document that holds it.
+            // This sits outside the try, so a frame that throws loses only its own results.
+            if (nested)
+            {
+                driver.SwitchTo().ParentFrame();
+            }
+            else
+            {
+                driver.SwitchTo().DefaultContent();
             }
         }
         foreach (var frame in iframes)
@@ -201,18 +201,18 @@ internal static class WebDriverExtensions
             {
                 var subresults = driver.SwitchTo().Frame(frame).FindAttributeValueViaXPathWithNested(attribute, by, true);
                 returnVal.AddRange(subresults);
-                if (nested)
-                {
-                    driver.SwitchTo().ParentFrame();
-                }
-                else
-                {
-                    driver.SwitchTo().DefaultContent();
-                }
             }
             catch (Exception)
             {
                 // ignored
+            }
+            if (nested)
+            {
+                driver.SwitchTo().ParentFrame();
+            }
+            else
+            {
+                driver.SwitchTo().DefaultContent();
             }
         }
         return returnVal;
@@ -290,7 +290,7 @@ internal static class WebDriverExtensions
         foreach (var element in driver.FindElements(by))
         {
             var attrValue = element.GetAttribute(selectAttribute);
-            if (selectRegex.Match(attrValue).Success)
+            if (attrValue != null && selectRegex.Match(attrValue).Success)
             {
                 returnVal.Add(element.GetAttribute(attribute));
             }

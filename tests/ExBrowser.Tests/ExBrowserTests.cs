@@ -270,3 +270,81 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
         browser.Start("/page.html");
     }
 }
+
+/// <summary>
+/// A Chromium of its own on a local page with two iframes, for WebDriverExtensions, which no job
+/// calls: its attribute lookups are called directly.
+/// </summary>
+public sealed class AttributePageFixture : IDisposable
+{
+    public readonly OpenQA.Selenium.Chrome.ChromeDriver Driver;
+    public readonly string Page = Path.Combine(Path.GetTempPath(), "exbrowser-attributes-" + Guid.NewGuid().ToString("N") + ".html");
+
+    public AttributePageFixture()
+    {
+        File.WriteAllText(Page, "<html><body><p>plain</p><i class='k2'>it</i><b id='x' class='k' name='n'>bold</b>"
+            + "<iframe srcdoc='&lt;s&gt;text&lt;/s&gt;'></iframe>"
+            + "<iframe srcdoc='&lt;b id=&quot;y&quot; class=&quot;k&quot;&gt;b2&lt;/b&gt;&lt;u id=&quot;z&quot;&gt;u&lt;/u&gt;'></iframe></body></html>");
+        var options = new OpenQA.Selenium.Chrome.ChromeOptions { BinaryLocation = ExBrowserTests.Launcher };
+        Driver = new OpenQA.Selenium.Chrome.ChromeDriver(OpenQA.Selenium.Chrome.ChromeDriverService.CreateDefaultService(), options);
+    }
+
+    public void Dispose()
+    {
+        Driver.Quit();
+        File.Delete(Page);
+    }
+}
+
+public sealed class WebDriverExtensionsTests : IClassFixture<AttributePageFixture>
+{
+    private readonly AttributePageFixture page;
+
+    public WebDriverExtensionsTests(AttributePageFixture page)
+    {
+        this.page = page;
+        page.Driver.Url = new Uri(page.Page).AbsoluteUri;
+    }
+
+    /// <summary>WebDriverExtensions.GetAttributeValues: the values of selector on what attribute finds.</summary>
+    private string Values(string attribute, string selector)
+    {
+        try
+        {
+            object values = ExBrowserTests.Plugin.GetType("WebDriverExtensions").GetMethod("GetAttributeValues")
+                .Invoke(null, new object[] { page.Driver, attribute, selector });
+            return string.Join(",", (System.Collections.Generic.List<string>)values);
+        }
+        catch (TargetInvocationException e)
+        {
+            return e.InnerException.GetType().Name;
+        }
+    }
+
+    [Fact]
+    public void PrefixedXPathFormsReadTheAttributeOfTheirElements()
+    {
+        Assert.Equal("x,y", Values("xpath://b", "id"));
+        Assert.Equal("x", Values("inner://b", "id"));
+        Assert.Equal("x,y", Values("innerxpath://b", "id"));
+        Assert.Equal("x,y", Values("innerhtml|xpath://b", "id"));
+    }
+
+    [Fact]
+    public void SlashDelimitedFormsMatchByValueTagOrPattern()
+    {
+        Assert.Equal("k", Values("/id/exact/x/", "class"));
+        Assert.Equal("x,y", Values("/class/exact/k/", "id"));
+        Assert.Equal("x", Values("/tag/xpath/b$/", "id"));
+        Assert.Equal("x", Values("/tag/regex/b$/", "id"));
+        // The i element, which has attributes but no name, comes before the match.
+        Assert.Equal("k", Values("/name/xpath/n/", "class"));
+    }
+
+    [Fact]
+    public void AFrameWhoseSearchThrowsLosesOnlyItsOwnValues()
+    {
+        // In the first iframe the path selects a text node, which the driver refuses.
+        Assert.Equal("z", Values("xpath://s/text()|//u", "id"));
+    }
+}
