@@ -200,6 +200,10 @@ namespace DragCursorPlugin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void AttachMouseHandlers()
 		{
+			// A repeated Execute attaches the handlers again, so the earlier pair is removed first
+			// and the window keeps one pair.
+			((UIElement)GetMainWindow(GetApplication())).PreviewMouseDown -= OnPreviewMouseDown;
+			((UIElement)GetMainWindow(GetApplication())).PreviewMouseUp -= OnPreviewMouseUp;
 			AddPreviewMouseDownHandler(GetMainWindow(GetApplication()), new MouseButtonEventHandler(OnPreviewMouseDown));
 			AddPreviewMouseUpHandler(GetMainWindow(GetApplication()), new MouseButtonEventHandler(OnPreviewMouseUp));
 		}
@@ -210,8 +214,9 @@ namespace DragCursorPlugin
 			try
 			{
 				// A press during an active drag must not arm a new timer, or a second drag would
-				// start inside the first.
-				if (isDragging)
+				// start inside the first. DragMove works only with the left button, so other
+				// buttons arm no timer either.
+				if (isDragging || e.ChangedButton != MouseButton.Left)
 				{
 					return;
 				}

@@ -69,15 +69,14 @@ namespace MainMenuPlugin
                     return;
                 }
                 menuBuilder.addMainMenu = parameters[StringResources.StringTable.Get(24206)].Replace(StringResources.StringTable.Get(24260), StringResources.StringTable.Get(24528));
-                string[] array = parameters[StringResources.StringTable.Get(24354)].Split('\n');
+                string[] array = parameters[StringResources.StringTable.Get(24354)].Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 menuBuilder.menuItemsList = new List<MenuItem>();
                 string[] array2 = array;
                 foreach (string value2 in array2)
                 {
                     // Each line must contain a comma, because the second field is read directly.
-                    // An empty line, such as one left by a trailing newline, throws and aborts the
-                    // whole build through the catch below. Fields after the second are ignored.
-                    // Only '\n' is split on, so with CRLF input a '\r' stays on the script path.
+                    // Empty lines, such as one left by a trailing newline or CRLF line ends, are
+                    // dropped by the split above. Fields after the second are ignored.
                     string[] array3 = value2.Split(',');
                     string text = array3[0];
                     string text2 = array3[1];

@@ -119,8 +119,8 @@ namespace MenuStyling
                 foregroundColor = b[LookupString(25146) as string];
                 backgroundColor = b[LookupString(25186) as string];
                 // Only the four values are read here; the menu is restyled later by ApplyStyle on
-                // the dispatcher, so errors raised while styling are not caught by this try block.
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(ApplyStyle));
+                // the dispatcher, so errors raised while styling are caught and reported there.
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => { try { ApplyStyle(); } catch (Exception ex) { ErrorReporter.ErrorReporter.Report(this, ex, "", true); } }));
             }
             catch (Exception ex)
             {

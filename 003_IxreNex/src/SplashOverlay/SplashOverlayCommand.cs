@@ -206,16 +206,14 @@ namespace SplashOverlay
 					LoadedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes((String)this.imageSource)));
 				}
 
-				// The close countdown starts before the window exists, so the display time
-				// includes form setup. If the form is not yet assigned when the delay ends, Close
-				// throws and that exception is swallowed.
+				// The close countdown is started by ShowSplash once the window is shown, so the
+				// form it closes exists even with a display time of zero.
 				closeThread = new Thread(CloseAfterDelay)
 				{
 					IsBackground = true,
 				};
 
 				((Thread)closeThread).SetApartmentState(ApartmentState.STA);
-				((Thread)closeThread).Start();
 
 				// With this flag set, the window runs on its own STA thread and Execute returns at
 				// once. Otherwise ShowSplash runs here and ShowDialog blocks Execute until the
@@ -282,6 +280,8 @@ namespace SplashOverlay
 
 				((Form)SplashOverlayCommand.SplashForm).ShowIcon = false;
 
+				loadingForm.Shown += (sender, e) => ((Thread)closeThread).Start();
+
 				// Non-GIF images are assigned directly. GIFs are pre-split into frames and cycled
 				// by a separate thread instead.
 				if (!ImageFormat.Gif.Equals(((Image)LoadedImage).RawFormat))
@@ -314,11 +314,11 @@ namespace SplashOverlay
 				Thread.Sleep(this.displaySeconds * 1000);
 			}
 
-			// Close is attempted from this background thread. Any exception, such as a missing or
-			// already disposed form, is ignored so the thread still clears isShowing.
+			// Close is handed to the form's own thread. Any exception, such as a form the user
+			// already closed, is ignored so the thread still clears isShowing.
 			try
 			{
-				((Form)SplashForm).Close();
+				((Form)SplashForm).BeginInvoke(new Action(((Form)SplashForm).Close));
 			}
 			catch
 			{
@@ -398,8 +398,17 @@ namespace SplashOverlay
 					for (Int32 i = 0; i < x.Length; i++)
 					{
 						Bitmap frame = x[i];
+						PictureBox box = (PictureBox)((SplashScreenShow)SplashForm).pictureBox1;
 
-						((PictureBox)((SplashScreenShow)SplashForm).pictureBox1).Image = frame;
+						// The frame is set on the form's own thread; before the window is shown or
+						// after it is gone there is no such thread and the frame is skipped.
+						try
+						{
+							box.BeginInvoke(new Action(() => box.Image = frame));
+						}
+						catch
+						{
+						}
 
 						// GIF frame delays are not read; every frame is shown for a fixed 100 ms.
 						Thread.Sleep(100);

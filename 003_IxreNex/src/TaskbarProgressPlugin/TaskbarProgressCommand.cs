@@ -93,9 +93,11 @@ namespace TaskbarProgressPlugin
 					// ends every running monitor loop.
 					TaskbarProgressCommand.isRunning = true;
 					this.ResetTaskbarItem();
-					// A new thread starts on every start call. The calls already running keep
-					// polling until the flag is cleared.
-					new Thread(new ThreadStart(this.RunMonitor)).Start();
+					// A new thread starts on every start call and takes over from the one already
+					// running, which leaves its loop. It is a background thread, so a script that
+					// ends without a stop does not keep the process alive.
+					TaskbarProgressCommand.monitorThread = new Thread(new ThreadStart(this.RunMonitor)) { IsBackground = true };
+					TaskbarProgressCommand.monitorThread.Start();
 				}
 			}
 			catch (Exception ex)
@@ -105,14 +107,14 @@ namespace TaskbarProgressPlugin
 		}
 
 		/// <summary>
-		/// Polls every 500 ms while isRunning is true. Any exception inside one pass, including a
-		/// missing variable or a non-numeric value, is swallowed, so the loop keeps polling rather
-		/// than dying.
+		/// Polls every 500 ms while isRunning is true and no later start call has replaced this
+		/// thread. Any exception inside one pass, including a missing variable or a non-numeric
+		/// value, is swallowed, so the loop keeps polling rather than dying.
 		/// </summary>
 		private void MonitorProgress()
 		{
 			this.ResetTaskbarItem();
-			while (TaskbarProgressCommand.isRunning)
+			while (TaskbarProgressCommand.isRunning && TaskbarProgressCommand.monitorThread == Thread.CurrentThread)
 			{
 				try
 				{
@@ -467,6 +469,12 @@ namespace TaskbarProgressPlugin
 		/// a change only on a later pass.
 		/// </summary>
 		private static bool isRunning;
+
+		/// <summary>
+		/// The thread started by the latest start call; an older monitor loop ends once it sees
+		/// another thread here.
+		/// </summary>
+		private static Thread monitorThread;
 
 		private static object progressState;
 

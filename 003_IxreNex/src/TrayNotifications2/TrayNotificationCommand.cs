@@ -12,8 +12,8 @@ namespace TrayNotifications2
 {
 	/// <summary>
 	/// Command that reads its settings in Execute and then queues the tray popup onto the WPF UI
-	/// thread. One instance keeps the values from its latest call in fields, which ShowOnUiThread
-	/// reads later.
+	/// thread. One instance keeps the values from its latest call in fields, and ShowOnUiThread
+	/// later reads them from a copy taken when the call was queued.
 	/// </summary>
 	internal class TrayNotificationCommand : IUBotCommand
 	{
@@ -177,10 +177,10 @@ namespace TrayNotifications2
 				this.firstOption = bool.Parse(b[StringResources.StringTable.Get(10900)]);
 				this.secondOption = bool.Parse(b[StringResources.StringTable.Get(11006)]);
 				this.placement = b[StringResources.StringTable.Get(10450)];
-				// BeginInvoke only queues the call and returns at once. The popup reads these
-				// fields when the call runs, so a second Execute before then overwrites the values
-				// the first call would show.
-				System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(this.ShowOnUiThread), new object[0]);
+				// BeginInvoke only queues the call and returns at once. The popup reads the fields
+				// of a copy taken here, so a second Execute before then cannot change the values
+				// the first call shows.
+				System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(((TrayNotificationCommand)this.MemberwiseClone()).ShowOnUiThread), new object[0]);
 			}
 			catch (Exception e)
 			{

@@ -140,22 +140,22 @@ namespace WindowLayoutPlugin2 {
                     }
                     w.WindowStyle = UtilityHelpers.ParseEnumValue<WindowStyle>(windowStyle);
                     w.ResizeMode = UtilityHelpers.ParseEnumValue<ResizeMode>(resizeMode);
-                    // The size options include an empty choice, and double.Parse throws on an
-                    // empty string. Any throw on the dispatcher ends the whole pass, so windows
-                    // after the failing one keep their old layout.
-                    w.MinWidth = double.Parse(minWidth, NumberStyles.Any);
-                    w.MaxWidth = double.Parse(maxWidth, NumberStyles.Any);
-                    w.MinHeight = double.Parse(minHeight, NumberStyles.Any);
-                    w.MaxHeight = double.Parse(maxHeight, NumberStyles.Any);
+                    // The size options include an empty choice, which leaves that size as it is.
+                    // Any throw on the dispatcher ends the whole pass, so windows after the failing
+                    // one keep their old layout.
+                    if (minWidth != "") { w.MinWidth = double.Parse(minWidth, NumberStyles.Any); }
+                    if (maxWidth != "") { w.MaxWidth = double.Parse(maxWidth, NumberStyles.Any); }
+                    if (minHeight != "") { w.MinHeight = double.Parse(minHeight, NumberStyles.Any); }
+                    if (maxHeight != "") { w.MaxHeight = double.Parse(maxHeight, NumberStyles.Any); }
                     // The grid's parent, not the window, receives the width and height, and the
                     // first canvas gets the same values. The window's size is bounded only by the
                     // Min and Max limits set above.
                     gridParent = layoutGrid.Parent as FrameworkElement;
-                    gridParent.Width = double.Parse(width, NumberStyles.Any);
-                    gridParent.Height = double.Parse(height, NumberStyles.Any);
+                    if (width != "") { gridParent.Width = double.Parse(width, NumberStyles.Any); }
+                    if (height != "") { gridParent.Height = double.Parse(height, NumberStyles.Any); }
                     firstCanvas = canvases.ElementAt(0);
-                    firstCanvas.Width = double.Parse(width, NumberStyles.Any);
-                    firstCanvas.Height = double.Parse(height, NumberStyles.Any);
+                    if (width != "") { firstCanvas.Width = double.Parse(width, NumberStyles.Any); }
+                    if (height != "") { firstCanvas.Height = double.Parse(height, NumberStyles.Any); }
                 }
             } finally {
                 // Disposing the enumerator releases the underlying LINQ iterators even when a

@@ -85,7 +85,9 @@ namespace App.TrayMinimizer
             ((NotifyIcon)TrayController.TrayIcon).MouseClick += new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
             ((NotifyIcon)TrayController.TrayIcon).BalloonTipClicked += new EventHandler(OnTrayInteraction);
 
-            ((NotifyIcon)TrayController.TrayIcon).Text = (string)TrayController.trayText != "" ? (string)TrayController.trayText : ((Window)main).Title;
+            // A tray tooltip holds at most 63 characters; a longer text or title is cut to fit.
+            string tipText = (string)TrayController.trayText != "" ? (string)TrayController.trayText : ((Window)main).Title;
+            ((NotifyIcon)TrayController.TrayIcon).Text = tipText?.Length > 63 ? tipText.Substring(0, 63) : tipText;
 
             bool toTray = true;
             if (hideOnMinimize)

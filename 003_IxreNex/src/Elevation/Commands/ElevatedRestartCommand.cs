@@ -28,9 +28,9 @@ try
 {
 if (!IsRunningAsAdministrator())
 {
-// CodeBase of the entry assembly is the host program's file, so the elevated process is this same
-// program.
-System.Diagnostics.ProcessStartInfo proc = new System.Diagnostics.ProcessStartInfo(System.Reflection.Assembly.GetEntryAssembly().CodeBase);
+// Location of the entry assembly is the host program's file path, so the elevated process is this
+// same program.
+System.Diagnostics.ProcessStartInfo proc = new System.Diagnostics.ProcessStartInfo(System.Reflection.Assembly.GetEntryAssembly().Location);
 // The "runas" verb is honoured only through the shell, so UseShellExecute must stay true.
 proc.UseShellExecute = true;
 proc.Verb = "runas";
