@@ -71,6 +71,12 @@ public class IxreNexTests
         Assert.Equal(default(FileAccess), UtilityHelpers.ParseEnumValue<FileAccess>("none of them"));
     }
 
+    [Fact]
+    public void FormatAsStringWrapsValuesThatAreNotText()
+    {
+        Assert.Equal(StringTable.Get(11538) + "42" + StringTable.Get(11546), 42.FormatAsString());
+    }
+
     private static void WriteZip(Stream stream, params (string name, object content)[] entries)
     {
         using (var zip = new ZipOutputStream(stream) { IsStreamOwner = false })

@@ -63,8 +63,8 @@ namespace ButtonInvokeCommands
 				string text = parameters[StringResources.StringTable.Get(9350)];
 				// Only the first four option values are offered in the parameter's Options list;
 				// the last two branches match values outside that list. If no branch matches,
-				// buttonName keeps its value from the previous run (null on the first run), and
-				// the lookup below then finds no button.
+				// buttonName is null, and the lookup below then finds no button.
+				buttonName = null;
 				if (text == StringResources.StringTable.Get(9366))
 				{
 					buttonName = StringResources.StringTable.Get(9464);

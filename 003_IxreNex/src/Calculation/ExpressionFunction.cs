@@ -38,9 +38,7 @@ namespace Calculation
             try
             {
                 var expression = parameters["Expression"];
-                // Every comma becomes a decimal point, so "round(x,5)" turns into "round(x.5)";
-                // multi-argument samples like gcd or lcm are rewritten the same way.
-                expression = expression.Replace("^","**").Replace(",",".");
+                expression = expression.Replace("^","**");
                 var e = new org.mariuszgromada.math.mxparser.Expression(expression);
                 // string.Concat turns the double into text, so the return value is always a
                 // string, never a number.

@@ -68,10 +68,9 @@ namespace Functions
                                            select kvp.Value).ToList()) {
                     if(thread != null) {
                         {
-                            // ThreadState is a flags value, so only these exact values match.
-                            // Combined states, such as Background together with Running, match no
-                            // case and are not counted.
-                            switch (thread.ThreadState)
+                            // ThreadState is a flags value; the Background flag is masked out so
+                            // that background threads match these cases too.
+                            switch (thread.ThreadState & ~System.Threading.ThreadState.Background)
                             {
                                 case System.Threading.ThreadState.Stopped:
                                 case System.Threading.ThreadState.AbortRequested:

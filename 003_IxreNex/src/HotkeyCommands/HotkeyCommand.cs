@@ -10,11 +10,11 @@ namespace HotkeyCommands
     {
         private object _commandTarget;
         /// <summary>
-        /// The bindings are static and shared by every instance, yet each constructor replaces the
-        /// dictionary, so creating a new instance drops all earlier bindings.
+        /// The bindings and the studio that runs them are static and shared by every instance, so
+        /// a key handler attached by one instance runs the bindings added through another.
         /// </summary>
         private static Dictionary<string, string> _hotkeys;
-        private object _studio;
+        private static object _studio;
 
         private readonly List<UBotParameterDefinition> _parameterDefinitions;
 
@@ -47,7 +47,7 @@ namespace HotkeyCommands
             });
             _parameterDefinitions[_parameterDefinitions.Count - 1].DefaultValue = "Add";
 
-            _hotkeys = new Dictionary<string, string>();
+            _hotkeys = _hotkeys ?? new Dictionary<string, string>();
 
             // The handler is attached later on the UI dispatcher, because the main window may not
             // exist yet while the command is constructed.
@@ -84,7 +84,7 @@ namespace HotkeyCommands
             }
         }
 
-        private void OnKeyDown(object sender, System.Windows.Input.KeyEventArgs ev)
+        private static void OnKeyDown(object sender, System.Windows.Input.KeyEventArgs ev)
         {
             if (_hotkeys != null && _hotkeys.Any())
             {
@@ -107,8 +107,7 @@ namespace HotkeyCommands
                 var commands = _hotkeys.Keys.Where(board => board.Contains(value)).ToList();
                 if (commands.Any())
                 {
-                    // _studio is set only by Execute, so a matching key pressed before any Execute
-                    // run has no studio to cast.
+                    // _studio is set by the Execute run that added the binding.
                     foreach (string comm in commands)
                         ((IUBotStudio) _studio).RunScript(_hotkeys[comm]);
                 }
@@ -174,6 +173,9 @@ namespace HotkeyCommands
 
         private void AttachKeyHandler()
         {
+            // The handler is static, so removing it first leaves one handler however many
+            // instances are constructed.
+            ((System.Windows.UIElement)System.Windows.Application.Current.MainWindow).KeyDown -= new System.Windows.Input.KeyEventHandler(OnKeyDown);
             ((System.Windows.UIElement)System.Windows.Application.Current.MainWindow).KeyDown += new System.Windows.Input.KeyEventHandler(OnKeyDown);
         }
     }

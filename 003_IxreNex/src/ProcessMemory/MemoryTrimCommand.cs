@@ -24,7 +24,7 @@ namespace ProcessMemory
 
                 bool run = bool.Parse(parameters["enable"]);
 
-                if (!run && Process.GetCurrentProcess().ProcessName.ToLower() == "adgnjsb.exe") return;
+                if (!run && Process.GetCurrentProcess().ProcessName.ToLower() == "adgnjsb") return;
 
                 includeChildren = bool.Parse(parameters["GC"]);
                 interval = int.Parse(parameters["interval"]);

@@ -86,9 +86,9 @@ namespace ThreadCleanup
                         {
                             continue;
                         }
-                        // ThreadState is a flags enum. A combined value, such as Background
-                        // together with Running, matches no case, so that thread is not counted.
-                        switch (thread.ThreadState)
+                        // ThreadState is a flags enum; the Background flag is masked out so that
+                        // background threads match these cases too.
+                        switch (thread.ThreadState & ~ThreadState.Background)
                         {
                             // Finished or aborting threads do not count toward the limit.
                             case ThreadState.Stopped:

@@ -94,8 +94,9 @@ namespace ThreadControlPlugin
 						{
 							Thread thread = threadEntry.Value;
 							// Entries whose thread is null or already finished are skipped, not
-							// removed, so they stay in the map.
-							if (thread == null || !thread.IsAlive)
+							// removed, so they stay in the map. The calling thread is skipped too,
+							// so it never suspends or aborts itself and leaves the rest unhandled.
+							if (thread == null || !thread.IsAlive || thread == Thread.CurrentThread)
 							{
 								continue;
 							}
@@ -109,11 +110,18 @@ namespace ThreadControlPlugin
 							}
 							else if (obj == (string)LookupString(AbortOptionId))
 							{
-								// The thread is suspended before the abort, and the entry is
-								// removed only after both calls succeed; if either throws, the
-								// entry stays in the map.
+								// The thread is suspended before the abort. Abort throws on a
+								// suspended thread and leaves the abort pending until the thread
+								// is resumed, so it is resumed then; the entry is removed after.
 								thread.Suspend();
-								thread.Abort();
+								try
+								{
+									thread.Abort();
+								}
+								catch (ThreadStateException)
+								{
+									thread.Resume();
+								}
 								IxreNex.NodeThread.BotThreads.TryRemove(threadEntry.Key, out thread);
 							}
 						}
@@ -125,10 +133,14 @@ namespace ThreadControlPlugin
 				else
 				{
 					// The key is the prefix plus the count of live entries already matching it, so
-					// with two matches the name becomes prefix followed by 2. That name can
-					// collide with an existing key if earlier entries were removed, and the
-					// indexer then overwrites it.
-					IxreNex.NodeThread.BotThreads[filter.threadsPrefix + list.Count.ToString()] = Thread.CurrentThread;
+					// with two matches the name becomes prefix followed by 2. If earlier entries
+					// were removed that name can be taken, and the number is raised until the key
+					// is free, so no other thread's entry is overwritten.
+					int index = list.Count;
+					while (!IxreNex.NodeThread.BotThreads.TryAdd(filter.threadsPrefix + index.ToString(), Thread.CurrentThread))
+					{
+						index++;
+					}
 				}
 			}
 			catch (ThreadAbortException)

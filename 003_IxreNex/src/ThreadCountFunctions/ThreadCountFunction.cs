@@ -55,13 +55,21 @@ namespace ThreadCountFunctions
 				{
 					this.returnValue = Convert.ToString(NodeThread.Count);
 				}
+				else if (text == "IsZero")
+				{
+					this.returnValue = ((long)NodeThread.Count == 0L ? "True" : "False");
+				}
+				else if (text == "IsGreaterThanZero")
+				{
+					this.returnValue = ((long)NodeThread.Count > 0L ? "True" : "False");
+				}
 				else
 				{
 					try
 					{
 						// Strips every "<...Count>" token and parses the rest as an Int32. For
-						// example "<x.Count>5" becomes 5, "IsZero" cannot parse and falls to the
-						// catch, and an empty result also fails to parse and gives "False".
+						// example "<x.Count>5" becomes 5, "Increment" cannot parse and falls to
+						// the catch, and an empty result also fails to parse and gives "False".
 						long num = Convert.ToInt32(Regex.Replace(text, "<(.*?)[.]Count>", ""));
 						// A threshold of zero or less tests Count > 0, and a positive threshold
 						// tests Count >= threshold. For example, with Count 3, threshold 0 gives
@@ -71,8 +79,7 @@ namespace ThreadCountFunctions
 					catch
 					{
 						// Any parse failure, overflow included, yields "False" instead of an error
-						// report, so "Increment", "Decrement", "IsZero" and "IsGreaterThanZero"
-						// here never change the counter.
+						// report, so "Increment" and "Decrement" here never change the counter.
 						this.returnValue = "False";
 					}
 				}

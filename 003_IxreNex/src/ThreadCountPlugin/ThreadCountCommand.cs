@@ -46,12 +46,16 @@ namespace ThreadCountPlugin
 			try
 			{
 				// Any value other than "Increment" or "Decrement", including "Reset" and the empty
-				// default, only clears StoredValue and leaves NodeThread.Count as it is.
+				// default, clears StoredValue; "Reset" also sets NodeThread.Count back to zero.
 				if (!(text == "Increment"))
 				{
 					if (text != "Decrement")
 					{
 						ThreadCountCommand.StoredValue = "";
+						if (text == "Reset")
+						{
+							Interlocked.Exchange(ref NodeThread.Count, 0L);
+						}
 					}
 					else
 					{

@@ -16,14 +16,13 @@ namespace WindowStateTools
             parameters = b;
             try
             {
-                // BeginInvoke only queues ReadWindowState on the UI thread and does not wait, so
-                // the getter may still see the previous result right after Execute returns.
-                System.Windows.Application.Current.Dispatcher.BeginInvoke((System.Delegate)new System.Action(ReadWindowState), new object[]{});
+                // Invoke runs ReadWindowState on the UI thread and waits for it, so the getter sees
+                // the current state right after Execute returns.
+                System.Windows.Application.Current.Dispatcher.Invoke((System.Delegate)new System.Action(ReadWindowState), new object[]{});
             }
             catch (System.Exception c)
             {
-                // Only exceptions raised while queuing are caught here; an exception thrown later
-                // inside ReadWindowState runs on the dispatcher and is not reported by this catch.
+                // Invoke passes an exception thrown inside ReadWindowState on to this catch.
                 global::ErrorReporter.ErrorReporter.Report(this, c, "", true);
             }
         }

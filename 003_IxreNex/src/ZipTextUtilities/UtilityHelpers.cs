@@ -86,7 +86,7 @@ namespace ZipTextUtilities
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatAsString(this object a)
         {
-            return (string)UtilityHelpers.ConcatThreeStrings(UtilityHelpers.LookUpString(11538), a, UtilityHelpers.LookUpString(11546));
+            return (string)UtilityHelpers.ConcatThree(UtilityHelpers.LookUpString(11538), a, UtilityHelpers.LookUpString(11546));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
