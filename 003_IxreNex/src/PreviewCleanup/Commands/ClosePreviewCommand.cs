@@ -36,11 +36,13 @@ namespace PreviewCleanup.Commands
             try
             {
                 // Close runs before Dispose so the form's closing events fire while its handle
-                // still exists. Both fields are static, so another command may still hold them.
+                // still exists, both on the form's own thread when it has one. Both fields are
+                // static, so another command may still hold them.
                 if (SplashOverlayCommand.SplashForm != null)
                 {
-                    ((Form)SplashOverlayCommand.SplashForm).Close();
-                    ((Component)SplashOverlayCommand.SplashForm).Dispose();
+                    Form splash = (Form)SplashOverlayCommand.SplashForm;
+                    Action close = () => { splash.Close(); splash.Dispose(); };
+                    if (splash.InvokeRequired) splash.Invoke(close); else close();
                 }
                 // The image is disposed but the field is not cleared, so a later run disposes the
                 // same object again.
