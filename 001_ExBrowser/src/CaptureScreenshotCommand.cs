@@ -96,9 +96,8 @@ internal sealed class CaptureScreenshotCommand : IUBotCommand
 
             using (var stream = new System.IO.MemoryStream(
                 ((ITakesScreenshot) driver).GetScreenshot().AsByteArray))
+            using (var screenshot = new Bitmap(stream))
             {
-                var screenshot = new Bitmap(stream);
-
                 // Origin plus size. For example, 10,20,100,50 covers columns 10 to 109 and rows 20
                 // to 69.
                 var area =
@@ -107,16 +106,17 @@ internal sealed class CaptureScreenshotCommand : IUBotCommand
                 {
                     // Clone throws if the rectangle reaches past the screenshot. The inner catch
                     // then shows the error and logs it.
-                    var cropped = screenshot.Clone(area, screenshot.PixelFormat);
-
-                    // A format that matches neither option saves nothing and reports no error.
-                    if (format == ResourceStringLoader.ResolveString(2017488427))
+                    using (var cropped = screenshot.Clone(area, screenshot.PixelFormat))
                     {
-                        cropped.Save(path, ImageFormat.Jpeg);
-                    }
-                    else if (format == ResourceStringLoader.ResolveString(2017488405))
-                    {
-                        cropped.Save(path, ImageFormat.Png);
+                        // A format that matches neither option saves nothing and reports no error.
+                        if (format == ResourceStringLoader.ResolveString(2017488427))
+                        {
+                            cropped.Save(path, ImageFormat.Jpeg);
+                        }
+                        else if (format == ResourceStringLoader.ResolveString(2017488405))
+                        {
+                            cropped.Save(path, ImageFormat.Png);
+                        }
                     }
                 }
                 catch (Exception)

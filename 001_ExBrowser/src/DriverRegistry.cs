@@ -79,8 +79,8 @@ internal static class DriverRegistry {
                             var portSp = prox[0].Split(':');
                             var UsePr = prox[1].Split(':');
                             var backgroundJs = PageTemplates.GetProxyScript();
-                            backgroundJs = backgroundJs.Replace("%proxy_port", UsePr[0]);
-                            backgroundJs = backgroundJs.Replace("%proxy_host", UsePr[1]);
+                            backgroundJs = backgroundJs.Replace("%proxy_port", UsePr[1]);
+                            backgroundJs = backgroundJs.Replace("%proxy_host", UsePr[0]);
                             backgroundJs = backgroundJs.Replace("%proxy_username", portSp[0]);
                             backgroundJs = backgroundJs.Replace("%proxy_password", portSp[1]);
                             backgroundJs = backgroundJs.Replace(ResourceStringLoader.ResolveString(2017479379), "PROXY_");
@@ -388,7 +388,9 @@ internal static class DriverRegistry {
             }
         }
         // Dictionary.Add throws ArgumentException if this number is already present.
-        webDriversInternal.Add(bid, driver);
+        lock (WebDriversLock) {
+            webDriversInternal.Add(bid, driver);
+        }
     }
 
     public static IWebDriver GetDriver(int bid) {

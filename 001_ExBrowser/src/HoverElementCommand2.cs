@@ -7,7 +7,8 @@ using UBotPlugin;
 using IWebElement = OpenQA.Selenium.IWebElement;
 
 /// <summary>
-/// Fires the element's onmouseover handler, then moves the real pointer onto the element.
+/// Fires the element's onmouseover handler, if it has one, then moves the real pointer onto the
+/// element.
 /// </summary>
 internal sealed class HoverElementCommand2 : UBotPlugin.IUBotCommand
 {
@@ -39,10 +40,9 @@ internal sealed class HoverElementCommand2 : UBotPlugin.IUBotCommand
 
 		try
 		{
-			// If the element has no onmouseover handler, the script throws. The catch logs it and
-			// the pointer move below never runs.
+			// An element with no onmouseover handler gets only the pointer move below.
 			IWebElement element = ElementFinder2.FindElement(driver, dictionary["Xpath"]);
-			((IJavaScriptExecutor) driver).ExecuteScript("arguments[0].onmouseover();", new object[]
+			((IJavaScriptExecutor) driver).ExecuteScript("if (arguments[0].onmouseover) arguments[0].onmouseover();", new object[]
 			{
 				element
 			});

@@ -120,19 +120,21 @@ internal sealed class HttpRequestFunction : UBotPlugin.IUBotFunction
 			if (item.StartsWith("content-type:"))
 			{
 				string content_Type = item.Replace("content-type:", string.Empty);
-				httpWebRequest.Headers[HttpRequestHeader.ContentType] = content_Type;
+				// Content-Type can only be set through its property, below; the entry takes the
+				// place of the Content Type parameter.
+				contentType = content_Type;
 			}
 			if (item.StartsWith("keep-alive:"))
 			{
 				httpWebRequest.Headers[HttpRequestHeader.KeepAlive] = "true";
 			}
-			// The text after the prefix is Base64-encoded as ISO-8859-1 and becomes the whole
-			// Authorization value. For example, "Authentication:ab" sends "YWI=".
+			// The text after the prefix is Base64-encoded as ISO-8859-1 and sent with the Basic
+			// scheme. For example, "Authentication:ab" sends "Basic YWI=".
 			if (item.StartsWith("Authentication:"))
 			{
 				string text = item.Replace("Authentication:", string.Empty);
 				string basic_Authentication = Convert.ToBase64String(Encoding.GetEncoding("ISO-8859-1").GetBytes(text));
-				httpWebRequest.Headers[HttpRequestHeader.Authorization] = basic_Authentication;
+				httpWebRequest.Headers[HttpRequestHeader.Authorization] = "Basic " + basic_Authentication;
 			}
 			// "header+:" entries go to Headers.Add, which needs the "Name: value" form.
 			if (!item.StartsWith("header+:"))

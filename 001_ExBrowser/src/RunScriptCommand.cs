@@ -46,7 +46,7 @@ internal sealed class RunScriptCommand : IUBotCommand
         var driver = DriverRegistry.GetDriver(currentWindowId);
         try
         {
-            ((IJavaScriptExecutor)driver).ExecuteScript("return (function(window,kv,o){var oo=o.split('|'),d=new Date();oo.forEach(u=>{if(u.indexOf('max_age=')!==-1)d.setTime(d.getTime()+(parseInt(u.replace('max_age=',''))*1000));});window.document.cookie=kv+';'+oo.join('|').replace('max_age=','max_age=;').replace('|',';')+';expires='+d.toUTCString();})(window,'"
+            ((IJavaScriptExecutor)driver).ExecuteScript("return (function(window,kv,o){var oo=o.split('|'),d=new Date();oo.forEach(u=>{if(u.indexOf('max_age=')!==-1)d.setTime(d.getTime()+(parseInt(u.replace('max_age=',''))*1000));});window.document.cookie=kv+';'+oo.join('|').replace('max_age=','max_age=;').replace(/\\|/g,';')+(o.indexOf('max_age=')!==-1?';expires='+d.toUTCString():'');})(window,'"
                                                        + EscapeScriptString(actualParameters["Name and Value"]) + "','"
                                                        + EscapeScriptString(actualParameters["Options"])
                                                        + "','')", string.Empty);

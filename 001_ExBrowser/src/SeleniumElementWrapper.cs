@@ -18,7 +18,7 @@ internal sealed class SeleniumElementWrapper
     {
         this.driver = driver;
         // The script text is built once and reused by every FindOption call.
-        findOptionScript = "if (typeof eventFire == 'undefined') {" + JavaScriptLibrary.GetSeleniumScript("eventFactory.js") + "};" + "return eventFactory;";
+        findOptionScript = "return (" + JavaScriptLibrary.GetSeleniumScript("findOption.js") + ").apply(null, arguments)";
         selectElement = helper.FindElement(driver, locator);
         if (selectElement.TagName.ToLowerInvariant() != "select")
         {

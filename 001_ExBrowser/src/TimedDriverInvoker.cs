@@ -33,26 +33,27 @@ internal sealed class TimedDriverInvoker
     public object Run(ScriptActionBase action, IWebDriver driver, string[] arguments)
     {
         // The call state lives in fields, so one instance must not run two actions at the same
-        // time.
+        // time. Each call runs on its own copy of them.
         error = null;
         this.action = action;
         this.driver = driver;
         this.arguments = arguments;
-        var worker = new Thread(new ThreadStart(RunAction));
+        var call = (TimedDriverInvoker)MemberwiseClone();
+        var worker = new Thread(new ThreadStart(call.RunAction));
         worker.Start();
-        // Join gives up after the timeout but does not stop the worker, which can still set result
-        // later.
+        // Join gives up after the timeout but does not stop the worker, which can still set its
+        // copy's result later, never that of a later call.
         worker.Join(timeoutMilliseconds);
         if (worker.IsAlive)
         {
             throw new SeleniumException(ResourceStringLoader.ResolveString(2017501030));
         }
         // Only the three caught exception kinds are carried back to this thread.
-        if (error != null)
+        if (call.error != null)
         {
-            throw error;
+            throw call.error;
         }
-        return result;
+        return call.result;
     }
 
     private void RunAction()

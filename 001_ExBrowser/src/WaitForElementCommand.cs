@@ -6,7 +6,7 @@ using ExBrowser.webdriver.Support;
 using UBotPlugin;
 
 /// <summary>
-/// Waits until the element's Enabled state matches the chosen option, using the calling thread's
+/// Waits until the element's Selected state matches the chosen option, using the calling thread's
 /// driver.
 /// </summary>
 internal sealed class WaitForElementCommand : IUBotCommand
@@ -92,19 +92,19 @@ internal sealed class WaitForElementCommand : IUBotCommand
         // The timeout counts whole seconds, so 30 gives a 30-second wait.
         System.TimeSpan timeSpan = new System.TimeSpan(0, 0, timeOut);
         WebDriverWait webDriverWait = new WebDriverWait(driver, timeSpan);
-        // Any value other than "Deselect" waits for Enabled to become true. The element is looked
+        // Any value other than "Deselect" waits for Selected to become true. The element is looked
         // up again on every poll, so a replaced element is picked up.
         if (waitForType == "Select")
         {
-            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Enabled);
+            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Selected);
         }
         else if (waitForType == "Deselect")
         {
-            webDriverWait.Until((IWebDriver wd) => !ElementFinder2.FindElement(driver, selector).Enabled);
+            webDriverWait.Until((IWebDriver wd) => !ElementFinder2.FindElement(driver, selector).Selected);
         }
         else
         {
-            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Enabled);
+            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Selected);
         }
     }
 }

@@ -50,10 +50,13 @@ internal sealed class WaitForWindowTitleCommand
 			// int.Parse throws on empty or non-numeric text. That exception is caught and logged
 			// below, and focus is left unchanged.
 			int timeoutSeconds = int.Parse(parameters[ResourceStringLoader.ResolveString(2017490265)]);
-			WaitForTitle(browser, timeoutSeconds, parameters[ResourceStringLoader.ResolveString(2017463162)]);
-			// The probe switches between windows to read their titles. Without this line, focus
-			// would stay on whichever window was checked last.
-			browser.SwitchTo().Window(originalWindow);
+			try {
+				WaitForTitle(browser, timeoutSeconds, parameters[ResourceStringLoader.ResolveString(2017463162)]);
+			} finally {
+				// The probe switches between windows to read their titles. Without this line, focus
+				// would stay on whichever window was checked last, also when the wait times out.
+				browser.SwitchTo().Window(originalWindow);
+			}
 		} catch (Exception ex) {
 			ErrorLogger.Log(id, ResourceStringLoader.ResolveString(2017463224) + Environment.NewLine + ex);
 		}
@@ -61,7 +64,7 @@ internal sealed class WaitForWindowTitleCommand
 
 	private static void WaitForTitle(IWebDriver driver, int timeoutSeconds, string expectedTitle) {
 		// Example: "30" gives a 30-second timeout. If no title matches in time the wait throws,
-		// which skips the switch back and lands in the log.
+		// which lands in the log after the switch back.
 		TimeSpan timeout = new TimeSpan(0, 0, timeoutSeconds);
 		WebDriverWait wait = new WebDriverWait(driver, timeout);
 		wait.Until<bool>(d => {

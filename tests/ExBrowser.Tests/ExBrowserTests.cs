@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -11,7 +12,9 @@ using Xunit;
 
 /// <summary>
 /// Pages for the browser on a loopback port: a test page, a second page, a page that opens an
-/// alert, and /echo, which answers with the cookies, user agent, method and body it was sent.
+/// alert, a page that opens the second page in a new window, /echo, which answers with the
+/// cookies, user agent, method and body it was sent, and /headers, which answers with its
+/// content type and authorization.
 /// </summary>
 public sealed class PageServer : IDisposable
 {
@@ -42,6 +45,12 @@ public sealed class PageServer : IDisposable
                 case "/echo":
                     body = "cookie=" + request.Headers["Cookie"] + ";ua=" + request.UserAgent + ";method=" + request.HttpMethod
                         + ";body=" + new StreamReader(request.InputStream).ReadToEnd();
+                    break;
+                case "/headers":
+                    body = "type=" + request.ContentType + ";auth=" + request.Headers["Authorization"];
+                    break;
+                case "/opener.html":
+                    body = "<html><head><title>Opener</title></head><body><script>window.open('/page2.html')</script></body></html>";
                     break;
                 case "/alert.html":
                     body = "<html><head><title>Alert</title></head><body><script>alert('hi')</script></body></html>";
@@ -178,6 +187,41 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
     }
 
     [Fact]
+    public void CreateCookieWithoutMaxAgeOrWithThreeOptionsKeepsTheCookie()
+    {
+        host.Run("2017489321");
+        host.Run("CreateCookie|Name and Value=jar=full|Options=path=/");
+        host.Run("CreateCookie|Name and Value=box=big|Options=path=/|domain=127.0.0.1|max_age=3600");
+        string saved = SavedCookies();
+        Assert.Contains("\"jar=full; path=/; domain=127.0.0.1\"", saved);
+        Assert.Contains("\"box=big; expires=", saved);
+    }
+
+    [Fact]
+    public void HttpContentSendsAContentTypeEntryAndBasicAuthentication()
+    {
+        string echo = host.Run("Get Http Content|Url=" + browser.Server.Url + "/headers|User Agent=|Request Method=Post|Content Type="
+            + "|Headers=content-type:text/plain;Authentication:user:pw|Payload=p=1|Follow Redirects=");
+        Assert.Equal("type=text/plain;auth=Basic dXNlcjpwdw==", echo);
+    }
+
+    [Fact]
+    public void ACredentialedProxyGoesIntoTheProxyExtensionAsHostAndPort()
+    {
+        string user = Guid.NewGuid().ToString("N"), address = browser.Server.Url.Replace("http://", "");
+        string token = host.Run("Open Browser|Browser Type=Chromium|Url=" + browser.Server.Url + "/page.html");
+        host.Run("Start Browser|Browser=" + token + "|Options=BROWSEREXECUTABLELOCATION_" + Launcher + "|Proxy=PROXY_" + user + ":pw|AND|" + address);
+        string zip = new DirectoryInfo(Path.GetTempPath()).GetFiles("*.zip").OrderBy(f => f.LastWriteTimeUtc).Last().FullName, script;
+        using (ZipArchive archive = ZipFile.OpenRead(zip))
+        using (StreamReader reader = new StreamReader(archive.GetEntry("background.js").Open()))
+            script = reader.ReadToEnd();
+        File.Delete(zip);
+        browser.Start("/page.html");
+        Assert.Contains("username: '" + user + "'", script);
+        Assert.Contains("host: '127.0.0.1', port: parseInt('" + address.Split(':')[1] + "')", script);
+    }
+
+    [Fact]
     public void PageScreenshotAndCroppedRegionAreSavedAsPng()
     {
         string page = browser.File("page.png"), part = browser.File("part.png");
@@ -228,6 +272,28 @@ public sealed class ExBrowserTests : IClassFixture<BrowserFixture>
         host.Run("Swap Frames");
         host.Run("CloseCurrentWindow");
         browser.Start("/page.html");
+    }
+
+    [Fact]
+    public void AWaitForAMissingTitleLeavesFocusOnTheWindowItStartedIn()
+    {
+        string source = browser.File("opener.html");
+        browser.Start("/opener.html");
+        host.Run("2017463121|2017463162=No such title|2017490265=1");
+        host.Run("2017482330|2017482366=" + source);
+        browser.Start("/page.html");
+        Assert.Contains("<title>Opener</title>", File.ReadAllText(source));
+    }
+
+    [Fact]
+    public void CloseCurrentWindowClosesItAndGoesToTheWindowLeft()
+    {
+        string source = browser.File("left.html");
+        browser.Start("/opener.html");
+        host.Run("CloseCurrentWindow");
+        host.Run("2017482330|2017482366=" + source);
+        browser.Start("/page.html");
+        Assert.Contains("<title>Second</title>", File.ReadAllText(source));
     }
 
     [Fact]

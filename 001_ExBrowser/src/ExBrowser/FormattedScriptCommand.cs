@@ -13,7 +13,7 @@ namespace ExBrowser
         {
             string[] arguments = new string[1]
             {
-                string.Format(CultureInfo.InvariantCulture, "isContentEditable.js", new object[2]
+                string.Format(CultureInfo.InvariantCulture, "window.open('{0}', '{1}'); null;", new object[2]
             {
                     locator,
                     value

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using UBotPlugin;
 using ExBrowser.webdriver;
@@ -57,7 +58,8 @@ namespace ExBrowser
             webDriver.SwitchTo().DefaultContent();
             try
             {
-                webDriver.FindElement(By.TagName("html")).SendKeys(Keys.Control + Keys.Shift + Keys.Tab);
+                webDriver.Close();
+                webDriver.SwitchTo().Window(Enumerable.Last<string>(webDriver.WindowHandles));
                 Thread.Sleep(TimeSpan.FromMilliseconds(250.0));
             }
             catch (Exception exception)

@@ -28,7 +28,7 @@ namespace ExBrowser
             IWebElement webElement = this.elementFinder.FindElement(driver, locator);
             string b = webElement.TagName;
             string strB = webElement.GetAttribute("type");
-            if ((b.ToLowerInvariant() == "input" && strB != null) && (strB.ToLowerInvariant() == "date"))
+            if ((b.ToLowerInvariant() == "input" && strB != null) && (strB.ToLowerInvariant() == "date" || strB.ToLowerInvariant() == "file"))
             {
                 webElement.SendKeys(Keys);
                 return null;
