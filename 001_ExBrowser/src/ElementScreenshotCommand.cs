@@ -98,11 +98,13 @@ internal sealed class ElementScreenshotCommand : UBotPlugin.IUBotCommand {
 				} else if (imageFormat == ResourceStringLoader.ResolveString(2017488405)) {
 					cropped.Save(e[ResourceStringLoader.ResolveString(2017488895)], System.Drawing.Imaging.ImageFormat.Png);
 				}
+				cropped.Dispose();
 			} catch (Exception ex) {
 				ErrorLogger.Log(threadId,
 				       ResourceStringLoader.ResolveString(2017488459) + e[ResourceStringLoader.ResolveString(2017488774)] + ResourceStringLoader.ResolveString(2017480815) +
 				       Environment.NewLine + ex);
 			}
+			image.Dispose();
 		} finally {
 			stream.Dispose();
 		}
