@@ -334,7 +334,8 @@ namespace ElveDex
 
 
         /// <summary>
-        /// Removes a specific browser from the global collection and calls the dispose method.
+        /// Removes a specific browser from the global collection, leaving its place empty so the later browsers
+        /// keep their numbers, and calls the dispose method.
         /// </summary>
         /// <param name="offset">the offset address of the browser stored in the global Browsers collection</param>
         public static void RemoveBrowser(int offset)
@@ -343,7 +344,7 @@ namespace ElveDex
             {
                 
                 UBotWebBrowser toRemove = browsers[offset];
-               browsers.Remove(toRemove);
+               browsers[offset] = null;
                toRemove.Dispose();
                toRemove = null;
             }
@@ -443,7 +444,7 @@ namespace ElveDex
                 {
                     foreach (ChromiumWebBrowser browser in browsers)
                     {
-                        browser.Dispose();
+                        browser?.Dispose();
                     }
                     Cef.Shutdown();
                     Process.GetCurrentProcess().Kill();

@@ -260,8 +260,10 @@ namespace ElveDex
                         selectedAcceptFilter.ToString(),
                         multiple,
                         });
+                        return;
                     }
                 }
+                callback.Continue(selectedAcceptFilter, new List<string>());
             });
             
             return true;
@@ -796,9 +798,6 @@ namespace ElveDex
                 if (userAgent != "Mozilla/5.0 (Windows NT 6.1; WOW64) AppleWebKit/537.1 (KHTML, like Gecko) Chrome/21.0.1180.83 Safari/537.1")
                     settings.UserAgent = userAgent;
 
-                settings.CefCommandLineArgs.Add("disable-web-security", "1");
-                settings.CefCommandLineArgs.Add("allow-file-access-from-files", "1");
-                settings.CefCommandLineArgs.Add("allow-file-access", "1");
                 if (enableFlash)
                 {
                     settings.CefCommandLineArgs.Add("debug-plugin-loading", "1");
@@ -875,7 +874,8 @@ namespace ElveDex
                 browser.IsTakingScreenShot = true;
                 browser.Size = FullSize;
                 Thread.Sleep(1000);
-                while (FullSize.Height != browser.LastRenderSize.Height)
+                int count = 0;
+                while (FullSize.Height != browser.LastRenderSize.Height && count++ < 1000)
                 {
                     browser.GetBrowserHost().WasResized();
                    

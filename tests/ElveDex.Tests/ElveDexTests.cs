@@ -109,6 +109,23 @@ public class ElveDexTests
     }
 
     [Fact]
+    public void RemovingAViewLeavesTheLaterViewsTheirNumbers()
+    {
+        using (var session = new Session())
+        {
+            session.Send("add_webview");
+            session.Expect("ready");
+            session.Send("add_webview");
+            Assert.Equal(new[] { "2" }, session.Expect("ready").Parameters);
+            session.Send("remove_webview", "1");
+            session.Send("add_webview");
+            Assert.Equal(new[] { "3" }, session.Expect("ready").Parameters);
+            session.Send("execute_javascript", "2", "boundObject.sendBrowserMessage('answer', [])");
+            Assert.Equal(new[] { "2" }, session.Expect("answer").Parameters);
+        }
+    }
+
+    [Fact]
     public void PagesGetJQueryAndTheStartScriptInPlaceOfItsHead()
     {
         using (var session = new Session())
@@ -119,6 +136,20 @@ public class ElveDexTests
             session.Send("refresh", "0");
             session.Expect("dom_became_ready");
             Assert.Equal(new[] { "function" }, session.Ask("typeof jQuery"));
+        }
+    }
+
+    [Fact]
+    public void PagesReadTheirOwnSiteButNotOthers()
+    {
+        const string read = "(function () { var x = new XMLHttpRequest(); try { x.open('GET', '{0}', false); x.send(); return 'read'; } catch (e) { return 'refused'; } })()";
+        using (var session = new Session())
+        {
+            session.Navigate();
+            Assert.Equal(new[] { "read" }, session.Ask(read.Replace("{0}", Url)));
+            session.Send("load_html", "0", "<title>Another site</title>");
+            session.Expect("dom_became_ready");
+            Assert.Equal(new[] { "refused" }, session.Ask(read.Replace("{0}", Url)));
         }
     }
 
@@ -171,6 +202,18 @@ public class ElveDexTests
             Assert.Equal(new byte[] { 0, 0, 0xcc, 0xff }, image.Data.Skip(image.Data.Length - 4).ToArray());
             var view = session.Expect("view_changed");
             Assert.Equal(new[] { "400", "300" }, view.Parameters.Skip(1).Take(2).ToArray());
+        }
+    }
+
+    [Fact]
+    public void FullBrowserImageOfAHiddenViewStillAnswers()
+    {
+        using (var session = new Session())
+        {
+            session.Navigate();
+            session.Send("set_visible", "0", "false");
+            session.Send("get_full_browser_image", "0");
+            session.Expect("image_received");
         }
     }
 
@@ -240,6 +283,26 @@ public class ElveDexTests
             Assert.Equal(new[] { "0" }, session.Expect("ready").Parameters);
             session.Navigate();
             Assert.Equal(new[] { "kept" }, session.Ask("fromStartScript"));
+        }
+    }
+
+    [Fact]
+    public void AFileChooserThePageScriptCannotDescribeIsCancelledSoTheNextGetsTheDownloadFile()
+    {
+        string file = typeof(ElveDexTests).Assembly.Location;
+        using (var session = new Session())
+        {
+            session.Send("load_html", "0", "<input type='file' style='width:300px;height:100px'>");
+            session.Expect("dom_became_ready");
+            // The start script has no uscript.getCurrentElementInfo to tell the handler about the input.
+            session.Send("mouse_move", "0", "50", "50");
+            session.Send("mouse_down", "0");
+            session.Send("mouse_up", "0");
+            session.Ask("1");
+            session.Send("set_download_file", "0", file);
+            session.Send("mouse_down", "0");
+            session.Send("mouse_up", "0");
+            Assert.Equal(new[] { "0", file, "" }, session.Expect("file_chooser_requested").Parameters);
         }
     }
 
