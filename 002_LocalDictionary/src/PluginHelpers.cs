@@ -17,7 +17,7 @@ namespace LocalDictionary
             var lockit = new object();
 
             var length = 50;
-            const string XRX = "azertyuiopqsdfghjklmwxcvbnAZERTYUIOPQSDFGHJKLMWXCVBN1234567890_-#%!";
+            const string Characters = "azertyuiopqsdfghjklmwxcvbnAZERTYUIOPQSDFGHJKLMWXCVBN1234567890_-#%!";
 
             string result = "";
 
@@ -25,7 +25,7 @@ namespace LocalDictionary
             {
                 lock (lockit)
                 {
-                    result = result + XRX[random.Next(XRX.Length)];
+                    result = result + Characters[random.Next(Characters.Length)];
                 }
 
                 
