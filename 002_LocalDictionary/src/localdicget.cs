@@ -73,13 +73,13 @@ namespace LocalDictionary
 
                 try
                 {
-                    var thread = Thread.CurrentThread.Name;
+                    var threadName = Thread.CurrentThread.Name;
 
                     // A missing key returns empty text, not this instance's previous value.
                     _returnValue = "";
-                    if (Cocontainer.VarDictionary[thread].ContainsKey(key))
+                    if (Cocontainer.VarDictionary[threadName].ContainsKey(key))
                     {
-                        _returnValue = Cocontainer.VarDictionary[thread][key];
+                        _returnValue = Cocontainer.VarDictionary[threadName][key];
                     }
 
                 }
