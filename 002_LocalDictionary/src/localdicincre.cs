@@ -53,7 +53,6 @@ namespace LocalDictionary
                 }
                 PluginHelpers.InitDictionaries();
 
-                string key = parameters["key"];
                 var threadName = Thread.CurrentThread.Name;
                 int currentValue;
 
