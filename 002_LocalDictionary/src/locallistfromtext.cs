@@ -47,7 +47,7 @@ namespace LocalDictionary
             {
                 // StringSplitOptions.None keeps empty pieces, e.g. "a,,b" on "," gives "a", "",
                 // "b".
-                CoList.VarLists[managedThreadId.ToString()][listName_].AddRange(text.Split(new string[] { delim }, StringSplitOptions.None).ToList());
+                CoList.VarLists[managedThreadId.ToString()][listName_].AddRange(text.Split(new string[] { delim }, StringSplitOptions.None));
             }
             else
             {
