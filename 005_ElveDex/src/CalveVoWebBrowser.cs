@@ -1,4 +1,4 @@
-// Program.2.cs and the handlers name the browser UBotWebBrowser and its render handler UbotRenderHandler.
+// Program.cs and the handlers name the browser UBotWebBrowser and its render handler UbotRenderHandler.
 global using UBotWebBrowser = ElveDex.CalveVoWebBrowser;
 global using UbotRenderHandler = ElveDex.CalvevoRenderHandler;
 using System;
