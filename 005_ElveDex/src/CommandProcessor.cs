@@ -136,7 +136,7 @@ namespace ElveDex
                         break;
 
                     case ("get_cookies"):
-                        var cm = new CookieMonster();
+                        var cm = new CookieCollector();
                         if (Cef.GetGlobalCookieManager().VisitAllCookies(cm))
                             cm.WaitForAllCookies();
 

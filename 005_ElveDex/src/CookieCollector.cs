@@ -9,7 +9,7 @@ namespace ElveDex
     /// Collects the names and values of the cookies the engine visits. The engine releases the visitor
     /// when it has visited them all (or found none), which ends WaitForAllCookies.
     /// </summary>
-    class CookieMonster : ICookieVisitor
+    class CookieCollector : ICookieVisitor
     {
         private readonly List<Tuple<string, string>> namesValues = new List<Tuple<string, string>>();
         private readonly ManualResetEvent visited = new ManualResetEvent(false);
