@@ -21,16 +21,16 @@ namespace ElveDex
         public void OnBeforeDownload(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IBeforeDownloadCallback callback)
         {
             OnBeforeDownloadFired?.Invoke(this, downloadItem);
-            string dllFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string downloadPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             if (!callback.IsDisposed)
             {
                 using (callback)
                 {
-                    callback.Continue(dllFile, false);
+                    callback.Continue(downloadPath, false);
                 }
             }
 
-            Program.AddBrowserCommand("download_requested", _browser, dllFile, downloadItem.Id.ToString() , downloadItem.SuggestedFileName);
+            Program.AddBrowserCommand("download_requested", _browser, downloadPath, downloadItem.Id.ToString() , downloadItem.SuggestedFileName);
         }
 
         public void OnDownloadUpdated(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IDownloadItemCallback callback)

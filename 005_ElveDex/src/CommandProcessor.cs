@@ -300,7 +300,7 @@ namespace ElveDex
                         {
                             WaitForPageLoaded(browser);
                             CheckIfBrowserHasToResetSize(browser, c.Parameters[1]);
-                            ExecuteJSWithREsult(browser, c.Parameters[1]);
+                            ExecuteJSWithResult(browser, c.Parameters[1]);
                         }
                         break;
 
@@ -330,7 +330,7 @@ namespace ElveDex
         {
             List<string> fileChosen = new List<string>();
             bool MultipleBool = multiple == "1";
-            bool fileChoosen = false;
+            bool accepted = false;
             Form onTop = new Form();
             onTop.WindowState = FormWindowState.Maximized;
             onTop.Visible = false;
@@ -339,22 +339,22 @@ namespace ElveDex
             {
                 if (MultipleBool)
                 {
-                    OpenFileDialog folderBrowser = new OpenFileDialog();
-                    folderBrowser.Multiselect = true;
-                    if (folderBrowser.ShowDialog(onTop) == DialogResult.OK)
+                    OpenFileDialog dlg = new OpenFileDialog();
+                    dlg.Multiselect = true;
+                    if (dlg.ShowDialog(onTop) == DialogResult.OK)
                     {
-                        fileChosen.AddRange(folderBrowser.FileNames);
-                        fileChoosen = true;
+                        fileChosen.AddRange(dlg.FileNames);
+                        accepted = true;
                     }
                 }
                 else
                 {
-                    OpenFileDialog folderBrowser = new OpenFileDialog();
+                    OpenFileDialog dlg = new OpenFileDialog();
 
-                    if (folderBrowser.ShowDialog(onTop) == DialogResult.OK)
+                    if (dlg.ShowDialog(onTop) == DialogResult.OK)
                     {
-                        fileChosen.Add(folderBrowser.FileName);
-                        fileChoosen = true;
+                        fileChosen.Add(dlg.FileName);
+                        accepted = true;
                     }
                 }
             }
@@ -364,13 +364,13 @@ namespace ElveDex
                 if (dlg.ShowDialog(onTop) == DialogResult.OK)
                 {
                     fileChosen.Add(dlg.FileName);
-                    fileChoosen = true;
+                    accepted = true;
                 }
             }
 
             browser.JsCallBack?.Continue(Convert.ToInt32(selectedAcceptFilter), fileChosen);
 
-            if (fileChoosen)
+            if (accepted)
                 if (fileChosen.Count > 0)
                     Program.AddBrowserCommand("file_chooser_requested", browser, fileChosen[0], variable);
             onTop.Dispose();
@@ -439,7 +439,7 @@ namespace ElveDex
             }
         }
 
-        public static JavascriptResponse ExecuteJSWithREsult(CalveVoWebBrowser browser, string script)
+        public static JavascriptResponse ExecuteJSWithResult(CalveVoWebBrowser browser, string script)
         {
             if (browser != null)
             {
@@ -529,8 +529,8 @@ namespace ElveDex
             string[] stringSeparators = new string[] { _separator };
             string dep = ElveDex.Properties.Resources.ResourceManager.GetString("JQuery");
             
-            var dot = cParameter.Split(stringSeparators, 2, System.StringSplitOptions.RemoveEmptyEntries);
-            return dep + "\n\n" + dot[1];
+            var parts = cParameter.Split(stringSeparators, 2, System.StringSplitOptions.RemoveEmptyEntries);
+            return dep + "\n\n" + parts[1];
         }
 
         private static void OnKeyEvent(CalveVoWebBrowser browser, Command c)
