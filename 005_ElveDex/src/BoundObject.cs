@@ -41,7 +41,7 @@ namespace ElveDex
 
         public void SendMessage(string name, object[] args)
         {
-            Program.AddCommand(name.ToString(), args);
+            Program.AddCommand(name, args);
         }
 
         /// <summary>

@@ -38,15 +38,13 @@ namespace ElveDex
 
         public virtual ScreenInfo? GetScreenInfo()
         {
-            ScreenInfo screenInfo = new ScreenInfo { DeviceScaleFactor = 1.0f };
-            return screenInfo;
+            return new ScreenInfo { DeviceScaleFactor = 1.0f };
         }
 
         public virtual Rect? GetViewRect()
         {
             Size size = browser.Size;
-            var rect = new Rect(0, 0, size.Width, size.Height);
-            return rect;
+            return new Rect(0, 0, size.Width, size.Height);
         }
 
         public virtual bool GetScreenPoint(int viewX, int viewY, out int screenX, out int screenY)

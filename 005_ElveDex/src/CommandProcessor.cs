@@ -422,8 +422,7 @@ namespace ElveDex
 
                 CefSharpSettings.WcfEnabled = true;
                 CefSharpSettings.LegacyJavascriptBindingEnabled = true;
-                var bphandler = new CalvevoBrowserProcessHandler();
-                Cef.Initialize(settings, true, bphandler);
+                Cef.Initialize(settings, true, new CalvevoBrowserProcessHandler());
 
                 var b = Program.CreateNewBrowser();
                 b.AllowFlash = enableFlash;
@@ -505,8 +504,7 @@ namespace ElveDex
         private static void WaitForPageLoaded(CalveVoWebBrowser browser)
         {
             int count = 0;
-            int timeout = Program.WatchTimeout;
-            while (browser != null && browser.IsLoading && count < timeout)
+            while (browser != null && browser.IsLoading && count < Program.WatchTimeout)
             {
                 System.Threading.Thread.Sleep(100);
                 count++;
@@ -525,8 +523,7 @@ namespace ElveDex
 
         private static string UpdateJQuery(string cParameter)
         {
-            string _separator = "(window);";
-            string[] stringSeparators = new string[] { _separator };
+            string[] stringSeparators = new string[] { "(window);" };
             string dep = ElveDex.Properties.Resources.ResourceManager.GetString("JQuery");
             
             var parts = cParameter.Split(stringSeparators, 2, System.StringSplitOptions.RemoveEmptyEntries);

@@ -19,9 +19,8 @@ namespace ElveDex
                     newBrowser.Load(targetUrl);
 
                     // trigger the external_link_requested
-                    UBotWebBrowser sourceBrowser = (UBotWebBrowser)browserControl;
                     Program.ByPassWebView = true;
-                    Program.AddBrowserCommand("external_link_requested", sourceBrowser, targetUrl);
+                    Program.AddBrowserCommand("external_link_requested", wb, targetUrl);
 
                 }
                 catch (Exception e )
