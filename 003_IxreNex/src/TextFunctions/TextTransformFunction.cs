@@ -5,7 +5,7 @@ using Guards;
 using StringResources;
 using UBotPlugin;
 
-namespace TextFunctions2
+namespace TextFunctions
 {
     class TextTransformFunction : IUBotFunction
     {

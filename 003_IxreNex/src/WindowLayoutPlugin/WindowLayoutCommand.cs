@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using UBotPlugin;
 using ZipTextUtilities;
 
-namespace WindowLayoutPlugin2 {
+namespace WindowLayoutPlugin {
     class WindowLayoutCommand : IUBotCommand {
         #region Interface Defaults
         private Object sourceValue;

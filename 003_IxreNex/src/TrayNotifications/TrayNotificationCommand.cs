@@ -5,10 +5,9 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
 using App.TrayMinimizer;
-using TrayNotifications;
 using UBotPlugin;
 
-namespace TrayNotifications2
+namespace TrayNotifications
 {
 	/// <summary>
 	/// Command that reads its settings in Execute and then queues the tray popup onto the WPF UI

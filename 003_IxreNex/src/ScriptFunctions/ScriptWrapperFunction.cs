@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UBotPlugin;
 
-namespace ScriptFunctions2
+namespace ScriptFunctions
 {
 
     /// <summary>
