@@ -5,11 +5,11 @@ using System.Collections.Generic;
 /// Add-in function that formats a time for a culture; the studio reads the result through
 /// ReturnValue after Execute.
 /// </summary>
-class CalculationFunction : UBotPlugin.IUBotFunction
+class DateTimeToStringFunction : UBotPlugin.IUBotFunction
 {
     private readonly List<UBotPlugin.UBotParameterDefinition> _parameterDefinitions;
     private object _returnValue;
-    public CalculationFunction()
+    public DateTimeToStringFunction()
     {
         // Starts as empty text so ReturnValueType can read the runtime type before the first run
         // without a null check.

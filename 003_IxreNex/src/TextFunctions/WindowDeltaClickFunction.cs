@@ -9,13 +9,13 @@ namespace TextFunctions
     /// Function that returns a script snippet clicking at an offset inside the window whose title
     /// is given.
     /// </summary>
-    class MessageFormatFunction : IUBotFunction
+    class WindowDeltaClickFunction : IUBotFunction
     {
         private Object returnValue;  
 
         private readonly List<UBotParameterDefinition> parameters;  
 
-        public MessageFormatFunction()
+        public WindowDeltaClickFunction()
         {
             returnValue = ""; 
             parameters = new List<UBotParameterDefinition>();
