@@ -128,7 +128,7 @@ namespace MainMenuPlugin
             // The script runs on its own thread so the click handler returns right away. A new
             // Thread is a foreground thread by default, so a running script keeps the process
             // alive.
-            Thread thread = new Thread(scriptRunner.RunScript2);
+            Thread thread = new Thread(scriptRunner.RunScript);
             thread.Start();
         }
 
@@ -321,7 +321,7 @@ namespace MainMenuPlugin
                 return entry.Key == header;
             }
 
-            internal void RunScript2()
+            internal void RunScript()
             {
                 try
                 {

@@ -107,7 +107,7 @@ namespace ScriptMenuPlugin
 			context.singleOrDefault = ScriptMenuCommand.CachedPages.SingleOrDefault(new Func<KeyValuePair<string, string>, bool>(context.MatchesHeader));
 			// The script runs on a new thread so the UI thread is not blocked while it executes;
 			// errors are reported from that thread.
-			Thread thread = new Thread(new ThreadStart(context.RunScript4));
+			Thread thread = new Thread(new ThreadStart(context.RunScript));
 			thread.Start();
 		}
 
@@ -258,7 +258,7 @@ namespace ScriptMenuPlugin
 				return a.Key == this.header;
 			}
 
-			internal void RunScript4()
+			internal void RunScript()
 			{
 				try
 				{

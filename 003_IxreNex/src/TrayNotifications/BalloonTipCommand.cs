@@ -339,7 +339,7 @@ namespace TrayNotifications
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static ToolTipIcon ConvertToToolTipIcon(object iconName)
         {
-            return App.TrayMinimizer.TrayController.GetTYpe(iconName);
+            return App.TrayMinimizer.TrayController.GetToolTipIcon(iconName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -180,7 +180,7 @@ namespace ZipTextUtilities
                                     {
                                         using (System.IO.StreamReader streamReader = new System.IO.StreamReader(stream, (System.Text.Encoding)UtilityHelpers.GetUtf8Encoding()))
                                         {
-                                            UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd3(streamReader));
+                                            UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd(streamReader));
                                         }
                                     }
                                 }
@@ -255,7 +255,7 @@ namespace ZipTextUtilities
                             {
                                 using (System.IO.StreamReader streamReader = new System.IO.StreamReader(stream, (System.Text.Encoding)UtilityHelpers.GetUtf8Encoding()))
                                 {
-                                    UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd3(streamReader));
+                                    UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd(streamReader));
                                 }
                             }
                         }
@@ -578,7 +578,7 @@ namespace ZipTextUtilities
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ReadToEnd3(object a)
+        internal static object ReadToEnd(object a)
         {
             return ((System.IO.TextReader)a).ReadToEnd();
         }

@@ -113,7 +113,7 @@ namespace App.TrayMinimizer
                 // if the window title changes.
                 balloonText = ((Window)main).Title;
             }
-            ((NotifyIcon)TrayController.TrayIcon).ShowBalloonTip((int)(balloonTimeout * 1000), (string)balloonTitle, (string)balloonText, GetTYpe(balloonIcon));
+            ((NotifyIcon)TrayController.TrayIcon).ShowBalloonTip((int)(balloonTimeout * 1000), (string)balloonTitle, (string)balloonText, GetToolTipIcon(balloonIcon));
 
             IsNotified = true;
         }
@@ -161,10 +161,10 @@ namespace App.TrayMinimizer
         /// <summary>
         /// Unrecognized or empty names fall back to Warning, for example "warning" or "".
         /// </summary>
-        public static ToolTipIcon GetTYpe(object boloonIcon)
+        public static ToolTipIcon GetToolTipIcon(object iconName)
         {
             ToolTipIcon ss;
-            switch ((string)boloonIcon)
+            switch ((string)iconName)
             {
                 case "Error": ss = ToolTipIcon.Error; break;
                 case "Info": ss = ToolTipIcon.Info; break;
