@@ -60,8 +60,8 @@ namespace HotkeyCommands
             {
                 _studio = processManager;
 
-                string actCmd = parameters["Key to monitorr"];
-                string key = parameters["Command to Run"];
+                string hotkey = parameters["Key to monitorr"];
+                string script = parameters["Command to Run"];
                 string cmd = parameters["Cmd"].Trim();
 
                 if (_hotkeys == null)
@@ -71,11 +71,11 @@ namespace HotkeyCommands
                 {
                     // The bound script text always ends with "|", appended only when missing, so
                     // re-adding "a|" stores "a|" rather than "a||".
-                    _hotkeys[actCmd] = key.EndsWith("|") ? key : key + "|";
+                    _hotkeys[hotkey] = script.EndsWith("|") ? script : script + "|";
                 }
-                else if (_hotkeys.ContainsKey(actCmd))
+                else if (_hotkeys.ContainsKey(hotkey))
                 {
-                    _hotkeys.Remove(actCmd);
+                    _hotkeys.Remove(hotkey);
                 }
 
             }

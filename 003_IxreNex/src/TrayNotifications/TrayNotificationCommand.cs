@@ -25,10 +25,10 @@ namespace TrayNotifications
 			this.title = "";
 			this.message = "";
 			this.detail = "";
-			this.mode = "";
+			this.iconSource = "";
 			this.duration = 3.0;
 			this.iconKind = "";
-			this.placement = "";
+			this.clickAction = "";
 			this.parameters = new List<UBotParameterDefinition>();
 			// Each parameter name here is also the dictionary key that Execute reads, so any
 			// renamed text must change in both places or Execute throws KeyNotFoundException.
@@ -156,7 +156,7 @@ namespace TrayNotifications
 				this.title = b[StringResources.StringTable.Get(9948)];
 				this.message = b[StringResources.StringTable.Get(10070)];
 				this.detail = b[StringResources.StringTable.Get(10168)];
-				this.mode = b[StringResources.StringTable.Get(10566)];
+				this.iconSource = b[StringResources.StringTable.Get(10566)];
 				// double.Parse uses the current culture, so "2.5" can fail or read differently
 				// under a comma-decimal locale. A failed parse lands in the catch below and
 				// nothing is shown.
@@ -173,9 +173,9 @@ namespace TrayNotifications
 				{
 					this.message = StringResources.StringTable.Get(11132);
 				}
-				this.firstOption = bool.Parse(b[StringResources.StringTable.Get(10900)]);
-				this.secondOption = bool.Parse(b[StringResources.StringTable.Get(11006)]);
-				this.placement = b[StringResources.StringTable.Get(10450)];
+				this.hideOnMinimize = bool.Parse(b[StringResources.StringTable.Get(10900)]);
+				this.showInTray = bool.Parse(b[StringResources.StringTable.Get(11006)]);
+				this.clickAction = b[StringResources.StringTable.Get(10450)];
 				// BeginInvoke only queues the call and returns at once. The popup reads the fields
 				// of a copy taken here, so a second Execute before then cannot change the values
 				// the first call shows.
@@ -266,7 +266,7 @@ namespace TrayNotifications
 		{
 			// MainWindow may be null if the application has no main window yet. That value is
 			// passed on unchanged to TrayController.Configure.
-			TrayNotificationCommand.ShowNotification(TrayNotificationCommand.GetMainWindow(TrayNotificationCommand.GetCurrentApplication()), this.title, this.message, this.detail, this.mode, this.duration, this.iconKind, this.placement, this.firstOption, this.secondOption);
+			TrayNotificationCommand.ShowNotification(TrayNotificationCommand.GetMainWindow(TrayNotificationCommand.GetCurrentApplication()), this.title, this.message, this.detail, this.iconSource, this.duration, this.iconKind, this.clickAction, this.hideOnMinimize, this.showInTray);
 		}
 
 		/// <summary>
@@ -338,9 +338,9 @@ namespace TrayNotifications
 			return ((System.Windows.Application)application).MainWindow;
 		}
 
-		internal static void ShowNotification(object window, object title, object message, object detail, object mode, double duration, object iconKind, object placement, bool firstOption, bool secondOption)
+		internal static void ShowNotification(object window, object title, object message, object detail, object iconSource, double duration, object iconKind, object clickAction, bool hideOnMinimize, bool showInTray)
 		{
-			TrayController.Configure(window, title, message, detail, mode, duration, iconKind, placement, firstOption, secondOption);
+			TrayController.Configure(window, title, message, detail, iconSource, duration, iconKind, clickAction, hideOnMinimize, showInTray);
 		}
 
 		internal static void LoadLibrary()
@@ -370,20 +370,20 @@ namespace TrayNotifications
 
 		private object detail;
 
-		private object mode;
+		private object iconSource;
 
 		private double duration;
 
 		private object iconKind;
 
-		private object placement;
+		private object clickAction;
 
-		private bool firstOption;
+		private bool hideOnMinimize;
 
 		/// <summary>
-		/// Like firstOption, this is overwritten from the parameters on every successful Execute.
+		/// Like hideOnMinimize, this is overwritten from the parameters on every successful Execute.
 		/// </summary>
-		private bool secondOption = false;
+		private bool showInTray = false;
 
 		private readonly List<UBotParameterDefinition> parameters;
 	}
