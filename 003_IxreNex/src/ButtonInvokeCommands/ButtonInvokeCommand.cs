@@ -153,39 +153,39 @@ namespace ButtonInvokeCommands
 			Startup.Bootstrapper.Initialize();
 		}
 
-		internal static object GetResourceString(int A_0)
+		internal static object GetResourceString(int id)
 		{
-			return StringResources.StringTable.Get(A_0);
+			return StringResources.StringTable.Get(id);
 		}
 
-		internal static void SetDefaultValue(object A_0, object A_1)
+		internal static void SetDefaultValue(object definition, object value)
 		{
-			((UBotParameterDefinition)A_0).DefaultValue = A_1;
+			((UBotParameterDefinition)definition).DefaultValue = value;
 		}
 
-		internal static Type GetObjectType(object A_0)
+		internal static Type GetObjectType(object value)
 		{
-			return A_0.GetType();
+			return value.GetType();
 		}
 
-		internal static bool TypesEqual(Type A_0, Type A_1)
+		internal static bool TypesEqual(Type left, Type right)
 		{
-			return A_0 == A_1;
+			return left == right;
 		}
 
-		internal static object ConcatStrings(object A_0, object A_1)
+		internal static object ConcatStrings(object first, object second)
 		{
-			return string.Concat((string)A_0, (string)A_1);
+			return string.Concat((string)first, (string)second);
 		}
 
-		internal static object GetMemberName(object A_0)
+		internal static object GetMemberName(object member)
 		{
-			return ((MemberInfo)A_0).Name;
+			return ((MemberInfo)member).Name;
 		}
 
-		internal static bool StringContains(object A_0, object A_1)
+		internal static bool StringContains(object text, object value)
 		{
-			return ((string)A_0).Contains((string)A_1);
+			return ((string)text).Contains((string)value);
 		}
 
 		internal static object GetCurrentApplication()
@@ -193,34 +193,34 @@ namespace ButtonInvokeCommands
 			return Application.Current;
 		}
 
-		internal static object GetMainWindow(object A_0)
+		internal static object GetMainWindow(object application)
 		{
-			return ((Application)A_0).MainWindow;
+			return ((Application)application).MainWindow;
 		}
 
-		internal static object FindElementByName(object A_0, object A_1)
+		internal static object FindElementByName(object element, object name)
 		{
-			return ((FrameworkElement)A_0).FindName((string)A_1);
+			return ((FrameworkElement)element).FindName((string)name);
 		}
 
-		internal static bool IsElementEnabled(object A_0)
+		internal static bool IsElementEnabled(object element)
 		{
-			return ((UIElement)A_0).IsEnabled;
+			return ((UIElement)element).IsEnabled;
 		}
 
-		internal static bool IsButtonPressed(object A_0)
+		internal static bool IsButtonPressed(object button)
 		{
-			return ((ButtonBase)A_0).IsPressed;
+			return ((ButtonBase)button).IsPressed;
 		}
 
-		internal static object GetAutomationPattern(object A_0, PatternInterface A_1)
+		internal static object GetAutomationPattern(object peer, PatternInterface pattern)
 		{
-			return ((AutomationPeer)A_0).GetPattern(A_1);
+			return ((AutomationPeer)peer).GetPattern(pattern);
 		}
 
-		internal static void InvokeProvider(object A_0)
+		internal static void InvokeProvider(object provider)
 		{
-			((IInvokeProvider)A_0).Invoke();
+			((IInvokeProvider)provider).Invoke();
 		}
 
 		internal static void RunStartupTasks()

@@ -190,45 +190,45 @@ namespace ThreadPriorityPlugins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int A_0)
+        internal static object LookupString(int id)
         {
-            return StringResources.StringTable.Get(A_0);
+            return StringResources.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetDefaultValue(object A_0, object A_1)
+        internal static void SetDefaultValue(object definition, object value)
         {
-            ((UBotParameterDefinition)A_0).DefaultValue = A_1;
+            ((UBotParameterDefinition)definition).DefaultValue = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Type GetObjectType(object A_0)
+        internal static Type GetObjectType(object value)
         {
-            return A_0.GetType();
+            return value.GetType();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool TypesEqual(Type A_0, Type A_1)
+        internal static bool TypesEqual(Type left, Type right)
         {
-            return A_0 == A_1;
+            return left == right;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object A_0, object A_1)
+        internal static object ConcatStrings(object first, object second)
         {
-            return string.Concat((string)A_0, (string)A_1);
+            return string.Concat((string)first, (string)second);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetTypeName(object A_0)
+        internal static object GetTypeName(object member)
         {
-            return ((MemberInfo)A_0).Name;
+            return ((MemberInfo)member).Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool ContainsText(object A_0, object A_1)
+        internal static bool ContainsText(object text, object value)
         {
-            return ((string)A_0).Contains((string)A_1);
+            return ((string)text).Contains((string)value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -160,39 +160,39 @@ namespace WindowElementCommands
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int A_0)
+        internal static object LookupString(int id)
         {
-            return StringResources.StringTable.Get(A_0);
+            return StringResources.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Type GetObjectType(object A_0)
+        internal static Type GetObjectType(object value)
         {
-            return A_0.GetType();
+            return value.GetType();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool TypeEquals(Type A_0, Type A_1)
+        internal static bool TypeEquals(Type left, Type right)
         {
-            return A_0 == A_1;
+            return left == right;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object A_0, object A_1)
+        internal static object ConcatStrings(object first, object second)
         {
-            return (string)A_0 + (string)A_1;
+            return (string)first + (string)second;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetMemberName(object A_0)
+        internal static object GetMemberName(object member)
         {
-            return ((MemberInfo)A_0).Name;
+            return ((MemberInfo)member).Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool StringContains(object A_0, object A_1)
+        internal static bool StringContains(object text, object value)
         {
-            return ((string)A_0).Contains((string)A_1);
+            return ((string)text).Contains((string)value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -173,45 +173,45 @@ namespace WindowTaskbarCommands
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int A_0)
+        internal static object LookupString(int id)
         {
-            return StringResources.StringTable.Get(A_0);
+            return StringResources.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetDefaultValue(object A_0, object A_1)
+        internal static void SetDefaultValue(object definition, object value)
         {
-            ((UBotParameterDefinition)A_0).DefaultValue = A_1;
+            ((UBotParameterDefinition)definition).DefaultValue = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Type GetObjectType(object A_0)
+        internal static Type GetObjectType(object value)
         {
-            return A_0.GetType();
+            return value.GetType();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool TypeEquals(Type A_0, Type A_1)
+        internal static bool TypeEquals(Type left, Type right)
         {
-            return A_0 == A_1;
+            return left == right;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object A_0, object A_1)
+        internal static object ConcatStrings(object first, object second)
         {
-            return (string)A_0 + (string)A_1;
+            return (string)first + (string)second;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetMemberName(object A_0)
+        internal static object GetMemberName(object member)
         {
-            return ((MemberInfo)A_0).Name;
+            return ((MemberInfo)member).Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool StringContains(object A_0, object A_1)
+        internal static bool StringContains(object text, object value)
         {
-            return ((string)A_0).Contains((string)A_1);
+            return ((string)text).Contains((string)value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -221,15 +221,15 @@ namespace WindowTaskbarCommands
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetMainWindow(object A_0)
+        internal static object GetMainWindow(object application)
         {
-            return ((Application)A_0).MainWindow;
+            return ((Application)application).MainWindow;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetShowInTaskbar(object A_0, bool A_1)
+        internal static void SetShowInTaskbar(object window, bool show)
         {
-            ((Window)A_0).ShowInTaskbar = A_1;
+            ((Window)window).ShowInTaskbar = show;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
