@@ -43,12 +43,12 @@ namespace Functions
             {
                 // A parameter value that is not "True" or "False" makes bool.Parse throw. Control
                 // then goes to the catch below, and the result becomes the single error entry.
-                bool LUoShowReadyThreads = bool.Parse(parameters[StringResources.StringTable.Get(18858)]);
+                bool showReadyThreads = bool.Parse(parameters[StringResources.StringTable.Get(18858)]);
                 // A null prefix makes StartsWith throw, and that also ends in the error entry.
                 var threadsPrefix = parameters[StringResources.StringTable.Get(18696)];
-                bool LUoShowPendingThreads = bool.Parse(parameters[StringResources.StringTable.Get(18886)]);
-                bool LUoShowStopThreads = bool.Parse(parameters[StringResources.StringTable.Get(18914)]);
-                bool LUoConvertIntToString = bool.Parse(parameters[StringResources.StringTable.Get(18944)]);
+                bool showPendingThreads = bool.Parse(parameters[StringResources.StringTable.Get(18886)]);
+                bool showStopThreads = bool.Parse(parameters[StringResources.StringTable.Get(18914)]);
+                bool convertIntToString = bool.Parse(parameters[StringResources.StringTable.Get(18944)]);
                 // A fresh list is used on each call, so ReturnValue never mixes results from two
                 // runs.
                 _returnValue = new List<string>();
@@ -106,24 +106,24 @@ namespace Functions
                 // Labelled and plain output both follow the same order: running, then paused, then
                 // stopped. Only the options that are switched on add an entry, so the list can be
                 // empty.
-                if (LUoConvertIntToString)
+                if (convertIntToString)
                 {
-                    if(LUoShowReadyThreads)
+                    if(showReadyThreads)
                         _returnValue.Add(StringResources.StringTable.Get(18968) + NodeThread.ThreadsRuninglList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
 
-                    if (LUoShowPendingThreads)
+                    if (showPendingThreads)
                         _returnValue.Add(StringResources.StringTable.Get(18988) + NodeThread.ThreadsPauseList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
 
-                    if (LUoShowStopThreads)
+                    if (showStopThreads)
                         _returnValue.Add( StringResources.StringTable.Get(19008) + NodeThread.ThreadsStopList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count);
                 }
                 else
                 {
-                    if (LUoShowReadyThreads)
+                    if (showReadyThreads)
                         _returnValue.Add(NodeThread.ThreadsRuninglList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count + "");
-                    if (LUoShowPendingThreads)
+                    if (showPendingThreads)
                         _returnValue.Add(NodeThread.ThreadsPauseList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count + "");
-                    if (LUoShowStopThreads)
+                    if (showStopThreads)
                         _returnValue.Add(NodeThread.ThreadsStopList.Where(t => t.StartsWith(threadsPrefix)).ToList().Count + "");
                 }
 

@@ -69,24 +69,24 @@ namespace MainMenuPlugin
                     return;
                 }
                 menuBuilder.addMainMenu = parameters[StringResources.StringTable.Get(24206)].Replace(StringResources.StringTable.Get(24260), StringResources.StringTable.Get(24528));
-                string[] array = parameters[StringResources.StringTable.Get(24354)].Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] lines = parameters[StringResources.StringTable.Get(24354)].Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 menuBuilder.menuItemsList = new List<MenuItem>();
-                string[] array2 = array;
-                foreach (string value2 in array2)
+                string[] array2 = lines;
+                foreach (string line in array2)
                 {
                     // Each line must contain a comma, because the second field is read directly.
                     // Empty lines, such as one left by a trailing newline or CRLF line ends, are
                     // dropped by the split above. Fields after the second are ignored.
-                    string[] array3 = value2.Split(',');
-                    string text = array3[0];
-                    string text2 = array3[1];
-                    if (!text2.EndsWith(StringResources.StringTable.Get(9226)))
+                    string[] fields = line.Split(',');
+                    string header = fields[0];
+                    string script = fields[1];
+                    if (!script.EndsWith(StringResources.StringTable.Get(9226)))
                     {
-                        text2 += StringResources.StringTable.Get(9226);
+                        script += StringResources.StringTable.Get(9226);
                     }
                     MenuItem menuItem = new MenuItem();
                     menuItem.Foreground = new SolidColorBrush(Color.FromRgb(0, 0, 0));
-                    menuItem.Header = text;
+                    menuItem.Header = header;
                     // Removing the handler before adding it means it is attached exactly once. On
                     // a new MenuItem the removal does nothing.
                     menuItem.Click -= OnMenuItemClick;
@@ -95,7 +95,7 @@ namespace MainMenuPlugin
                     // The map is static and shared by every instance and every execution. A
                     // repeated header overwrites the earlier script path, so both menu entries run
                     // the last one.
-                    ScriptsByHeader[text] = text2;
+                    ScriptsByHeader[header] = script;
                 }
                 // The menu is changed through the application dispatcher, because the main
                 // window's controls belong to the UI thread.

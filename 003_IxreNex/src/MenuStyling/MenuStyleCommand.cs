@@ -129,12 +129,12 @@ namespace MenuStyling
         }
         // Converts a colour string to a frozen Brush.
         [MethodImpl(MethodImplOptions.NoInlining)]
-        Brush ToBrush(string a)
+        Brush ToBrush(string color)
         {
             // The lookup string is put in front of the raw value before conversion, so callers
             // pass the colour without that leading part. Freezing makes the brush read-only and
             // shareable across elements.
-            BrushConverter b = new BrushConverter(); Brush c = (Brush)b.ConvertFrom((string)LookupString(8950) + a); if (c != null) c.Freeze(); return c;
+            BrushConverter converter = new BrushConverter(); Brush brush = (Brush)converter.ConvertFrom((string)LookupString(8950) + color); if (brush != null) brush.Freeze(); return brush;
         }
         #pragma warning restore 1591
         /// <summary>
@@ -146,46 +146,46 @@ namespace MenuStyling
         {
             // FindName looks the menu up by its registered name in the main window. If nothing is
             // found, or the element is not a Menu, the method does nothing.
-            Menu a = System.Windows.Application.Current.MainWindow.FindName(LookupString(24610) as string) as Menu;
-            if (a != null)
+            Menu menu = System.Windows.Application.Current.MainWindow.FindName(LookupString(24610) as string) as Menu;
+            if (menu != null)
             {
                 // int.Parse throws on an empty or non-numeric size, so the default empty size
                 // stops styling here. The System.Drawing font is built only to take its Name,
                 // which becomes the WPF family below.
-                System.Drawing.Font b = new System.Drawing.Font(new System.Drawing.FontFamily((string)fontFamilyName), int.Parse((string)fontSize)); //'Create New Font
-                FontFamily c = new FontFamily(b.Name);
-                a.FontFamily = c;
+                System.Drawing.Font font = new System.Drawing.Font(new System.Drawing.FontFamily((string)fontFamilyName), int.Parse((string)fontSize)); //'Create New Font
+                FontFamily fontFamily = new FontFamily(font.Name);
+                menu.FontFamily = fontFamily;
                 // The size is parsed again for every element and applied in device-independent
                 // units, so "12" gives a FontSize of 12.0.
-                a.FontSize = int.Parse((string)fontSize);
-                a.Foreground = ToBrush((string)foregroundColor);
+                menu.FontSize = int.Parse((string)fontSize);
+                menu.Foreground = ToBrush((string)foregroundColor);
                 // The border and background both come from the background parameter, so the border
                 // blends into the fill.
-                a.BorderBrush = ToBrush((string)backgroundColor);
-                a.Background = ToBrush((string)backgroundColor);
+                menu.BorderBrush = ToBrush((string)backgroundColor);
+                menu.Background = ToBrush((string)backgroundColor);
                 // Only two levels are styled: top-level items and their direct children. Deeper
                 // submenus keep their existing look, and separators or other non-MenuItem entries
                 // are skipped.
-                foreach (object a1 in a.Items)
+                foreach (object entry in menu.Items)
                 {
-                    MenuItem item = a1 as MenuItem;
+                    MenuItem item = entry as MenuItem;
                     if (item != null)
                     {
-                        item.FontFamily = c;
+                        item.FontFamily = fontFamily;
                         item.FontSize = int.Parse((string)fontSize);
                         item.Foreground = ToBrush((string)foregroundColor);
                         item.BorderBrush = ToBrush((string)backgroundColor);
                         item.Background = ToBrush((string)backgroundColor);
-                        foreach (object a2 in item.Items)
+                        foreach (object child in item.Items)
                         {
-                            MenuItem w = a2 as MenuItem;
-                            if (w != null)
+                            MenuItem subItem = child as MenuItem;
+                            if (subItem != null)
                             {
-                                w.FontFamily = c;
-                                w.FontSize = int.Parse((string)fontSize);
-                                w.Foreground = ToBrush((string)foregroundColor);
-                                w.BorderBrush = ToBrush((string)backgroundColor);
-                                w.Background = ToBrush((string)backgroundColor);
+                                subItem.FontFamily = fontFamily;
+                                subItem.FontSize = int.Parse((string)fontSize);
+                                subItem.Foreground = ToBrush((string)foregroundColor);
+                                subItem.BorderBrush = ToBrush((string)backgroundColor);
+                                subItem.Background = ToBrush((string)backgroundColor);
                             }
                         }
                     }

@@ -41,7 +41,7 @@ namespace ProcessInfo
             // The file info is built before the switch for every key, so the main-module lookup
             // runs even for keys that never use the file.
             FileInfo fileInfo = new FileInfo(Process.GetCurrentProcess().MainModule.FileName);
-            float num = 1024f;
+            float bytesPerKilobyte = 1024f;
             // A key not listed in the options matches no case, and the previous return value stays
             // in place.
             switch (key)
@@ -125,13 +125,13 @@ namespace ProcessInfo
                 case "!Allocated Memory (MB)":
                     // Worked example: 52,428,800 from the counter divided twice by 1024 prints as
                     // "50.00".
-                    this.returnValue = (ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id) / num / num).ToString("0.00", CultureInfo.InvariantCulture);
+                    this.returnValue = (ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id) / bytesPerKilobyte / bytesPerKilobyte).ToString("0.00", CultureInfo.InvariantCulture);
                     return;
 
                 case "!Allocated Memory (GB)":
                     // Dividing three times by 1024 turns 52,428,800 into "0.0488281"; the seven
                     // decimals keep small values from showing as zero.
-                    this.returnValue = (ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id) / num / num / num).ToString("0.0000000", CultureInfo.InvariantCulture);
+                    this.returnValue = (ProcessInfoFunction.GetProcessWorkingSet(Process.GetCurrentProcess().Id) / bytesPerKilobyte / bytesPerKilobyte / bytesPerKilobyte).ToString("0.0000000", CultureInfo.InvariantCulture);
                     return;
             }
         }
@@ -170,24 +170,24 @@ namespace ProcessInfo
                 while (managementObjectEnumerator.MoveNext())
                 {
                     ManagementObject managementObject = (ManagementObject)managementObjectEnumerator.Current;
-                    DateTime now = DateTime.Now;
+                    DateTime startTime = DateTime.Now;
                     // Get() refreshes the object's properties so the first reading is current
                     // before the timer window opens.
                     managementObject.Get();
-                    ulong num = Convert.ToUInt64(managementObject.Properties["UserModeTime"].Value) + Convert.ToUInt64(managementObject.Properties["KernelModeTime"].Value);
+                    ulong cpuTimeBefore = Convert.ToUInt64(managementObject.Properties["UserModeTime"].Value) + Convert.ToUInt64(managementObject.Properties["KernelModeTime"].Value);
                     // The one-second pause separates the two samples; the result comes from the
                     // rise in user plus kernel time across that interval, so both readings must
                     // come from the same object.
                     Thread.Sleep(1000);
-                    DateTime now2 = DateTime.Now;
+                    DateTime endTime = DateTime.Now;
                     managementObject.Get();
-                    ulong num3 = Convert.ToUInt64(managementObject.Properties["UserModeTime"].Value) + Convert.ToUInt64(managementObject.Properties["KernelModeTime"].Value);
-                    TimeSpan timeSpan = now2 - now;
-                    decimal num2 = Convert.ToDecimal(timeSpan.TotalMilliseconds);
+                    ulong cpuTimeAfter = Convert.ToUInt64(managementObject.Properties["UserModeTime"].Value) + Convert.ToUInt64(managementObject.Properties["KernelModeTime"].Value);
+                    TimeSpan timeSpan = endTime - startTime;
+                    decimal elapsedMilliseconds = Convert.ToDecimal(timeSpan.TotalMilliseconds);
                     // Worked example: a combined time rise of 5,000,000 over 1000 ms on 4
                     // processors gives (5,000,000 + 1000) / (1000 * 100 * 4) = 12.5025, which
                     // prints as "13".
-                    cpuUsage = Convert.ToDecimal(num3 - num + 1000uL) / (num2 * 100m * Environment.ProcessorCount);
+                    cpuUsage = Convert.ToDecimal(cpuTimeAfter - cpuTimeBefore + 1000uL) / (elapsedMilliseconds * 100m * Environment.ProcessorCount);
                 }
             }
             finally

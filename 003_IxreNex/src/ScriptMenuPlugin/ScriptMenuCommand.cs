@@ -61,23 +61,23 @@ namespace ScriptMenuPlugin
 				}
 				// Indexing throws KeyNotFoundException if a parameter is absent; the catch below
 				// reports it.
-				context.text = parameters[ScriptMenuCommand.GetLocalizedString(24630)];
-				string text = parameters[ScriptMenuCommand.GetLocalizedString(24662)].Trim();
+				context.caption = parameters[ScriptMenuCommand.GetLocalizedString(24630)];
+				string script = parameters[ScriptMenuCommand.GetLocalizedString(24662)].Trim();
 				context.thickness = parameters[ScriptMenuCommand.GetLocalizedString(24742)].Trim();
 				// Guarantees the script path ends with the suffix exactly once, e.g. "a" becomes
 				// "a" plus suffix, while an already-suffixed value is left unchanged.
-				bool flag = !text.EndsWith(ScriptMenuCommand.GetLocalizedString(9226));
+				bool flag = !script.EndsWith(ScriptMenuCommand.GetLocalizedString(9226));
 				if (flag)
 				{
-					text += ScriptMenuCommand.GetLocalizedString(9226);
+					script += ScriptMenuCommand.GetLocalizedString(9226);
 				}
 				// First registration wins: running again with the same caption keeps the earlier
 				// script and adds no new mapping, but BuildMenu below still inserts another menu
 				// item.
-				bool flag2 = !ScriptMenuCommand.CachedPages.ContainsKey(context.text);
+				bool flag2 = !ScriptMenuCommand.CachedPages.ContainsKey(context.caption);
 				if (flag2)
 				{
-					ScriptMenuCommand.CachedPages.Add(context.text, text);
+					ScriptMenuCommand.CachedPages.Add(context.caption, script);
 				}
 				// Menu changes must happen on the WPF UI thread, so construction is queued on the
 				// dispatcher; Execute returns before the item exists.
@@ -197,7 +197,7 @@ namespace ScriptMenuPlugin
 					return;
 				}
 				MenuItem menuItem = new MenuItem();
-				menuItem.Header = this.text;
+				menuItem.Header = this.caption;
 				menuItem.Foreground = new SolidColorBrush(Color.FromRgb(0, 0, 0));
 				List<int> list;
 				try
@@ -231,7 +231,7 @@ namespace ScriptMenuPlugin
 				menu.Items.Insert(menu.Items.Count - 2, menuItem);
 			}
 
-			public string text;
+			public string caption;
 
 			public string thickness;
 

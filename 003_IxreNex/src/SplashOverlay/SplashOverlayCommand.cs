@@ -73,39 +73,39 @@ namespace SplashOverlay
 			this.parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
 
 			this.parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18036), global::UBotPlugin.UBotType.String));
-			UBotPlugin.UBotParameterDefinition vs = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18098), global::UBotPlugin.UBotType.String);
-			vs.Options = new string[] { "", global::StringResources.StringTable.Get(18126) };
-			vs.DefaultValue = global::StringResources.StringTable.Get(18126);
-			this.parameterDefinitions.Add(vs);
+			UBotPlugin.UBotParameterDefinition widthDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18098), global::UBotPlugin.UBotType.String);
+			widthDefinition.Options = new string[] { "", global::StringResources.StringTable.Get(18126) };
+			widthDefinition.DefaultValue = global::StringResources.StringTable.Get(18126);
+			this.parameterDefinitions.Add(widthDefinition);
 
-			UBotPlugin.UBotParameterDefinition vs1 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18138), global::UBotPlugin.UBotType.String);
-			vs1.Options = new string[] { "", global::StringResources.StringTable.Get(18126) };
-			vs1.DefaultValue = global::StringResources.StringTable.Get(18126);
-			this.parameterDefinitions.Add(vs1);
+			UBotPlugin.UBotParameterDefinition heightDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18138), global::UBotPlugin.UBotType.String);
+			heightDefinition.Options = new string[] { "", global::StringResources.StringTable.Get(18126) };
+			heightDefinition.DefaultValue = global::StringResources.StringTable.Get(18126);
+			this.parameterDefinitions.Add(heightDefinition);
 
-			UBotPlugin.UBotParameterDefinition vs3 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18168), global::UBotPlugin.UBotType.String);
-			vs3.DefaultValue = global::StringResources.StringTable.Get(10328);
-			this.parameterDefinitions.Add(vs3);
+			UBotPlugin.UBotParameterDefinition secondsDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18168), global::UBotPlugin.UBotType.String);
+			secondsDefinition.DefaultValue = global::StringResources.StringTable.Get(10328);
+			this.parameterDefinitions.Add(secondsDefinition);
 
-			UBotPlugin.UBotParameterDefinition vs4 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18198), global::UBotPlugin.UBotType.String);
-			vs4.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
-			vs4.DefaultValue = global::StringResources.StringTable.Get(7086);
-			this.parameterDefinitions.Add(vs4);
+			UBotPlugin.UBotParameterDefinition topMostDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18198), global::UBotPlugin.UBotType.String);
+			topMostDefinition.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			topMostDefinition.DefaultValue = global::StringResources.StringTable.Get(7086);
+			this.parameterDefinitions.Add(topMostDefinition);
 
-			UBotPlugin.UBotParameterDefinition vs2 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18242), global::UBotPlugin.UBotType.String);
-			vs2.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
-			vs2.DefaultValue = global::StringResources.StringTable.Get(7098);
-			this.parameterDefinitions.Add(vs2);
+			UBotPlugin.UBotParameterDefinition previewDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18242), global::UBotPlugin.UBotType.String);
+			previewDefinition.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			previewDefinition.DefaultValue = global::StringResources.StringTable.Get(7098);
+			this.parameterDefinitions.Add(previewDefinition);
 
-			UBotPlugin.UBotParameterDefinition vs5 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18282), global::UBotPlugin.UBotType.String);
-			vs5.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
-			vs5.DefaultValue = global::StringResources.StringTable.Get(7098);
-			this.parameterDefinitions.Add(vs5);
+			UBotPlugin.UBotParameterDefinition fullScreenDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(18282), global::UBotPlugin.UBotType.String);
+			fullScreenDefinition.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			fullScreenDefinition.DefaultValue = global::StringResources.StringTable.Get(7098);
+			this.parameterDefinitions.Add(fullScreenDefinition);
 
-			UBotPlugin.UBotParameterDefinition vs6 = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(7058), global::UBotPlugin.UBotType.String);
-			vs6.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
-			vs6.DefaultValue = global::StringResources.StringTable.Get(7098);
-			this.parameterDefinitions.Add(vs6);
+			UBotPlugin.UBotParameterDefinition allowInStudioDefinition = new UBotPlugin.UBotParameterDefinition(global::StringResources.StringTable.Get(7058), global::UBotPlugin.UBotType.String);
+			allowInStudioDefinition.Options = new string[] { global::StringResources.StringTable.Get(7086), global::StringResources.StringTable.Get(7098) };
+			allowInStudioDefinition.DefaultValue = global::StringResources.StringTable.Get(7098);
+			this.parameterDefinitions.Add(allowInStudioDefinition);
 		}
 
 		/// <summary>
@@ -196,10 +196,10 @@ namespace SplashOverlay
 					// below rather than showing anything.
 					Match image64 = new Regex(global::StringResources.StringTable.Get(18322)).Matches((String)this.imageSource)[0];
 					this.base64Data = image64.Value;
-					Byte[] veryimportant = Convert.FromBase64String((String)this.base64Data);
+					Byte[] imageBytes = Convert.FromBase64String((String)this.base64Data);
 					// The MemoryStream is not disposed because a GDI+ image built with
 					// Image.FromStream needs its stream to stay open for the image's lifetime.
-					LoadedImage = Image.FromStream(new MemoryStream(veryimportant, 0, veryimportant.Length), true);
+					LoadedImage = Image.FromStream(new MemoryStream(imageBytes, 0, imageBytes.Length), true);
 				}
 				else
 				{

@@ -117,9 +117,9 @@ namespace UBotMathFunctions
 			// throws here and goes to the reporter; ReturnValue then keeps its previous value.
 			try
 			{
-				double num = 0.0;
-				double num2 = 0.0;
-				int num3 = 0;
+				double firstNumber = 0.0;
+				double secondNumber = 0.0;
+				int digits = 0;
 				string text = parameters[StringTable.Get(11812)];
 				string format = parameters[StringTable.Get(14898)];
 				// Parse failures are swallowed on purpose, so an empty or non-numeric field acts
@@ -127,14 +127,14 @@ namespace UBotMathFunctions
 				// "1,5" may read differently from how results are written.
 				try
 				{
-					num = double.Parse(parameters[StringTable.Get(11794)]);
+					firstNumber = double.Parse(parameters[StringTable.Get(11794)]);
 				}
 				catch
 				{
 				}
 				try
 				{
-					num2 = double.Parse(parameters[StringTable.Get(11834)]);
+					secondNumber = double.Parse(parameters[StringTable.Get(11834)]);
 				}
 				catch
 				{
@@ -142,7 +142,7 @@ namespace UBotMathFunctions
 				// An unparsed precision stays 0, so rounding then gives a whole number.
 				try
 				{
-					num3 = int.Parse(parameters[StringTable.Get(14784)]);
+					digits = int.Parse(parameters[StringTable.Get(14784)]);
 				}
 				catch
 				{
@@ -152,78 +152,78 @@ namespace UBotMathFunctions
 				if (text == StringTable.Get(14438) || text == StringTable.Get(15198))
 				{
 					// An empty format string falls back to general ("G") formatting.
-					this.returnValue = (num + num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = (firstNumber + secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14450) || text == StringTable.Get(15218))
 				{
-					this.returnValue = (num - num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = (firstNumber - secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14470) || text == StringTable.Get(15250))
 				{
-					this.returnValue = (num * num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = (firstNumber * secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14490))
 				{
 					// Dividing by zero does not throw: 1/0 gives Infinity and 0/0 gives NaN, and
 					// these are formatted like any other value.
-					this.returnValue = (num / num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = (firstNumber / secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14506))
 				{
 					// The sign follows the dividend: -7 % 3 is -1, not 2.
-					this.returnValue = (num % num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = (firstNumber % secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14524))
 				{
-					this.returnValue = Math.Ceiling(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Ceiling(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14542))
 				{
-					this.returnValue = Math.Floor(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Floor(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14556))
 				{
 					// Math.Round rounds midpoints to even by default: 2.5 with 0 digits gives 2,
 					// and 3.5 gives 4.
-					this.returnValue = Math.Round(num, num3).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Round(firstNumber, digits).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14570))
 				{
-					this.returnValue = Math.Pow(num, num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Pow(firstNumber, secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14580))
 				{
-					this.returnValue = Math.Max(num, num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Max(firstNumber, secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14590))
 				{
-					this.returnValue = Math.Min(num, num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Min(firstNumber, secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14600))
 				{
 					// The second number is the base. When it is left empty it parses as 0, and log
 					// to base 0 is NaN for most inputs. Log of a negative number is also NaN.
-					this.returnValue = Math.Log(num, num2).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Log(firstNumber, secondNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14610))
 				{
-					this.returnValue = Math.Log10(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Log10(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14624))
 				{
-					this.returnValue = Math.Abs(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Abs(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14634))
 				{
-					this.returnValue = Math.Sqrt(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Sqrt(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14646))
 				{
-					this.returnValue = Math.Sin(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Sin(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 				else if (text == StringTable.Get(14656))
 				{
-					this.returnValue = Math.Cos(num).ToString(format, CultureInfo.InvariantCulture);
+					this.returnValue = Math.Cos(firstNumber).ToString(format, CultureInfo.InvariantCulture);
 				}
 			}
 			catch (Exception ex)

@@ -58,10 +58,10 @@ namespace WindowButtonTools
             {
                 // Each value must be the text "True" or "False" (any case); a missing key or other
                 // text throws, and the catch below then skips every later button change.
-                bool c = bool.Parse(b[global::StringResources.StringTable.Get(22300)]);
-                bool a1 = bool.Parse(b[global::StringResources.StringTable.Get(22342)]);
-                bool a2 = bool.Parse(b[global::StringResources.StringTable.Get(22384)]);
-                if (c)
+                bool minimizeEnabled = bool.Parse(b[global::StringResources.StringTable.Get(22300)]);
+                bool maximizeEnabled = bool.Parse(b[global::StringResources.StringTable.Get(22342)]);
+                bool closeEnabled = bool.Parse(b[global::StringResources.StringTable.Get(22384)]);
+                if (minimizeEnabled)
                 {
                     // The handle is read again for each call; if the process has no main window it
                     // is zero and the Win32 calls act on no window.
@@ -71,7 +71,7 @@ namespace WindowButtonTools
                 {
                     DisableMinimizeButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
-                if (a1)
+                if (maximizeEnabled)
                 {
                      EnableMaximizeButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
@@ -79,7 +79,7 @@ namespace WindowButtonTools
                 {
                     DisableMaximizeButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
-                if (a2)
+                if (closeEnabled)
                 {
                     EnableCloseButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
