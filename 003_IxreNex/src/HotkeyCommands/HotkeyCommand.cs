@@ -175,8 +175,8 @@ namespace HotkeyCommands
         {
             // The handler is static, so removing it first leaves one handler however many
             // instances are constructed.
-            ((System.Windows.UIElement)System.Windows.Application.Current.MainWindow).KeyDown -= new System.Windows.Input.KeyEventHandler(OnKeyDown);
-            ((System.Windows.UIElement)System.Windows.Application.Current.MainWindow).KeyDown += new System.Windows.Input.KeyEventHandler(OnKeyDown);
+            System.Windows.Application.Current.MainWindow.KeyDown -= new System.Windows.Input.KeyEventHandler(OnKeyDown);
+            System.Windows.Application.Current.MainWindow.KeyDown += new System.Windows.Input.KeyEventHandler(OnKeyDown);
         }
     }
 }

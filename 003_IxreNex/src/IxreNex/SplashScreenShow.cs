@@ -103,7 +103,7 @@ namespace IxreNex
 
 		private static string LookupText(int id)
 		{
-			return (string)StringResources.StringTable.Get(id);
+			return StringResources.StringTable.Get(id);
 		}
 
 		private void InitializeComponent()

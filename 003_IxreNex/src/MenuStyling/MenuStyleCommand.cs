@@ -44,7 +44,7 @@ namespace MenuStyling
 
         /// <summary>Returns a value indicating the command return type.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public UBotType GetCommandType() { if (((string)target.GetType().Name).Contains(LookupString(7500) as string)) return UBotType.UBotVariable; if (target.GetType().Name.Contains((LookupString(7522) as string))) return UBotType.Boolean; return UBotType.String; }
+        public UBotType GetCommandType() { if (target.GetType().Name.Contains(LookupString(7500) as string)) return UBotType.UBotVariable; if (target.GetType().Name.Contains((LookupString(7522) as string))) return UBotType.Boolean; return UBotType.String; }
         readonly List<UBotParameterDefinition> parameterDefinitions;
         /// <summary>Returns an IEnumerable with parameters definitions. (Optional)</summary>
         public IEnumerable<UBotParameterDefinition> ParameterDefinitions { [MethodImpl(MethodImplOptions.NoInlining)] get { return parameterDefinitions; } }
@@ -59,9 +59,9 @@ namespace MenuStyling
             InitializeHost();
             // Every parameter starts as an empty string so the casts in ApplyStyle never see null
             // before Execute has run.
-            target = (string)"";
+            target = "";
             {
-                fontSize = (string)"";
+                fontSize = "";
                 fontFamilyName = "";	//Initialize this parameter as empty string
                 foregroundColor = "";
                 backgroundColor = "";
@@ -72,27 +72,27 @@ namespace MenuStyling
                         // The names given to these definitions are the same keys that Execute
                         // reads from the parameter dictionary, so changing one requires changing
                         // the other.
-                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25070) as string, UBotType.String)
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString(25070) as string, UBotType.String)
                         {
-                            Options = new string[] { LookupString((int)25096) as string },
-                            DefaultValue = LookupString((int)25096)
+                            Options = new string[] { LookupString(25096) as string },
+                            DefaultValue = LookupString(25096)
                         });
-                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25116) as string, UBotType.String)
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString(25116) as string, UBotType.String)
                         {
-                            Options = new string[] { LookupString((int)25138) as string },
-                            DefaultValue = LookupString((int)25138)
+                            Options = new string[] { LookupString(25138) as string },
+                            DefaultValue = LookupString(25138)
                         });
-                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25146) as string, UBotType.String)
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString(25146) as string, UBotType.String)
                         {
-                            Options = new string[] { LookupString((int)25170) as string },
-                            DefaultValue = LookupString((int)25170)
+                            Options = new string[] { LookupString(25170) as string },
+                            DefaultValue = LookupString(25170)
                         });
-                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString((int)25186) as string, UBotType.String)
+                        parameterDefinitions.Add(new UBotParameterDefinition(LookupString(25186) as string, UBotType.String)
                         {
                             // This is the only parameter that offers an empty choice; the chosen
                             // default is the second listed option.
-                            Options = new string[] { "", LookupString((int)25222) as string, LookupString((int)25238) as string, LookupString((int)25254) as string },
-                            DefaultValue = LookupString((int)25238)
+                            Options = new string[] { "", LookupString(25222) as string, LookupString(25238) as string, LookupString(25254) as string },
+                            DefaultValue = LookupString(25238)
                         });
                     }
                 }

@@ -63,7 +63,7 @@ namespace PluginCommands
         {
             get
             {
-                return (string)StringTable.Get(9240) + (this.GetType().GetInterface((string)StringTable.Get(7318)) != null ? (string)StringTable.Get(7348) : (string)StringTable.Get(7372));
+                return StringTable.Get(9240) + (this.GetType().GetInterface(StringTable.Get(7318)) != null ? StringTable.Get(7348) : StringTable.Get(7372));
             }
         }
         
@@ -71,7 +71,7 @@ namespace PluginCommands
         {
             get
             {
-                return (string)StringTable.Get(9720);
+                return StringTable.Get(9720);
             }
         }
         
@@ -79,7 +79,7 @@ namespace PluginCommands
         {
             get
             {
-                return (string)StringTable.Get(9770);
+                return StringTable.Get(9770);
             }
         }
         
@@ -121,9 +121,9 @@ namespace PluginCommands
         {
             // The value is always a string, so the same branch is taken on every call.
             var typeName = this.latestReturnValue.GetType().Name;
-            if (typeName.Contains((string)StringTable.Get(7500)))
+            if (typeName.Contains(StringTable.Get(7500)))
                 return UBotPlugin.UBotType.UBotTable;
-            if (typeName.Contains((string)StringTable.Get(7522)))
+            if (typeName.Contains(StringTable.Get(7522)))
                 return UBotPlugin.UBotType.UBotList;
             return UBotPlugin.UBotType.String;
         }

@@ -41,16 +41,16 @@ namespace PluginFunctions
         {
             get
             {
-                return (string)StringTable.Get(9240) + (this.GetType().GetInterface((string)StringTable.Get(7318)) != null ? (string)StringTable.Get(7348) : (string)StringTable.Get(7372));
+                return StringTable.Get(9240) + (this.GetType().GetInterface(StringTable.Get(7318)) != null ? StringTable.Get(7348) : StringTable.Get(7372));
             }
         }
         public string CommandName
         {
-            get { return (string)StringTable.Get(9822); }
+            get { return StringTable.Get(9822); }
         }
         public string FunctionName
         {
-            get { return (string)StringTable.Get(9884); }
+            get { return StringTable.Get(9884); }
         }
         public object ReturnValue
         {
@@ -76,9 +76,9 @@ namespace PluginFunctions
                 // IsVisible is a bool, so its type name is fixed and the same branch is taken on
                 // every call.
                 var typeName = IsVisible.GetType().Name;
-                if (typeName.Contains((string)StringTable.Get(7500)))
+                if (typeName.Contains(StringTable.Get(7500)))
                     return UBotType.UBotTable;
-                if (typeName.Contains((string)StringTable.Get(7522)))
+                if (typeName.Contains(StringTable.Get(7522)))
                     return UBotType.UBotList;
                 return UBotType.String;
             }

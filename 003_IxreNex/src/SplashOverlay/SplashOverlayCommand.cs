@@ -125,14 +125,14 @@ namespace SplashOverlay
 		{
 			// The value type is chosen from a substring of the return value's runtime type name.
 			// Anything that matches neither entry is reported as String.
-			String typeName = ((Type)this.returnValue.GetType()).Name;
+			String typeName = this.returnValue.GetType().Name;
 
-			if ((typeName.Contains((String)(global::StringResources.StringTable.Get(7500)))))
+			if (typeName.Contains(global::StringResources.StringTable.Get(7500)))
 			{
 				return global::UBotPlugin.UBotType.UBotList;
 			}
 
-			if ((typeName.Contains((String)(global::StringResources.StringTable.Get(7522)))))
+			if (typeName.Contains(global::StringResources.StringTable.Get(7522)))
 			{
 				return global::UBotPlugin.UBotType.UBotVariable;
 			}
@@ -156,9 +156,9 @@ namespace SplashOverlay
 				{
 					return;
 				}
-				this.imageSource = (String)parameters[global::StringResources.StringTable.Get(18036)];
-				this.widthText = (String)parameters[global::StringResources.StringTable.Get(18098)];
-				this.heightText = (String)parameters[global::StringResources.StringTable.Get(18138)];
+				this.imageSource = parameters[global::StringResources.StringTable.Get(18036)];
+				this.widthText = parameters[global::StringResources.StringTable.Get(18098)];
+				this.heightText = parameters[global::StringResources.StringTable.Get(18138)];
 				SplashOverlayCommand.IsPreviewMode = Boolean.Parse(parameters[global::StringResources.StringTable.Get(18242)]);
 				bool splashTopMost = Boolean.Parse(parameters[global::StringResources.StringTable.Get(18198)]);
 				this.fullScreen = Boolean.Parse(parameters[global::StringResources.StringTable.Get(18282)]);
@@ -246,11 +246,11 @@ namespace SplashOverlay
 			{
 				if ((String)this.widthText == global::StringResources.StringTable.Get(18126))
 				{
-					this.formWidth = (Int32)((Image)LoadedImage).Width;
+					this.formWidth = ((Image)LoadedImage).Width;
 				}
 				if ((String)this.heightText == global::StringResources.StringTable.Get(18126))
 				{
-					this.formHeight = (Int32)((Image)LoadedImage).Height;
+					this.formHeight = ((Image)LoadedImage).Height;
 				}
 			}
 
@@ -286,7 +286,7 @@ namespace SplashOverlay
 				// by a separate thread instead.
 				if (!ImageFormat.Gif.Equals(((Image)LoadedImage).RawFormat))
 				{
-					((PictureBox)((SplashScreenShow)SplashOverlayCommand.SplashForm).pictureBox1).Image = (Image)LoadedImage;
+					((SplashScreenShow)SplashOverlayCommand.SplashForm).pictureBox1.Image = (Image)LoadedImage;
 				}
 				else
 				{
@@ -398,7 +398,7 @@ namespace SplashOverlay
 					for (Int32 i = 0; i < x.Length; i++)
 					{
 						Bitmap frame = x[i];
-						PictureBox box = (PictureBox)((SplashScreenShow)SplashForm).pictureBox1;
+						PictureBox box = ((SplashScreenShow)SplashForm).pictureBox1;
 
 						// The frame is set on the form's own thread; before the window is shown or
 						// after it is gone there is no such thread and the frame is skipped.

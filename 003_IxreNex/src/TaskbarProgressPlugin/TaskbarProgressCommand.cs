@@ -31,7 +31,7 @@ namespace TaskbarProgressPlugin
 			});
 			// The default applies to the maximum parameter just added, because Last() returns the
 			// definition appended on the line before.
-			TaskbarProgressCommand.SetDefaultValue(((IEnumerable<UBotParameterDefinition>)this.parameterDefinitions).Last<UBotParameterDefinition>(), TaskbarProgressCommand.LookupString(14042));
+			TaskbarProgressCommand.SetDefaultValue(this.parameterDefinitions.Last<UBotParameterDefinition>(), TaskbarProgressCommand.LookupString(14042));
 			this.parameterDefinitions.Add(new UBotParameterDefinition((string)TaskbarProgressCommand.LookupString(7832), UBotType.String)
 			{
 				Options = new string[]
@@ -43,7 +43,7 @@ namespace TaskbarProgressPlugin
 					(string)TaskbarProgressCommand.LookupString(7960)
 				}
 			});
-			TaskbarProgressCommand.SetDefaultValue(((IEnumerable<UBotParameterDefinition>)this.parameterDefinitions).Last<UBotParameterDefinition>(), TaskbarProgressCommand.LookupString(10510));
+			TaskbarProgressCommand.SetDefaultValue(this.parameterDefinitions.Last<UBotParameterDefinition>(), TaskbarProgressCommand.LookupString(10510));
 			this.parameterDefinitions.Add(new UBotParameterDefinition((string)TaskbarProgressCommand.LookupString(17264), UBotType.String));
 			this.parameterDefinitions.Add(new UBotParameterDefinition((string)TaskbarProgressCommand.LookupString(7534), UBotType.String)
 			{
@@ -55,7 +55,7 @@ namespace TaskbarProgressPlugin
 				}
 			});
 			// An empty default means no action option is preselected.
-			TaskbarProgressCommand.SetDefaultValue(((IEnumerable<UBotParameterDefinition>)this.parameterDefinitions).Last<UBotParameterDefinition>(), "");
+			TaskbarProgressCommand.SetDefaultValue(this.parameterDefinitions.Last<UBotParameterDefinition>(), "");
 		}
 
 		public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)

@@ -57,11 +57,11 @@ namespace ThreadCountFunctions
 				}
 				else if (text == "IsZero")
 				{
-					this.returnValue = ((long)NodeThread.Count == 0L ? "True" : "False");
+					this.returnValue = (NodeThread.Count == 0L ? "True" : "False");
 				}
 				else if (text == "IsGreaterThanZero")
 				{
-					this.returnValue = ((long)NodeThread.Count > 0L ? "True" : "False");
+					this.returnValue = (NodeThread.Count > 0L ? "True" : "False");
 				}
 				else
 				{
@@ -74,7 +74,7 @@ namespace ThreadCountFunctions
 						// A threshold of zero or less tests Count > 0, and a positive threshold
 						// tests Count >= threshold. For example, with Count 3, threshold 0 gives
 						// "True", threshold 3 gives "True", and threshold 4 gives "False".
-						this.returnValue = ((num <= 0L) ? ((long)NodeThread.Count > 0L ? "True" : "False") : ((long)NodeThread.Count >= num ? "True" : "False"));
+						this.returnValue = ((num <= 0L) ? (NodeThread.Count > 0L ? "True" : "False") : (NodeThread.Count >= num ? "True" : "False"));
 					}
 					catch
 					{

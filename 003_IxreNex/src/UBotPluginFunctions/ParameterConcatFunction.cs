@@ -183,7 +183,7 @@ namespace UBotPluginFunctions
 				// Fields are always joined in a fixed order with fixed separators; the optional
 				// prefix built above is the only part that can be left out. Reordering these terms
 				// changes the command string.
-				this.returnValue = (string)(value2 + StringResources.StringTable.Get(21096) + pattern + StringResources.StringTable.Get(21126) + text + StringResources.StringTable.Get(21158) + options + StringResources.StringTable.Get(21188) + callOut + StringResources.StringTable.Get(21210) + numberOfRetry + StringResources.StringTable.Get(21238) + isInput + StringResources.StringTable.Get(21246) + text2);
+				this.returnValue = value2 + StringResources.StringTable.Get(21096) + pattern + StringResources.StringTable.Get(21126) + text + StringResources.StringTable.Get(21158) + options + StringResources.StringTable.Get(21188) + callOut + StringResources.StringTable.Get(21210) + numberOfRetry + StringResources.StringTable.Get(21238) + isInput + StringResources.StringTable.Get(21246) + text2;
 			}
 		}
 

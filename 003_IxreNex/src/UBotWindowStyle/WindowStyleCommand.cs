@@ -54,7 +54,7 @@ namespace UBotWindowStyle
             get
             {
                 // The suffix depends on whether this type implements the looked-up interface.
-                return LookupString(7254) + (this.GetType().GetInterface(LookupString(7318)) == (Type) null ? LookupString(7372) : LookupString(7348));
+                return LookupString(7254) + (this.GetType().GetInterface(LookupString(7318)) == null ? LookupString(7372) : LookupString(7348));
             }
         }
 
@@ -159,7 +159,7 @@ namespace UBotWindowStyle
 
         internal static string LookupString(int id)
         {
-            return (string)StringResources.StringTable.Get(id);
+            return StringResources.StringTable.Get(id);
         }
     }
 }

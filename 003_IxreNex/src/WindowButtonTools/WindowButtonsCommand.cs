@@ -30,7 +30,7 @@ namespace WindowButtonTools
             UBotPlugin.UBotParameterDefinition a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22300), UBotPlugin.UBotType.String);
             // Both options and the default come from the string table, and the default is the
             // first option, so each button starts in the same state.
-            a.Options = (System.Collections.Generic.IEnumerable<string>)new string[] {(string)LookupString(7086), (string)LookupString(7098)};
+            a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
             o.Add(a);
 
@@ -38,13 +38,13 @@ namespace WindowButtonTools
             // the order of adding sets the order the parameters are shown in.
             System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> n = parameterDefinitions;
             a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22342), UBotPlugin.UBotType.String);
-            a.Options = (System.Collections.Generic.IEnumerable<string>)new string[] {(string)LookupString(7086), (string)LookupString(7098)};
+            a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
             n.Add(a);
 
             System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> m = parameterDefinitions;
             a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22384), UBotPlugin.UBotType.String);
-            a.Options = (System.Collections.Generic.IEnumerable<string>)new string[] {(string)LookupString(7086), (string)LookupString(7098)};
+            a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
             m.Add(a);
         }

@@ -18,7 +18,7 @@ namespace WindowStateTools
             {
                 // Invoke runs ReadWindowState on the UI thread and waits for it, so the getter sees
                 // the current state right after Execute returns.
-                System.Windows.Application.Current.Dispatcher.Invoke((System.Delegate)new System.Action(ReadWindowState), new object[]{});
+                System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(ReadWindowState), new object[]{});
             }
             catch (System.Exception c)
             {

@@ -20,7 +20,7 @@ namespace ZipTextUtilities
             for (long i = 0; i < (long)a * 1000000; i++)
             {
                 UtilityHelpers.PumpMessages();
-                if (UtilityHelpers.GetElapsedMilliseconds(stopwatch) >= (long)a)
+                if (UtilityHelpers.GetElapsedMilliseconds(stopwatch) >= a)
                 {
                     break;
                 }
@@ -315,7 +315,7 @@ namespace ZipTextUtilities
             {
                 List<string> list = new List<string>();
                 list.Add("");
-                list.AddRange((prefixOrReplace == "") ? System.Linq.Enumerable.Select<string, string>((IEnumerable<string>)Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name, true)) : System.Linq.Enumerable.Select<string, string>((IEnumerable<string>)Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name.Replace(prefixOrReplace, ""), true)));
+                list.AddRange((prefixOrReplace == "") ? System.Linq.Enumerable.Select<string, string>(Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name, true)) : System.Linq.Enumerable.Select<string, string>(Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name.Replace(prefixOrReplace, ""), true)));
                 result = list.ToArray();
             }
             catch (Exception)

@@ -71,23 +71,23 @@ namespace App.TrayMinimizer
             // state changes never leave duplicate icons or handlers.
             if (TrayController.TrayIcon != null)
             {
-                ((NotifyIcon)TrayController.TrayIcon).MouseClick -= new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
-                ((NotifyIcon)TrayController.TrayIcon).BalloonTipClicked -= new EventHandler(OnTrayInteraction);
-                ((NotifyIcon)TrayController.TrayIcon).Visible = false;
-                ((NotifyIcon)TrayController.TrayIcon).Icon = null;
+                TrayController.TrayIcon.MouseClick -= new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
+                TrayController.TrayIcon.BalloonTipClicked -= new EventHandler(OnTrayInteraction);
+                TrayController.TrayIcon.Visible = false;
+                TrayController.TrayIcon.Icon = null;
                 TrayController.TrayIcon = null;
             }
 
             TrayController.TrayIcon = new NotifyIcon();
 
-            ((NotifyIcon)TrayController.TrayIcon).Icon = ReadIconFile(trayIconSource);
+            TrayController.TrayIcon.Icon = ReadIconFile(trayIconSource);
 
-            ((NotifyIcon)TrayController.TrayIcon).MouseClick += new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
-            ((NotifyIcon)TrayController.TrayIcon).BalloonTipClicked += new EventHandler(OnTrayInteraction);
+            TrayController.TrayIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
+            TrayController.TrayIcon.BalloonTipClicked += new EventHandler(OnTrayInteraction);
 
             // A tray tooltip holds at most 63 characters; a longer text or title is cut to fit.
             string tipText = (string)TrayController.trayText != "" ? (string)TrayController.trayText : ((Window)main).Title;
-            ((NotifyIcon)TrayController.TrayIcon).Text = tipText?.Length > 63 ? tipText.Substring(0, 63) : tipText;
+            TrayController.TrayIcon.Text = tipText?.Length > 63 ? tipText.Substring(0, 63) : tipText;
 
             bool toTray = true;
             if (hideOnMinimize)
@@ -98,7 +98,7 @@ namespace App.TrayMinimizer
             }
 
             ((Window)main).ShowInTaskbar = !toTray;
-            ((NotifyIcon)TrayController.TrayIcon).Visible = toTray;
+            TrayController.TrayIcon.Visible = toTray;
 
             // IsNotified limits the balloon to once per trip to the tray; OnTrayInteraction clears
             // it so the next minimize shows it again.
@@ -113,7 +113,7 @@ namespace App.TrayMinimizer
                 // if the window title changes.
                 balloonText = ((Window)main).Title;
             }
-            ((NotifyIcon)TrayController.TrayIcon).ShowBalloonTip((int)(balloonTimeout * 1000), (string)balloonTitle, (string)balloonText, GetToolTipIcon(balloonIcon));
+            TrayController.TrayIcon.ShowBalloonTip((int)(balloonTimeout * 1000), (string)balloonTitle, (string)balloonText, GetToolTipIcon(balloonIcon));
 
             IsNotified = true;
         }
@@ -147,11 +147,11 @@ namespace App.TrayMinimizer
                 ((Window)main).WindowState = mainState;
             }
 
-            ((NotifyIcon)TrayController.TrayIcon).MouseClick -= new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
-            ((NotifyIcon)TrayController.TrayIcon).BalloonTipClicked -= new EventHandler(OnTrayInteraction);
-            ((NotifyIcon)TrayController.TrayIcon).Visible = false;
-            ((NotifyIcon)TrayController.TrayIcon).Icon = null;
-            ((System.ComponentModel.Component)TrayController.TrayIcon).Dispose();
+            TrayController.TrayIcon.MouseClick -= new System.Windows.Forms.MouseEventHandler(OnTrayInteraction);
+            TrayController.TrayIcon.BalloonTipClicked -= new EventHandler(OnTrayInteraction);
+            TrayController.TrayIcon.Visible = false;
+            TrayController.TrayIcon.Icon = null;
+            TrayController.TrayIcon.Dispose();
             // After disposal TrayIcon still refers to the disposed icon; the next state change
             // replaces it.
             IsNotified = false;
