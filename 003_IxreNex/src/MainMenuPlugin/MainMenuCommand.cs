@@ -26,7 +26,7 @@ namespace MainMenuPlugin
             List<UBotParameterDefinition> list = parameterDefinitions;
             // The parameter names defined here are the same keys Execute reads from the parameters
             // dictionary, so a missing key throws KeyNotFoundException there.
-            UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24206), (UBotType)0);
+            UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24206), UBotType.String);
             uBotParameterDefinition.Options = new string[6]
             {
                 "",
@@ -39,7 +39,7 @@ namespace MainMenuPlugin
             SetDefaultValue(uBotParameterDefinition, "");
             list.Add(uBotParameterDefinition);
             List<UBotParameterDefinition> list2 = parameterDefinitions;
-            uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24354), (UBotType)0);
+            uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24354), UBotType.String);
             uBotParameterDefinition.Options = new string[4]
             {
                 "",
@@ -184,7 +184,7 @@ namespace MainMenuPlugin
         {
             get
             {
-                return (UBotVersion)2;
+                return UBotVersion.Developer;
             }
         }
 
@@ -197,13 +197,13 @@ namespace MainMenuPlugin
             string text = returnValue.GetType().Name;
             if (text.Contains((string)GetString(7500)))
             {
-                return (UBotType)3;
+                return UBotType.UBotList;
             }
             if (text.Contains((string)GetString(7522)))
             {
-                return (UBotType)2;
+                return UBotType.UBotVariable;
             }
-            return (UBotType)0;
+            return UBotType.String;
         }
 
         /// <summary>

@@ -94,11 +94,11 @@ namespace UBotPluginFunctions
 				string text = (string)ParameterConcatFunction.GetMemberName(this.returnValue.GetType());
 				if (ParameterConcatFunction.StringContains(text, ParameterConcatFunction.LookupString(7500)))
 				{
-					return (UBotType)3;
+					return UBotType.UBotList;
 				}
 				if (ParameterConcatFunction.StringContains(text, ParameterConcatFunction.LookupString(7522)))
 				{
-					return (UBotType)2;
+					return UBotType.UBotVariable;
 				}
 				return UBotType.String;
 			}

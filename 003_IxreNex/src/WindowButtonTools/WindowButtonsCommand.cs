@@ -182,7 +182,7 @@ namespace WindowButtonTools
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return (UBotPlugin.UBotVersion)2;
+                return UBotPlugin.UBotVersion.Developer;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -193,11 +193,11 @@ namespace WindowButtonTools
             string o = (string)GetMemberName(resultValue.GetType());
             if (StringContains(o, LookupString(7500)))
             {
-                return (UBotPlugin.UBotType)3;
+                return UBotPlugin.UBotType.UBotList;
             }
             if (StringContains(o, LookupString(7522)))
             {
-                return (UBotPlugin.UBotType)2;
+                return UBotPlugin.UBotType.UBotVariable;
             }
             return UBotPlugin.UBotType.String;
         }
