@@ -53,7 +53,7 @@ namespace BooleanLogicPlugins
                 else if (trennung == "oder")
                     _returnValue = (OP1 || OP2).ToString();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any failure, such as a missing parameter key, is reported as "False" rather than
                 // raised to the host.

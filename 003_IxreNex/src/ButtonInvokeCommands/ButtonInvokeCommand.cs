@@ -38,7 +38,6 @@ namespace ButtonInvokeCommands
 			target = "";
 			parameterDefinitions = new List<UBotParameterDefinition>();
 			global::Startup.Bootstrapper.InitializeInstance(this);
-			List<UBotParameterDefinition> list = parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetResourceString(9350), UBotType.String);
 			uBotParameterDefinition.Options = new string[4]
 			{
@@ -48,7 +47,7 @@ namespace ButtonInvokeCommands
 				(string)GetResourceString(9402)
 			};
 			SetDefaultValue(uBotParameterDefinition, "");
-			list.Add(uBotParameterDefinition);
+			parameterDefinitions.Add(uBotParameterDefinition);
 		}
 
 		public void Execute(IUBotStudio studio, Dictionary<string, string> parameters)

@@ -23,7 +23,6 @@ namespace MainMenuPlugin
             RunInitializer();
             returnValue = "";
             parameterDefinitions = new List<UBotParameterDefinition>();
-            List<UBotParameterDefinition> list = parameterDefinitions;
             // The parameter names defined here are the same keys Execute reads from the parameters
             // dictionary, so a missing key throws KeyNotFoundException there.
             UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24206), UBotType.String);
@@ -37,8 +36,7 @@ namespace MainMenuPlugin
                 (string)GetString(24322)
             };
             SetDefaultValue(uBotParameterDefinition, "");
-            list.Add(uBotParameterDefinition);
-            List<UBotParameterDefinition> list2 = parameterDefinitions;
+            parameterDefinitions.Add(uBotParameterDefinition);
             uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24354), UBotType.String);
             uBotParameterDefinition.Options = new string[4]
             {
@@ -48,7 +46,7 @@ namespace MainMenuPlugin
                 (string)GetString(24488)
             };
             SetDefaultValue(uBotParameterDefinition, "");
-            list2.Add(uBotParameterDefinition);
+            parameterDefinitions.Add(uBotParameterDefinition);
         }
 
         public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
@@ -71,8 +69,7 @@ namespace MainMenuPlugin
                 menuBuilder.addMainMenu = parameters[StringResources.StringTable.Get(24206)].Replace(StringResources.StringTable.Get(24260), StringResources.StringTable.Get(24528));
                 string[] lines = parameters[StringResources.StringTable.Get(24354)].Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 menuBuilder.menuItemsList = new List<MenuItem>();
-                string[] array2 = lines;
-                foreach (string line in array2)
+                foreach (string line in lines)
                 {
                     // Each line must contain a comma, because the second field is read directly.
                     // Empty lines, such as one left by a trailing newline or CRLF line ends, are

@@ -31,7 +31,6 @@ namespace ScriptMenuPlugin
 		{
 			this.parameterDefinitions.Add(new UBotParameterDefinition(ScriptMenuCommand.GetLocalizedString(24630), UBotType.String));
 			this.parameterDefinitions.Add(new UBotParameterDefinition(ScriptMenuCommand.GetLocalizedString(24662), UBotType.String));
-			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition ubotParameterDefinition = new UBotParameterDefinition(ScriptMenuCommand.GetLocalizedString(24742), UBotType.String);
 			ubotParameterDefinition.Options = new string[]
 			{
@@ -40,7 +39,7 @@ namespace ScriptMenuPlugin
 				ScriptMenuCommand.GetLocalizedString(24784)
 			};
 			ubotParameterDefinition.DefaultValue = ScriptMenuCommand.GetLocalizedString(24764);
-			list.Add(ubotParameterDefinition);
+			this.parameterDefinitions.Add(ubotParameterDefinition);
 		}
 
 		public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
@@ -66,16 +65,14 @@ namespace ScriptMenuPlugin
 				context.thickness = parameters[ScriptMenuCommand.GetLocalizedString(24742)].Trim();
 				// Guarantees the script path ends with the suffix exactly once, e.g. "a" becomes
 				// "a" plus suffix, while an already-suffixed value is left unchanged.
-				bool flag = !script.EndsWith(ScriptMenuCommand.GetLocalizedString(9226));
-				if (flag)
+				if (!script.EndsWith(ScriptMenuCommand.GetLocalizedString(9226)))
 				{
 					script += ScriptMenuCommand.GetLocalizedString(9226);
 				}
 				// First registration wins: running again with the same caption keeps the earlier
 				// script and adds no new mapping, but BuildMenu below still inserts another menu
 				// item.
-				bool flag2 = !ScriptMenuCommand.CachedPages.ContainsKey(context.caption);
-				if (flag2)
+				if (!ScriptMenuCommand.CachedPages.ContainsKey(context.caption))
 				{
 					ScriptMenuCommand.CachedPages.Add(context.caption, script);
 				}
@@ -169,13 +166,11 @@ namespace ScriptMenuPlugin
 			// The return type is inferred from the runtime type name of the stored value,
 			// defaulting to String.
 			string text = this.returnValue.GetType().Name;
-			bool flag = text.Contains(ScriptMenuCommand.GetLocalizedString(7500));
-			if (flag)
+			if (text.Contains(ScriptMenuCommand.GetLocalizedString(7500)))
 			{
 				return UBotType.UBotTable;
 			}
-			bool flag2 = text.Contains(ScriptMenuCommand.GetLocalizedString(7522));
-			if (flag2)
+			if (text.Contains(ScriptMenuCommand.GetLocalizedString(7522)))
 			{
 				return UBotType.UBotList;
 			}

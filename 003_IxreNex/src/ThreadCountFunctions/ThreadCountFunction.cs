@@ -22,7 +22,6 @@ namespace ThreadCountFunctions
 			this.returnValue = "";
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
 			global::Startup.Bootstrapper.InitializeInstance(this);
-			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition("Type", UBotType.String);
 			uBotParameterDefinition.Options = new string[]
 			{
@@ -33,7 +32,7 @@ namespace ThreadCountFunctions
 				"IsGreaterThanZero"
 			};
 			uBotParameterDefinition.DefaultValue = "";
-			list.Add(uBotParameterDefinition);
+			this.parameterDefinitions.Add(uBotParameterDefinition);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -21,7 +21,6 @@ namespace ThreadCountPlugin
 			ThreadCountCommand.Initialize();
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
 			global::Startup.Bootstrapper.InitializeInstance(this);
-			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition("Type", UBotType.String);
 			uBotParameterDefinition.Options = new string[]
 			{
@@ -30,7 +29,7 @@ namespace ThreadCountPlugin
 				"Reset"
 			};
 			uBotParameterDefinition.DefaultValue = "";
-			list.Add(uBotParameterDefinition);
+			this.parameterDefinitions.Add(uBotParameterDefinition);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

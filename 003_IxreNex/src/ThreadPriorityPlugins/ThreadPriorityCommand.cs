@@ -22,7 +22,6 @@ namespace ThreadPriorityPlugins
             storedValue = "";
             parameters = new List<UBotPlugin.UBotParameterDefinition>();
             global::Startup.Bootstrapper.InitializeInstance(this);
-            List<UBotPlugin.UBotParameterDefinition> param = parameters;
             // The options array and the default below must use the same string keys that Execute
             // compares against, so the dropdown choices map one-to-one onto priorities.
             UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)LookupString(8498), UBotPlugin.UBotType.String);
@@ -36,7 +35,7 @@ namespace ThreadPriorityPlugins
             };
             // The default is the same entry as the first option, which Execute maps to Normal.
             SetDefaultValue(uBotParameterDefinition, LookupString(10510));
-            param.Add(uBotParameterDefinition);
+            parameters.Add(uBotParameterDefinition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

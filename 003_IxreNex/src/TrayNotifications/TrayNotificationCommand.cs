@@ -148,8 +148,7 @@ namespace TrayNotifications
 			{
 				// This switch is read first. When it is false and the process name, lower-cased,
 				// equals the looked-up name, nothing else is parsed or shown.
-				bool flag = bool.Parse(b[StringResources.StringTable.Get(7058)]);
-				if (!flag && Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.Get(7228))
+				if (!bool.Parse(b[StringResources.StringTable.Get(7058)]) && Process.GetCurrentProcess().ProcessName.ToLower() == StringResources.StringTable.Get(7228))
 				{
 					return;
 				}

@@ -38,7 +38,6 @@ namespace UBotMathFunctions
 			// The order of these additions sets the order of the parameters. Execute reads them by
 			// the same looked-up names, so a name changed here must also change there.
 			this.parameterDefinitions.Add(new UBotParameterDefinition((string)LookupString(11794), UBotType.String));
-			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			var ubotParameterDefinition = new UBotParameterDefinition((string)LookupString(11812), UBotType.String);
 			ubotParameterDefinition.Options = new string[]
 			{
@@ -62,7 +61,7 @@ namespace UBotMathFunctions
 			};
 			// The default must be one of the Options listed above.
 			SetDefaultValue(ubotParameterDefinition, LookupString(14438));
-			list.Add(ubotParameterDefinition);
+			this.parameterDefinitions.Add(ubotParameterDefinition);
 			var secondNumberDefinition = new UBotParameterDefinition((string)LookupString(11834), UBotType.String);
 			secondNumberDefinition.Options = new string[]
 			{

@@ -174,8 +174,7 @@ namespace UBotPluginFunctions
 				string value2 = "";
 				// The prefix part is added only when that parameter is non-empty; an empty value
 				// leaves value2 as "" so the result starts directly with the next separator.
-				bool flag2 = value != "";
-				if (flag2)
+				if (value != "")
 				{
 					value2 = StringResources.StringTable.Get(21002) + value + StringResources.StringTable.Get(14140);
 				}

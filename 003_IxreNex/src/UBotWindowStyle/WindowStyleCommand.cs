@@ -35,13 +35,10 @@ namespace UBotWindowStyle
                 // A missing key throws KeyNotFoundException, which goes to the error reporter
                 // below.
                 windowStyle = parameters[LookupString(7832)];
-                Application current = Application.Current;
-                Action applyWindowStyle = new Action(this.ApplyWindowStyle);
-                object[] objArray = new object[0];
                 // BeginInvoke queues the work on the UI thread and returns at once, so the window
                 // may not have changed yet when Execute ends. Window properties may only be
                 // touched on that thread.
-                current.Dispatcher.BeginInvoke(applyWindowStyle, objArray);
+                Application.Current.Dispatcher.BeginInvoke(new Action(this.ApplyWindowStyle), new object[0]);
             }
             catch (Exception ex)
             {

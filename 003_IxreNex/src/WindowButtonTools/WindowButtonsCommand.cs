@@ -24,7 +24,6 @@ namespace WindowButtonTools
             parameterDefinitions = new System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition>();
             global::Startup.Bootstrapper.InitializeInstance(this);
 
-            System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> o = parameterDefinitions;
             // The three parameters are matched by these same string keys in Execute, so the keys
             // must stay in step with the lookups there.
             UBotPlugin.UBotParameterDefinition a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22300), UBotPlugin.UBotType.String);
@@ -32,21 +31,19 @@ namespace WindowButtonTools
             // first option, so each button starts in the same state.
             a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
-            o.Add(a);
+            parameterDefinitions.Add(a);
 
             // The second and third definitions repeat this pattern with their own name keys, and
             // the order of adding sets the order the parameters are shown in.
-            System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> n = parameterDefinitions;
             a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22342), UBotPlugin.UBotType.String);
             a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
-            n.Add(a);
+            parameterDefinitions.Add(a);
 
-            System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> m = parameterDefinitions;
             a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22384), UBotPlugin.UBotType.String);
             a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
-            m.Add(a);
+            parameterDefinitions.Add(a);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Execute(UBotPlugin.IUBotStudio a, System.Collections.Generic.Dictionary<string, string> b)

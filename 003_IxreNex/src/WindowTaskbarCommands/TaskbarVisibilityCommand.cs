@@ -24,7 +24,6 @@ namespace WindowTaskbarCommands
             // Runs after the parameter list exists and before the option is added, so it sees an
             // empty list.
             global::Startup.Bootstrapper.InitializeInstance(this);
-            List<UBotParameterDefinition> definitions = this.parameters;
             // The parameter name must be the same string Execute uses as its dictionary key, or
             // the lookup there throws.
             UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)TaskbarVisibilityCommand.LookupString(8232), UBotType.String);
@@ -36,7 +35,7 @@ namespace WindowTaskbarCommands
             // The first of the two options is also the default, so an untouched parameter yields
             // the same value as picking it.
             TaskbarVisibilityCommand.SetDefaultValue(uBotParameterDefinition, TaskbarVisibilityCommand.LookupString(7086));
-            definitions.Add(uBotParameterDefinition);
+            this.parameters.Add(uBotParameterDefinition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -37,8 +37,8 @@ namespace WindowText
 		public static int ReadWindowText(int windowHandle, int reserved)
 		{
 			StringBuilder stringBuilder = new StringBuilder(256);
-			int num = GetWindowText(windowHandle, stringBuilder, 256);
-			string text = TrimText(stringBuilder.ToString()) as string;
+			GetWindowText(windowHandle, stringBuilder, 256);
+			TrimText(stringBuilder.ToString());
 			return 1;
 		}
 

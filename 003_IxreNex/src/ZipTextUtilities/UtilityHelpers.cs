@@ -371,8 +371,7 @@ namespace ZipTextUtilities
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ReturnPrefix<T>(string a = "")
         {
-            string text = a;
-            return text;
+            return a;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -78,7 +78,6 @@ namespace ActivityMonitor.Plugin
 			_children = new List<string>();
 			_parameters = new List<UBotParameterDefinition>();
 			global::Startup.Bootstrapper.InitializeInstance(this);
-			List<UBotParameterDefinition> list = _parameters;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)LookupString(8498), UBotType.String);
 			uBotParameterDefinition.Options = new string[2]
 			{
@@ -86,9 +85,8 @@ namespace ActivityMonitor.Plugin
 				(string)LookupString(8534)
 			};
 			SetDefaultValue(uBotParameterDefinition, LookupString(8514));
-			list.Add(uBotParameterDefinition);
+			_parameters.Add(uBotParameterDefinition);
 			_parameters.Add(new UBotParameterDefinition((string)LookupString(8550), UBotType.UBotVariable));
-			List<UBotParameterDefinition> list2 = _parameters;
 			uBotParameterDefinition = new UBotParameterDefinition((string)LookupString(7112), UBotType.String);
 			uBotParameterDefinition.Options = new string[2]
 			{
@@ -96,7 +94,7 @@ namespace ActivityMonitor.Plugin
 				(string)LookupString(7098)
 			};
 			SetDefaultValue(uBotParameterDefinition, LookupString(7086));
-			list2.Add(uBotParameterDefinition);
+			_parameters.Add(uBotParameterDefinition);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
