@@ -166,8 +166,8 @@ namespace DragCursorPlugin
 			// The module initializer runs before any string lookup in this constructor.
 			RunModuleInitializer();
 			ResetHelperState();
-			// This static default matches the parameter's default on line 169, so a drag started
-			// before any Execute uses the same interval.
+			// This static default matches the parameter's default in the instance constructor, so a
+			// drag started before any Execute uses the same interval.
 			intervalText = LookUpString(7038);
 			isDragging = false;
 		}
