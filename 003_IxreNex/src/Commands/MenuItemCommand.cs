@@ -51,9 +51,9 @@ namespace Commands
 				// reported by ClickMenuItem, not here.
 				Application.Current.Dispatcher.BeginInvoke(new Action(this.ClickMenuItem), new object[0]);
 			}
-			catch (Exception message)
+			catch (Exception ex)
 			{
-				ErrorReporter.ErrorReporter.Report(this, message, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -171,9 +171,9 @@ namespace Commands
 					}
 				}
 			}
-			catch (Exception message)
+			catch (Exception ex)
 			{
-				ErrorReporter.ErrorReporter.Report(this, message, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 

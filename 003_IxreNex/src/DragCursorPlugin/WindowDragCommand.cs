@@ -152,11 +152,11 @@ namespace DragCursorPlugin
 					System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(AttachMouseHandlers), new object[0]);
 				}
 			}
-			catch (Exception value)
+			catch (Exception ex)
 			{
 				// Any exception from reading parameters or queuing the attach is reported here
 				// instead of propagating to the studio.
-				ErrorReporter.ErrorReporter.Report(this, value, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 

@@ -41,13 +41,13 @@ namespace ProcessMemory
                 {
                     // A one-shot run stops any repeating timer that an earlier call on this
                     // instance started.
-                    if (t != null) t.Enabled = false;
+                    if (timer != null) timer.Enabled = false;
                     CleanMemory();
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ErrorReporter.ErrorReporter.Report(this, exception1, "", true);
+                ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
 
@@ -56,12 +56,12 @@ namespace ProcessMemory
         {
             // The previous timer is disabled before it is replaced, so repeated Execute calls
             // leave only one timer firing. The old instance is not disposed.
-            if (t != null) t.Enabled = false;
-            t = new System.Timers.Timer();
-            t.Elapsed += new System.Timers.ElapsedEventHandler(OnTimerElapsed);
+            if (timer != null) timer.Enabled = false;
+            timer = new System.Timers.Timer();
+            timer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimerElapsed);
             // The conversion is seconds to milliseconds, so the default of 30 gives 30000.
-            t.Interval = interval * 1000;
-            t.Enabled = true; 
+            timer.Interval = interval * 1000;
+            timer.Enabled = true; 
         } 
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -222,12 +222,12 @@ namespace ProcessMemory
         {
             // The choice depends on the runtime type name of returnValue, which starts as a
             // string.
-            string text1 = returnValue.GetType().Name;
-            if (text1.Contains("DateTime"))
+            string typeName = returnValue.GetType().Name;
+            if (typeName.Contains("DateTime"))
             {
                 return UBotType.UBotList;
             }
-            if (text1.Contains("string"))
+            if (typeName.Contains("string"))
             {
                 return UBotType.UBotVariable;
             }
@@ -271,48 +271,48 @@ namespace ProcessMemory
         private static bool enabled;
         private static int trimmedProcessCount;
         private static bool isTrimmingChildren;
-        private System.Timers.Timer t;
+        private System.Timers.Timer timer;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MemoryTrimCommand()
         {
-            UBotParameterDefinition uBotParameterDefinition1;
+            UBotParameterDefinition uBotParameterDefinition;
 
             // Options come in the order shown, and "Self" is the default target.
-            uBotParameterDefinition1 = new UBotParameterDefinition("bla", UBotType.String)
+            uBotParameterDefinition = new UBotParameterDefinition("bla", UBotType.String)
             {
                 Options = new string[] { "", "Self", "uBot", GetString(7572) }
             };
-            uBotParameterDefinition1.DefaultValue = "Self";
-            parameterDefinitions.Add(uBotParameterDefinition1);
+            uBotParameterDefinition.DefaultValue = "Self";
+            parameterDefinitions.Add(uBotParameterDefinition);
 
-            uBotParameterDefinition1 = new UBotParameterDefinition("interval", UBotType.String)
+            uBotParameterDefinition = new UBotParameterDefinition("interval", UBotType.String)
             {
                 Options = new string[] { GetString(6968), GetString(6976), GetString(6984), GetString(6992), GetString(7000), GetString(7008), GetString(7018), GetString(7028), GetString(7038), GetString(7048) }
             };
-            uBotParameterDefinition1.DefaultValue = GetString(6984);
-            parameterDefinitions.Add(uBotParameterDefinition1);
+            uBotParameterDefinition.DefaultValue = GetString(6984);
+            parameterDefinitions.Add(uBotParameterDefinition);
 
-            uBotParameterDefinition1 = new UBotParameterDefinition("GC", UBotType.String)
+            uBotParameterDefinition = new UBotParameterDefinition("GC", UBotType.String)
             {
                 Options = new string[] { "false", "true" }
             };
-            uBotParameterDefinition1.DefaultValue = "true";
-            parameterDefinitions.Add(uBotParameterDefinition1);
+            uBotParameterDefinition.DefaultValue = "true";
+            parameterDefinitions.Add(uBotParameterDefinition);
 
-            uBotParameterDefinition1 = new UBotParameterDefinition("enable", UBotType.String)
+            uBotParameterDefinition = new UBotParameterDefinition("enable", UBotType.String)
             {
                 Options = new string[] { "false", "true" }
             };
-            uBotParameterDefinition1.DefaultValue = "true";
-            parameterDefinitions.Add(uBotParameterDefinition1);
+            uBotParameterDefinition.DefaultValue = "true";
+            parameterDefinitions.Add(uBotParameterDefinition);
 
-            uBotParameterDefinition1 = new UBotParameterDefinition("cycle", UBotType.String)
+            uBotParameterDefinition = new UBotParameterDefinition("cycle", UBotType.String)
             {
                 Options = new string[] { "false", "true" }
             };
-            uBotParameterDefinition1.DefaultValue = "false";
-            parameterDefinitions.Add(uBotParameterDefinition1);
+            uBotParameterDefinition.DefaultValue = "false";
+            parameterDefinitions.Add(uBotParameterDefinition);
         }
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

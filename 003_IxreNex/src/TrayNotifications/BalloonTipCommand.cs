@@ -153,15 +153,15 @@ namespace TrayNotifications
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int X)
+        internal static object LookupString(int id)
         {
-            return StringResources.StringTable.Get(X);
+            return StringResources.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetDefaultValue(object o, object V)
+        internal static void SetDefaultValue(object definition, object value)
         {
-            ((UBotParameterDefinition)o).DefaultValue = V;
+            ((UBotParameterDefinition)definition).DefaultValue = value;
         }
         #endregion
 

@@ -20,10 +20,10 @@ namespace WindowStateTools
                 // the current state right after Execute returns.
                 System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(ReadWindowState), new object[]{});
             }
-            catch (System.Exception c)
+            catch (System.Exception ex)
             {
                 // Invoke passes an exception thrown inside ReadWindowState on to this catch.
-                global::ErrorReporter.ErrorReporter.Report(this, c, "", true);
+                global::ErrorReporter.ErrorReporter.Report(this, ex, "", true);
             }
         }
         public string Category
