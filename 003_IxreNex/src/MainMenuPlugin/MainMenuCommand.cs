@@ -25,7 +25,7 @@ namespace MainMenuPlugin
             parameterDefinitions = new List<UBotParameterDefinition>();
             // The parameter names defined here are the same keys Execute reads from the parameters
             // dictionary, so a missing key throws KeyNotFoundException there.
-            UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24206), UBotType.String);
+            UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24206), (UBotType)0);
             uBotParameterDefinition.Options = new string[6]
             {
                 "",
@@ -37,7 +37,7 @@ namespace MainMenuPlugin
             };
             SetDefaultValue(uBotParameterDefinition, "");
             parameterDefinitions.Add(uBotParameterDefinition);
-            uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24354), UBotType.String);
+            uBotParameterDefinition = new UBotParameterDefinition((string)GetString(24354), (UBotType)0);
             uBotParameterDefinition.Options = new string[4]
             {
                 "",
@@ -181,7 +181,7 @@ namespace MainMenuPlugin
         {
             get
             {
-                return UBotVersion.Developer;
+                return (UBotVersion)2;
             }
         }
 
@@ -194,13 +194,13 @@ namespace MainMenuPlugin
             string text = returnValue.GetType().Name;
             if (text.Contains((string)GetString(7500)))
             {
-                return UBotType.UBotList;
+                return (UBotType)3;
             }
             if (text.Contains((string)GetString(7522)))
             {
-                return UBotType.UBotVariable;
+                return (UBotType)2;
             }
-            return UBotType.String;
+            return (UBotType)0;
         }
 
         /// <summary>

@@ -94,11 +94,11 @@ namespace UBotPluginFunctions
 				string text = (string)ParameterConcatFunction.GetMemberName(this.returnValue.GetType());
 				if (ParameterConcatFunction.StringContains(text, ParameterConcatFunction.LookupString(7500)))
 				{
-					return UBotType.UBotList;
+					return (UBotType)3;
 				}
 				if (ParameterConcatFunction.StringContains(text, ParameterConcatFunction.LookupString(7522)))
 				{
-					return UBotType.UBotVariable;
+					return (UBotType)2;
 				}
 				return UBotType.String;
 			}

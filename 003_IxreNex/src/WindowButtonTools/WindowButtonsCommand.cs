@@ -179,7 +179,7 @@ namespace WindowButtonTools
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return UBotPlugin.UBotVersion.Developer;
+                return (UBotPlugin.UBotVersion)2;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -190,11 +190,11 @@ namespace WindowButtonTools
             string o = (string)GetMemberName(resultValue.GetType());
             if (StringContains(o, LookupString(7500)))
             {
-                return UBotPlugin.UBotType.UBotList;
+                return (UBotPlugin.UBotType)3;
             }
             if (StringContains(o, LookupString(7522)))
             {
-                return UBotPlugin.UBotType.UBotVariable;
+                return (UBotPlugin.UBotType)2;
             }
             return UBotPlugin.UBotType.String;
         }

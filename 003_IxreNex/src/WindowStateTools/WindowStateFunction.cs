@@ -78,7 +78,7 @@ namespace WindowStateTools
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return UBotPlugin.UBotVersion.Developer;
+                return (UBotPlugin.UBotVersion)2;
             }
         }
         public UBotPlugin.UBotType ReturnValueType
@@ -94,11 +94,11 @@ namespace WindowStateTools
                 // checks decides the result for a name that contains both strings.
                 if (StringContains(o, LookupString(7500)))
                 {
-                    return UBotPlugin.UBotType.UBotList;
+                    return (UBotPlugin.UBotType)3;
                 }
                 if (StringContains(o, LookupString(7522)))
                 {
-                    return UBotPlugin.UBotType.UBotVariable;
+                    return (UBotPlugin.UBotType)2;
                 }
                 return UBotPlugin.UBotType.String;
             }
