@@ -152,11 +152,11 @@ namespace DragCursorPlugin
 					System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(AttachMouseHandlers), new object[0]);
 				}
 			}
-			catch (Exception value)
+			catch (Exception ex)
 			{
 				// Any exception from reading parameters or queuing the attach is reported here
 				// instead of propagating to the studio.
-				ErrorReporter.ErrorReporter.Report(this, value, "", true);
+				ErrorReporter.ErrorReporter.Report(this, ex, "", true);
 			}
 		}
 
@@ -166,8 +166,8 @@ namespace DragCursorPlugin
 			// The module initializer runs before any string lookup in this constructor.
 			RunModuleInitializer();
 			ResetHelperState();
-			// This static default matches the parameter's default on line 169, so a drag started
-			// before any Execute uses the same interval.
+			// This static default matches the parameter's default in the instance constructor, so a
+			// drag started before any Execute uses the same interval.
 			intervalText = LookUpString(7038);
 			isDragging = false;
 		}

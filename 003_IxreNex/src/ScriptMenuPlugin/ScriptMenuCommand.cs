@@ -31,7 +31,6 @@ namespace ScriptMenuPlugin
 		{
 			this.parameterDefinitions.Add(new UBotParameterDefinition(ScriptMenuCommand.GetLocalizedString(24630), UBotType.String));
 			this.parameterDefinitions.Add(new UBotParameterDefinition(ScriptMenuCommand.GetLocalizedString(24662), UBotType.String));
-			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition ubotParameterDefinition = new UBotParameterDefinition(ScriptMenuCommand.GetLocalizedString(24742), UBotType.String);
 			ubotParameterDefinition.Options = new string[]
 			{
@@ -40,7 +39,7 @@ namespace ScriptMenuPlugin
 				ScriptMenuCommand.GetLocalizedString(24784)
 			};
 			ubotParameterDefinition.DefaultValue = ScriptMenuCommand.GetLocalizedString(24764);
-			list.Add(ubotParameterDefinition);
+			this.parameterDefinitions.Add(ubotParameterDefinition);
 		}
 
 		public void Execute(IUBotStudio ubotStudio, Dictionary<string, string> parameters)
@@ -61,23 +60,21 @@ namespace ScriptMenuPlugin
 				}
 				// Indexing throws KeyNotFoundException if a parameter is absent; the catch below
 				// reports it.
-				context.text = parameters[ScriptMenuCommand.GetLocalizedString(24630)];
-				string text = parameters[ScriptMenuCommand.GetLocalizedString(24662)].Trim();
+				context.caption = parameters[ScriptMenuCommand.GetLocalizedString(24630)];
+				string script = parameters[ScriptMenuCommand.GetLocalizedString(24662)].Trim();
 				context.thickness = parameters[ScriptMenuCommand.GetLocalizedString(24742)].Trim();
 				// Guarantees the script path ends with the suffix exactly once, e.g. "a" becomes
 				// "a" plus suffix, while an already-suffixed value is left unchanged.
-				bool flag = !text.EndsWith(ScriptMenuCommand.GetLocalizedString(9226));
-				if (flag)
+				if (!script.EndsWith(ScriptMenuCommand.GetLocalizedString(9226)))
 				{
-					text += ScriptMenuCommand.GetLocalizedString(9226);
+					script += ScriptMenuCommand.GetLocalizedString(9226);
 				}
 				// First registration wins: running again with the same caption keeps the earlier
 				// script and adds no new mapping, but BuildMenu below still inserts another menu
 				// item.
-				bool flag2 = !ScriptMenuCommand.CachedPages.ContainsKey(context.text);
-				if (flag2)
+				if (!ScriptMenuCommand.CachedPages.ContainsKey(context.caption))
 				{
-					ScriptMenuCommand.CachedPages.Add(context.text, text);
+					ScriptMenuCommand.CachedPages.Add(context.caption, script);
 				}
 				// Menu changes must happen on the WPF UI thread, so construction is queued on the
 				// dispatcher; Execute returns before the item exists.
@@ -107,7 +104,7 @@ namespace ScriptMenuPlugin
 			context.singleOrDefault = ScriptMenuCommand.CachedPages.SingleOrDefault(new Func<KeyValuePair<string, string>, bool>(context.MatchesHeader));
 			// The script runs on a new thread so the UI thread is not blocked while it executes;
 			// errors are reported from that thread.
-			Thread thread = new Thread(new ThreadStart(context.RunScript4));
+			Thread thread = new Thread(new ThreadStart(context.RunScript));
 			thread.Start();
 		}
 
@@ -169,13 +166,11 @@ namespace ScriptMenuPlugin
 			// The return type is inferred from the runtime type name of the stored value,
 			// defaulting to String.
 			string text = this.returnValue.GetType().Name;
-			bool flag = text.Contains(ScriptMenuCommand.GetLocalizedString(7500));
-			if (flag)
+			if (text.Contains(ScriptMenuCommand.GetLocalizedString(7500)))
 			{
 				return UBotType.UBotTable;
 			}
-			bool flag2 = text.Contains(ScriptMenuCommand.GetLocalizedString(7522));
-			if (flag2)
+			if (text.Contains(ScriptMenuCommand.GetLocalizedString(7522)))
 			{
 				return UBotType.UBotList;
 			}
@@ -197,7 +192,7 @@ namespace ScriptMenuPlugin
 					return;
 				}
 				MenuItem menuItem = new MenuItem();
-				menuItem.Header = this.text;
+				menuItem.Header = this.caption;
 				menuItem.Foreground = new SolidColorBrush(Color.FromRgb(0, 0, 0));
 				List<int> list;
 				try
@@ -231,7 +226,7 @@ namespace ScriptMenuPlugin
 				menu.Items.Insert(menu.Items.Count - 2, menuItem);
 			}
 
-			public string text;
+			public string caption;
 
 			public string thickness;
 
@@ -258,7 +253,7 @@ namespace ScriptMenuPlugin
 				return a.Key == this.header;
 			}
 
-			internal void RunScript4()
+			internal void RunScript()
 			{
 				try
 				{

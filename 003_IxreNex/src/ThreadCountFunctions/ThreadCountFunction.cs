@@ -22,7 +22,6 @@ namespace ThreadCountFunctions
 			this.returnValue = "";
 			this.parameterDefinitions = new List<UBotParameterDefinition>();
 			global::Startup.Bootstrapper.InitializeInstance(this);
-			List<UBotParameterDefinition> list = this.parameterDefinitions;
 			UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition("Type", UBotType.String);
 			uBotParameterDefinition.Options = new string[]
 			{
@@ -33,7 +32,7 @@ namespace ThreadCountFunctions
 				"IsGreaterThanZero"
 			};
 			uBotParameterDefinition.DefaultValue = "";
-			list.Add(uBotParameterDefinition);
+			this.parameterDefinitions.Add(uBotParameterDefinition);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,11 +56,11 @@ namespace ThreadCountFunctions
 				}
 				else if (text == "IsZero")
 				{
-					this.returnValue = ((long)NodeThread.Count == 0L ? "True" : "False");
+					this.returnValue = (NodeThread.Count == 0L ? "True" : "False");
 				}
 				else if (text == "IsGreaterThanZero")
 				{
-					this.returnValue = ((long)NodeThread.Count > 0L ? "True" : "False");
+					this.returnValue = (NodeThread.Count > 0L ? "True" : "False");
 				}
 				else
 				{
@@ -74,7 +73,7 @@ namespace ThreadCountFunctions
 						// A threshold of zero or less tests Count > 0, and a positive threshold
 						// tests Count >= threshold. For example, with Count 3, threshold 0 gives
 						// "True", threshold 3 gives "True", and threshold 4 gives "False".
-						this.returnValue = ((num <= 0L) ? ((long)NodeThread.Count > 0L ? "True" : "False") : ((long)NodeThread.Count >= num ? "True" : "False"));
+						this.returnValue = ((num <= 0L) ? (NodeThread.Count > 0L ? "True" : "False") : (NodeThread.Count >= num ? "True" : "False"));
 					}
 					catch
 					{

@@ -22,7 +22,6 @@ namespace ThreadPriorityPlugins
             storedValue = "";
             parameters = new List<UBotPlugin.UBotParameterDefinition>();
             global::Startup.Bootstrapper.InitializeInstance(this);
-            List<UBotPlugin.UBotParameterDefinition> param = parameters;
             // The options array and the default below must use the same string keys that Execute
             // compares against, so the dropdown choices map one-to-one onto priorities.
             UBotParameterDefinition uBotParameterDefinition = new UBotParameterDefinition((string)LookupString(8498), UBotPlugin.UBotType.String);
@@ -36,7 +35,7 @@ namespace ThreadPriorityPlugins
             };
             // The default is the same entry as the first option, which Execute maps to Normal.
             SetDefaultValue(uBotParameterDefinition, LookupString(10510));
-            param.Add(uBotParameterDefinition);
+            parameters.Add(uBotParameterDefinition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -190,45 +189,45 @@ namespace ThreadPriorityPlugins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int A_0)
+        internal static object LookupString(int id)
         {
-            return StringResources.StringTable.Get(A_0);
+            return StringResources.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetDefaultValue(object A_0, object A_1)
+        internal static void SetDefaultValue(object definition, object value)
         {
-            ((UBotParameterDefinition)A_0).DefaultValue = A_1;
+            ((UBotParameterDefinition)definition).DefaultValue = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Type GetObjectType(object A_0)
+        internal static Type GetObjectType(object value)
         {
-            return A_0.GetType();
+            return value.GetType();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool TypesEqual(Type A_0, Type A_1)
+        internal static bool TypesEqual(Type left, Type right)
         {
-            return A_0 == A_1;
+            return left == right;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object A_0, object A_1)
+        internal static object ConcatStrings(object first, object second)
         {
-            return string.Concat((string)A_0, (string)A_1);
+            return string.Concat((string)first, (string)second);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetTypeName(object A_0)
+        internal static object GetTypeName(object member)
         {
-            return ((MemberInfo)A_0).Name;
+            return ((MemberInfo)member).Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool ContainsText(object A_0, object A_1)
+        internal static bool ContainsText(object text, object value)
         {
-            return ((string)A_0).Contains((string)A_1);
+            return ((string)text).Contains((string)value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -174,8 +174,7 @@ namespace UBotPluginFunctions
 				string value2 = "";
 				// The prefix part is added only when that parameter is non-empty; an empty value
 				// leaves value2 as "" so the result starts directly with the next separator.
-				bool flag2 = value != "";
-				if (flag2)
+				if (value != "")
 				{
 					value2 = StringResources.StringTable.Get(21002) + value + StringResources.StringTable.Get(14140);
 				}
@@ -183,7 +182,7 @@ namespace UBotPluginFunctions
 				// Fields are always joined in a fixed order with fixed separators; the optional
 				// prefix built above is the only part that can be left out. Reordering these terms
 				// changes the command string.
-				this.returnValue = (string)(value2 + StringResources.StringTable.Get(21096) + pattern + StringResources.StringTable.Get(21126) + text + StringResources.StringTable.Get(21158) + options + StringResources.StringTable.Get(21188) + callOut + StringResources.StringTable.Get(21210) + numberOfRetry + StringResources.StringTable.Get(21238) + isInput + StringResources.StringTable.Get(21246) + text2);
+				this.returnValue = value2 + StringResources.StringTable.Get(21096) + pattern + StringResources.StringTable.Get(21126) + text + StringResources.StringTable.Get(21158) + options + StringResources.StringTable.Get(21188) + callOut + StringResources.StringTable.Get(21210) + numberOfRetry + StringResources.StringTable.Get(21238) + isInput + StringResources.StringTable.Get(21246) + text2;
 			}
 		}
 

@@ -35,13 +35,10 @@ namespace UBotWindowStyle
                 // A missing key throws KeyNotFoundException, which goes to the error reporter
                 // below.
                 windowStyle = parameters[LookupString(7832)];
-                Application current = Application.Current;
-                Action applyWindowStyle = new Action(this.ApplyWindowStyle);
-                object[] objArray = new object[0];
                 // BeginInvoke queues the work on the UI thread and returns at once, so the window
                 // may not have changed yet when Execute ends. Window properties may only be
                 // touched on that thread.
-                current.Dispatcher.BeginInvoke(applyWindowStyle, objArray);
+                Application.Current.Dispatcher.BeginInvoke(new Action(this.ApplyWindowStyle), new object[0]);
             }
             catch (Exception ex)
             {
@@ -54,7 +51,7 @@ namespace UBotWindowStyle
             get
             {
                 // The suffix depends on whether this type implements the looked-up interface.
-                return LookupString(7254) + (this.GetType().GetInterface(LookupString(7318)) == (Type) null ? LookupString(7372) : LookupString(7348));
+                return LookupString(7254) + (this.GetType().GetInterface(LookupString(7318)) == null ? LookupString(7372) : LookupString(7348));
             }
         }
 
@@ -159,7 +156,7 @@ namespace UBotWindowStyle
 
         internal static string LookupString(int id)
         {
-            return (string)StringResources.StringTable.Get(id);
+            return StringResources.StringTable.Get(id);
         }
     }
 }

@@ -24,29 +24,26 @@ namespace WindowButtonTools
             parameterDefinitions = new System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition>();
             global::Startup.Bootstrapper.InitializeInstance(this);
 
-            System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> o = parameterDefinitions;
             // The three parameters are matched by these same string keys in Execute, so the keys
             // must stay in step with the lookups there.
             UBotPlugin.UBotParameterDefinition a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22300), UBotPlugin.UBotType.String);
             // Both options and the default come from the string table, and the default is the
             // first option, so each button starts in the same state.
-            a.Options = (System.Collections.Generic.IEnumerable<string>)new string[] {(string)LookupString(7086), (string)LookupString(7098)};
+            a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
-            o.Add(a);
+            parameterDefinitions.Add(a);
 
             // The second and third definitions repeat this pattern with their own name keys, and
             // the order of adding sets the order the parameters are shown in.
-            System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> n = parameterDefinitions;
             a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22342), UBotPlugin.UBotType.String);
-            a.Options = (System.Collections.Generic.IEnumerable<string>)new string[] {(string)LookupString(7086), (string)LookupString(7098)};
+            a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
-            n.Add(a);
+            parameterDefinitions.Add(a);
 
-            System.Collections.Generic.List<UBotPlugin.UBotParameterDefinition> m = parameterDefinitions;
             a = new UBotPlugin.UBotParameterDefinition((string)LookupString(22384), UBotPlugin.UBotType.String);
-            a.Options = (System.Collections.Generic.IEnumerable<string>)new string[] {(string)LookupString(7086), (string)LookupString(7098)};
+            a.Options = new string[] {(string)LookupString(7086), (string)LookupString(7098)};
             SetDefaultValue(a, LookupString(7086));
-            m.Add(a);
+            parameterDefinitions.Add(a);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Execute(UBotPlugin.IUBotStudio a, System.Collections.Generic.Dictionary<string, string> b)
@@ -58,10 +55,10 @@ namespace WindowButtonTools
             {
                 // Each value must be the text "True" or "False" (any case); a missing key or other
                 // text throws, and the catch below then skips every later button change.
-                bool c = bool.Parse(b[global::StringResources.StringTable.Get(22300)]);
-                bool a1 = bool.Parse(b[global::StringResources.StringTable.Get(22342)]);
-                bool a2 = bool.Parse(b[global::StringResources.StringTable.Get(22384)]);
-                if (c)
+                bool minimizeEnabled = bool.Parse(b[global::StringResources.StringTable.Get(22300)]);
+                bool maximizeEnabled = bool.Parse(b[global::StringResources.StringTable.Get(22342)]);
+                bool closeEnabled = bool.Parse(b[global::StringResources.StringTable.Get(22384)]);
+                if (minimizeEnabled)
                 {
                     // The handle is read again for each call; if the process has no main window it
                     // is zero and the Win32 calls act on no window.
@@ -71,7 +68,7 @@ namespace WindowButtonTools
                 {
                     DisableMinimizeButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
-                if (a1)
+                if (maximizeEnabled)
                 {
                      EnableMaximizeButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
@@ -79,7 +76,7 @@ namespace WindowButtonTools
                 {
                     DisableMaximizeButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }
-                if (a2)
+                if (closeEnabled)
                 {
                     EnableCloseButton(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 }

@@ -20,7 +20,7 @@ namespace ZipTextUtilities
             for (long i = 0; i < (long)a * 1000000; i++)
             {
                 UtilityHelpers.PumpMessages();
-                if (UtilityHelpers.GetElapsedMilliseconds(stopwatch) >= (long)a)
+                if (UtilityHelpers.GetElapsedMilliseconds(stopwatch) >= a)
                 {
                     break;
                 }
@@ -180,7 +180,7 @@ namespace ZipTextUtilities
                                     {
                                         using (System.IO.StreamReader streamReader = new System.IO.StreamReader(stream, (System.Text.Encoding)UtilityHelpers.GetUtf8Encoding()))
                                         {
-                                            UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd3(streamReader));
+                                            UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd(streamReader));
                                         }
                                     }
                                 }
@@ -255,7 +255,7 @@ namespace ZipTextUtilities
                             {
                                 using (System.IO.StreamReader streamReader = new System.IO.StreamReader(stream, (System.Text.Encoding)UtilityHelpers.GetUtf8Encoding()))
                                 {
-                                    UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd3(streamReader));
+                                    UtilityHelpers.AppendLineToBuilder(stringBuilder, UtilityHelpers.ReadToEnd(streamReader));
                                 }
                             }
                         }
@@ -315,7 +315,7 @@ namespace ZipTextUtilities
             {
                 List<string> list = new List<string>();
                 list.Add("");
-                list.AddRange((prefixOrReplace == "") ? System.Linq.Enumerable.Select<string, string>((IEnumerable<string>)Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name, true)) : System.Linq.Enumerable.Select<string, string>((IEnumerable<string>)Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name.Replace(prefixOrReplace, ""), true)));
+                list.AddRange((prefixOrReplace == "") ? System.Linq.Enumerable.Select<string, string>(Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name, true)) : System.Linq.Enumerable.Select<string, string>(Enum.GetNames(typeof(T)), name => UtilityHelpers.SplitCamelCase(name.Replace(prefixOrReplace, ""), true)));
                 result = list.ToArray();
             }
             catch (Exception)
@@ -371,8 +371,7 @@ namespace ZipTextUtilities
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ReturnPrefix<T>(string a = "")
         {
-            string text = a;
-            return text;
+            return a;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -578,7 +577,7 @@ namespace ZipTextUtilities
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ReadToEnd3(object a)
+        internal static object ReadToEnd(object a)
         {
             return ((System.IO.TextReader)a).ReadToEnd();
         }
