@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
 using UBotPlugin;
 

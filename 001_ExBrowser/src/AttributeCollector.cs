@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 

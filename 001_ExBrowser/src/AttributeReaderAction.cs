@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium;
 
 internal sealed class AttributeReaderAction : ScriptActionBase

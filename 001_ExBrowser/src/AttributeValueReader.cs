@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 internal sealed class AttributeValueReader : ScriptActionBase
 {

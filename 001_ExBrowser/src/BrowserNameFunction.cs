@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UBotPlugin;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using System.Threading;
 
 internal sealed class BrowserNameFunction : IUBotFunction

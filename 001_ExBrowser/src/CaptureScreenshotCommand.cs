@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -19,8 +19,8 @@ using System.Windows;
 using System.Xml;
 using Microsoft.Win32;
 using UBotPlugin;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
 using ExBrowser.webdriverbackedselenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
 

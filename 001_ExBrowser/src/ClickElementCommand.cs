@@ -1,5 +1,5 @@
 using System;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using System.Threading;
 using UBotPlugin;
 

@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 internal sealed class ClickIfSelectedAction : ScriptActionBase
 {

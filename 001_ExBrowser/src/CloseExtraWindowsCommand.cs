@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 // ReSharper disable CheckNamespace

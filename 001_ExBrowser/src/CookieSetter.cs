@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium;
 
 // ReSharper disable once CheckNamespace

@@ -4,10 +4,10 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Chrome;
-using ExBrowser.webdriver.Firefox;
-using ExBrowser.webdriver.Remote;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Chrome;
+using OpenQA.Selenium.Firefox;
+using OpenQA.Selenium.Remote;
 using MessageBox = MessageHelper;
 
 /// <summary>

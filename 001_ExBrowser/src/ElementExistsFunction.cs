@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 using System;
 

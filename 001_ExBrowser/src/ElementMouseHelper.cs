@@ -1,5 +1,5 @@
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions.Internal;
 
 /// <summary>
 /// Base for mouse actions that target a locatable element.

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
 
 /// <summary>
 /// Sends two Control key combinations to the focused element. With a selector, the matched element

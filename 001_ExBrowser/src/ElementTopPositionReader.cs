@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Returns the Y coordinate of the found element's location, boxed as an int.

@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Ignores driver, selector and argument; the result comes only from the session.

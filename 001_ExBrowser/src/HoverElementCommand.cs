@@ -1,5 +1,5 @@
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using Cookie = System.Net.Cookie;
 using UBotPlugin;
 

@@ -1,5 +1,5 @@
 using System;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
 
 // ReSharper disable once CheckNamespace

@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Holds an ILocatable given at construction. The parameterless constructor leaves it null.

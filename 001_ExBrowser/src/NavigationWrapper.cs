@@ -1,6 +1,6 @@
 using System;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Remote;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Remote;
 
 internal sealed class NavigationWrapper : INavigation
 {

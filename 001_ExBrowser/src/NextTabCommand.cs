@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 // ReSharper disable once CheckNamespace

@@ -6,7 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using UBotPlugin;
 using ExBrowser;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 internal sealed class SavePageSourceCommand : IUBotCommand
 {

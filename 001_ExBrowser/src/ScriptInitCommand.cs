@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
 
 // ReSharper disable once CheckNamespace

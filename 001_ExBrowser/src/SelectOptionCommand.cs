@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ExBrowser.support.UI;
-using ExBrowser.webdriver;
+using OpenQA.Selenium.Support.UI;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Picks an option in a select element by visible text, by value or by zero-based index, as the

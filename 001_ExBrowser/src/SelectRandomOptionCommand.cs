@@ -1,7 +1,7 @@
 using System;
-using ExBrowser.support.UI;
+using OpenQA.Selenium.Support.UI;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 using IWebElement = OpenQA.Selenium.IWebElement;
 

@@ -1,6 +1,6 @@
 using System;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
 

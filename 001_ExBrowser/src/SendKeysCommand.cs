@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ExBrowser.webdriver.Interactions;
-using ExBrowser.webdriver;
+using OpenQA.Selenium.Interactions;
+using OpenQA.Selenium;
 using System.Threading;
 using UBotPlugin;
 

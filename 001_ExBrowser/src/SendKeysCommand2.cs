@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Types the given text into the element matched by the selector, or into the focused element when

@@ -1,5 +1,5 @@
 using System.Globalization;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 internal sealed class SetValueAction : ScriptActionBase
 {

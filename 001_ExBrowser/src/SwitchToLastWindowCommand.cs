@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 /// <summary>

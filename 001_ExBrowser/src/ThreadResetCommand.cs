@@ -6,7 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 internal sealed class ThreadResetCommand : UBotPlugin.IUBotCommand {
 	private readonly List<UBotPlugin.UBotParameterDefinition> parameters = new List<UBotPlugin.UBotParameterDefinition>();

@@ -1,6 +1,6 @@
 using System;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
 
 /// <summary>
 /// Flick gesture in one of two forms: screen speeds alone, or an offset and speed from a target

@@ -1,5 +1,5 @@
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
 
 /// <summary>
 /// The offsets are fixed at construction, so every Perform moves by the same amount.

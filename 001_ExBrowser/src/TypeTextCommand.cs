@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 internal sealed class TypeTextCommand : IUBotCommand

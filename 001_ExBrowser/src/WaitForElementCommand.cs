@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Support;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Support.UI;
 using UBotPlugin;
 
 /// <summary>

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Support;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Support.UI;
 
 /// <summary>
 /// Waits up to a number of seconds for the selector's element to appear or disappear, as the mode

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Collects attribute values from the current page, and from its frames in most paths.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 // ReSharper disable once CheckNamespace

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using JetBrains.Annotations;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using System.Linq;
 
 internal sealed class XPathAttributeCollector : ScriptActionBase

@@ -6,7 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Plugin function that runs a path query over the HTML passed in and returns one string per

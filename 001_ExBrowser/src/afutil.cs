@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
 
 internal sealed class ScriptOnElementCommand : ScriptActionBase

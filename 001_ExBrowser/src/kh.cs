@@ -7,7 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Growable char buffer backed by arrays rented from a pool. Because it is a struct, copies share

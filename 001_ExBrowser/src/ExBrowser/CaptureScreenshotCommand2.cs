@@ -1,4 +1,4 @@
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class CaptureScreenshotCommand2 : ScriptActionBase

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using UBotPlugin;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class ElementPairScriptCommand : IUBotCommand

@@ -1,5 +1,5 @@
 using System.Globalization;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class FormattedScriptCommand : ScriptActionBase

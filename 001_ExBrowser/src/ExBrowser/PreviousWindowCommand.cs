@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UBotPlugin;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class PreviousWindowCommand : IUBotCommand

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
-using ExBrowser.webdriver.Remote;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions.Internal;
+using OpenQA.Selenium.Remote;
 namespace ExBrowser
 {
     internal sealed class RemoteMouse : IMouse

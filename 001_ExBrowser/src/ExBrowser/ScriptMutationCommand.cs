@@ -1,6 +1,6 @@
 using System.Text;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class ScriptMutationCommand : ScriptActionBase

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using UBotPlugin;
-using ExBrowser.support.UI;
-using ExBrowser.webdriver;
+using OpenQA.Selenium.Support.UI;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class SelectOptionCommand2 : IUBotCommand

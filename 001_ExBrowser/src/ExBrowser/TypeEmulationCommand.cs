@@ -1,7 +1,7 @@
 using System;
 using ExBrowser.webdriverbackedselenium;
 using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 namespace ExBrowser
 {
     internal sealed class TypeEmulationCommand : ScriptActionBase
