@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium;
+using Selenium;
 
 internal sealed class AttributeReaderAction : ScriptActionBase
 {

@@ -21,8 +21,8 @@ using Microsoft.Win32;
 using UBotPlugin;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
-using ExBrowser.webdriverbackedselenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium;
+using Selenium.Internal.SeleniumEmulation;
 
 internal sealed class ClearElementCommand : IUBotCommand
 {

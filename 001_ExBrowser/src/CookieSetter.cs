@@ -1,7 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium;
+using Selenium;
 
 // ReSharper disable once CheckNamespace
 internal sealed class CookieSetter : ScriptActionBase

@@ -1,5 +1,5 @@
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium.Internal.SeleniumEmulation;
 
 sealed class ElementScriptAction : ScriptActionBase
 {

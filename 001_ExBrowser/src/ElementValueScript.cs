@@ -1,5 +1,5 @@
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium.Internal.SeleniumEmulation;
 
 internal sealed class ElementValueScript : ScriptActionBase {
     private readonly ElementFinder elementFinder;
@@ -12,7 +12,7 @@ internal sealed class ElementValueScript : ScriptActionBase {
     protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value) {
         // The located element and the value are handed to the script as its arguments, so the
         // value is never spliced into the script text itself.
-        global::ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation.JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017500723), new object[] {elementFinder.FindElement(driver, locator), value});
+        global::Selenium.Internal.SeleniumEmulation.JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017500723), new object[] {elementFinder.FindElement(driver, locator), value});
         return null;
     }
 }

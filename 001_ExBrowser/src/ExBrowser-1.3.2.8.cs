@@ -382,7 +382,7 @@ internal sealed class SwitchWindowAction : ScriptActionBase
                 // A window still on about:blank is treated as not ready.
                 return driver.Url != "about:blank";
             }
-            catch (global::ExBrowser.webdriverbackedselenium.SeleniumException)
+            catch (global::Selenium.SeleniumException)
             {
             }
             return false;

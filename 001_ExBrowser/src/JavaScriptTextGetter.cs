@@ -1,6 +1,6 @@
 using System;
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium.Internal.SeleniumEmulation;
 
 // ReSharper disable once CheckNamespace
 internal sealed class JavaScriptTextGetter : ScriptActionBase

@@ -1,7 +1,7 @@
 // Names the files use for types declared elsewhere.
-// The files' own namespaces, used without a using line:
+// The files' own namespace and that of Selenium's emulation (stubs/SeleniumEmulation), used without a using line:
 global using ExBrowser;
-global using ExBrowser.webdriverbackedselenium;
+global using Selenium;
 
 // Json.NET's public types (NuGet's Newtonsoft.Json) under other names, with the same members:
 global using DataSetWriter = Newtonsoft.Json.JsonWriter;

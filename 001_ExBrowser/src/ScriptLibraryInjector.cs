@@ -1,4 +1,4 @@
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium.Internal.SeleniumEmulation;
 
 /// <summary>
 /// Runs a fixed script with no arguments. Locator and value are ignored, and the result is always

@@ -1,8 +1,8 @@
 using System;
 
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium;
+using Selenium.Internal.SeleniumEmulation;
 
 /// <summary>
 /// Select-list helper over WebDriver. The constructor rejects any element whose tag is not select,

@@ -13,7 +13,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium.Internal.SeleniumEmulation;
 using UBotPlugin;
 
 /// <summary>

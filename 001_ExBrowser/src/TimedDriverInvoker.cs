@@ -1,5 +1,5 @@
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium;
+using Selenium;
 using System;
 using System.Threading;
 

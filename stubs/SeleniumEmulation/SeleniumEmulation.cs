@@ -1,12 +1,13 @@
 // Stand-in for the internals of Selenium's WebDriver-backed Selenium emulation (its command base
 // class, element finder, exception, alert session, waiter, window selector, confirmation answer and
-// script library), which no registry serves.
+// script library), which no registry serves (NuGet's Selenium.WebDriverBackedSelenium 3.141.0; its
+// namespaces Selenium and Selenium.Internal.SeleniumEmulation).
 // Compiled into 001_ExBrowser; only the members its files use.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium;
+using Selenium;
 
 /// <summary>One emulated Selenium command: runs with a locator and a value taken from its arguments.</summary>
 internal abstract class ScriptActionBase
@@ -43,7 +44,7 @@ internal sealed class ElementFinder
     }
 }
 
-namespace ExBrowser.webdriverbackedselenium
+namespace Selenium
 {
     internal sealed class SeleniumException : Exception
     {
@@ -134,7 +135,7 @@ internal interface IScriptMutator
     void Mutate(string locator, StringBuilder script);
 }
 
-namespace ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation
+namespace Selenium.Internal.SeleniumEmulation
 {
     /// <summary>Selenium's bundled emulation scripts are not to be had: a named script is empty.</summary>
     internal static class JavaScriptLibrary

@@ -1,5 +1,5 @@
 using System.Text;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium.Internal.SeleniumEmulation;
 using OpenQA.Selenium;
 namespace ExBrowser
 {

@@ -1,6 +1,6 @@
 using System;
-using ExBrowser.webdriverbackedselenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using Selenium;
+using Selenium.Internal.SeleniumEmulation;
 using OpenQA.Selenium;
 namespace ExBrowser
 {
