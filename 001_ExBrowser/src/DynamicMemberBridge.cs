@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 
 internal sealed class DynamicMemberBridge : JsonPropertyOptions
 {
-    private readonly NamedItemCollection2 _wrapper;
+    private readonly KeyedItemCollection _wrapper;
     private Func<string, string> _formatter;
     private readonly MemoCache<string, CallSite<Func<CallSite, object, object>>> _getSites = new MemoCache<string, CallSite<Func<CallSite, object, object>>>(CreateGetSite);
     private readonly MemoCache<string, CallSite<Func<CallSite, object, object, object>>> _setSites = new MemoCache<string, CallSite<Func<CallSite, object, object, object>>>(CreateSetSite);
@@ -13,10 +13,10 @@ internal sealed class DynamicMemberBridge : JsonPropertyOptions
         : base(type)
     {
         ContractKind = ObjectKind.Dynamic;
-        this._wrapper = new NamedItemCollection2(GetUnderlyingType());
+        this._wrapper = new KeyedItemCollection(GetUnderlyingType());
     }
 
-    public NamedItemCollection2 GetWrapper()
+    public KeyedItemCollection GetWrapper()
     {
         return this._wrapper;
     }

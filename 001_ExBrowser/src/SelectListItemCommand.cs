@@ -6,10 +6,10 @@ using OpenQA.Selenium.Support.UI;
 using OpenQA.Selenium;
 namespace ExBrowser
 {
-    internal sealed class SelectOptionCommand2 : IUBotCommand
+    internal sealed class SelectListItemCommand : IUBotCommand
     {
         private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
-        public SelectOptionCommand2()
+        public SelectListItemCommand()
         {
             this.parameterDefinitions.Add(new UBotParameterDefinition("xpath", UBotType.String));
             this.parameterDefinitions.Add(new UBotParameterDefinition("selection", UBotType.String));

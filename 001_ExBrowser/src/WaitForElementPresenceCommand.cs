@@ -8,11 +8,11 @@ using OpenQA.Selenium.Support.UI;
 /// Waits up to a number of seconds for the selector's element to appear or disappear, as the mode
 /// option picks.
 /// </summary>
-internal sealed class WaitForElementCommand2 : UBotPlugin.IUBotCommand
+internal sealed class WaitForElementPresenceCommand : UBotPlugin.IUBotCommand
 {
     private readonly List<UBotPlugin.UBotParameterDefinition> _parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
 
-    public WaitForElementCommand2()
+    public WaitForElementPresenceCommand()
     {
         _parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition(ResourceStringLoader.ResolveString(2017487752), UBotPlugin.UBotType.String));
 

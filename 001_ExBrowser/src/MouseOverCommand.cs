@@ -10,9 +10,9 @@ using IWebElement = OpenQA.Selenium.IWebElement;
 /// Fires the element's onmouseover handler, if it has one, then moves the real pointer onto the
 /// element.
 /// </summary>
-internal sealed class HoverElementCommand2 : UBotPlugin.IUBotCommand
+internal sealed class MouseOverCommand : UBotPlugin.IUBotCommand
 {
-	public HoverElementCommand2()
+	public MouseOverCommand()
 	{
 		parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition("Xpath", UBotPlugin.UBotType.String));
 	}

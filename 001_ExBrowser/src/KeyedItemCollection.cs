@@ -6,9 +6,9 @@ using System.Globalization;
 /// <summary>
 /// Keys come from fie() and are compared ordinally, so "Name" and "name" are separate keys.
 /// </summary>
-internal sealed class NamedItemCollection2 : KeyedCollection<string, KeyedItem>
+internal sealed class KeyedItemCollection : KeyedCollection<string, KeyedItem>
 {
-	public NamedItemCollection2(Type type) : base(StringComparer.Ordinal)
+	public KeyedItemCollection(Type type) : base(StringComparer.Ordinal)
 	{
 		ArgumentGuard.ThrowIfNull(type, "type");
 		collectionType = type;

@@ -1,9 +1,9 @@
 using OpenQA.Selenium;
 namespace ExBrowser
 {
-    internal sealed class CaptureScreenshotCommand2 : ScriptActionBase
+    internal sealed class Base64ScreenshotCommand : ScriptActionBase
     {
-        public CaptureScreenshotCommand2()
+        public Base64ScreenshotCommand()
         {
         }
         protected override object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value)

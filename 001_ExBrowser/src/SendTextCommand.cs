@@ -7,11 +7,11 @@ using OpenQA.Selenium;
 /// Types the given text into the element matched by the selector, or into the focused element when
 /// the selector is empty.
 /// </summary>
-internal sealed class SendKeysCommand2 : UBotPlugin.IUBotCommand
+internal sealed class SendTextCommand : UBotPlugin.IUBotCommand
 {
     private readonly List<UBotPlugin.UBotParameterDefinition> _parameterDefinitions = new List<UBotPlugin.UBotParameterDefinition>();
 
-    public SendKeysCommand2()
+    public SendTextCommand()
     {
         _parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition(ResourceStringLoader.ResolveString(2017484915), UBotPlugin.UBotType.String));
         _parameterDefinitions.Add(new UBotPlugin.UBotParameterDefinition(ResourceStringLoader.ResolveString(2017486926), UBotPlugin.UBotType.String));

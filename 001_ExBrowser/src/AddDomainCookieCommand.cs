@@ -14,11 +14,11 @@ using OpenQA.Selenium;
 using Selenium.Internal.SeleniumEmulation;
 using UBotPlugin;
 
-internal sealed class AddCookieCommand2 : IUBotCommand
+internal sealed class AddDomainCookieCommand : IUBotCommand
 {
 	private readonly List<UBotParameterDefinition> _parameters = new List<UBotParameterDefinition>();
 
-	public AddCookieCommand2()
+	public AddDomainCookieCommand()
 	{
 		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017489389), UBotType.String));
 		_parameters.Add(new UBotParameterDefinition(ResourceStringLoader.ResolveString(2017485108), UBotType.String));

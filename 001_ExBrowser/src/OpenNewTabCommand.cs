@@ -6,11 +6,15 @@ using UBotPlugin;
 using OpenQA.Selenium;
 namespace ExBrowser
 {
-    internal sealed class SwitchToLastWindowCommand2 : IUBotCommand
+    /// <summary>
+    /// Opens a new tab (by script in Chrome, by Ctrl+T in Firefox) and switches to the last window;
+    /// the host lists it as SwitchToLastWindow.
+    /// </summary>
+    internal sealed class OpenNewTabCommand : IUBotCommand
     {
         private static readonly object windowLock;
         private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
-        public SwitchToLastWindowCommand2()
+        public OpenNewTabCommand()
         {
         }
         public string Category
@@ -65,7 +69,7 @@ namespace ExBrowser
             {
                 try
                 {
-                        lock (SwitchToLastWindowCommand2.windowLock)
+                        lock (OpenNewTabCommand.windowLock)
                         {
                             ((IJavaScriptExecutor) webDriver).ExecuteScript("window.open();", new object[0]);
                             webDriver.SwitchTo().Window(Enumerable.Last<string>(webDriver.WindowHandles));
@@ -79,7 +83,7 @@ namespace ExBrowser
             {
                 if (webDriver.GetType().ToString().Contains("FirefoxDriver"))
                 {
-                    lock (SwitchToLastWindowCommand2.windowLock)
+                    lock (OpenNewTabCommand.windowLock)
                     {
                         try
                         {
@@ -108,9 +112,9 @@ namespace ExBrowser
                 }
             }
         }
-        static SwitchToLastWindowCommand2()
+        static OpenNewTabCommand()
         {
-            SwitchToLastWindowCommand2.windowLock = new object();
+            OpenNewTabCommand.windowLock = new object();
         }
     }
 }
