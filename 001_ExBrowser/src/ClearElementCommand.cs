@@ -84,7 +84,7 @@ internal sealed class ClearElementCommand : IUBotCommand
         }
         // The lookup is outside the try, so its failures propagate. A missing parameter key throws
         // KeyNotFoundException.
-        IWebElement webElement = ElementFinder2.FindElement(DriverRegistry.GetDriver(manageThreadId), parameters[ResourceStringLoader.ResolveString(2017484915)]);
+        IWebElement webElement = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(manageThreadId), parameters[ResourceStringLoader.ResolveString(2017484915)]);
         try
         {
             webElement.Clear();

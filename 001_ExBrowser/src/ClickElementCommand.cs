@@ -40,7 +40,7 @@ internal sealed class ClickElementCommand : UBotPlugin.IUBotCommand
 		{
 			// The lookup sits inside the try, so a missing element is logged the same way as a
 			// failed click.
-			ElementFinder2.FindElement(driver, selector).Click();
+			SelectorElementFinder.FindElement(driver, selector).Click();
 		}
 		catch (Exception ex)
 		{

@@ -26,7 +26,7 @@ sealed class ElementCheckCommand : IUBotCommand
             return;
         }
 
-        OpenQA.Selenium.IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(threadid), inputValues["Required to operate elements"]);
+        OpenQA.Selenium.IWebElement element = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(threadid), inputValues["Required to operate elements"]);
         try
         {
             if(inputValues["Checked"]== "Checked" && !element.Selected)

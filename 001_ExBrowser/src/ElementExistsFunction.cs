@@ -35,7 +35,7 @@ internal sealed class ElementExistsFunction
 		// A null result and any exception from the search both give the same "not found" string.
 		// Callers cannot tell a bad locator from a missing element.
 		try {
-			_returnValue = ElementFinder2.FindElement(browser, parameters[ResourceStringLoader.ResolveString(2017487752)]) != null
+			_returnValue = SelectorElementFinder.FindElement(browser, parameters[ResourceStringLoader.ResolveString(2017487752)]) != null
 				? ResourceStringLoader.ResolveString(2017479736)
 				: ResourceStringLoader.ResolveString(2017479715);
 		} catch (Exception) {

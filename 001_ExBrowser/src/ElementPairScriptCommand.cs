@@ -56,8 +56,8 @@ namespace ExBrowser
                 return;
             }
             IWebDriver driver = DriverRegistry.GetDriver(ManagedThreadId);
-            IWebElement webElement = ElementFinder2.FindElement(driver, parameters["xpath"]);
-            IWebElement iWebElement = ElementFinder2.FindElement(driver, parameters["parentXPath"]);
+            IWebElement webElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
+            IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["parentXPath"]);
             try
             {
                 string str = PageTemplates.GetHelperScript();

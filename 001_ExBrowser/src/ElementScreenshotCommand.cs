@@ -65,7 +65,7 @@ internal sealed class ElementScreenshotCommand : UBotPlugin.IUBotCommand {
 		Size size;
 		Size originalSize = driver.Manage().Window.Size;
 		driver.Manage().Window.Maximize();
-		element = ElementFinder2.FindElement(driver, e[ResourceStringLoader.ResolveString(2017488774)]);
+		element = SelectorElementFinder.FindElement(driver, e[ResourceStringLoader.ResolveString(2017488774)]);
 		// Drivers whose type name contains this text skip the hover and the one-second wait before
 		// the screenshot.
 		if (!driver.GetType().ToString().Contains(ResourceStringLoader.ResolveString(2017479663))) {

@@ -57,7 +57,7 @@ namespace ExBrowser
                 return;
             }
             IWebDriver driver = DriverRegistry.GetDriver(ManagedThreadId);
-            IWebElement iWebElement = ElementFinder2.FindElement(driver, parameters["xpath"]);
+            IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
             string str = parameters["value"];
             string str2 = parameters["attribute"];
             try

@@ -44,7 +44,7 @@ internal sealed class ElementShortcutCommand : UBotPlugin.IUBotCommand
         {
             if (selector != string.Empty)
             {
-                element = ElementFinder2.FindElement(driver, selector);
+                element = SelectorElementFinder.FindElement(driver, selector);
                 ((IJavaScriptExecutor)driver).ExecuteScript(ResourceStringLoader.ResolveString(2017485051), new object[] { element });
                 // The page gets 250 ms after each of the three steps, 750 ms in all, before any
                 // keys are sent.

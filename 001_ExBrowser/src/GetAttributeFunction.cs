@@ -43,7 +43,7 @@ internal sealed class GetAttributeFunction : IUBotFunction
         {
             // The attribute name is a fixed resource string, not a script parameter; only the
             // element locator comes from the script.
-            string attribute = ElementFinder2.FindElement(driver, arguments[ResourceStringLoader.ResolveString(2017461409)]).GetAttribute(ResourceStringLoader.ResolveString(2017487657));
+            string attribute = SelectorElementFinder.FindElement(driver, arguments[ResourceStringLoader.ResolveString(2017461409)]).GetAttribute(ResourceStringLoader.ResolveString(2017487657));
             // An element without the attribute gives an empty string rather than null, so the
             // studio always gets a string.
             returnValue = attribute ?? string.Empty;

@@ -69,7 +69,7 @@ internal sealed class HoverElementCommand : IUBotCommand
 
         try
         {
-            IWebElement element = ElementFinder2.FindElement(browser, arguments["Selector"]);
+            IWebElement element = SelectorElementFinder.FindElement(browser, arguments["Selector"]);
             ((IJavaScriptExecutor)browser).ExecuteScript("arguments[0].scrollIntoView(true);", new object[] { element });
 
             // Waits 250 ms after scrolling so the pointer moves to the element's settled position.

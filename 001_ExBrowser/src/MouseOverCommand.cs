@@ -41,7 +41,7 @@ internal sealed class MouseOverCommand : UBotPlugin.IUBotCommand
 		try
 		{
 			// An element with no onmouseover handler gets only the pointer move below.
-			IWebElement element = ElementFinder2.FindElement(driver, dictionary["Xpath"]);
+			IWebElement element = SelectorElementFinder.FindElement(driver, dictionary["Xpath"]);
 			((IJavaScriptExecutor) driver).ExecuteScript("if (arguments[0].onmouseover) arguments[0].onmouseover();", new object[]
 			{
 				element

@@ -56,7 +56,7 @@ namespace ExBrowser
             {
                 return;
             }
-            IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(ManagedThreadId), parameters["xpath"]);
+            IWebElement element = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(ManagedThreadId), parameters["xpath"]);
             try
             {
                 SelectElement selectElement = new SelectElement(element);

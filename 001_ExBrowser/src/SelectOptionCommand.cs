@@ -46,7 +46,7 @@ internal sealed class SelectOptionCommand : UBotPlugin.IUBotCommand
             return;
         }
 
-        IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(threadId), parameters[ResourceStringLoader.ResolveString(2017485401)]);
+        IWebElement element = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(threadId), parameters[ResourceStringLoader.ResolveString(2017485401)]);
         string value = parameters[ResourceStringLoader.ResolveString(2017485544)];
         string mode = parameters[ResourceStringLoader.ResolveString(2017485523)];
         try

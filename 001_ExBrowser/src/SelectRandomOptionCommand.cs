@@ -38,7 +38,7 @@ internal sealed class SelectRandomOptionCommand : UBotPlugin.IUBotCommand
 
 		// This lookup sits outside the try, so a missing element propagates instead of being
 		// logged.
-		IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(managedThreadId), dictionary["Xpath"]);
+		IWebElement element = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(managedThreadId), dictionary["Xpath"]);
 		try
 		{
 			SelectElement selectElement = new SelectElement(element);

@@ -70,7 +70,7 @@ sealed class SendKeysCommand : IUBotCommand
         {
             if (element != string.Empty)
             {
-                focused_element = ElementFinder2.FindElement(driver, element);
+                focused_element = SelectorElementFinder.FindElement(driver, element);
 
                 // The hover-and-click step is skipped for drivers whose type name contains this
                 // marker string. For those drivers, keys go to the located element without

@@ -39,7 +39,7 @@ internal sealed class SendTextCommand : UBotPlugin.IUBotCommand
         IWebDriver driver = DriverRegistry.GetDriver(threadId);
         string selector = parameters[ResourceStringLoader.ResolveString(2017484915)];
         IWebElement element = selector != string.Empty
-            ? ElementFinder2.FindElement(driver, selector)
+            ? SelectorElementFinder.FindElement(driver, selector)
             : driver.SwitchTo().ActiveElement();
         try
         {

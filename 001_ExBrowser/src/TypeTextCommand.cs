@@ -81,7 +81,7 @@ internal sealed class TypeTextCommand : IUBotCommand
         // An empty Element types into whatever currently has focus.
         if (parameters["Element"] != string.Empty)
         {
-            webElement = ElementFinder2.FindElement(webDriver, parameters["Element"]);
+            webElement = SelectorElementFinder.FindElement(webDriver, parameters["Element"]);
         }
         else
         {

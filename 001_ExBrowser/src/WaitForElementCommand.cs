@@ -96,15 +96,15 @@ internal sealed class WaitForElementCommand : IUBotCommand
         // up again on every poll, so a replaced element is picked up.
         if (waitForType == "Select")
         {
-            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Selected);
+            webDriverWait.Until((IWebDriver wd) => SelectorElementFinder.FindElement(driver, selector).Selected);
         }
         else if (waitForType == "Deselect")
         {
-            webDriverWait.Until((IWebDriver wd) => !ElementFinder2.FindElement(driver, selector).Selected);
+            webDriverWait.Until((IWebDriver wd) => !SelectorElementFinder.FindElement(driver, selector).Selected);
         }
         else
         {
-            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Selected);
+            webDriverWait.Until((IWebDriver wd) => SelectorElementFinder.FindElement(driver, selector).Selected);
         }
     }
 }

@@ -104,17 +104,17 @@ internal sealed class WaitForElementPresenceCommand : UBotPlugin.IUBotCommand
 
         internal bool ElementExists(IWebDriver webDriver)
         {
-            return ElementFinder2.FindElement(driver, selector) != null;
+            return SelectorElementFinder.FindElement(driver, selector) != null;
         }
 
         internal bool ElementMissing(IWebDriver webDriver)
         {
-            return ElementFinder2.FindElement(driver, selector) == null;
+            return SelectorElementFinder.FindElement(driver, selector) == null;
         }
 
         internal bool ElementFound(IWebDriver webDriver)
         {
-            return ElementFinder2.FindElement(driver, selector) != null;
+            return SelectorElementFinder.FindElement(driver, selector) != null;
         }
     }
 }

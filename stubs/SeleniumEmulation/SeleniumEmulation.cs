@@ -22,7 +22,7 @@ internal abstract class ScriptActionBase
     protected abstract object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value);
 }
 
-/// <summary>Finds an element by locator: a strategy added by name ("name=argument"), else ElementFinder2.</summary>
+/// <summary>Finds an element by locator: a strategy added by name ("name=argument"), else SelectorElementFinder.</summary>
 internal sealed class ElementFinder
 {
     private readonly Dictionary<string, string> strategies = new Dictionary<string, string>();

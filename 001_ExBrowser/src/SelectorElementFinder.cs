@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 /// has no match, they also search nested frame and iframe documents. A successful search can leave
 /// the driver switched into the frame that holds the element.
 /// </summary>
-internal static class ElementFinder2
+internal static class SelectorElementFinder
 {
     /// <summary>
     /// Dispatches on the selector's prefix and suffix, and the first matching test wins, so
@@ -23,7 +23,7 @@ internal static class ElementFinder2
         // parser.
         if ((selector.StartsWith(ResourceStringLoader.ResolveString(2017462480)) && selector.EndsWith(ResourceStringLoader.ResolveString(2017462488))))
         {
-            return ElementFinder2.FindByExpression(driver, selector);
+            return SelectorElementFinder.FindByExpression(driver, selector);
         }
 
         if (selector.StartsWith(ResourceStringLoader.ResolveString(2017485967)))
@@ -31,31 +31,31 @@ internal static class ElementFinder2
             // Remove(0, 2) strips exactly two characters, so the prefix tested above must be two
             // characters long. The same holds for the next two branches.
             selector = selector.Remove(0, 2);
-            return ElementFinder2.FindByXPathFromRoot(driver, selector);
+            return SelectorElementFinder.FindByXPathFromRoot(driver, selector);
         }
 
         if (selector.StartsWith(ResourceStringLoader.ResolveString(2017462464)))
         {
             selector = selector.Remove(0, 2);
-            return ElementFinder2.FindByXPathWithoutFrames(driver, selector);
+            return SelectorElementFinder.FindByXPathWithoutFrames(driver, selector);
         }
 
         if (selector.StartsWith(ResourceStringLoader.ResolveString(2017462473)))
         {
             selector = selector.Remove(0, 2);
-            return ElementFinder2.FindByCss(driver, selector);
+            return SelectorElementFinder.FindByCss(driver, selector);
         }
 
         // These last two branches pass the selector unchanged, so the prefix they test is part of
         // the CSS or XPath text itself.
         if (selector.StartsWith(ResourceStringLoader.ResolveString(2017464114)))
         {
-            return ElementFinder2.FindByCss(driver, selector);
+            return SelectorElementFinder.FindByCss(driver, selector);
         }
 
         if (selector.StartsWith(ResourceStringLoader.ResolveString(2017464075)))
         {
-            return ElementFinder2.FindByXPathFromRoot(driver, selector);
+            return SelectorElementFinder.FindByXPathFromRoot(driver, selector);
         }
 
         throw new Exception(ResourceStringLoader.ResolveString(2017464180));
@@ -75,16 +75,16 @@ internal static class ElementFinder2
         string mode = match.Groups[2].ToString();
         if (mode == ResourceStringLoader.ResolveString(2017464198))
         {
-            return ElementFinder2.FindByWildcard(driver, match.Groups[1].ToString(), match.Groups[3].ToString());
+            return SelectorElementFinder.FindByWildcard(driver, match.Groups[1].ToString(), match.Groups[3].ToString());
         }
 
         if (mode == ResourceStringLoader.ResolveString(2017464304))
         {
-            return ElementFinder2.FindByPattern(driver, match.Groups[1].ToString(), match.Groups[3].ToString());
+            return SelectorElementFinder.FindByPattern(driver, match.Groups[1].ToString(), match.Groups[3].ToString());
         }
 
         // Any mode other than the two tested above means an exact attribute match.
-        return ElementFinder2.FindByAttribute(driver, match.Groups[1].ToString(), match.Groups[3].ToString());
+        return SelectorElementFinder.FindByAttribute(driver, match.Groups[1].ToString(), match.Groups[3].ToString());
     }
 
     private static IWebElement FindByAttribute(this IWebDriver driver, string attribute, string value)
@@ -94,30 +94,30 @@ internal static class ElementFinder2
         // value.
         if (attribute == ResourceStringLoader.ResolveString(2017485663))
         {
-            return ElementFinder2.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017487673), value);
+            return SelectorElementFinder.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017487673), value);
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017461425))
         {
-            return ElementFinder2.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017464280), value);
+            return SelectorElementFinder.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017464280), value);
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017485647))
         {
-            return ElementFinder2.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017487657), value);
+            return SelectorElementFinder.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017487657), value);
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017464314))
         {
-            return ElementFinder2.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017464264), value);
+            return SelectorElementFinder.FindByAttributeValue(driver, ResourceStringLoader.ResolveString(2017464264), value);
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017464298))
         {
-            return ElementFinder2.FindInFrames(driver, By.TagName(value));
+            return SelectorElementFinder.FindInFrames(driver, By.TagName(value));
         }
 
-        return ElementFinder2.FindInFrames(driver, By.XPath(ResourceStringLoader.ResolveString(2017463864) + attribute + ResourceStringLoader.ResolveString(2017463844) + value + ResourceStringLoader.ResolveString(2017463853)));
+        return SelectorElementFinder.FindInFrames(driver, By.XPath(ResourceStringLoader.ResolveString(2017463864) + attribute + ResourceStringLoader.ResolveString(2017463844) + value + ResourceStringLoader.ResolveString(2017463853)));
     }
 
     private static IWebElement FindByWildcard(this IWebDriver driver, string attribute, string pattern)
@@ -129,32 +129,32 @@ internal static class ElementFinder2
         Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
         if (attribute == ResourceStringLoader.ResolveString(2017485663))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487673), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487673), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017461425))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464280), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464280), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017485647))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487657), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487657), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017464314))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464264), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464264), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017464298))
         {
             // For the tag name, the expression is tested against each element's TagName instead of
             // an attribute value.
-            return ElementFinder2.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + "*"));
+            return SelectorElementFinder.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + "*"));
         }
 
-        return ElementFinder2.FindByAttributeMatch(driver, regex, attribute, By.XPath(ResourceStringLoader.ResolveString(2017463912) + attribute + ResourceStringLoader.ResolveString(2017463815)));
+        return SelectorElementFinder.FindByAttributeMatch(driver, regex, attribute, By.XPath(ResourceStringLoader.ResolveString(2017463912) + attribute + ResourceStringLoader.ResolveString(2017463815)));
     }
 
     private static IWebElement FindByPattern(this IWebDriver driver, string attribute, string pattern)
@@ -165,30 +165,30 @@ internal static class ElementFinder2
         Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
         if (attribute == ResourceStringLoader.ResolveString(2017485663))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487673), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487673), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017461425))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464280), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464280), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017485647))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487657), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017487657), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017464314))
         {
-            return ElementFinder2.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464264), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
+            return SelectorElementFinder.FindByAttributeMatch(driver, regex, ResourceStringLoader.ResolveString(2017464264), By.XPath(ResourceStringLoader.ResolveString(2017483234)));
         }
 
         if (attribute == ResourceStringLoader.ResolveString(2017464298))
         {
-            return ElementFinder2.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + "*"));
+            return SelectorElementFinder.FindByTagMatch(driver, regex, By.XPath(ResourceStringLoader.ResolveString(2017464075) + "*"));
         }
 
-        return ElementFinder2.FindByAttributeMatch(driver, regex, attribute, By.XPath(ResourceStringLoader.ResolveString(2017463912) + attribute + ResourceStringLoader.ResolveString(2017463815)));
+        return SelectorElementFinder.FindByAttributeMatch(driver, regex, attribute, By.XPath(ResourceStringLoader.ResolveString(2017463912) + attribute + ResourceStringLoader.ResolveString(2017463815)));
     }
 
     private static IWebElement FindByXPathFromRoot(this IWebDriver driver, string xpath)
@@ -196,19 +196,19 @@ internal static class ElementFinder2
         // Resetting to the top-level document first keeps the result independent of whichever
         // frame an earlier lookup left selected.
         driver.SwitchTo().DefaultContent();
-        return ElementFinder2.FindInFrames(driver, By.XPath(xpath));
+        return SelectorElementFinder.FindInFrames(driver, By.XPath(xpath));
     }
 
     private static IWebElement FindByXPathWithoutFrames(this IWebDriver driver, string xpath)
     {
         // Searches only the current browsing context and returns null instead of throwing when
         // nothing matches.
-        return ElementFinder2.TryFindElement(driver, By.XPath(xpath));
+        return SelectorElementFinder.TryFindElement(driver, By.XPath(xpath));
     }
 
     private static IWebElement FindByCss(this IWebDriver driver, string css)
     {
-        return ElementFinder2.FindInFrames(driver, By.CssSelector(css));
+        return SelectorElementFinder.FindInFrames(driver, By.CssSelector(css));
     }
 
     /// <summary>
@@ -231,7 +231,7 @@ internal static class ElementFinder2
             {
                 // A failed recursive call switches back to its parent frame, which returns the
                 // driver to this context so the next frame element can be used.
-                element = ElementFinder2.FindInFrames(driver.SwitchTo().Frame(frame), by);
+                element = SelectorElementFinder.FindInFrames(driver.SwitchTo().Frame(frame), by);
                 if (element != null)
                 {
                     return element;
@@ -240,7 +240,7 @@ internal static class ElementFinder2
 
             foreach (IWebElement frame in iframes)
             {
-                element = ElementFinder2.FindInFrames(driver.SwitchTo().Frame(frame), by);
+                element = SelectorElementFinder.FindInFrames(driver.SwitchTo().Frame(frame), by);
                 if (element != null)
                 {
                     return element;
@@ -303,7 +303,7 @@ internal static class ElementFinder2
             List<IWebElement> iframes = driver.FindElements(By.TagName(ResourceStringLoader.ResolveString(2017463932))).ToList<IWebElement>();
             foreach (IWebElement frame in frames)
             {
-                element = ElementFinder2.FindByAttributeValue(driver.SwitchTo().Frame(frame), attribute, value);
+                element = SelectorElementFinder.FindByAttributeValue(driver.SwitchTo().Frame(frame), attribute, value);
                 if (element != null)
                 {
                     return element;
@@ -312,7 +312,7 @@ internal static class ElementFinder2
 
             foreach (IWebElement frame in iframes)
             {
-                element = ElementFinder2.FindByAttributeValue(driver.SwitchTo().Frame(frame), attribute, value);
+                element = SelectorElementFinder.FindByAttributeValue(driver.SwitchTo().Frame(frame), attribute, value);
                 if (element != null)
                 {
                     return element;
@@ -360,7 +360,7 @@ internal static class ElementFinder2
             List<IWebElement> iframes = driver.FindElements(By.TagName(ResourceStringLoader.ResolveString(2017463932))).ToList<IWebElement>();
             foreach (IWebElement frame in frames)
             {
-                element = ElementFinder2.FindByAttributeMatch(driver.SwitchTo().Frame(frame), regex, attribute, by);
+                element = SelectorElementFinder.FindByAttributeMatch(driver.SwitchTo().Frame(frame), regex, attribute, by);
                 if (element != null)
                 {
                     return element;
@@ -369,7 +369,7 @@ internal static class ElementFinder2
 
             foreach (IWebElement frame in iframes)
             {
-                element = ElementFinder2.FindByAttributeMatch(driver.SwitchTo().Frame(frame), regex, attribute, by);
+                element = SelectorElementFinder.FindByAttributeMatch(driver.SwitchTo().Frame(frame), regex, attribute, by);
                 if (element != null)
                 {
                     return element;
@@ -413,7 +413,7 @@ internal static class ElementFinder2
             List<IWebElement> iframes = driver.FindElements(By.TagName(ResourceStringLoader.ResolveString(2017463932))).ToList<IWebElement>();
             foreach (IWebElement frame in frames)
             {
-                element = ElementFinder2.FindByTagMatch(driver.SwitchTo().Frame(frame), regex, by);
+                element = SelectorElementFinder.FindByTagMatch(driver.SwitchTo().Frame(frame), regex, by);
                 if (element != null)
                 {
                     return element;
@@ -422,7 +422,7 @@ internal static class ElementFinder2
 
             foreach (IWebElement frame in iframes)
             {
-                element = ElementFinder2.FindByTagMatch(driver.SwitchTo().Frame(frame), regex, by);
+                element = SelectorElementFinder.FindByTagMatch(driver.SwitchTo().Frame(frame), regex, by);
                 if (element != null)
                 {
                     return element;
