@@ -19,7 +19,7 @@ internal sealed class BytesJsonConverter : JsonConverterBase
     {
         if (reader.TokenType != Newtonsoft.Json.JsonToken.Bytes)
         {
-            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549741), CultureInfo.InvariantCulture, reader.TokenType));
+            throw new JsonSerializationException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549741), CultureInfo.InvariantCulture, reader.TokenType));
         }
         return new ObjectIdValue((byte[])reader.Value);
     }

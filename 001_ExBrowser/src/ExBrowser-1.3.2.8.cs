@@ -427,7 +427,7 @@ internal sealed class MemberAccessor : aax
         {
             // Any failure is rethrown with the member name and target type, and the original
             // exception is kept as inner.
-            throw new nq("Error setting value of property {0} on value of type '{1}'."
+            throw new JsonSerializationException("Error setting value of property {0} on value of type '{1}'."
                 .FormatWith(CultureInfo.InvariantCulture, member.Name, target.GetType()), ex);
         }
     }
@@ -446,7 +446,7 @@ internal sealed class MemberAccessor : aax
         }
         catch (Exception ex)
         {
-            throw new nq("Error reading value of property {0} on value of type '{1}'."
+            throw new JsonSerializationException("Error reading value of property {0} on value of type '{1}'."
                 .FormatWith(CultureInfo.InvariantCulture, member.Name, target.GetType()), ex);
         }
     }

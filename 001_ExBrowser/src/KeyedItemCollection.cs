@@ -25,7 +25,7 @@ internal sealed class KeyedItemCollection : KeyedCollection<string, KeyedItem>
 
 	/// <summary>
 	/// On a key clash, the more derived fig() type wins. A less derived newcomer is ignored, and
-	/// any other clash throws DuplicateKeyException.
+	/// any other clash throws JsonSerializationException.
 	/// </summary>
 	public void AddItem(KeyedItem newItem)
 	{
@@ -66,7 +66,7 @@ internal sealed class KeyedItemCollection : KeyedCollection<string, KeyedItem>
 			}
 			if (flag)
 			{
-				throw new DuplicateKeyException(TextHelpers.FormatWith("Duplicate {1} '{0}' found.", CultureInfo.InvariantCulture, newItem.fie(), collectionType));
+				throw new JsonSerializationException(TextHelpers.FormatWith("Duplicate {1} '{0}' found.", CultureInfo.InvariantCulture, newItem.fie(), collectionType));
 			}
 		}
 		Add(newItem);

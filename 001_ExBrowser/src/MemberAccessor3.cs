@@ -31,7 +31,7 @@ internal sealed class MemberAccessor3 : IMemberValueProvider
         {
             // Every failure is rethrown with the member name and target type, including a failure
             // to build the delegate.
-            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535244), CultureInfo.InvariantCulture, member.Name, target.GetType()), exception);
+            throw new JsonSerializationException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535244), CultureInfo.InvariantCulture, member.Name, target.GetType()), exception);
         }
     }
 
@@ -47,7 +47,7 @@ internal sealed class MemberAccessor3 : IMemberValueProvider
         }
         catch (Exception exception)
         {
-            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535321), CultureInfo.InvariantCulture, member.Name, target.GetType()), exception);
+            throw new JsonSerializationException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535321), CultureInfo.InvariantCulture, member.Name, target.GetType()), exception);
         }
     }
 }

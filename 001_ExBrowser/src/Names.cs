@@ -6,6 +6,7 @@ global using Selenium;
 // Json.NET's public types (NuGet's Newtonsoft.Json) under other names, with the same members:
 global using DataSetWriter = Newtonsoft.Json.JsonWriter;
 global using JsonReader = Newtonsoft.Json.JsonReader;
+global using JsonSerializationException = Newtonsoft.Json.JsonSerializationException;
 global using TokenReader = Newtonsoft.Json.JsonReader;
 global using gq = Newtonsoft.Json.JsonReader;
 global using TextTokenReader = Newtonsoft.Json.JsonTextReader;
@@ -27,7 +28,6 @@ global using LoadSettings = global::ModeOptions;
 global using ILineInfo = global::SourceContext;
 global using ContractBase = global::ConverterSource;
 global using WriterStep = global::WriteStep;
-global using nq = global::DuplicateKeyException;
 global using qg = global::FilterRule;
 global using afq = global::ExecutionScope;
 global using jw = global::ParentNavigator;

@@ -75,7 +75,7 @@ internal abstract class TypedJsonConverter<T0> : JsonConverterBase
         // A null value passes only when the check on T0 allows it; any other value must be a T0.
         if (!(value != null ? value is T0 : TypeHelper.AllowsNull(typeof(T0))))
         {
-            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017553885), CultureInfo.InvariantCulture, typeof(T0)));
+            throw new JsonSerializationException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017553885), CultureInfo.InvariantCulture, typeof(T0)));
         }
         WriteJson(writer, (T0)value, options);
     }
@@ -89,7 +89,7 @@ internal abstract class TypedJsonConverter<T0> : JsonConverterBase
         bool isNull = existingValue == null;
         if (!isNull && !(existingValue is T0))
         {
-            throw new DuplicateKeyException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017553412), CultureInfo.InvariantCulture, typeof(T0)));
+            throw new JsonSerializationException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017553412), CultureInfo.InvariantCulture, typeof(T0)));
         }
         TypedJsonConverter<T0> converter = this;
         JsonReader currentReader = reader;

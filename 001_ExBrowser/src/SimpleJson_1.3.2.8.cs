@@ -38,7 +38,7 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 			ticks = DateTimeConversion.ToUnixMilliseconds(dateTimeOffset.ToUniversalTime().UtcDateTime);
 		} else {
 			// Only DateTime and DateTimeOffset are written. Any other value throws.
-			throw new DuplicateKeyException(ResourceStringLoader.ResolveString(2017550823));
+			throw new JsonSerializationException(ResourceStringLoader.ResolveString(2017550823));
 		}
 		writer.WriteStartConstructor(ResourceStringLoader.ResolveString(2017550793));
 		writer.WriteValue(ticks);
@@ -50,23 +50,23 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 		// A JSON null becomes null only when the target type can hold it.
 		if ((reader.TokenType == Newtonsoft.Json.JsonToken.Null)) {
 			if ((!TypeHelper.AllowsNull(objectType))) {
-				throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549992), CultureInfo.InvariantCulture, objectType));
+				throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017549992), CultureInfo.InvariantCulture, objectType));
 			}
 			return null;
 		}
 		// The constructor name is compared ordinally, so a name that differs only in case is
 		// rejected.
 		if (((reader.TokenType != Newtonsoft.Json.JsonToken.StartConstructor) || !string.Equals(reader.Value.ToString(), ResourceStringLoader.ResolveString(2017550793), StringComparison.Ordinal))) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550388), CultureInfo.InvariantCulture, reader.TokenType, reader.Value));
+			throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550388), CultureInfo.InvariantCulture, reader.TokenType, reader.Value));
 		}
 		reader.Read();
 		if ((reader.TokenType != Newtonsoft.Json.JsonToken.Integer)) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550462), CultureInfo.InvariantCulture, reader.TokenType));
+			throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550462), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		DateTime d = DateTimeConversion.FromUnixMilliseconds((long)reader.Value);
 		reader.Read();
 		if ((reader.TokenType != Newtonsoft.Json.JsonToken.EndConstructor)) {
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550526), CultureInfo.InvariantCulture, reader.TokenType));
+			throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017550526), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		// Nullable targets are unwrapped so that DateTimeOffset? also yields a DateTimeOffset.
 		Type t = (TypeHelper.IsNullableType(objectType)) ? Nullable.GetUnderlyingType(objectType) : objectType;

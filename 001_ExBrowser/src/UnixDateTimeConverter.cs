@@ -26,14 +26,14 @@ internal sealed class UnixDateTimeConverter : JsonConverter
         }
         else
         {
-            throw new DuplicateKeyException("Expected date object value.");
+            throw new JsonSerializationException("Expected date object value.");
         }
 
         // The check follows truncation, so an instant less than one second before the epoch casts
         // to 0 and is accepted.
         if (seconds < 0)
         {
-            throw new DuplicateKeyException("Cannot convert date value that is before Epoch.");
+            throw new JsonSerializationException("Cannot convert date value that is before Epoch.");
         }
 
         writer.WriteValue(seconds);
@@ -51,7 +51,7 @@ internal sealed class UnixDateTimeConverter : JsonConverter
         {
             if (!isNullable)
             {
-                throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith("Cannot convert null value to {0}.", CultureInfo.InvariantCulture, objectType));
+                throw JsonSerializationException.Create(reader, TextHelpers.FormatWith("Cannot convert null value to {0}.", CultureInfo.InvariantCulture, objectType));
             }
 
             return null;
@@ -69,12 +69,12 @@ internal sealed class UnixDateTimeConverter : JsonConverter
             // long.TryParse uses the current culture here.
             if (!long.TryParse((string)reader.Value, out seconds))
             {
-                throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017552083), CultureInfo.InvariantCulture, objectType));
+                throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017552083), CultureInfo.InvariantCulture, objectType));
             }
         }
         else
         {
-            throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith("Expected token date object but got {0}.", CultureInfo.InvariantCulture, reader.TokenType));
+            throw JsonSerializationException.Create(reader, TextHelpers.FormatWith("Expected token date object but got {0}.", CultureInfo.InvariantCulture, reader.TokenType));
         }
 
         if (seconds >= 0)
@@ -93,6 +93,6 @@ internal sealed class UnixDateTimeConverter : JsonConverter
             return value;
         }
 
-        throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017551720), CultureInfo.InvariantCulture, objectType));
+        throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017551720), CultureInfo.InvariantCulture, objectType));
     }
 }

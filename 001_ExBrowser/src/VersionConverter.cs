@@ -16,7 +16,7 @@ internal sealed class VersionConverter : JsonConverterBase {
 			return;
 		}
 		// Any value that is neither null nor a Version throws.
-		throw new DuplicateKeyException(ResourceStringLoader.ResolveString(2017551751));
+		throw new JsonSerializationException(ResourceStringLoader.ResolveString(2017551751));
 	}
 
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions serializer) {
@@ -30,11 +30,11 @@ internal sealed class VersionConverter : JsonConverterBase {
 				// position and the parse error as inner exception.
 				version = new Version((string)reader.Value);
 			} catch (Exception ex) {
-				throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017551851), CultureInfo.InvariantCulture, reader.Value), ex);
+				throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017551851), CultureInfo.InvariantCulture, reader.Value), ex);
 			}
 		} else {
 			// Tokens other than String and Null are rejected, so a number like 1 is not accepted.
-			throw DuplicateKeyException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017551411), CultureInfo.InvariantCulture, reader.TokenType, reader.Value));
+			throw JsonSerializationException.Create(reader, TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017551411), CultureInfo.InvariantCulture, reader.TokenType, reader.Value));
 		}
 		return version;
 	}

@@ -149,7 +149,7 @@ internal sealed class MemberAccessor2 : aax {
 			}
 			setter(a, e);
 		} catch (Exception ex) {
-			throw new nq(
+			throw new JsonSerializationException(
 				TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535244), CultureInfo.InvariantCulture, (object) member.Name,
 				        (object) a.GetType()), ex);
 		}
@@ -161,7 +161,7 @@ internal sealed class MemberAccessor2 : aax {
 			}
 			return getter(a);
 		} catch (Exception ex) {
-			throw new nq(
+			throw new JsonSerializationException(
 				TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535321), CultureInfo.InvariantCulture, (object) member.Name, (object) a.GetType()), ex);
 		}
 	}

@@ -76,25 +76,20 @@ internal static class ReaderException
     }
 }
 
-/// <summary>A serialization error, with the reader's path when it comes from reading.</summary>
-internal sealed class DuplicateKeyException : JsonSerializationException
+/// <summary>Json.NET's internal factory of a serialization error with the reader's path, as the files call it.</summary>
+internal static class JsonSerializationExceptionFactory
 {
-    public DuplicateKeyException(string message) : base(message)
+    extension(JsonSerializationException)
     {
-    }
+        public static JsonSerializationException Create(JsonReader reader, string message)
+        {
+            return JsonSerializationException.Create(reader, message, null);
+        }
 
-    public DuplicateKeyException(string message, Exception innerException) : base(message, innerException)
-    {
-    }
-
-    public static DuplicateKeyException Create(JsonReader reader, string message)
-    {
-        return Create(reader, message, null);
-    }
-
-    public static DuplicateKeyException Create(JsonReader reader, string message, Exception innerException)
-    {
-        return new DuplicateKeyException(message + " Path '" + reader.Path + "'.", innerException);
+        public static JsonSerializationException Create(JsonReader reader, string message, Exception innerException)
+        {
+            return new JsonSerializationException(message + " Path '" + reader.Path + "'.", innerException);
+        }
     }
 }
 
