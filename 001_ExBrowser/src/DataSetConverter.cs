@@ -22,7 +22,7 @@ internal sealed class DataSetConverter : JsonConverterBase {
         writer.WriteEndObject();
     }
 
-    public override object ReadJson(gq reader, global::System.Type objectType, object existingValue, SerializerOptions serializer) {
+    public override object ReadJson(JsonReader reader, global::System.Type objectType, object existingValue, SerializerOptions serializer) {
         if (reader.TokenType == global::Newtonsoft.Json.JsonToken.Null) {
             return null;
         }

@@ -392,9 +392,9 @@ internal sealed class SwitchWindowAction : ScriptActionBase
 internal sealed class ClickElementAction : ScriptActionBase
 {
     private readonly ElementFinder elementFinder;
-    private readonly tw browserState;
+    private readonly BrowserSession browserState;
 
-    public ClickElementAction(tw browserState, ElementFinder elementFinder)
+    public ClickElementAction(BrowserSession browserState, ElementFinder elementFinder)
     {
         this.elementFinder = elementFinder;
         this.browserState = browserState;
@@ -407,7 +407,7 @@ internal sealed class ClickElementAction : ScriptActionBase
         return null;
     }
 };
-internal sealed class MemberAccessor : aax
+internal sealed class MemberAccessor : IMemberValueProvider
 {
     private readonly MemberInfo member;
 

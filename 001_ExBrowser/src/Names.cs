@@ -3,19 +3,15 @@
 global using ExBrowser;
 global using Selenium;
 
-// Json.NET's public types (NuGet's Newtonsoft.Json) under other names, with the same members:
+// Json.NET's public types (NuGet's Newtonsoft.Json), some under other names, with the same members:
 global using DataSetWriter = Newtonsoft.Json.JsonWriter;
 global using JsonReader = Newtonsoft.Json.JsonReader;
 global using JsonSerializationException = Newtonsoft.Json.JsonSerializationException;
 global using TokenReader = Newtonsoft.Json.JsonReader;
-global using gq = Newtonsoft.Json.JsonReader;
 global using TextTokenReader = Newtonsoft.Json.JsonTextReader;
-global using ais = Newtonsoft.Json.JsonTextReader;
 global using MetadataBase = Newtonsoft.Json.JsonContainerAttribute;
 global using SerializationBinderBase = Newtonsoft.Json.Serialization.ISerializationBinder;
-global using aax = Newtonsoft.Json.Serialization.IValueProvider;
 global using IMemberValueProvider = Newtonsoft.Json.Serialization.IValueProvider;
-global using akh = Newtonsoft.Json.Formatting;
 global using DateKindMode = Newtonsoft.Json.DateTimeZoneHandling;
 
 // One type of the files (or of their stand-ins in stubs/) under several names:
@@ -28,9 +24,3 @@ global using LoadSettings = global::ModeOptions;
 global using ILineInfo = global::SourceContext;
 global using ContractBase = global::ConverterSource;
 global using WriterStep = global::WriteStep;
-global using qg = global::FilterRule;
-global using afq = global::ExecutionScope;
-global using jw = global::ParentNavigator;
-global using acy = global::NamedItemCollection;
-global using aib = global::SchemaWriter;
-global using tw = global::BrowserSession;

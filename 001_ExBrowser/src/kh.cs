@@ -131,7 +131,7 @@ internal static class PortFinder {
 /// Reads and writes a field or property through delegates. Each delegate is built on first use and
 /// then reused; concurrent first calls may each build one, and the last assignment is kept.
 /// </summary>
-internal sealed class MemberAccessor2 : aax {
+internal sealed class MemberAccessor2 : IMemberValueProvider {
 	private readonly MemberInfo member;
 	private Func<object, object> getter;
 	private Action<object, object> setter;
@@ -170,34 +170,34 @@ internal sealed class MemberAccessor2 : aax {
 /// Combines child conditions as And or Or, stopping at the first deciding result. With no children,
 /// And matches and Or does not. Any other mode throws.
 /// </summary>
-internal sealed class CompositeCondition : qg {
+internal sealed class CompositeCondition : FilterRule {
 
-	private List<qg> conditions;
+	private List<FilterRule> conditions;
 
 	public CompositeCondition() {
-		SetConditions(new List<qg>());
+		SetConditions(new List<FilterRule>());
 	}
 
-	public List<qg> GetConditions() {
+	public List<FilterRule> GetConditions() {
 		return conditions;
 	}
 
-	public void SetConditions(List<qg> a) {
+	public void SetConditions(List<FilterRule> a) {
 		conditions = a;
 	}
 
 	public override bool Matches(SchemaValue a, SchemaValue e) {
-		afq mode = GetScope();
+		ExecutionScope mode = GetScope();
 		switch (mode) {
-		case afq.And:
-			foreach (qg condition in GetConditions()) {
+		case ExecutionScope.And:
+			foreach (FilterRule condition in GetConditions()) {
 				if (!condition.Matches(a, e)) {
 					return false;
 				}
 			}
 			return true;
-		case afq.Or:
-			foreach (qg condition in GetConditions()) {
+		case ExecutionScope.Or:
+			foreach (FilterRule condition in GetConditions()) {
 				if (condition.Matches(a, e)) {
 					return true;
 				}
@@ -550,25 +550,25 @@ internal sealed class JsonSchema {
 		resolved = a;
 	}
 
-	public static JsonSchema Load(gq a) {
-		return Load(a, new acy());
+	public static JsonSchema Load(JsonReader a) {
+		return Load(a, new NamedItemCollection());
 	}
 
-	public static JsonSchema Load(gq a, acy e) {
+	public static JsonSchema Load(JsonReader a, NamedItemCollection e) {
 		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017548566));
 		ArgumentGuard.ThrowIfNull(e, ResourceStringLoader.ResolveString(2017532669));
 		hi builder = new hi(e);
 		return builder.dds(a);
 	}
 	public static JsonSchema Parse(string a) {
-		return Parse(a, new acy());
+		return Parse(a, new NamedItemCollection());
 	}
 	/// <summary>
 	/// The reader is disposed even when loading throws.
 	/// </summary>
-	public static JsonSchema Parse(string a, acy e) {
+	public static JsonSchema Parse(string a, NamedItemCollection e) {
 		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017552581));
-		gq reader = new ais(new StringReader(a));
+		JsonReader reader = new JsonTextReader(new StringReader(a));
 		try {
 			return Load(reader, e);
 		} finally {
@@ -576,12 +576,12 @@ internal sealed class JsonSchema {
 		}
 	}
 	public void WriteTo(DataSetWriter a) {
-		WriteTo(a, new acy());
+		WriteTo(a, new NamedItemCollection());
 	}
-	public void WriteTo(DataSetWriter a, acy e) {
+	public void WriteTo(DataSetWriter a, NamedItemCollection e) {
 		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017548383));
 		ArgumentGuard.ThrowIfNull(e, ResourceStringLoader.ResolveString(2017532669));
-		aib schemaWriter = new aib(a, e);
+		SchemaWriter schemaWriter = new SchemaWriter(a, e);
 		schemaWriter.WriteSchema(this);
 	}
 	/// <summary>
@@ -591,7 +591,7 @@ internal sealed class JsonSchema {
 	public override string ToString() {
 		StringWriter e = new StringWriter(CultureInfo.InvariantCulture);
 		sy a = new sy(e);
-		a.cnv(akh.Indented);
+		a.cnv(Formatting.Indented);
 		WriteTo(a);
 		return e.ToString();
 	}
@@ -637,16 +637,16 @@ internal abstract class MemberAccessFactory {
 		throw new Exception(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017580771), CultureInfo.InvariantCulture, (object) a));
 	}
 }
-internal sealed class ConditionFilter : jw {
-	private qg condition;
+internal sealed class ConditionFilter : ParentNavigator {
+	private FilterRule condition;
 	public ConditionFilter() {
 	}
 
-	public qg GetCondition() {
+	public FilterRule GetCondition() {
 		return condition;
 	}
 
-	public void SetCondition(qg a) {
+	public void SetCondition(FilterRule a) {
 		condition = a;
 	}
 
