@@ -304,26 +304,26 @@ internal static class FileSystemHelpers
         }
     }
 };
-internal sealed class ToggleAction : ScriptActionBase
+internal sealed class CancelNextConfirmationAction : ScriptActionBase
 {
-    private za target;
+    private ConfirmationState target;
 
-    public ToggleAction(za target)
+    public CancelNextConfirmationAction(ConfirmationState target)
     {
         this.target = target;
     }
 
     protected override object ExecuteSeleniumCommand(OpenQA.Selenium.IWebDriver driver, string locator, string value)
     {
-        target.gom(false);
+        target.SetNextConfirmationState(false);
         return null;
     }
 };
 internal sealed class SwitchWindowAction : ScriptActionBase
 {
-    private amv windowSelector;
+    private WindowSelector windowSelector;
 
-    public SwitchWindowAction(amv windowSelector)
+    public SwitchWindowAction(WindowSelector windowSelector)
     {
         this.windowSelector = windowSelector;
     }
@@ -337,36 +337,36 @@ internal sealed class SwitchWindowAction : ScriptActionBase
         if (!string.IsNullOrEmpty(value))
         {
             long timeout = long.Parse(value, CultureInfo.InvariantCulture);
-            condition.ecu(message, timeout);
+            condition.Wait(message, timeout);
         }
         else
         {
-            condition.ecu(message);
+            condition.Wait(message);
         }
         return null;
     }
 
-    private sealed class WindowReadyCondition : ny
+    private sealed class WindowReadyCondition : Waiter
     {
         private readonly string windowName;
-        private readonly amv windowSelector;
+        private readonly WindowSelector windowSelector;
         private readonly OpenQA.Selenium.IWebDriver driver;
 
-        public WindowReadyCondition(OpenQA.Selenium.IWebDriver driver, string windowName, amv windowSelector)
+        public WindowReadyCondition(OpenQA.Selenium.IWebDriver driver, string windowName, WindowSelector windowSelector)
         {
             this.driver = driver;
             this.windowName = windowName;
             this.windowSelector = windowSelector;
         }
 
-        public override bool __n17b380feed328dd3a2f758c5()
+        public override bool Until()
         {
             try
             {
                 // The literal string "null", not a null reference, selects the selector path.
                 if (windowName == "null")
                 {
-                    windowSelector.jvv(driver);
+                    windowSelector.SelectPopUp(driver);
                 }
                 else
                 {

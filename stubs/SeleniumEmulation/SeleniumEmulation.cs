@@ -53,20 +53,20 @@ namespace Selenium
     }
 }
 
-/// <summary>Waits until a condition holds (named as the files call it), polling every half second.</summary>
-internal abstract class ny
+/// <summary>Waits until a condition holds, polling every half second.</summary>
+internal abstract class Waiter
 {
-    public abstract bool __n17b380feed328dd3a2f758c5();
+    public abstract bool Until();
 
-    public void ecu(string message)
+    public void Wait(string message)
     {
-        ecu(message, 30000);
+        Wait(message, 30000);
     }
 
-    public void ecu(string message, long timeoutMilliseconds)
+    public void Wait(string message, long timeoutMilliseconds)
     {
         DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
-        while (!__n17b380feed328dd3a2f758c5())
+        while (!Until())
         {
             if (DateTime.Now > end)
             {
@@ -78,9 +78,9 @@ internal abstract class ny
 }
 
 /// <summary>Selects the browser window to act on when none is named: the last one opened.</summary>
-internal sealed class amv
+internal sealed class WindowSelector
 {
-    public void jvv(IWebDriver driver)
+    public void SelectPopUp(IWebDriver driver)
     {
         System.Collections.ObjectModel.ReadOnlyCollection<string> handles = driver.WindowHandles;
         driver.SwitchTo().Window(handles[handles.Count - 1]);
@@ -88,11 +88,11 @@ internal sealed class amv
 }
 
 /// <summary>A yes/no answer kept for the next confirmation the page asks for.</summary>
-internal sealed class za
+internal sealed class ConfirmationState
 {
     private bool answer = true;
 
-    public void gom(bool value)
+    public void SetNextConfirmationState(bool value)
     {
         answer = value;
     }
