@@ -39,7 +39,7 @@ internal sealed class AddCookiesCommand : UBotPlugin.IUBotCommand
 
 		// The file must parse to a list of strings, and each string builds one Cookie. Read and
 		// parse errors fall outside the try below, so they leave Execute.
-		foreach (string cookie in (List<string>)JsonListParser.gjk(File.ReadAllText(dictionary["File Path"])))
+		foreach (string cookie in (List<string>)JsonListParser.Deserialize(File.ReadAllText(dictionary["File Path"])))
 		{
 			Cookie cookie2 = CookieStore.FromText(cookie);
 			// Each cookie gets its own try, so one rejected cookie is logged and the rest are

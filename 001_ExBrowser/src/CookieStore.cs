@@ -16,14 +16,14 @@ internal static class CookieStore
     static readonly Dictionary<int, CookieContainer> Containers = new Dictionary<int, CookieContainer>();
 
     /// <summary>Makes sure the thread has a cookie container.</summary>
-    public static void hbk(int threadId)
+    public static void EnsureContainer(int threadId)
     {
         lock (Containers)
             if (!Containers.ContainsKey(threadId))
                 Containers[threadId] = new CookieContainer();
     }
 
-    public static CookieContainer hbl(int threadId)
+    public static CookieContainer GetContainer(int threadId)
     {
         lock (Containers)
             return Containers[threadId];

@@ -65,8 +65,8 @@ internal sealed class HttpRequestFunction : UBotPlugin.IUBotFunction
 		HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
 		// This prepares the per-thread container. The browser cookies are then copied into it.
-		CookieStore.hbk(managedThreadId);
-		httpWebRequest.CookieContainer = CookieStore.hbl(managedThreadId);
+		CookieStore.EnsureContainer(managedThreadId);
+		httpWebRequest.CookieContainer = CookieStore.GetContainer(managedThreadId);
 
 		try
 		{

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 /// </summary>
 internal static class JsonListParser
 {
-    public static string gjj(List<string> values) => JsonConvert.SerializeObject(values);
+    public static string Serialize(List<string> values) => JsonConvert.SerializeObject(values);
 
-    public static object gjk(string json) => JsonConvert.DeserializeObject<List<string>>(json);
+    public static object Deserialize(string json) => JsonConvert.DeserializeObject<List<string>>(json);
 }

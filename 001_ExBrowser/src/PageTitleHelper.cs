@@ -10,13 +10,13 @@ internal static class PageTitleHelper
     static readonly Random Random = new Random();
 
     /// <summary>A random title of the given number of letters.</summary>
-    public static string gau(int length)
+    public static string RandomTitle(int length)
     {
         lock (Random)
             return new string(Enumerable.Range(0, length).Select(i => (char)('a' + Random.Next(26))).ToArray());
     }
 
-    public static void gav(IWebDriver driver, string title)
+    public static void SetTitle(IWebDriver driver, string title)
     {
         ((IJavaScriptExecutor)driver).ExecuteScript("document.title = arguments[0];", title);
     }

@@ -52,16 +52,16 @@ internal sealed class ReloadPageCommand : global::UBotPlugin.IUBotCommand {
         try {
             // The current title is kept so it can be restored once the keys are sent.
             string originalTitle = driver.Title;
-            string tempTitle = PageTitleHelper.gau(10);
+            string tempTitle = PageTitleHelper.RandomTitle(10);
             // A random 10-character title lets the keyboard helper pick out this browser window
             // among others.
-            PageTitleHelper.gav(driver, tempTitle);
+            PageTitleHelper.SetTitle(driver, tempTitle);
             // The pauses give the window time to take the new title before keys go to it, and to
             // handle the keys before the title changes back.
             global::System.Threading.Thread.Sleep(250);
-            KeyboardInput.fak(tempTitle, string.Empty);
+            KeyboardInput.SendReloadKey(tempTitle, string.Empty);
             global::System.Threading.Thread.Sleep(250);
-            PageTitleHelper.gav(driver, originalTitle);
+            PageTitleHelper.SetTitle(driver, originalTitle);
         }
         catch (global::System.Exception ex) {
             ErrorLogger.Log(threadId, ResourceStringLoader.ResolveString(2017482162) + global::System.Environment.NewLine + ex);

@@ -67,7 +67,7 @@ internal sealed class SaveCookiesCommand : IUBotCommand
         {
             // Each cookie is turned into a string on its own, and the resulting list is serialized
             // as a whole.
-            string json = JsonListParser.gjj(System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Select<OpenQA.Selenium.Cookie, string>(driver.Manage().Cookies.AllCookies, cookie => cookie.ToString())));
+            string json = JsonListParser.Serialize(System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Select<OpenQA.Selenium.Cookie, string>(driver.Manage().Cookies.AllCookies, cookie => cookie.ToString())));
             // This overwrites any existing file at the given path.
             System.IO.File.WriteAllText(arguments[ResourceStringLoader.ResolveString(2017488895)], json);
         }

@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 /// </summary>
 internal static class StepRunner
 {
-    public static void cmh()
+    public static void DeleteProxyExtensions()
     {
         foreach (string file in Directory.GetFiles(Path.GetTempPath(), "*.zip"))
         {
@@ -29,12 +29,12 @@ internal static class StepRunner
         }
     }
 
-    public static void cmi() => ErrorLogger.ClearAll();
+    public static void ClearErrorLogs() => ErrorLogger.ClearAll();
 
-    public static void cmj() => CookieStore.Clear();
+    public static void ClearCookies() => CookieStore.Clear();
 
-    public static void cml() => GC.Collect();
+    public static void CollectGarbage() => GC.Collect();
 
     /// <summary>The optional last step: waits until the closed drivers are finalized.</summary>
-    public static void cmg() => GC.WaitForPendingFinalizers();
+    public static void WaitForFinalizers() => GC.WaitForPendingFinalizers();
 }

@@ -45,14 +45,14 @@ internal sealed class ToggleOptionCommand : global::UBotPlugin.IUBotCommand {
         // The same steps run whatever option is chosen; only the matching option adds the final
         // step.
         DriverRegistry.CloseAllDrivers();
-        StepRunner.cmh();
-        StepRunner.cmi();
-        StepRunner.cmj();
-        StepRunner.cml();
+        StepRunner.DeleteProxyExtensions();
+        StepRunner.ClearErrorLogs();
+        StepRunner.ClearCookies();
+        StepRunner.CollectGarbage();
         // The parameter key must match the name defined in the constructor; a missing key throws
         // KeyNotFoundException.
         if (parameterValues[ResourceStringLoader.ResolveString(2017482135)] == ResourceStringLoader.ResolveString(2017482233)) {
-            StepRunner.cmg();
+            StepRunner.WaitForFinalizers();
         }
     }
 

@@ -6,7 +6,7 @@ using System;
 public static class KeyboardInput
 {
     /// <summary>Sends the reload key to the window with the given title.</summary>
-    public static void fak(string windowTitle, string windowClass) =>
+    public static void SendReloadKey(string windowTitle, string windowClass) =>
         Console.Error.WriteLine("KeyboardInput: reload key to window '" + windowTitle + "' (no keyboard input here)");
 
     public static void CreateBrowser(string browserType, string windowTitle, int timeoutSeconds) =>
