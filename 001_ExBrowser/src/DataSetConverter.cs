@@ -16,7 +16,7 @@ internal sealed class DataSetConverter : JsonConverterBase {
         foreach (global::System.Data.DataTable table in dataSet.Tables) {
             // Each table becomes one property keyed by its name, passed through the resolver when
             // the serializer supplies one, so names may differ from TableName.
-            writer.WritePropertyName((resolver != null) ? resolver.igr(table.TableName) : table.TableName);
+            writer.WritePropertyName((resolver != null) ? resolver.GetResolvedPropertyName(table.TableName) : table.TableName);
             tableConverter.WriteJson(writer, table, serializer);
         }
         writer.WriteEndObject();

@@ -295,7 +295,7 @@ internal static class DateTimeConversion
             // still tried.
             if (text[start] == '/')
             {
-                if (text.GetLength() >= 9 && StringMatcher.fwe(text, ResourceStringLoader.ResolveString(2017577520)) && StringMatcher.fwf(text, ResourceStringLoader.ResolveString(2017577533)) && DateTimeConversion.TryParseMicrosoftDateTime(text, dateTimeOption, out value))
+                if (text.GetLength() >= 9 && StringMatcher.StartsWith(text, ResourceStringLoader.ResolveString(2017577520)) && StringMatcher.EndsWith(text, ResourceStringLoader.ResolveString(2017577533)) && DateTimeConversion.TryParseMicrosoftDateTime(text, dateTimeOption, out value))
                 {
                     return true;
                 }
@@ -349,7 +349,7 @@ internal static class DateTimeConversion
             int start = text.GetOffset();
             if (text[start] == '/')
             {
-                if (text.GetLength() >= 9 && StringMatcher.fwe(text, ResourceStringLoader.ResolveString(2017577520)) && StringMatcher.fwf(text, ResourceStringLoader.ResolveString(2017577533)) && DateTimeConversion.TryParseMicrosoftDateTimeOffset(text, out value))
+                if (text.GetLength() >= 9 && StringMatcher.StartsWith(text, ResourceStringLoader.ResolveString(2017577520)) && StringMatcher.EndsWith(text, ResourceStringLoader.ResolveString(2017577533)) && DateTimeConversion.TryParseMicrosoftDateTimeOffset(text, out value))
                 {
                     return true;
                 }
@@ -398,10 +398,10 @@ internal static class DateTimeConversion
         kind = DateTimeKind.Utc;
         // The sign search starts at index 7, past index 6 where the digits begin, so a minus
         // leading a negative millisecond count is not taken as an offset. '+' is tried before '-'.
-        int num = StringMatcher.fwd(text, '+', 7, text.GetLength() - 8);
+        int num = StringMatcher.IndexOf(text, '+', 7, text.GetLength() - 8);
         if (num == -1)
         {
-            num = StringMatcher.fwd(text, '-', 7, text.GetLength() - 8);
+            num = StringMatcher.IndexOf(text, '-', 7, text.GetLength() - 8);
         }
         if (num != -1)
         {
@@ -419,7 +419,7 @@ internal static class DateTimeConversion
             offset = TimeSpan.Zero;
             num = text.GetLength() - 2;
         }
-        return NumberParser.dez(text.GetBuffer(), 6 + text.GetOffset(), num - 6, out value) == ParseResult.Success;
+        return NumberParser.Int64TryParse(text.GetBuffer(), 6 + text.GetOffset(), num - 6, out value) == ParseResult.Success;
     }
 
     private static bool TryParseMicrosoftDateTime(CharSegment text, DateKindMode dateTimeOption, out DateTime value)
@@ -499,13 +499,13 @@ internal static class DateTimeConversion
         // gives -8 h.
         bool flag = data[offsetStart] == '-';
         int num;
-        if (NumberParser.dey(data.GetBuffer(), offsetStart + 1, 2, out num) != ParseResult.Success)
+        if (NumberParser.Int32TryParse(data.GetBuffer(), offsetStart + 1, 2, out num) != ParseResult.Success)
         {
             offset = default(TimeSpan);
             return false;
         }
         int num2 = 0;
-        if (data.GetLength() - offsetStart > 5 && NumberParser.dey(data.GetBuffer(), offsetStart + 3, 2, out num2) != ParseResult.Success)
+        if (data.GetLength() - offsetStart > 5 && NumberParser.Int32TryParse(data.GetBuffer(), offsetStart + 3, 2, out num2) != ParseResult.Success)
         {
             offset = default(TimeSpan);
             return false;

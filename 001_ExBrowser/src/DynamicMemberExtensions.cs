@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 internal static class DynamicMemberExtensions
 {
-	public static IEnumerable<string> GetDynamicMemberNames2(this IDynamicMetaObjectProvider provider)
+	public static IEnumerable<string> GetDynamicMemberNames(this IDynamicMetaObjectProvider provider)
 	{
 		// The meta object is built around a constant expression of the provider itself, so member
 		// names come from its own dynamic binding.

@@ -353,8 +353,8 @@ internal sealed class JsonSchema {
 	public static JsonSchema Load(JsonReader a, NamedItemCollection e) {
 		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017548566));
 		ArgumentGuard.ThrowIfNull(e, ResourceStringLoader.ResolveString(2017532669));
-		hi builder = new hi(e);
-		return builder.dds(a);
+		JsonSchemaBuilder builder = new JsonSchemaBuilder(e);
+		return builder.Read(a);
 	}
 	public static JsonSchema Parse(string a) {
 		return Parse(a, new NamedItemCollection());
@@ -386,8 +386,8 @@ internal sealed class JsonSchema {
 	/// </summary>
 	public override string ToString() {
 		StringWriter e = new StringWriter(CultureInfo.InvariantCulture);
-		sy a = new sy(e);
-		a.cnv(Formatting.Indented);
+		BufferedJsonTextWriter a = new BufferedJsonTextWriter(e);
+		a.SetFormatting(Formatting.Indented);
 		WriteTo(a);
 		return e.ToString();
 	}

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 
 /// <summary>
-/// Keys come from fie() and are compared ordinally, so "Name" and "name" are separate keys.
+/// Keys come from GetName() and are compared ordinally, so "Name" and "name" are separate keys.
 /// </summary>
 internal sealed class KeyedItemCollection : KeyedCollection<string, KeyedItem>
 {
@@ -20,53 +20,53 @@ internal sealed class KeyedItemCollection : KeyedCollection<string, KeyedItem>
 
 	protected override string GetKeyForItem(KeyedItem item)
 	{
-		return item.fie();
+		return item.GetName();
 	}
 
 	/// <summary>
-	/// On a key clash, the more derived fig() type wins. A less derived newcomer is ignored, and
+	/// On a key clash, the more derived GetDeclaringType() type wins. A less derived newcomer is ignored, and
 	/// any other clash throws JsonSerializationException.
 	/// </summary>
 	public void AddItem(KeyedItem newItem)
 	{
-		if (Contains(newItem.fie()))
+		if (Contains(newItem.GetName()))
 		{
-			// A newcomer whose fiw() is true never displaces an existing item with the same key.
-			if (newItem.fiw())
+			// A newcomer whose IsIgnored() is true never displaces an existing item with the same key.
+			if (newItem.IsIgnored())
 			{
 				return;
 			}
-			KeyedItem item = base[newItem.fie()];
+			KeyedItem item = base[newItem.GetName()];
 			bool flag = true;
-			// An existing item whose fiw() is true is always replaced by the newcomer.
-			if (item.fiw())
+			// An existing item whose IsIgnored() is true is always replaced by the newcomer.
+			if (item.IsIgnored())
 			{
 				Remove(item);
 				flag = false;
 			}
-			else if (newItem.fig() != null && item.fig() != null)
+			else if (newItem.GetDeclaringType() != null && item.GetDeclaringType() != null)
 			{
 				// The newcomer replaces the existing item when it derives from it or implements
 				// the existing interface.
-				if (newItem.fig().IsSubclassOf(item.fig()) || (ReflectionExtensions.IsInterfaceType(item.fig()) && ReflectionExtensions.ImplementsInterface(newItem.fig(), item.fig())))
+				if (newItem.GetDeclaringType().IsSubclassOf(item.GetDeclaringType()) || (ReflectionExtensions.IsInterfaceType(item.GetDeclaringType()) && ReflectionExtensions.ImplementsInterface(newItem.GetDeclaringType(), item.GetDeclaringType())))
 				{
 					Remove(item);
 					flag = false;
 				}
 				// The existing item stays and the newcomer is dropped when the existing item is
 				// the more derived one.
-				if (item.fig().IsSubclassOf(newItem.fig()) || (ReflectionExtensions.IsInterfaceType(newItem.fig()) && ReflectionExtensions.ImplementsInterface(item.fig(), newItem.fig())))
+				if (item.GetDeclaringType().IsSubclassOf(newItem.GetDeclaringType()) || (ReflectionExtensions.IsInterfaceType(newItem.GetDeclaringType()) && ReflectionExtensions.ImplementsInterface(item.GetDeclaringType(), newItem.GetDeclaringType())))
 				{
 					return;
 				}
-				if (ReflectionExtensions.ImplementsInterface(collectionType, item.fig()) && ReflectionExtensions.ImplementsInterface(collectionType, newItem.fig()))
+				if (ReflectionExtensions.ImplementsInterface(collectionType, item.GetDeclaringType()) && ReflectionExtensions.ImplementsInterface(collectionType, newItem.GetDeclaringType()))
 				{
 					return;
 				}
 			}
 			if (flag)
 			{
-				throw new JsonSerializationException(TextHelpers.FormatWith("Duplicate {1} '{0}' found.", CultureInfo.InvariantCulture, newItem.fie(), collectionType));
+				throw new JsonSerializationException(TextHelpers.FormatWith("Duplicate {1} '{0}' found.", CultureInfo.InvariantCulture, newItem.GetName(), collectionType));
 			}
 		}
 		Add(newItem);
@@ -113,7 +113,7 @@ internal sealed class KeyedItemCollection : KeyedCollection<string, KeyedItem>
 		for (int i = 0; i < items.Count; i++)
 		{
 			KeyedItem item = items[i];
-			if (string.Equals(type, item.fie(), comparisonType))
+			if (string.Equals(type, item.GetName(), comparisonType))
 			{
 				return item;
 			}

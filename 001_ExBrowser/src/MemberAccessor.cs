@@ -16,7 +16,7 @@ internal sealed class MemberAccessor : IMemberValueProvider
     {
         try
         {
-            adg.huv(member, target, value);
+            ReflectionMembers.SetMemberValue(member, target, value);
         }
         catch (Exception ex)
         {
@@ -37,7 +37,7 @@ internal sealed class MemberAccessor : IMemberValueProvider
             // failure.
             if (property != null && propertyInfo.PropertyType.IsByRef)
                 throw new InvalidOperationException("Cannot read setter only property {0}.".FormatWith(CultureInfo.InvariantCulture, propertyInfo));
-            return adg.huu(member, target);
+            return ReflectionMembers.GetMemberValue(member, target);
         }
         catch (Exception ex)
         {

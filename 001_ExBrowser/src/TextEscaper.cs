@@ -59,9 +59,9 @@ internal static class TextEscaper
 	}
 
 	[NotNull]
-	public static bool[] SelectEscapeFlags(afx mode, char quoteChar)
+	public static bool[] SelectEscapeFlags(StringEscapeHandling mode, char quoteChar)
 	{
-		if (mode == afx.hfr)
+		if (mode == StringEscapeHandling.EscapeHtml)
 		{
 			return HtmlEscapes;
 		}
@@ -94,7 +94,7 @@ internal static class TextEscaper
 	/// Null or empty text writes only the delimiters. buffer may be replaced by a larger one from
 	/// bufferPool, so callers must keep the returned reference.
 	/// </summary>
-	public static void WriteEscaped([NotNull] TextWriter writer, string text, char quoteChar, bool appendDelimiters, [NotNull] bool[] escapeFlags, afx mode, IArrayPool<char> bufferPool, ref char[] buffer)
+	public static void WriteEscaped([NotNull] TextWriter writer, string text, char quoteChar, bool appendDelimiters, [NotNull] bool[] escapeFlags, StringEscapeHandling mode, IArrayPool<char> bufferPool, ref char[] buffer)
 	{
 		if (appendDelimiters)
 		{
@@ -164,16 +164,16 @@ internal static class TextEscaper
 					escaped = "&#x2029;";
 					break;
 				default:
-					// Other characters at or above 128 are escaped only in hfq mode. Otherwise
+					// Other characters at or above 128 are escaped only in EscapeNonAscii mode. Otherwise
 					// escaped stays null and the character stays in the pending run.
-					if (c < escapeFlags.Length || mode == afx.hfq)
+					if (c < escapeFlags.Length || mode == StringEscapeHandling.EscapeNonAscii)
 					{
-						// In hfr mode the quotes take the six-character path, like <, > and &.
-						if (c == '\'' && mode != afx.hfr)
+						// In EscapeHtml mode the quotes take the six-character path, like <, > and &.
+						if (c == '\'' && mode != StringEscapeHandling.EscapeHtml)
 						{
 							escaped = "&#39;";
 						}
-						else if (c == '"' && mode != afx.hfr)
+						else if (c == '"' && mode != StringEscapeHandling.EscapeHtml)
 						{
 							escaped = "&#x22;";
 						}
@@ -251,7 +251,7 @@ internal static class TextEscaper
 	}
 
 	[NotNull]
-	public static string EscapeToString(string text, char quoteChar, bool appendDelimiters, afx mode)
+	public static string EscapeToString(string text, char quoteChar, bool appendDelimiters, StringEscapeHandling mode)
 	{
 		bool[] escapeFlags = SelectEscapeFlags(mode, quoteChar);
 		// Starts with a capacity of the text length, or 16 when text is null.
@@ -263,7 +263,7 @@ internal static class TextEscaper
 		}
 	}
 
-	private static int FindFirstEscapeIndex([NotNull] string text, [NotNull] bool[] escapeFlags, afx mode)
+	private static int FindFirstEscapeIndex([NotNull] string text, [NotNull] bool[] escapeFlags, StringEscapeHandling mode)
 	{
 		for (int index = 0; index != text.Length; index++)
 		{
@@ -279,7 +279,7 @@ internal static class TextEscaper
 			switch (c)
 			{
 			default:
-				if (c != '\u2029' && mode != afx.hfq)
+				if (c != '\u2029' && mode != StringEscapeHandling.EscapeNonAscii)
 				{
 					continue;
 				}
@@ -294,7 +294,7 @@ internal static class TextEscaper
 	}
 
 	[NotNull]
-	public static Task WriteEscapedAsync([NotNull] TextWriter writer, string text, char quoteChar, bool appendDelimiters, [NotNull] bool[] escapeFlags, afx mode, sy pool, char[] buffer, CancellationToken token)
+	public static Task WriteEscapedAsync([NotNull] TextWriter writer, string text, char quoteChar, bool appendDelimiters, [NotNull] bool[] escapeFlags, StringEscapeHandling mode, BufferedJsonTextWriter pool, char[] buffer, CancellationToken token)
 	{
 		// Cancellation is checked before anything is written.
 		if (token.IsCancellationRequested)
@@ -313,7 +313,7 @@ internal static class TextEscaper
 		return WriteEscapedContent(writer, text, escapeFlags, mode, pool, buffer, token);
 	}
 
-	private static Task WriteQuotedContent(TextWriter writer, string text, char quoteChar, bool[] escapeFlags, afx mode, sy pool, char[] buffer, CancellationToken token)
+	private static Task WriteQuotedContent(TextWriter writer, string text, char quoteChar, bool[] escapeFlags, StringEscapeHandling mode, BufferedJsonTextWriter pool, char[] buffer, CancellationToken token)
 	{
 		Task task = TaskExtensions.WriteOrCancel(writer, quoteChar, token);
 		if (!TaskExtensions.IsSuccessful(task))
@@ -331,7 +331,7 @@ internal static class TextEscaper
 		return WriteCharAfterTask(task, writer, quoteChar, token);
 	}
 
-	private static async Task WriteQuotedContentAfter(Task previousTask, TextWriter writer, string text, char quoteChar, bool[] escapeFlags, afx mode, sy pool, char[] buffer, CancellationToken token)
+	private static async Task WriteQuotedContentAfter(Task previousTask, TextWriter writer, string text, char quoteChar, bool[] escapeFlags, StringEscapeHandling mode, BufferedJsonTextWriter pool, char[] buffer, CancellationToken token)
 	{
 		await previousTask.ConfigureAwait(false);
 		if (!string.IsNullOrEmpty(text))
@@ -347,7 +347,7 @@ internal static class TextEscaper
 		await TaskExtensions.WriteOrCancel(writer, character, token).ConfigureAwait(false);
 	}
 
-	private static Task WriteEscapedContent([NotNull] TextWriter writer, string text, [NotNull] bool[] escapeFlags, afx mode, sy pool, char[] buffer, CancellationToken token)
+	private static Task WriteEscapedContent([NotNull] TextWriter writer, string text, [NotNull] bool[] escapeFlags, StringEscapeHandling mode, BufferedJsonTextWriter pool, char[] buffer, CancellationToken token)
 	{
 		int start = FindFirstEscapeIndex(text, escapeFlags, mode);
 		if (start != -1)
@@ -361,11 +361,11 @@ internal static class TextEscaper
 	/// Async form of the WriteEscaped loop. Each write is awaited before the buffer is refilled,
 	/// because the writer may still be reading from it.
 	/// </summary>
-	private static async Task WriteEscapedFrom([NotNull] TextWriter writer, [NotNull] string text, int start, [NotNull] bool[] escapeFlags, afx mode, [NotNull] sy pool, char[] buffer, CancellationToken token)
+	private static async Task WriteEscapedFrom([NotNull] TextWriter writer, [NotNull] string text, int start, [NotNull] bool[] escapeFlags, StringEscapeHandling mode, [NotNull] BufferedJsonTextWriter pool, char[] buffer, CancellationToken token)
 	{
 		if (buffer == null || buffer.Length < start)
 		{
-			buffer = pool.fmk(start, 6);
+			buffer = pool.EnsureWriteBuffer(start, 6);
 		}
 		if (start != 0)
 		{
@@ -412,15 +412,15 @@ internal static class TextEscaper
 				escaped = "&#x2029;";
 				break;
 			default:
-				if (c >= escapeFlags.Length && mode != afx.hfq)
+				if (c >= escapeFlags.Length && mode != StringEscapeHandling.EscapeNonAscii)
 				{
 					continue;
 				}
-				if (c == '\'' && mode != afx.hfr)
+				if (c == '\'' && mode != StringEscapeHandling.EscapeHtml)
 				{
 					escaped = "&#39;";
 				}
-				else if (c == '"' && mode != afx.hfr)
+				else if (c == '"' && mode != StringEscapeHandling.EscapeHtml)
 				{
 					escaped = "&#x22;";
 				}
@@ -428,7 +428,7 @@ internal static class TextEscaper
 				{
 					if (buffer.Length < 6)
 					{
-						buffer = pool.fmk(6, 0);
+						buffer = pool.EnsureWriteBuffer(6, 0);
 					}
 					TextHelpers.WriteUnicodeEscape(c, buffer);
 					isUnicodeEscape = true;
@@ -441,7 +441,7 @@ internal static class TextEscaper
 				int offset = (isUnicodeEscape ? 6 : 0);
 				if (buffer.Length < length)
 				{
-					buffer = pool.fmk(length, 6);
+					buffer = pool.EnsureWriteBuffer(length, 6);
 				}
 				text.CopyTo(start, buffer, offset, length - offset);
 				await TaskExtensions.WriteOrCancel(writer, buffer, offset, length - offset, token).ConfigureAwait(false);
@@ -462,7 +462,7 @@ internal static class TextEscaper
 		{
 			if (buffer.Length < remaining)
 			{
-				buffer = pool.fmk(remaining, 0);
+				buffer = pool.EnsureWriteBuffer(remaining, 0);
 			}
 			text.CopyTo(start, buffer, 0, remaining);
 			await TaskExtensions.WriteOrCancel(writer, buffer, 0, remaining, token).ConfigureAwait(false);

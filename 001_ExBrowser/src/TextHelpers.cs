@@ -60,10 +60,10 @@ internal static class TextHelpers
     {
         buffer[0] = '\\';
         buffer[1] = 'u';
-        buffer[2] = NullableHelper.fwh((c >> 12) & 15);
-        buffer[3] = NullableHelper.fwh((c >> 8) & 15);
-        buffer[4] = NullableHelper.fwh((c >> 4) & 15);
-        buffer[5] = NullableHelper.fwh(c & 15);
+        buffer[2] = NullableHelper.IntToHex((c >> 12) & 15);
+        buffer[3] = NullableHelper.IntToHex((c >> 8) & 15);
+        buffer[4] = NullableHelper.IntToHex((c >> 4) & 15);
+        buffer[5] = NullableHelper.IntToHex(c & 15);
     }
 
     public static TSource FindByName<TSource>(this IEnumerable<TSource> source, Func<TSource, string> keySelector, string name)

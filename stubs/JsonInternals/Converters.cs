@@ -30,7 +30,7 @@ internal sealed class ObjectIdValue
 /// <summary>A contract resolver that says what name a data table is written under.</summary>
 internal class TableNameResolver : ContractProvider
 {
-    public virtual string igr(string name)
+    public virtual string GetResolvedPropertyName(string name)
     {
         return name;
     }

@@ -14,7 +14,6 @@ internal enum OffsetKind { Utc, WestOfUtc, EastOfUtc, LocalWestOfUtc, LocalEastO
 internal enum ParseState { Outside, Inside }
 internal enum PrimaryMode { Off, On }
 internal enum SecondaryMode { Off, On }
-internal enum afx { hfp, hfq, hfr }
 
 internal interface LoggerBase
 {

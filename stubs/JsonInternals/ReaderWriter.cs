@@ -94,21 +94,21 @@ internal static class JsonSerializationExceptionFactory
 }
 
 /// <summary>A text writer whose character buffer the escaping code borrows.</summary>
-internal sealed class sy : JsonTextWriter
+internal sealed class BufferedJsonTextWriter : JsonTextWriter
 {
     private char[] buffer;
 
-    public sy(TextWriter textWriter) : base(textWriter)
+    public BufferedJsonTextWriter(TextWriter textWriter) : base(textWriter)
     {
     }
 
-    public void cnv(Formatting formatting)
+    public void SetFormatting(Formatting formatting)
     {
         Formatting = formatting;
     }
 
     /// <summary>A buffer of at least the given length, keeping its first copyTo characters.</summary>
-    public char[] fmk(int length, int copyTo)
+    public char[] EnsureWriteBuffer(int length, int copyTo)
     {
         if (buffer == null || buffer.Length < length)
         {

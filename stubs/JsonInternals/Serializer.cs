@@ -253,13 +253,13 @@ internal sealed class KeyedItem
         this.declaringType = declaringType;
     }
 
-    public string fie() { return name; }
+    public string GetName() { return name; }
 
-    public bool fiw() { return ignored; }
+    public bool IsIgnored() { return ignored; }
 
     public void SetIgnored(bool value) { ignored = value; }
 
-    public Type fig() { return declaringType; }
+    public Type GetDeclaringType() { return declaringType; }
 
     public HandlingMode? GetHandling() { return handling; }
 

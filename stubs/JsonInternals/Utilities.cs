@@ -103,7 +103,7 @@ internal static class NullableHelper
     }
 
     /// <summary>The hexadecimal digit, lower case, of a value from 0 to 15.</summary>
-    public static char fwh(int value)
+    public static char IntToHex(int value)
     {
         return (char)(value <= 9 ? value + '0' : value - 10 + 'a');
     }
@@ -111,17 +111,17 @@ internal static class NullableHelper
 
 internal static class StringMatcher
 {
-    public static int fwd(CharSegment text, char value, int startIndex, int length)
+    public static int IndexOf(CharSegment text, char value, int startIndex, int length)
     {
         return Array.IndexOf(text.GetBuffer(), value, text.GetOffset() + startIndex, length) is int i && i >= 0 ? i - text.GetOffset() : -1;
     }
 
-    public static bool fwe(CharSegment text, string prefix)
+    public static bool StartsWith(CharSegment text, string prefix)
     {
         return prefix.Length <= text.GetLength() && new string(text.GetBuffer(), text.GetOffset(), prefix.Length) == prefix;
     }
 
-    public static bool fwf(CharSegment text, string suffix)
+    public static bool EndsWith(CharSegment text, string suffix)
     {
         return suffix.Length <= text.GetLength() && new string(text.GetBuffer(), text.GetOffset() + text.GetLength() - suffix.Length, suffix.Length) == suffix;
     }
@@ -131,14 +131,14 @@ internal enum ParseResult { None, Success, Overflow, Invalid }
 
 internal static class NumberParser
 {
-    public static ParseResult dey(char[] chars, int start, int length, out int value)
+    public static ParseResult Int32TryParse(char[] chars, int start, int length, out int value)
     {
-        ParseResult result = dez(chars, start, length, out long number);
+        ParseResult result = Int64TryParse(chars, start, length, out long number);
         value = result == ParseResult.Success && number >= int.MinValue && number <= int.MaxValue ? (int)number : 0;
         return result == ParseResult.Success && value != number ? ParseResult.Overflow : result;
     }
 
-    public static ParseResult dez(char[] chars, int start, int length, out long value)
+    public static ParseResult Int64TryParse(char[] chars, int start, int length, out long value)
     {
         return long.TryParse(new string(chars, start, length), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out value)
             ? ParseResult.Success : ParseResult.Invalid;
@@ -214,14 +214,14 @@ internal static class SequenceUtils
 }
 
 /// <summary>Reads and writes a field or property by reflection.</summary>
-internal static class adg
+internal static class ReflectionMembers
 {
-    public static object huu(MemberInfo member, object target)
+    public static object GetMemberValue(MemberInfo member, object target)
     {
         return member is PropertyInfo property ? property.GetValue(target, null) : ((FieldInfo)member).GetValue(target);
     }
 
-    public static void huv(MemberInfo member, object target, object value)
+    public static void SetMemberValue(MemberInfo member, object target, object value)
     {
         if (member is PropertyInfo property)
         {
@@ -292,13 +292,13 @@ internal static class DelegateFactoryProvider
 }
 
 /// <summary>Builds a JSON schema from a reader: not rebuilt here, loading a schema throws.</summary>
-internal sealed class hi
+internal sealed class JsonSchemaBuilder
 {
-    public hi(NamedItemCollection resolver)
+    public JsonSchemaBuilder(NamedItemCollection resolver)
     {
     }
 
-    public JsonSchema dds(Newtonsoft.Json.JsonReader reader)
+    public JsonSchema Read(Newtonsoft.Json.JsonReader reader)
     {
         throw new NotSupportedException("Reading a JSON schema is not part of this stand-in");
     }
