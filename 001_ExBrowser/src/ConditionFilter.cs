@@ -20,7 +20,7 @@ internal sealed class ConditionFilter : ParentNavigator {
 	/// </summary>
 	public override IEnumerable<SchemaValue> Evaluate(SchemaValue a, IEnumerable<SchemaValue> e, bool option) {
 		foreach (SchemaValue container in e) {
-			foreach (SchemaValue candidate in (IEnumerable<SchemaValue>) container) {
+			foreach (SchemaValue candidate in container) {
 				if (GetCondition().Matches(a, candidate)) {
 					yield return candidate;
 				}

@@ -274,7 +274,7 @@ internal static class DateTimeConversion
         }
         DateTime dateTime = new DateTime(d.Year, d.Month, d.Day, d.Hour, d.Minute, d.Second);
         // Fraction is added as raw ticks, in 100 ns units.
-        dateTime = dateTime.AddTicks((long)d.Fraction);
+        dateTime = dateTime.AddTicks(d.Fraction);
         if (flag)
         {
             dateTime = dateTime.AddDays(1.0);
@@ -510,7 +510,7 @@ internal static class DateTimeConversion
             offset = default(TimeSpan);
             return false;
         }
-        offset = TimeSpan.FromHours((double)num) + TimeSpan.FromMinutes((double)num2);
+        offset = TimeSpan.FromHours(num) + TimeSpan.FromMinutes(num2);
         if (flag)
         {
             offset = offset.Negate();

@@ -27,8 +27,8 @@ internal sealed class ElementTextGetter : ScriptActionBase
         Match match = ElementTextGetter.CreateLocatorRegex().Match(locator);
         string id = match.Groups[1].Value;
         // int.Parse throws on values outside Int32; the result is then widened to long.
-        long x = (long)int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture);
-        long y = (long)int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
+        long x = int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture);
+        long y = int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
         IWebElement webElement = this.elementFinder.FindElement(driver, id);
         object obj = JavaScriptLibrary.ExecuteScript(driver, ResourceStringLoader.ResolveString(2017503037), new object[]
         {

@@ -88,7 +88,7 @@ internal sealed partial class ILInterpreter
 			{
 				// On a 64-bit process, ToInt32 throws OverflowException when the pointer value
 				// does not fit in an int.
-				length = ((IntPtr)pointerValue.GetValue()).ToInt32();
+				length = pointerValue.GetValue().ToInt32();
 			}
 			else
 			{
@@ -97,7 +97,7 @@ internal sealed partial class ILInterpreter
 				{
 					// A value above int.MaxValue becomes negative here. Array.CreateInstance then
 					// rejects it, as it does any negative length.
-					length = (int)((UIntPtr)unsignedPointerValue.GetValue()).ToUInt32();
+					length = (int)unsignedPointerValue.GetValue().ToUInt32();
 				}
 				else
 				{
@@ -470,7 +470,7 @@ internal sealed partial class ILInterpreter
 	private void LoadArgumentAt(StackValue operand)
 	{
 		ArgumentOperand argument = (ArgumentOperand)operand;
-		Push(Arguments[(int)argument.GetIndex()].Clone());
+		Push(Arguments[argument.GetIndex()].Clone());
 	}
 
 	/// <summary>

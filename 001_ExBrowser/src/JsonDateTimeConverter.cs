@@ -13,13 +13,12 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 	public override void WriteJson(DataSetWriter writer, object value, SerializerOptions options) 
 	{
 		long ticks;
-		object __nd401a64431e2bb5645075a09 = value;
-		if ((__nd401a64431e2bb5645075a09 is DateTime)) {
-			DateTime dateTime = (DateTime)__nd401a64431e2bb5645075a09;
+		if ((value is DateTime)) {
+			DateTime dateTime = (DateTime)value;
 			// A DateTime of Unspecified kind is treated as local time by ToUniversalTime.
 			ticks = DateTimeConversion.ToUnixMilliseconds(dateTime.ToUniversalTime());
-		} else if ((__nd401a64431e2bb5645075a09 is DateTimeOffset)) {
-			DateTimeOffset dateTimeOffset = (DateTimeOffset)__nd401a64431e2bb5645075a09;
+		} else if ((value is DateTimeOffset)) {
+			DateTimeOffset dateTimeOffset = (DateTimeOffset)value;
 			ticks = DateTimeConversion.ToUnixMilliseconds(dateTimeOffset.ToUniversalTime().UtcDateTime);
 		} else {
 			// Only DateTime and DateTimeOffset are written. Any other value throws.

@@ -80,7 +80,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
     public static Task<JsonPropertyNode> ReadAsync(JsonReader reader, CancellationToken cancellationToken)
     {
-        return ReadAsync(reader, (ModeOptions)null, cancellationToken);
+        return ReadAsync(reader, null, cancellationToken);
     }
 
     public static async Task<JsonPropertyNode> ReadAsync(JsonReader reader, ModeOptions settings, CancellationToken cancellationToken)
@@ -203,7 +203,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     internal override bool ContainsItem(SchemaValue item)
     {
         // Compares by reference identity, not by equivalence.
-        return (object)Value == (object)item;
+        return Value == item;
     }
 
     internal override void PopulateFrom(object content, MergeSettings settings)
@@ -259,7 +259,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
     public static JsonPropertyNode Read(JsonReader reader)
     {
-        return Read(reader, (ModeOptions)null);
+        return Read(reader, null);
     }
 
     /// <summary>
@@ -318,7 +318,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         public bool Contains(SchemaValue value)
         {
-            return (object)item == (object)value;
+            return item == value;
         }
 
         public void CopyTo(SchemaValue[] array, int arrayIndex)
@@ -332,7 +332,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         public bool Remove(SchemaValue value)
         {
-            if ((object)item == (object)value)
+            if (item == value)
             {
                 item = null;
                 return true;
@@ -352,7 +352,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         public int IndexOf(SchemaValue value)
         {
-            return (object)item == (object)value ? 0 : -1;
+            return item == value ? 0 : -1;
         }
 
         public void Insert(int index, SchemaValue value)

@@ -21,7 +21,7 @@ internal abstract class MemberAccessFactory {
 		if (property != null) {
 			if (property.PropertyType.IsByRef) {
 				throw new InvalidOperationException(
-					TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017576867), CultureInfo.InvariantCulture, (object) property));
+					TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017576867), CultureInfo.InvariantCulture, property));
 			}
 			return CreateGetter<T>(property);
 		}
@@ -29,7 +29,7 @@ internal abstract class MemberAccessFactory {
 		if (field != null) {
 			return CreateGetter<T>(field);
 		}
-		throw new Exception(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017580700), CultureInfo.InvariantCulture, (object) a));
+		throw new Exception(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017580700), CultureInfo.InvariantCulture, a));
 	}
 	public Action<T, object> CreateSetter<T>(MemberInfo a) {
 		PropertyInfo property = a as PropertyInfo;
@@ -40,6 +40,6 @@ internal abstract class MemberAccessFactory {
 		if (field != null) {
 			return CreateSetter<T>(field);
 		}
-		throw new Exception(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017580771), CultureInfo.InvariantCulture, (object) a));
+		throw new Exception(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017580771), CultureInfo.InvariantCulture, a));
 	}
 }

@@ -25,8 +25,8 @@ internal sealed class MemberAccessor2 : IMemberValueProvider {
 			setter(a, e);
 		} catch (Exception ex) {
 			throw new JsonSerializationException(
-				TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535244), CultureInfo.InvariantCulture, (object) member.Name,
-				        (object) a.GetType()), ex);
+				TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535244), CultureInfo.InvariantCulture, member.Name,
+				        a.GetType()), ex);
 		}
 	}
 	public object GetValue(object a) {
@@ -37,7 +37,7 @@ internal sealed class MemberAccessor2 : IMemberValueProvider {
 			return getter(a);
 		} catch (Exception ex) {
 			throw new JsonSerializationException(
-				TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535321), CultureInfo.InvariantCulture, (object) member.Name, (object) a.GetType()), ex);
+				TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017535321), CultureInfo.InvariantCulture, member.Name, a.GetType()), ex);
 		}
 	}
 }

@@ -19,7 +19,7 @@ internal readonly struct ReadOnlySequence<T> : ISequence<T>, IEnumerable<T>, IEn
 	{
 		// Empty always wraps a non-null source, so falling back to it cannot recurse. This
 		// fallback lets a default-constructed sequence, whose _source is null, enumerate as empty.
-		return (_source ?? (IEnumerable<T>)Empty).GetEnumerator();
+		return (_source ?? Empty).GetEnumerator();
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()
