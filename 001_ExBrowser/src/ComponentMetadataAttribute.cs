@@ -34,8 +34,7 @@ sealed class ComponentMetadataAttribute : MetadataBase
     {
         get
         {
-            var visibility = this.VisibilityValue;
-            return visibility ?? default(qj);
+            return this.VisibilityValue ?? default(qj);
         }
         set
         {
@@ -47,8 +46,7 @@ sealed class ComponentMetadataAttribute : MetadataBase
     {
         get
         {
-            var level = this.LevelValue;
-            return level ?? default(fy);
+            return this.LevelValue ?? default(fy);
         }
         set
         {

@@ -32,11 +32,10 @@ internal sealed class MemberAccessor : IMemberValueProvider
         try
         {
             PropertyInfo property = member as PropertyInfo;
-            PropertyInfo propertyInfo = property;
             // This exception is thrown inside the try, so the catch below wraps it like any other
             // failure.
-            if (property != null && propertyInfo.PropertyType.IsByRef)
-                throw new InvalidOperationException("Cannot read setter only property {0}.".FormatWith(CultureInfo.InvariantCulture, propertyInfo));
+            if (property != null && property.PropertyType.IsByRef)
+                throw new InvalidOperationException("Cannot read setter only property {0}.".FormatWith(CultureInfo.InvariantCulture, property));
             return ReflectionMembers.GetMemberValue(member, target);
         }
         catch (Exception ex)

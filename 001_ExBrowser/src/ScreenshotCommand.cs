@@ -20,8 +20,7 @@ sealed class ScreenshotCommand : IUBotCommand
         tmp.Options = new string[] { ResourceStringLoader.ResolveString(2017488427), ResourceStringLoader.ResolveString(2017488405) };
         // The first format option is the default, and it maps to JPEG in Execute.
         tmp.DefaultValue = ResourceStringLoader.ResolveString(2017488427);
-        UBotParameterDefinition option = tmp;
-        parameterDefinitions.Add(option);
+        parameterDefinitions.Add(tmp);
     }
 
     public string Category => ResourceStringLoader.ResolveString(2017488415);

@@ -23,8 +23,7 @@ sealed class SendKeysCommand : IUBotCommand
         // Every option listed here has a matching branch in Execute. A type that matches no branch
         // sends nothing.
         tmp.Options = new string[] { ResourceStringLoader.ResolveString(2017487385), ResourceStringLoader.ResolveString(2017487474), ResourceStringLoader.ResolveString(2017487459), ResourceStringLoader.ResolveString(2017487443), ResourceStringLoader.ResolveString(2017487435), ResourceStringLoader.ResolveString(2017487548), ResourceStringLoader.ResolveString(2017487534), ResourceStringLoader.ResolveString(2017487495), ResourceStringLoader.ResolveString(2017487585), ResourceStringLoader.ResolveString(2017487570), ResourceStringLoader.ResolveString(2017487556), ResourceStringLoader.ResolveString(2017487153), ResourceStringLoader.ResolveString(2017487164), ResourceStringLoader.ResolveString(2017487142), ResourceStringLoader.ResolveString(2017487122), ResourceStringLoader.ResolveString(2017487135), ResourceStringLoader.ResolveString(2017487114), ResourceStringLoader.ResolveString(2017487221), ResourceStringLoader.ResolveString(2017487204), ResourceStringLoader.ResolveString(2017487185), ResourceStringLoader.ResolveString(2017487197), ResourceStringLoader.ResolveString(2017487290), ResourceStringLoader.ResolveString(2017487276), ResourceStringLoader.ResolveString(2017487232), ResourceStringLoader.ResolveString(2017487347), ResourceStringLoader.ResolveString(2017487334), ResourceStringLoader.ResolveString(2017487318), ResourceStringLoader.ResolveString(2017487296) };
-        UBotParameterDefinition option = tmp;
-        parameterDefinitions.Add(option);
+        parameterDefinitions.Add(tmp);
 
         // Supplies the key text that goes with the modifier options. Options that send a fixed key
         // ignore it.

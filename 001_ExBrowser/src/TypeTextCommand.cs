@@ -15,8 +15,7 @@ internal sealed class TypeTextCommand : IUBotCommand
         UBotParameterDefinition ubotParameterDefinition = new UBotParameterDefinition("Clear Text", UBotType.String);
         ubotParameterDefinition.Options = new string[] { "Yes", "No" };
         ubotParameterDefinition.DefaultValue = "Yes";
-        UBotParameterDefinition item = ubotParameterDefinition;
-        parameterDefinitions.Add(item);
+        parameterDefinitions.Add(ubotParameterDefinition);
         parameterDefinitions.Add(new UBotParameterDefinition("Text", UBotType.String));
         parameterDefinitions.Add(new UBotParameterDefinition("Minimum delay", UBotType.String)
         {
@@ -114,10 +113,9 @@ internal sealed class TypeTextCommand : IUBotCommand
         Random random = new Random();
         try
         {
-            string text = value;
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
-                char c = text[i];
+                char c = value[i];
                 webElement.SendKeys(c.ToString());
                 // Random.Next excludes the upper bound: 50 and 150 give 50 to 149 ms per
                 // character, and equal bounds give exactly that delay. A minimum above the maximum

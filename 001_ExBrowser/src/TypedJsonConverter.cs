@@ -24,14 +24,11 @@ internal abstract class TypedJsonConverter<T0> : JsonConverterBase
         {
             throw new JsonSerializationException(TextHelpers.FormatWith(ResourceStringLoader.ResolveString(2017553412), CultureInfo.InvariantCulture, typeof(T0)));
         }
-        TypedJsonConverter<T0> converter = this;
-        JsonReader currentReader = reader;
-        Type type = objectType;
         T0 typedValue = default(T0);
         if (!isNull) {
             typedValue = (T0)existingValue;
         }
-        return converter.ReadJson(currentReader, type, typedValue, !isNull, options);
+        return ReadJson(reader, objectType, typedValue, !isNull, options);
     }
 
     public abstract T0 ReadJson(JsonReader reader, Type objectType, T0 existingValue, bool hasExistingValue, SerializerOptions options);

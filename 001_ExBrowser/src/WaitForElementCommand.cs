@@ -19,8 +19,7 @@ internal sealed class WaitForElementCommand : IUBotCommand
         UBotParameterDefinition ubotParameterDefinition = new UBotParameterDefinition("Select or deselect", UBotType.String);
         ubotParameterDefinition.Options = new string[] { "Select", "Deselect" };
         ubotParameterDefinition.DefaultValue = "Select";
-        UBotParameterDefinition item = ubotParameterDefinition;
-        parameterDefinitions.Add(item);
+        parameterDefinitions.Add(ubotParameterDefinition);
         parameterDefinitions.Add(new UBotParameterDefinition("Timeout (seconds)", UBotType.String)
         {
             DefaultValue = "30"
