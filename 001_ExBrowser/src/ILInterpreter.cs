@@ -938,7 +938,7 @@ internal sealed partial class ILInterpreter
 		throw new InvalidOperationException();
 	}
 
-	private void Multiply2(StackValue operand)
+	private void MultiplyChecked(StackValue operand)
 	{
 		StackValue right = PopOperand();
 		StackValue left = PopOperand();
