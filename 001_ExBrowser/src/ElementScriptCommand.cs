@@ -58,18 +58,18 @@ namespace ExBrowser
             }
             IWebDriver driver = DriverRegistry.GetDriver(ManagedThreadId);
             IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
-            string str = parameters["value"];
-            string str2 = parameters["attribute"];
+            string value = parameters["value"];
+            string attribute = parameters["attribute"];
             try
             {
-                if (str.ToLower() == "false" || str.ToLower() == "true")
+                if (value.ToLower() == "false" || value.ToLower() == "true")
                 {
                     string script = "arguments[0][arguments[1]] = arguments[2];";
                     ((IJavaScriptExecutor)driver).ExecuteScript(script, new object[]
                 {
                     iWebElement,
-                    str2,
-                    str.ToLower() == "true"
+                    attribute,
+                    value.ToLower() == "true"
                 });
                 }
                 else
@@ -77,8 +77,8 @@ namespace ExBrowser
                     ((IJavaScriptExecutor)driver).ExecuteScript("arguments[0].setAttribute(arguments[1], arguments[2]);", new object[]
                 {
                     iWebElement,
-                    str2,
-                    str
+                    attribute,
+                    value
                 });
                 }
             }

@@ -92,20 +92,20 @@ internal sealed class TypeTextCommand : IUBotCommand
         {
             webElement.Clear();
         }
-        int num = 0;
-        int num2 = 0;
+        int minimumDelay = 0;
+        int maximumDelay = 0;
         // A bad number leaves that delay at 0. If the minimum fails to parse, the maximum is never
         // parsed.
         try
         {
-            num = int.Parse(parameters["Minimum delay"]);
-            num2 = int.Parse(parameters["Maximum delay"]);
+            minimumDelay = int.Parse(parameters["Minimum delay"]);
+            maximumDelay = int.Parse(parameters["Maximum delay"]);
         }
         catch (Exception)
         {
         }
         // Either delay at 0 sends the whole text in one call.
-        if (num == 0 || num2 == 0)
+        if (minimumDelay == 0 || maximumDelay == 0)
         {
             webElement.SendKeys(value);
             return;
@@ -120,7 +120,7 @@ internal sealed class TypeTextCommand : IUBotCommand
                 // Random.Next excludes the upper bound: 50 and 150 give 50 to 149 ms per
                 // character, and equal bounds give exactly that delay. A minimum above the maximum
                 // throws here, after the first character was sent, and is logged below.
-                Thread.Sleep(random.Next(num, num2));
+                Thread.Sleep(random.Next(minimumDelay, maximumDelay));
             }
         }
         catch (Exception ex)
