@@ -5,13 +5,14 @@ using UBotPlugin;
 using OpenQA.Selenium;
 namespace ExBrowser
 {
-    internal sealed class ElementPairScriptCommand : IUBotCommand
+    internal sealed class SetHtmlAttributeCommand : IUBotCommand
     {
         private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
-        public ElementPairScriptCommand()
+        public SetHtmlAttributeCommand()
         {
             this.parameterDefinitions.Add(new UBotParameterDefinition("xpath", UBotType.String));
-            this.parameterDefinitions.Add(new UBotParameterDefinition("parentXPath", UBotType.String));
+            this.parameterDefinitions.Add(new UBotParameterDefinition("value", UBotType.String));
+            this.parameterDefinitions.Add(new UBotParameterDefinition("attribute", UBotType.String));
         }
         public string Category
         {
@@ -24,7 +25,7 @@ namespace ExBrowser
         {
             get
             {
-                return "MoveItemToParentById";
+                return "SetHTMLAttribute";
             }
         }
         public bool IsContainer
@@ -56,21 +57,34 @@ namespace ExBrowser
                 return;
             }
             IWebDriver driver = DriverRegistry.GetDriver(ManagedThreadId);
-            IWebElement webElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
-            IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["parentXPath"]);
+            IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
+            string value = parameters["value"];
+            string attribute = parameters["attribute"];
             try
             {
-                string str = PageTemplates.GetHelperScript();
-                string script = str + " var root = webElementToMove; if(root.id == null || root.id == '') { root.id = Date.now().toString(); } var newRoot = document.getElementById(root.id); var targetParent = webElementTargetParent; if(targetParent != null) { targetParent.appendChild(newRoot); }";
-                ((IJavaScriptExecutor)driver).ExecuteScript(script, new object[]
-            {
-                webElement,
-                iWebElement
-            });
+                if (value.ToLower() == "false" || value.ToLower() == "true")
+                {
+                    string script = "arguments[0][arguments[1]] = arguments[2];";
+                    ((IJavaScriptExecutor)driver).ExecuteScript(script, new object[]
+                {
+                    iWebElement,
+                    attribute,
+                    value.ToLower() == "true"
+                });
+                }
+                else
+                {
+                    ((IJavaScriptExecutor)driver).ExecuteScript("arguments[0].setAttribute(arguments[1], arguments[2]);", new object[]
+                {
+                    iWebElement,
+                    attribute,
+                    value
+                });
+                }
             }
             catch (Exception ex)
             {
-                ErrorLogger.Log(ManagedThreadId, "Coud not move Element to Parent " + webElement + "." + Environment.NewLine + string.Empty + ex);
+                ErrorLogger.Log(ManagedThreadId, "Could not set Attribute of " + iWebElement + "." + Environment.NewLine + string.Empty + ex);
             }
         }
     }

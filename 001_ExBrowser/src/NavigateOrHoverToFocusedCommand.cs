@@ -3,10 +3,10 @@ using System.Threading;
 using UBotPlugin;
 namespace ExBrowser
 {
-    internal sealed class ThreadActionCommand : IUBotCommand
+    internal sealed class NavigateOrHoverToFocusedCommand : IUBotCommand
     {
         private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
-        public ThreadActionCommand()
+        public NavigateOrHoverToFocusedCommand()
         {
             UBotParameterDefinition UBotParameterDefinition = new UBotParameterDefinition("action", UBotType.String);
             UBotParameterDefinition.Options = new string[4]

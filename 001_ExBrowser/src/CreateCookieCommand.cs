@@ -5,7 +5,7 @@ using OpenQA.Selenium;
 using UBotPlugin;
 
 // ReSharper disable once CheckNamespace
-internal sealed class RunScriptCommand : IUBotCommand
+internal sealed class CreateCookieCommand : IUBotCommand
 {
     /// <summary>
     /// Registered as the "CreateCookie" command. It sets document.cookie through a script in the
@@ -13,7 +13,7 @@ internal sealed class RunScriptCommand : IUBotCommand
     /// </summary>
     private readonly List<UBotParameterDefinition> _parameterDefinitions = new List<UBotParameterDefinition>();
 
-    public RunScriptCommand()
+    public CreateCookieCommand()
     {
         // Both parameters take their default from the same resource string.
         var nameAndValue = new UBotParameterDefinition("Name and Value", UBotType.String);

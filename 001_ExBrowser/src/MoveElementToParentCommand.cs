@@ -5,14 +5,13 @@ using UBotPlugin;
 using OpenQA.Selenium;
 namespace ExBrowser
 {
-    internal sealed class ElementScriptCommand : IUBotCommand
+    internal sealed class MoveElementToParentCommand : IUBotCommand
     {
         private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
-        public ElementScriptCommand()
+        public MoveElementToParentCommand()
         {
             this.parameterDefinitions.Add(new UBotParameterDefinition("xpath", UBotType.String));
-            this.parameterDefinitions.Add(new UBotParameterDefinition("value", UBotType.String));
-            this.parameterDefinitions.Add(new UBotParameterDefinition("attribute", UBotType.String));
+            this.parameterDefinitions.Add(new UBotParameterDefinition("parentXPath", UBotType.String));
         }
         public string Category
         {
@@ -25,7 +24,7 @@ namespace ExBrowser
         {
             get
             {
-                return "SetHTMLAttribute";
+                return "MoveItemToParentById";
             }
         }
         public bool IsContainer
@@ -57,34 +56,21 @@ namespace ExBrowser
                 return;
             }
             IWebDriver driver = DriverRegistry.GetDriver(ManagedThreadId);
-            IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
-            string value = parameters["value"];
-            string attribute = parameters["attribute"];
+            IWebElement webElement = SelectorElementFinder.FindElement(driver, parameters["xpath"]);
+            IWebElement iWebElement = SelectorElementFinder.FindElement(driver, parameters["parentXPath"]);
             try
             {
-                if (value.ToLower() == "false" || value.ToLower() == "true")
-                {
-                    string script = "arguments[0][arguments[1]] = arguments[2];";
-                    ((IJavaScriptExecutor)driver).ExecuteScript(script, new object[]
-                {
-                    iWebElement,
-                    attribute,
-                    value.ToLower() == "true"
-                });
-                }
-                else
-                {
-                    ((IJavaScriptExecutor)driver).ExecuteScript("arguments[0].setAttribute(arguments[1], arguments[2]);", new object[]
-                {
-                    iWebElement,
-                    attribute,
-                    value
-                });
-                }
+                string str = PageTemplates.GetHelperScript();
+                string script = str + " var root = webElementToMove; if(root.id == null || root.id == '') { root.id = Date.now().toString(); } var newRoot = document.getElementById(root.id); var targetParent = webElementTargetParent; if(targetParent != null) { targetParent.appendChild(newRoot); }";
+                ((IJavaScriptExecutor)driver).ExecuteScript(script, new object[]
+            {
+                webElement,
+                iWebElement
+            });
             }
             catch (Exception ex)
             {
-                ErrorLogger.Log(ManagedThreadId, "Could not set Attribute of " + iWebElement + "." + Environment.NewLine + string.Empty + ex);
+                ErrorLogger.Log(ManagedThreadId, "Coud not move Element to Parent " + webElement + "." + Environment.NewLine + string.Empty + ex);
             }
         }
     }

@@ -6,10 +6,10 @@ using UBotPlugin;
 using OpenQA.Selenium;
 namespace ExBrowser
 {
-    internal sealed class PreviousWindowCommand : IUBotCommand
+    internal sealed class CloseCurrentWindowCommand : IUBotCommand
     {
         private readonly List<UBotParameterDefinition> parameterDefinitions = new List<UBotParameterDefinition>();
-        public PreviousWindowCommand()
+        public CloseCurrentWindowCommand()
         {
         }
         public string Category

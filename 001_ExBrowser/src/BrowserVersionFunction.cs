@@ -4,12 +4,12 @@ using UBotPlugin;
 using OpenQA.Selenium;
 using System.Threading;
 
-internal sealed class BrowserNameFunction : IUBotFunction
+internal sealed class BrowserVersionFunction : IUBotFunction
 {
     private readonly List<UBotParameterDefinition> parameters = new List<UBotParameterDefinition>();
     private string returnValue;
 
-    public BrowserNameFunction()
+    public BrowserVersionFunction()
     {
     }
 
