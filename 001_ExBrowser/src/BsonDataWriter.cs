@@ -4,7 +4,7 @@ using System.IO;
 using System.Numerics;
 
 // ReSharper disable once CheckNamespace
-internal sealed class BsonDataWriter : DataSetWriter
+internal sealed class BsonDataWriter : JsonWriter
 {
     /// <summary>
     /// The document is built as an in-memory tree. Nothing reaches the stream until the outermost

@@ -3,7 +3,7 @@ using System.Globalization;
 
 internal sealed class BytesJsonConverter : JsonConverterBase
 {
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions options)
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions options)
     {
         ObjectIdValue objectId = (ObjectIdValue)value;
         BsonDataWriter bsonWriter = writer as BsonDataWriter;

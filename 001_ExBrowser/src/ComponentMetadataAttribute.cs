@@ -5,7 +5,7 @@ using JetBrains.Annotations;
 /// Applies at most once to a class, struct or interface.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface, AllowMultiple = false)]
-sealed class ComponentMetadataAttribute : MetadataBase
+sealed class ComponentMetadataAttribute : JsonContainerAttribute
 {
     /// <summary>
     /// The nullable fields tell "never set" apart from a value set to the default. The getters

@@ -3,7 +3,7 @@ using System.Data;
 
 internal sealed class DataSetConverter : JsonConverterBase {
 
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions serializer) {
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions serializer) {
         // A null data set is written as a JSON null rather than an empty object.
         if (value == null) {
             writer.WriteNull();

@@ -38,21 +38,21 @@ internal static class DateTimeConversion
         }
     }
 
-    internal static DateTime ConvertKind(DateTime value, DateKindMode dateTimeOption)
+    internal static DateTime ConvertKind(DateTime value, DateTimeZoneHandling dateTimeOption)
     {
         switch (dateTimeOption)
         {
-            case DateKindMode.Local:
+            case DateTimeZoneHandling.Local:
                 value = DateTimeConversion.EnsureLocal(value);
                 break;
-            case DateKindMode.Utc:
+            case DateTimeZoneHandling.Utc:
                 value = DateTimeConversion.EnsureUtc(value);
                 break;
-            case DateKindMode.Unspecified:
+            case DateTimeZoneHandling.Unspecified:
                 // Keeps the ticks and only drops the kind, without shifting.
                 value = new DateTime(value.Ticks, DateTimeKind.Unspecified);
                 break;
-            case DateKindMode.RoundtripKind:
+            case DateTimeZoneHandling.RoundtripKind:
                 break;
             default:
                 throw new ArgumentException(ResourceStringLoader.ResolveString(2017577960));
@@ -155,7 +155,7 @@ internal static class DateTimeConversion
         return new DateTime(milliseconds * 10000L + DateTimeConversion.EpochTicks, DateTimeKind.Utc);
     }
 
-    internal static bool TryReadDateTime(CharSegment str, DateKindMode option, out DateTime value)
+    internal static bool TryReadDateTime(CharSegment str, DateTimeZoneHandling option, out DateTime value)
     {
         IsoDateTimeParser parser = default(IsoDateTimeParser);
         if (!parser.Parse(str.GetBuffer(), str.GetOffset(), str.GetLength()))
@@ -282,7 +282,7 @@ internal static class DateTimeConversion
         return dateTime;
     }
 
-    internal static bool TryParseDateTime(CharSegment text, DateKindMode dateTimeOption, string format, CultureInfo culture, out DateTime value)
+    internal static bool TryParseDateTime(CharSegment text, DateTimeZoneHandling dateTimeOption, string format, CultureInfo culture, out DateTime value)
     {
         // Empty text fails at once with the default value.
         if (text.GetLength() > 0)
@@ -313,7 +313,7 @@ internal static class DateTimeConversion
         return false;
     }
 
-    internal static bool TryParseDateTime(string text, DateKindMode dateTimeOption, string format, CultureInfo culture, out DateTime value)
+    internal static bool TryParseDateTime(string text, DateTimeZoneHandling dateTimeOption, string format, CultureInfo culture, out DateTime value)
     {
         // A null string throws on Length. The ISO path here uses the framework's exact parse with
         // a fixed format rather than the span parser.
@@ -422,7 +422,7 @@ internal static class DateTimeConversion
         return NumberParser.Int64TryParse(text.GetBuffer(), 6 + text.GetOffset(), num - 6, out value) == ParseResult.Success;
     }
 
-    private static bool TryParseMicrosoftDateTime(CharSegment text, DateKindMode dateTimeOption, out DateTime value)
+    private static bool TryParseMicrosoftDateTime(CharSegment text, DateTimeZoneHandling dateTimeOption, out DateTime value)
     {
         long milliseconds;
         TimeSpan timeSpan;
@@ -451,7 +451,7 @@ internal static class DateTimeConversion
         return true;
     }
 
-    private static bool TryParseExactDateTime(string s, DateKindMode dateTimeOption, string format, CultureInfo culture, out DateTime value)
+    private static bool TryParseExactDateTime(string s, DateTimeZoneHandling dateTimeOption, string format, CultureInfo culture, out DateTime value)
     {
         DateTime utcTime;
         if (DateTime.TryParseExact(s, format, culture, DateTimeStyles.RoundtripKind, out utcTime))

@@ -5,7 +5,7 @@ using System;
 /// the setter sets it.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = false)]
-internal sealed class EnabledAttribute : MetadataBase {
+internal sealed class EnabledAttribute : JsonContainerAttribute {
 	private bool _value;
 	public EnabledAttribute() {
 	}

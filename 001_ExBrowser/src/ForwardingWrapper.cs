@@ -255,13 +255,13 @@ internal sealed class ForwardingWrapper : SerializerOptions
     }
 
     [SpecialName]
-    public override SerializationBinderBase Writer()
+    public override ISerializationBinder Writer()
     {
         return this.inner.Writer();
     }
 
     [SpecialName]
-    public override void Writer(SerializationBinderBase value)
+    public override void Writer(ISerializationBinder value)
     {
         this.inner.Writer(value);
     }
@@ -303,13 +303,13 @@ internal sealed class ForwardingWrapper : SerializerOptions
     }
 
     [SpecialName]
-    public override DateKindMode Sorter()
+    public override DateTimeZoneHandling Sorter()
     {
         return this.inner.Sorter();
     }
 
     [SpecialName]
-    public override void Sorter(DateKindMode value)
+    public override void Sorter(DateTimeZoneHandling value)
     {
         this.inner.Sorter(value);
     }
@@ -457,7 +457,7 @@ internal sealed class ForwardingWrapper : SerializerOptions
     /// Without a write step, only writer and value reach the inner settings, and objectType is not
     /// passed on.
     /// </summary>
-    internal override void WriteTypedValue(DataSetWriter writer, object value, Type objectType)
+    internal override void WriteTypedValue(JsonWriter writer, object value, Type objectType)
     {
         if (this.writeStep != null)
         {

@@ -204,7 +204,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <summary>
 	/// Writes this array to a writer.
 	/// </summary>
-	public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
+	public override void WriteTo(JsonWriter writer, params JsonConverterBase[] converters)
 	{
 		writer.WriteStartArray();
 		// Children are written in list order between the start and end array tokens.
@@ -218,7 +218,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <summary>
 	/// Asynchronously writes this array to a writer.
 	/// </summary>
-	public override async Task WriteItemsAsync(DataSetWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
+	public override async Task WriteItemsAsync(JsonWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
 	{
 		await writer.WriteStartArrayAsync(cancellationToken).ConfigureAwait(false);
 		for (int i = 0; i < this.items.Count; i++)
@@ -231,7 +231,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <summary>
 	/// Asynchronously loads a <see cref="JsonArrayNode"/> from a reader.
 	/// </summary>
-	public static Task<JsonArrayNode> ReadAsync(TokenReader reader, CancellationToken cancellationToken)
+	public static Task<JsonArrayNode> ReadAsync(JsonReader reader, CancellationToken cancellationToken)
 	{
 		return JsonArrayNode.ReadAsync(reader, null, cancellationToken);
 	}
@@ -239,7 +239,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <summary>
 	/// Asynchronously loads a <see cref="JsonArrayNode"/> from a reader using the given settings.
 	/// </summary>
-	public static async Task<JsonArrayNode> ReadAsync(TokenReader reader, LoadSettings settings, CancellationToken cancellationToken)
+	public static async Task<JsonArrayNode> ReadAsync(JsonReader reader, LoadSettings settings, CancellationToken cancellationToken)
 	{
 		// A reader that has not started is advanced once. If nothing can be read, loading fails
 		// before any node is created.
@@ -265,7 +265,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <summary>
 	/// Loads a <see cref="JsonArrayNode"/> from a reader.
 	/// </summary>
-	public static JsonArrayNode Load(TokenReader reader)
+	public static JsonArrayNode Load(JsonReader reader)
 	{
 		return JsonArrayNode.Load(reader, null);
 	}
@@ -273,7 +273,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <summary>
 	/// Loads a <see cref="JsonArrayNode"/> from a reader using the given settings.
 	/// </summary>
-	public static JsonArrayNode Load(TokenReader reader, LoadSettings settings)
+	public static JsonArrayNode Load(JsonReader reader, LoadSettings settings)
 	{
 		// Same start-up rule as ReadAsync: an unstarted reader gets one Read, and empty input
 		// fails.
@@ -310,7 +310,7 @@ internal sealed class JsonArrayNode : SchemaContainer, IList<SchemaValue>, IColl
 	/// <returns>A <see cref="JsonArrayNode"/> populated from the string that contains JSON.</returns>
 	public static JsonArrayNode Parse(string json, LoadSettings settings)
 	{
-		TokenReader jsonReader = new TextTokenReader(new StringReader(json));
+		JsonReader jsonReader = new JsonTextReader(new StringReader(json));
 		JsonArrayNode result;
 		// The finally block disposes the reader even when Load throws.
 		try

@@ -10,7 +10,7 @@ internal sealed class JsonDateTimeConverter : JsonConverter
 	/// Writes the value as a constructor token around one integer of milliseconds. Converting to
 	/// UTC first keeps the number independent of the machine's time zone.
 	/// </summary>
-	public override void WriteJson(DataSetWriter writer, object value, SerializerOptions options) 
+	public override void WriteJson(JsonWriter writer, object value, SerializerOptions options) 
 	{
 		long ticks;
 		if ((value is DateTime)) {

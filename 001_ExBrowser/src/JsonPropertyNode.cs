@@ -51,7 +51,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     /// If writing the name has already succeeded, the value is written at once without an async
     /// state machine. Otherwise the name is awaited first, because the value must follow it.
     /// </summary>
-    public override Task WriteItemsAsync(DataSetWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
+    public override Task WriteItemsAsync(JsonWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
     {
         Task nameTask = writer.WritePropertyNameAsync(_name, cancellationToken);
         if (TaskExtensions.IsSuccessful(nameTask))
@@ -61,13 +61,13 @@ internal sealed class JsonPropertyNode : ItemGroup
         return ExecuteAsync(nameTask, writer, cancellationToken, converters);
     }
 
-    private async Task ExecuteAsync(Task nameTask, DataSetWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
+    private async Task ExecuteAsync(Task nameTask, JsonWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
     {
         await nameTask.ConfigureAwait(false);
         await WriteValueAsync(writer, cancellationToken, converters).ConfigureAwait(false);
     }
 
-    private Task WriteValueAsync(DataSetWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
+    private Task WriteValueAsync(JsonWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
     {
         // A property with no value is still written, as JSON null.
         SchemaValue value = Value;
@@ -239,7 +239,7 @@ internal sealed class JsonPropertyNode : ItemGroup
         get { return NodeType.Property; }
     }
 
-    public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
+    public override void WriteTo(JsonWriter writer, params JsonConverterBase[] converters)
     {
         writer.WritePropertyName(_name);
         SchemaValue value = Value;

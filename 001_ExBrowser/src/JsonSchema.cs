@@ -371,10 +371,10 @@ internal sealed class JsonSchema {
 			((IDisposable) reader).Dispose();
 		}
 	}
-	public void WriteTo(DataSetWriter a) {
+	public void WriteTo(JsonWriter a) {
 		WriteTo(a, new NamedItemCollection());
 	}
-	public void WriteTo(DataSetWriter a, NamedItemCollection e) {
+	public void WriteTo(JsonWriter a, NamedItemCollection e) {
 		ArgumentGuard.ThrowIfNull(a, ResourceStringLoader.ResolveString(2017548383));
 		ArgumentGuard.ThrowIfNull(e, ResourceStringLoader.ResolveString(2017532669));
 		SchemaWriter schemaWriter = new SchemaWriter(a, e);

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.Globalization;
 
-internal sealed class MemberAccessor : IMemberValueProvider
+internal sealed class MemberAccessor : IValueProvider
 {
     private readonly MemberInfo member;
 

@@ -6,7 +6,7 @@ using System.Reflection;
 /// Reads and writes a field or property through delegates. Each delegate is built on first use and
 /// then reused; concurrent first calls may each build one, and the last assignment is kept.
 /// </summary>
-internal sealed class MemberAccessor2 : IMemberValueProvider {
+internal sealed class MemberAccessor2 : IValueProvider {
 	private readonly MemberInfo member;
 	private Func<object, object> getter;
 	private Action<object, object> setter;

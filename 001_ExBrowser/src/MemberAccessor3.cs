@@ -5,7 +5,7 @@ using System.Reflection;
 /// <summary>
 /// Reads and writes one member through delegates that are built on first use and then cached.
 /// </summary>
-internal sealed class MemberAccessor3 : IMemberValueProvider
+internal sealed class MemberAccessor3 : IValueProvider
 {
     private readonly MemberInfo member;
     private Func<object, object> getter;

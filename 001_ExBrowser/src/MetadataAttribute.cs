@@ -5,7 +5,7 @@ using System;
 /// the base.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = false)]
-internal sealed class MetadataAttribute : MetadataBase
+internal sealed class MetadataAttribute : JsonContainerAttribute
 {
 	public MetadataAttribute()
 	{

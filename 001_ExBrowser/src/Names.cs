@@ -3,16 +3,15 @@
 global using ExBrowser;
 global using Selenium;
 
-// Json.NET's public types (NuGet's Newtonsoft.Json), some under other names, with the same members:
-global using DataSetWriter = Newtonsoft.Json.JsonWriter;
+// Json.NET's public types (NuGet's Newtonsoft.Json), used without a using line:
+global using JsonWriter = Newtonsoft.Json.JsonWriter;
 global using JsonReader = Newtonsoft.Json.JsonReader;
 global using JsonSerializationException = Newtonsoft.Json.JsonSerializationException;
-global using TokenReader = Newtonsoft.Json.JsonReader;
-global using TextTokenReader = Newtonsoft.Json.JsonTextReader;
-global using MetadataBase = Newtonsoft.Json.JsonContainerAttribute;
-global using SerializationBinderBase = Newtonsoft.Json.Serialization.ISerializationBinder;
-global using IMemberValueProvider = Newtonsoft.Json.Serialization.IValueProvider;
-global using DateKindMode = Newtonsoft.Json.DateTimeZoneHandling;
+global using JsonTextReader = Newtonsoft.Json.JsonTextReader;
+global using JsonContainerAttribute = Newtonsoft.Json.JsonContainerAttribute;
+global using ISerializationBinder = Newtonsoft.Json.Serialization.ISerializationBinder;
+global using IValueProvider = Newtonsoft.Json.Serialization.IValueProvider;
+global using DateTimeZoneHandling = Newtonsoft.Json.DateTimeZoneHandling;
 
 // One type of the files (or of their stand-ins in stubs/) under several names:
 global using ItemGroup = global::SchemaContainer;

@@ -17,7 +17,7 @@ internal sealed class ObjectJsonConverter : JsonConverterBase
         return ReadValue(reader);
     }
 
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions options)
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions options)
     {
         // With no options, nothing is written.
         if (options != null)

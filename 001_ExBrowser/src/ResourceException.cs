@@ -35,7 +35,7 @@ internal sealed class ResourceException : FormattedException
         return detail;
     }
 
-    internal static ResourceException Create(DataSetWriter writer, string description, Exception innerException)
+    internal static ResourceException Create(JsonWriter writer, string description, Exception innerException)
     {
         return Create(writer.Path, description, innerException);
     }

@@ -8,14 +8,14 @@ using Newtonsoft.Json.Schema;
 /// </summary>
 internal sealed class SchemaWriter
 {
-    private readonly DataSetWriter writer;
+    private readonly JsonWriter writer;
     private readonly NamedItemCollection knownSchemas;
 
     /// <summary>
     /// studioHelper is required. The known-schema collection is kept as given and grows as schemas
     /// are written.
     /// </summary>
-    public SchemaWriter(DataSetWriter studioHelper, NamedItemCollection globalConfiguration)
+    public SchemaWriter(JsonWriter studioHelper, NamedItemCollection globalConfiguration)
     {
         ArgumentGuard.ThrowIfNull(studioHelper, "studioHelper");
         writer = studioHelper;
@@ -140,7 +140,7 @@ internal sealed class SchemaWriter
         writer.WriteEndObject();
     }
 
-    private void WriteSchemaDictionaryIfNotNull(DataSetWriter helper, string propertyName, System.Collections.Generic.IDictionary<string, JsonSchema> definitions)
+    private void WriteSchemaDictionaryIfNotNull(JsonWriter helper, string propertyName, System.Collections.Generic.IDictionary<string, JsonSchema> definitions)
     {
         if (definitions != null)
         {
@@ -196,7 +196,7 @@ internal sealed class SchemaWriter
     /// zero is dropped. One flag is written as a plain string, several as an array, and none leaves
     /// the property out.
     /// </summary>
-    private void WriteType(string stringName, DataSetWriter helper, JsonSchemaType value)
+    private void WriteType(string stringName, JsonWriter helper, JsonSchemaType value)
     {
         if (Enum.IsDefined(typeof(JsonSchemaType), value))
         {
@@ -232,7 +232,7 @@ internal sealed class SchemaWriter
     /// <summary>
     /// Non-null values such as false or 0 are still written.
     /// </summary>
-    private void WritePropertyIfNotNull(DataSetWriter helper, string propertyName, object propertyValue)
+    private void WritePropertyIfNotNull(JsonWriter helper, string propertyName, object propertyValue)
     {
         if (propertyValue != null)
         {

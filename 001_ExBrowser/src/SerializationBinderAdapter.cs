@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 namespace ExBrowser
 {
-    internal sealed class SerializationBinderAdapter : SerializationBinderBase
+    internal sealed class SerializationBinderAdapter : ISerializationBinder
     {
         public readonly SerializationBinder Binder;
         public SerializationBinderAdapter(SerializationBinder binder)

@@ -3,7 +3,7 @@ using System.Globalization;
 
 internal abstract class TypedJsonConverter<T0> : JsonConverterBase
 {
-    public sealed override void WriteJson(DataSetWriter writer, object value, SerializerOptions options)
+    public sealed override void WriteJson(JsonWriter writer, object value, SerializerOptions options)
     {
         // A null value passes only when the check on T0 allows it; any other value must be a T0.
         if (!(value != null ? value is T0 : TypeHelper.AllowsNull(typeof(T0))))
@@ -13,7 +13,7 @@ internal abstract class TypedJsonConverter<T0> : JsonConverterBase
         WriteJson(writer, (T0)value, options);
     }
 
-    public abstract void WriteJson(DataSetWriter writer, T0 value, SerializerOptions options);
+    public abstract void WriteJson(JsonWriter writer, T0 value, SerializerOptions options);
 
     public sealed override object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions options)
     {

@@ -10,7 +10,7 @@ internal sealed class UnixDateTimeConverter : JsonConverter
     /// Writes whole seconds since the Unix epoch in UTC, truncated toward zero.
     /// 1970-01-01T00:00:01.9Z writes 1, and 86400 seconds is one day. Non-date values throw.
     /// </summary>
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions serializer)
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions serializer)
     {
         long seconds;
         if (value is DateTime dt)

@@ -6,7 +6,7 @@ internal sealed class VersionConverter : JsonConverterBase {
 	public VersionConverter() {
 	}
 
-	public override void WriteJson(DataSetWriter writer, object value, SerializerOptions serializer) {
+	public override void WriteJson(JsonWriter writer, object value, SerializerOptions serializer) {
 		if (value == null) {
 			writer.WriteNull();
 			return;

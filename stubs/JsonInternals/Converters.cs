@@ -41,7 +41,7 @@ internal sealed class DataTableConverter : JsonConverterBase
 {
     private static readonly Newtonsoft.Json.Converters.DataTableConverter Inner = new Newtonsoft.Json.Converters.DataTableConverter();
 
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions options)
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions options)
     {
         Inner.WriteJson(writer, value, Newtonsoft.Json.JsonSerializer.CreateDefault());
     }

@@ -9,7 +9,7 @@ using System.Runtime.Serialization.Formatters;
 
 internal abstract class JsonConverterBase
 {
-    public abstract void WriteJson(DataSetWriter writer, object value, SerializerOptions options);
+    public abstract void WriteJson(JsonWriter writer, object value, SerializerOptions options);
 
     public abstract object ReadJson(JsonReader reader, Type objectType, object existingValue, SerializerOptions options);
 
@@ -64,7 +64,7 @@ internal class SerializerOptions
         PopulateValue(reader, target);
     }
 
-    public void WriteInternal(DataSetWriter writer, object value)
+    public void WriteInternal(JsonWriter writer, object value)
     {
         WriteTypedValue(writer, value, null);
     }
@@ -122,9 +122,9 @@ internal class SerializerOptions
     private SerializationBinder _binder;
     public virtual SerializationBinder Binder() { return _binder; }
     public virtual void Binder(SerializationBinder value) { _binder = value; }
-    private SerializationBinderBase _writer;
-    public virtual SerializationBinderBase Writer() { return _writer; }
-    public virtual void Writer(SerializationBinderBase value) { _writer = value; }
+    private ISerializationBinder _writer;
+    public virtual ISerializationBinder Writer() { return _writer; }
+    public virtual void Writer(ISerializationBinder value) { _writer = value; }
     private StreamingContext _context;
     public virtual StreamingContext Context() { return _context; }
     public virtual void Context(StreamingContext value) { _context = value; }
@@ -134,9 +134,9 @@ internal class SerializerOptions
     private DateFormatMode _materializer;
     public virtual DateFormatMode Materializer() { return _materializer; }
     public virtual void Materializer(DateFormatMode value) { _materializer = value; }
-    private DateKindMode _sorter;
-    public virtual DateKindMode Sorter() { return _sorter; }
-    public virtual void Sorter(DateKindMode value) { _sorter = value; }
+    private DateTimeZoneHandling _sorter;
+    public virtual DateTimeZoneHandling Sorter() { return _sorter; }
+    public virtual void Sorter(DateTimeZoneHandling value) { _sorter = value; }
     private GroupingMode _grouper;
     public virtual GroupingMode Grouper() { return _grouper; }
     public virtual void Grouper(GroupingMode value) { _grouper = value; }
@@ -163,7 +163,7 @@ internal class SerializerOptions
     public virtual void IsEnabled(bool value) { _isEnabled = value; }
     internal virtual object ReadValue(JsonReader reader, Type objectType) { return new ReadStep(this).Read(reader, objectType, false); }
     internal virtual void PopulateValue(JsonReader reader, object target) { new ReadStep(this).Populate(reader, target); }
-    internal virtual void WriteTypedValue(DataSetWriter writer, object value, Type objectType) { new WriteStep(this).Write(writer, value, objectType); }
+    internal virtual void WriteTypedValue(JsonWriter writer, object value, Type objectType) { new WriteStep(this).Write(writer, value, objectType); }
 }
 
 /// <summary>What the serializer knows of a type: its kind, the type created for it, its error callbacks.</summary>
@@ -301,7 +301,7 @@ internal sealed class WriteStep : StepBase
     {
     }
 
-    public void Write(DataSetWriter writer, object value, Type objectType)
+    public void Write(JsonWriter writer, object value, Type objectType)
     {
         throw new NotSupportedException("The serializer's writing engine is not part of this stand-in");
     }

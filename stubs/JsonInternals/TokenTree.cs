@@ -101,9 +101,9 @@ internal abstract class SchemaValue : IEnumerable<SchemaValue>, SourceContext
         set { throw new InvalidOperationException("Cannot set child value on " + GetType().Name); }
     }
 
-    public abstract void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters);
+    public abstract void WriteTo(JsonWriter writer, params JsonConverterBase[] converters);
 
-    public virtual Task WriteItemsAsync(DataSetWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
+    public virtual Task WriteItemsAsync(JsonWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
     {
         WriteTo(writer, converters);
         return Task.FromResult(0);
@@ -487,7 +487,7 @@ internal sealed class JsonObjectNode : SchemaContainer
         MergeEnumerableContent(this, (IEnumerable)content, settings);
     }
 
-    public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
+    public override void WriteTo(JsonWriter writer, params JsonConverterBase[] converters)
     {
         writer.WriteStartObject();
         foreach (SchemaValue property in properties)
@@ -545,7 +545,7 @@ internal sealed class JsonConstructorNode : SchemaContainer
         MergeEnumerableContent(this, (IEnumerable)content, settings);
     }
 
-    public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
+    public override void WriteTo(JsonWriter writer, params JsonConverterBase[] converters)
     {
         writer.WriteStartConstructor(Name);
         foreach (SchemaValue argument in arguments)
@@ -599,7 +599,7 @@ internal sealed class JsonValueNode : SchemaValue, IComparable<JsonValueNode>
         get { return type; }
     }
 
-    public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
+    public override void WriteTo(JsonWriter writer, params JsonConverterBase[] converters)
     {
         if (type == ValueKind.Null)
         {
