@@ -1,5 +1,6 @@
 using System;
 using JetBrains.Annotations;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Applies at most once to a class, struct or interface.
@@ -11,14 +12,14 @@ sealed class ComponentMetadataAttribute : JsonContainerAttribute
     /// The nullable fields tell "never set" apart from a value set to the default. The getters
     /// return the default when nothing was set.
     /// </summary>
-    internal fy? LevelValue;
+    internal Required? LevelValue;
 
-    internal qj? VisibilityValue;
+    internal NullValueHandling? VisibilityValue;
 
-    private xo source;
+    private MemberSerialization source;
 
     [NotNull]
-    public xo Source
+    public MemberSerialization Source
     {
         get
         {
@@ -30,11 +31,11 @@ sealed class ComponentMetadataAttribute : JsonContainerAttribute
         }
     }
 
-    public qj Visibility
+    public NullValueHandling Visibility
     {
         get
         {
-            return this.VisibilityValue ?? default(qj);
+            return this.VisibilityValue ?? default(NullValueHandling);
         }
         set
         {
@@ -42,11 +43,11 @@ sealed class ComponentMetadataAttribute : JsonContainerAttribute
         }
     }
 
-    public fy Level
+    public Required Level
     {
         get
         {
-            return this.LevelValue ?? default(fy);
+            return this.LevelValue ?? default(Required);
         }
         set
         {
@@ -61,7 +62,7 @@ sealed class ComponentMetadataAttribute : JsonContainerAttribute
     /// <summary>
     /// The name constructor leaves Source unset.
     /// </summary>
-    public ComponentMetadataAttribute([NotNull] xo source) : base()
+    public ComponentMetadataAttribute([NotNull] MemberSerialization source) : base()
     {
         this.source = source;
     }

@@ -61,9 +61,3 @@ internal interface IXmlElement : IXmlNode { }
 internal interface IXmlDocumentFactory : IXmlNode { }
 internal interface ICollectionWrapper { }
 internal interface ISequence<out T> : IEnumerable<T> { }
-
-
-// Settings of the component metadata attribute whose values these files only hold.
-internal enum fy { }
-internal enum qj { }
-internal enum xo { }
