@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium;
+using OpenQA.Selenium;
+using Selenium;
 
 internal sealed class AttributeReaderAction : ScriptActionBase
 {

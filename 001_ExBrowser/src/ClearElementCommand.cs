@@ -19,10 +19,10 @@ using System.Windows;
 using System.Xml;
 using Microsoft.Win32;
 using UBotPlugin;
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
-using ExBrowser.webdriverbackedselenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
+using Selenium;
+using Selenium.Internal.SeleniumEmulation;
 
 internal sealed class ClearElementCommand : IUBotCommand
 {
@@ -84,7 +84,7 @@ internal sealed class ClearElementCommand : IUBotCommand
         }
         // The lookup is outside the try, so its failures propagate. A missing parameter key throws
         // KeyNotFoundException.
-        IWebElement webElement = ElementFinder2.FindElement(DriverRegistry.GetDriver(manageThreadId), parameters[ResourceStringLoader.ResolveString(2017484915)]);
+        IWebElement webElement = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(manageThreadId), parameters[ResourceStringLoader.ResolveString(2017484915)]);
         try
         {
             webElement.Clear();

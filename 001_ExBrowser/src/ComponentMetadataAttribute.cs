@@ -1,24 +1,25 @@
 using System;
 using JetBrains.Annotations;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Applies at most once to a class, struct or interface.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface, AllowMultiple = false)]
-sealed class ComponentMetadataAttribute : MetadataBase
+sealed class ComponentMetadataAttribute : JsonContainerAttribute
 {
     /// <summary>
     /// The nullable fields tell "never set" apart from a value set to the default. The getters
     /// return the default when nothing was set.
     /// </summary>
-    internal fy? LevelValue;
+    internal Required? LevelValue;
 
-    internal qj? VisibilityValue;
+    internal NullValueHandling? VisibilityValue;
 
-    private xo source;
+    private MemberSerialization source;
 
     [NotNull]
-    public xo Source
+    public MemberSerialization Source
     {
         get
         {
@@ -30,12 +31,11 @@ sealed class ComponentMetadataAttribute : MetadataBase
         }
     }
 
-    public qj Visibility
+    public NullValueHandling Visibility
     {
         get
         {
-            var visibility = this.VisibilityValue;
-            return visibility ?? default(qj);
+            return this.VisibilityValue ?? default(NullValueHandling);
         }
         set
         {
@@ -43,12 +43,11 @@ sealed class ComponentMetadataAttribute : MetadataBase
         }
     }
 
-    public fy Level
+    public Required Level
     {
         get
         {
-            var level = this.LevelValue;
-            return level ?? default(fy);
+            return this.LevelValue ?? default(Required);
         }
         set
         {
@@ -63,7 +62,7 @@ sealed class ComponentMetadataAttribute : MetadataBase
     /// <summary>
     /// The name constructor leaves Source unset.
     /// </summary>
-    public ComponentMetadataAttribute([NotNull] xo source) : base()
+    public ComponentMetadataAttribute([NotNull] MemberSerialization source) : base()
     {
         this.source = source;
     }

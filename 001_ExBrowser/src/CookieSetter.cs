@@ -1,7 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium;
+using OpenQA.Selenium;
+using Selenium;
 
 // ReSharper disable once CheckNamespace
 internal sealed class CookieSetter : ScriptActionBase

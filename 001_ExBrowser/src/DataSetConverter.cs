@@ -3,7 +3,7 @@ using System.Data;
 
 internal sealed class DataSetConverter : JsonConverterBase {
 
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions serializer) {
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions serializer) {
         // A null data set is written as a JSON null rather than an empty object.
         if (value == null) {
             writer.WriteNull();
@@ -16,13 +16,13 @@ internal sealed class DataSetConverter : JsonConverterBase {
         foreach (global::System.Data.DataTable table in dataSet.Tables) {
             // Each table becomes one property keyed by its name, passed through the resolver when
             // the serializer supplies one, so names may differ from TableName.
-            writer.WritePropertyName((resolver != null) ? resolver.igr(table.TableName) : table.TableName);
+            writer.WritePropertyName((resolver != null) ? resolver.GetResolvedPropertyName(table.TableName) : table.TableName);
             tableConverter.WriteJson(writer, table, serializer);
         }
         writer.WriteEndObject();
     }
 
-    public override object ReadJson(gq reader, global::System.Type objectType, object existingValue, SerializerOptions serializer) {
+    public override object ReadJson(JsonReader reader, global::System.Type objectType, object existingValue, SerializerOptions serializer) {
         if (reader.TokenType == global::Newtonsoft.Json.JsonToken.Null) {
             return null;
         }

@@ -1,5 +1,5 @@
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using OpenQA.Selenium;
+using Selenium.Internal.SeleniumEmulation;
 
 // ReSharper disable once CheckNamespace
 internal sealed class ElementComparisonCommand : ScriptActionBase

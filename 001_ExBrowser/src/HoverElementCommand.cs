@@ -1,5 +1,5 @@
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Interactions;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -11,7 +11,7 @@ internal sealed class HoverElementCommand : IUBotCommand
 
     public HoverElementCommand()
     {
-        this.parameters.Add(new UBotParameterDefinition("Selector", 0));
+        this.parameters.Add(new UBotParameterDefinition("Selector", UBotType.String));
     }
 
     public string Category
@@ -50,7 +50,7 @@ internal sealed class HoverElementCommand : IUBotCommand
     {
         get
         {
-            return 0;
+            return UBotVersion.Standard;
         }
     }
 
@@ -69,7 +69,7 @@ internal sealed class HoverElementCommand : IUBotCommand
 
         try
         {
-            IWebElement element = ElementFinder2.FindElement(browser, arguments["Selector"]);
+            IWebElement element = SelectorElementFinder.FindElement(browser, arguments["Selector"]);
             ((IJavaScriptExecutor)browser).ExecuteScript("arguments[0].scrollIntoView(true);", new object[] { element });
 
             // Waits 250 ms after scrolling so the pointer moves to the element's settled position.

@@ -4,7 +4,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using Cookie = System.Net.Cookie;
 using UBotPlugin;
 
@@ -65,8 +65,8 @@ internal sealed class HttpRequestFunction : UBotPlugin.IUBotFunction
 		HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
 		// This prepares the per-thread container. The browser cookies are then copied into it.
-		CookieStore.hbk(managedThreadId);
-		httpWebRequest.CookieContainer = CookieStore.hbl(managedThreadId);
+		CookieStore.EnsureContainer(managedThreadId);
+		httpWebRequest.CookieContainer = CookieStore.GetContainer(managedThreadId);
 
 		try
 		{

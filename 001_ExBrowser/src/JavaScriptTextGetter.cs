@@ -1,6 +1,6 @@
 using System;
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using OpenQA.Selenium;
+using Selenium.Internal.SeleniumEmulation;
 
 // ReSharper disable once CheckNamespace
 internal sealed class JavaScriptTextGetter : ScriptActionBase

@@ -51,7 +51,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     /// If writing the name has already succeeded, the value is written at once without an async
     /// state machine. Otherwise the name is awaited first, because the value must follow it.
     /// </summary>
-    public override Task WriteItemsAsync(DataSetWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
+    public override Task WriteItemsAsync(JsonWriter writer, CancellationToken cancellationToken, params JsonConverterBase[] converters)
     {
         Task nameTask = writer.WritePropertyNameAsync(_name, cancellationToken);
         if (TaskExtensions.IsSuccessful(nameTask))
@@ -61,13 +61,13 @@ internal sealed class JsonPropertyNode : ItemGroup
         return ExecuteAsync(nameTask, writer, cancellationToken, converters);
     }
 
-    private async Task ExecuteAsync(Task nameTask, DataSetWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
+    private async Task ExecuteAsync(Task nameTask, JsonWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
     {
         await nameTask.ConfigureAwait(false);
         await WriteValueAsync(writer, cancellationToken, converters).ConfigureAwait(false);
     }
 
-    private Task WriteValueAsync(DataSetWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
+    private Task WriteValueAsync(JsonWriter writer, CancellationToken cancellationToken, JsonConverterBase[] converters)
     {
         // A property with no value is still written, as JSON null.
         SchemaValue value = Value;
@@ -80,7 +80,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
     public static Task<JsonPropertyNode> ReadAsync(JsonReader reader, CancellationToken cancellationToken)
     {
-        return ReadAsync(reader, (ModeOptions)null, cancellationToken);
+        return ReadAsync(reader, null, cancellationToken);
     }
 
     public static async Task<JsonPropertyNode> ReadAsync(JsonReader reader, ModeOptions settings, CancellationToken cancellationToken)
@@ -203,7 +203,7 @@ internal sealed class JsonPropertyNode : ItemGroup
     internal override bool ContainsItem(SchemaValue item)
     {
         // Compares by reference identity, not by equivalence.
-        return (object)Value == (object)item;
+        return Value == item;
     }
 
     internal override void PopulateFrom(object content, MergeSettings settings)
@@ -239,7 +239,7 @@ internal sealed class JsonPropertyNode : ItemGroup
         get { return NodeType.Property; }
     }
 
-    public override void WriteTo(DataSetWriter writer, params JsonConverterBase[] converters)
+    public override void WriteTo(JsonWriter writer, params JsonConverterBase[] converters)
     {
         writer.WritePropertyName(_name);
         SchemaValue value = Value;
@@ -259,7 +259,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
     public static JsonPropertyNode Read(JsonReader reader)
     {
-        return Read(reader, (ModeOptions)null);
+        return Read(reader, null);
     }
 
     /// <summary>
@@ -318,7 +318,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         public bool Contains(SchemaValue value)
         {
-            return (object)item == (object)value;
+            return item == value;
         }
 
         public void CopyTo(SchemaValue[] array, int arrayIndex)
@@ -332,7 +332,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         public bool Remove(SchemaValue value)
         {
-            if ((object)item == (object)value)
+            if (item == value)
             {
                 item = null;
                 return true;
@@ -352,7 +352,7 @@ internal sealed class JsonPropertyNode : ItemGroup
 
         public int IndexOf(SchemaValue value)
         {
-            return (object)item == (object)value ? 0 : -1;
+            return item == value ? 0 : -1;
         }
 
         public void Insert(int index, SchemaValue value)

@@ -1,21 +1,17 @@
 // Names the files use for types declared elsewhere.
-// The files' own namespaces, used without a using line:
+// The files' own namespace and that of Selenium's emulation (stubs/SeleniumEmulation), used without a using line:
 global using ExBrowser;
-global using ExBrowser.webdriverbackedselenium;
+global using Selenium;
 
-// Json.NET's public types (NuGet's Newtonsoft.Json) under other names, with the same members:
-global using DataSetWriter = Newtonsoft.Json.JsonWriter;
+// Json.NET's public types (NuGet's Newtonsoft.Json), used without a using line:
+global using JsonWriter = Newtonsoft.Json.JsonWriter;
 global using JsonReader = Newtonsoft.Json.JsonReader;
-global using TokenReader = Newtonsoft.Json.JsonReader;
-global using gq = Newtonsoft.Json.JsonReader;
-global using TextTokenReader = Newtonsoft.Json.JsonTextReader;
-global using ais = Newtonsoft.Json.JsonTextReader;
-global using MetadataBase = Newtonsoft.Json.JsonContainerAttribute;
-global using SerializationBinderBase = Newtonsoft.Json.Serialization.ISerializationBinder;
-global using aax = Newtonsoft.Json.Serialization.IValueProvider;
-global using IMemberValueProvider = Newtonsoft.Json.Serialization.IValueProvider;
-global using akh = Newtonsoft.Json.Formatting;
-global using DateKindMode = Newtonsoft.Json.DateTimeZoneHandling;
+global using JsonSerializationException = Newtonsoft.Json.JsonSerializationException;
+global using JsonTextReader = Newtonsoft.Json.JsonTextReader;
+global using JsonContainerAttribute = Newtonsoft.Json.JsonContainerAttribute;
+global using ISerializationBinder = Newtonsoft.Json.Serialization.ISerializationBinder;
+global using IValueProvider = Newtonsoft.Json.Serialization.IValueProvider;
+global using DateTimeZoneHandling = Newtonsoft.Json.DateTimeZoneHandling;
 
 // One type of the files (or of their stand-ins in stubs/) under several names:
 global using ItemGroup = global::SchemaContainer;
@@ -27,10 +23,3 @@ global using LoadSettings = global::ModeOptions;
 global using ILineInfo = global::SourceContext;
 global using ContractBase = global::ConverterSource;
 global using WriterStep = global::WriteStep;
-global using nq = global::DuplicateKeyException;
-global using qg = global::FilterRule;
-global using afq = global::ExecutionScope;
-global using jw = global::ParentNavigator;
-global using acy = global::NamedItemCollection;
-global using aib = global::SchemaWriter;
-global using tw = global::BrowserSession;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ExBrowser.support.UI;
-using ExBrowser.webdriver;
+using OpenQA.Selenium.Support.UI;
+using OpenQA.Selenium;
 
 /// <summary>
 /// Picks an option in a select element by visible text, by value or by zero-based index, as the
@@ -46,7 +46,7 @@ internal sealed class SelectOptionCommand : UBotPlugin.IUBotCommand
             return;
         }
 
-        IWebElement element = ElementFinder2.FindElement(DriverRegistry.GetDriver(threadId), parameters[ResourceStringLoader.ResolveString(2017485401)]);
+        IWebElement element = SelectorElementFinder.FindElement(DriverRegistry.GetDriver(threadId), parameters[ResourceStringLoader.ResolveString(2017485401)]);
         string value = parameters[ResourceStringLoader.ResolveString(2017485544)];
         string mode = parameters[ResourceStringLoader.ResolveString(2017485523)];
         try

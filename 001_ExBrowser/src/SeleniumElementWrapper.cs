@@ -1,8 +1,8 @@
 using System;
 
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using OpenQA.Selenium;
+using Selenium;
+using Selenium.Internal.SeleniumEmulation;
 
 /// <summary>
 /// Select-list helper over WebDriver. The constructor rejects any element whose tag is not select,

@@ -10,8 +10,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation;
+using OpenQA.Selenium;
+using Selenium.Internal.SeleniumEmulation;
 using UBotPlugin;
 
 internal sealed class ShowMessageCommand : IUBotCommand

@@ -1,5 +1,5 @@
-using ExBrowser.webdriver;
-using ExBrowser.webdriverbackedselenium;
+using OpenQA.Selenium;
+using Selenium;
 using System;
 using System.Threading;
 

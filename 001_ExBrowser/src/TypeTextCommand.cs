@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-using ExBrowser.webdriver;
+using OpenQA.Selenium;
 using UBotPlugin;
 
 internal sealed class TypeTextCommand : IUBotCommand
@@ -15,8 +15,7 @@ internal sealed class TypeTextCommand : IUBotCommand
         UBotParameterDefinition ubotParameterDefinition = new UBotParameterDefinition("Clear Text", UBotType.String);
         ubotParameterDefinition.Options = new string[] { "Yes", "No" };
         ubotParameterDefinition.DefaultValue = "Yes";
-        UBotParameterDefinition item = ubotParameterDefinition;
-        parameterDefinitions.Add(item);
+        parameterDefinitions.Add(ubotParameterDefinition);
         parameterDefinitions.Add(new UBotParameterDefinition("Text", UBotType.String));
         parameterDefinitions.Add(new UBotParameterDefinition("Minimum delay", UBotType.String)
         {
@@ -81,7 +80,7 @@ internal sealed class TypeTextCommand : IUBotCommand
         // An empty Element types into whatever currently has focus.
         if (parameters["Element"] != string.Empty)
         {
-            webElement = ElementFinder2.FindElement(webDriver, parameters["Element"]);
+            webElement = SelectorElementFinder.FindElement(webDriver, parameters["Element"]);
         }
         else
         {
@@ -93,20 +92,20 @@ internal sealed class TypeTextCommand : IUBotCommand
         {
             webElement.Clear();
         }
-        int num = 0;
-        int num2 = 0;
+        int minimumDelay = 0;
+        int maximumDelay = 0;
         // A bad number leaves that delay at 0. If the minimum fails to parse, the maximum is never
         // parsed.
         try
         {
-            num = int.Parse(parameters["Minimum delay"]);
-            num2 = int.Parse(parameters["Maximum delay"]);
+            minimumDelay = int.Parse(parameters["Minimum delay"]);
+            maximumDelay = int.Parse(parameters["Maximum delay"]);
         }
         catch (Exception)
         {
         }
         // Either delay at 0 sends the whole text in one call.
-        if (num == 0 || num2 == 0)
+        if (minimumDelay == 0 || maximumDelay == 0)
         {
             webElement.SendKeys(value);
             return;
@@ -114,15 +113,14 @@ internal sealed class TypeTextCommand : IUBotCommand
         Random random = new Random();
         try
         {
-            string text = value;
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
-                char c = text[i];
+                char c = value[i];
                 webElement.SendKeys(c.ToString());
                 // Random.Next excludes the upper bound: 50 and 150 give 50 to 149 ms per
                 // character, and equal bounds give exactly that delay. A minimum above the maximum
                 // throws here, after the first character was sent, and is logged below.
-                Thread.Sleep(random.Next(num, num2));
+                Thread.Sleep(random.Next(minimumDelay, maximumDelay));
             }
         }
         catch (Exception ex)

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using ExBrowser.webdriver;
-using ExBrowser.webdriver.Support;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Support.UI;
 using UBotPlugin;
 
 /// <summary>
@@ -19,8 +19,7 @@ internal sealed class WaitForElementCommand : IUBotCommand
         UBotParameterDefinition ubotParameterDefinition = new UBotParameterDefinition("Select or deselect", UBotType.String);
         ubotParameterDefinition.Options = new string[] { "Select", "Deselect" };
         ubotParameterDefinition.DefaultValue = "Select";
-        UBotParameterDefinition item = ubotParameterDefinition;
-        parameterDefinitions.Add(item);
+        parameterDefinitions.Add(ubotParameterDefinition);
         parameterDefinitions.Add(new UBotParameterDefinition("Timeout (seconds)", UBotType.String)
         {
             DefaultValue = "30"
@@ -96,15 +95,15 @@ internal sealed class WaitForElementCommand : IUBotCommand
         // up again on every poll, so a replaced element is picked up.
         if (waitForType == "Select")
         {
-            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Selected);
+            webDriverWait.Until((IWebDriver wd) => SelectorElementFinder.FindElement(driver, selector).Selected);
         }
         else if (waitForType == "Deselect")
         {
-            webDriverWait.Until((IWebDriver wd) => !ElementFinder2.FindElement(driver, selector).Selected);
+            webDriverWait.Until((IWebDriver wd) => !SelectorElementFinder.FindElement(driver, selector).Selected);
         }
         else
         {
-            webDriverWait.Until((IWebDriver wd) => ElementFinder2.FindElement(driver, selector).Selected);
+            webDriverWait.Until((IWebDriver wd) => SelectorElementFinder.FindElement(driver, selector).Selected);
         }
     }
 }

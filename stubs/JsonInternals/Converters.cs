@@ -30,7 +30,7 @@ internal sealed class ObjectIdValue
 /// <summary>A contract resolver that says what name a data table is written under.</summary>
 internal class TableNameResolver : ContractProvider
 {
-    public virtual string igr(string name)
+    public virtual string GetResolvedPropertyName(string name)
     {
         return name;
     }
@@ -41,7 +41,7 @@ internal sealed class DataTableConverter : JsonConverterBase
 {
     private static readonly Newtonsoft.Json.Converters.DataTableConverter Inner = new Newtonsoft.Json.Converters.DataTableConverter();
 
-    public override void WriteJson(DataSetWriter writer, object value, SerializerOptions options)
+    public override void WriteJson(JsonWriter writer, object value, SerializerOptions options)
     {
         Inner.WriteJson(writer, value, Newtonsoft.Json.JsonSerializer.CreateDefault());
     }

@@ -14,7 +14,6 @@ internal enum OffsetKind { Utc, WestOfUtc, EastOfUtc, LocalWestOfUtc, LocalEastO
 internal enum ParseState { Outside, Inside }
 internal enum PrimaryMode { Off, On }
 internal enum SecondaryMode { Off, On }
-internal enum afx { hfp, hfq, hfr }
 
 internal interface LoggerBase
 {
@@ -62,9 +61,3 @@ internal interface IXmlElement : IXmlNode { }
 internal interface IXmlDocumentFactory : IXmlNode { }
 internal interface ICollectionWrapper { }
 internal interface ISequence<out T> : IEnumerable<T> { }
-
-
-// Settings of the component metadata attribute whose values these files only hold.
-internal enum fy { }
-internal enum qj { }
-internal enum xo { }

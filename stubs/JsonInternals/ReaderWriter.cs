@@ -76,44 +76,39 @@ internal static class ReaderException
     }
 }
 
-/// <summary>A serialization error, with the reader's path when it comes from reading.</summary>
-internal sealed class DuplicateKeyException : JsonSerializationException
+/// <summary>Json.NET's internal factory of a serialization error with the reader's path, as the files call it.</summary>
+internal static class JsonSerializationExceptionFactory
 {
-    public DuplicateKeyException(string message) : base(message)
+    extension(JsonSerializationException)
     {
-    }
+        public static JsonSerializationException Create(JsonReader reader, string message)
+        {
+            return JsonSerializationException.Create(reader, message, null);
+        }
 
-    public DuplicateKeyException(string message, Exception innerException) : base(message, innerException)
-    {
-    }
-
-    public static DuplicateKeyException Create(JsonReader reader, string message)
-    {
-        return Create(reader, message, null);
-    }
-
-    public static DuplicateKeyException Create(JsonReader reader, string message, Exception innerException)
-    {
-        return new DuplicateKeyException(message + " Path '" + reader.Path + "'.", innerException);
+        public static JsonSerializationException Create(JsonReader reader, string message, Exception innerException)
+        {
+            return new JsonSerializationException(message + " Path '" + reader.Path + "'.", innerException);
+        }
     }
 }
 
 /// <summary>A text writer whose character buffer the escaping code borrows.</summary>
-internal sealed class sy : JsonTextWriter
+internal sealed class BufferedJsonTextWriter : JsonTextWriter
 {
     private char[] buffer;
 
-    public sy(TextWriter textWriter) : base(textWriter)
+    public BufferedJsonTextWriter(TextWriter textWriter) : base(textWriter)
     {
     }
 
-    public void cnv(Formatting formatting)
+    public void SetFormatting(Formatting formatting)
     {
         Formatting = formatting;
     }
 
     /// <summary>A buffer of at least the given length, keeping its first copyTo characters.</summary>
-    public char[] fmk(int length, int copyTo)
+    public char[] EnsureWriteBuffer(int length, int copyTo)
     {
         if (buffer == null || buffer.Length < length)
         {

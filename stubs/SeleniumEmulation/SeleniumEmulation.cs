@@ -1,12 +1,13 @@
 // Stand-in for the internals of Selenium's WebDriver-backed Selenium emulation (its command base
 // class, element finder, exception, alert session, waiter, window selector, confirmation answer and
-// script library), which no registry serves.
+// script library), which no registry serves (NuGet's Selenium.WebDriverBackedSelenium 3.141.0; its
+// namespaces Selenium and Selenium.Internal.SeleniumEmulation).
 // Compiled into 001_ExBrowser; only the members its files use.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using OpenQA.Selenium;
-using ExBrowser.webdriverbackedselenium;
+using Selenium;
 
 /// <summary>One emulated Selenium command: runs with a locator and a value taken from its arguments.</summary>
 internal abstract class ScriptActionBase
@@ -21,7 +22,7 @@ internal abstract class ScriptActionBase
     protected abstract object ExecuteSeleniumCommand(IWebDriver driver, string locator, string value);
 }
 
-/// <summary>Finds an element by locator: a strategy added by name ("name=argument"), else ElementFinder2.</summary>
+/// <summary>Finds an element by locator: a strategy added by name ("name=argument"), else SelectorElementFinder.</summary>
 internal sealed class ElementFinder
 {
     private readonly Dictionary<string, string> strategies = new Dictionary<string, string>();
@@ -43,7 +44,7 @@ internal sealed class ElementFinder
     }
 }
 
-namespace ExBrowser.webdriverbackedselenium
+namespace Selenium
 {
     internal sealed class SeleniumException : Exception
     {
@@ -52,20 +53,20 @@ namespace ExBrowser.webdriverbackedselenium
     }
 }
 
-/// <summary>Waits until a condition holds (named as the files call it), polling every half second.</summary>
-internal abstract class ny
+/// <summary>Waits until a condition holds, polling every half second.</summary>
+internal abstract class Waiter
 {
-    public abstract bool __n17b380feed328dd3a2f758c5();
+    public abstract bool Until();
 
-    public void ecu(string message)
+    public void Wait(string message)
     {
-        ecu(message, 30000);
+        Wait(message, 30000);
     }
 
-    public void ecu(string message, long timeoutMilliseconds)
+    public void Wait(string message, long timeoutMilliseconds)
     {
         DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
-        while (!__n17b380feed328dd3a2f758c5())
+        while (!Until())
         {
             if (DateTime.Now > end)
             {
@@ -77,9 +78,9 @@ internal abstract class ny
 }
 
 /// <summary>Selects the browser window to act on when none is named: the last one opened.</summary>
-internal sealed class amv
+internal sealed class WindowSelector
 {
-    public void jvv(IWebDriver driver)
+    public void SelectPopUp(IWebDriver driver)
     {
         System.Collections.ObjectModel.ReadOnlyCollection<string> handles = driver.WindowHandles;
         driver.SwitchTo().Window(handles[handles.Count - 1]);
@@ -87,11 +88,11 @@ internal sealed class amv
 }
 
 /// <summary>A yes/no answer kept for the next confirmation the page asks for.</summary>
-internal sealed class za
+internal sealed class ConfirmationState
 {
     private bool answer = true;
 
-    public void gom(bool value)
+    public void SetNextConfirmationState(bool value)
     {
         answer = value;
     }
@@ -134,7 +135,7 @@ internal interface IScriptMutator
     void Mutate(string locator, StringBuilder script);
 }
 
-namespace ExBrowser.webdriverbackedselenium.Internal.SeleniumEmulation
+namespace Selenium.Internal.SeleniumEmulation
 {
     /// <summary>Selenium's bundled emulation scripts are not to be had: a named script is empty.</summary>
     internal static class JavaScriptLibrary
