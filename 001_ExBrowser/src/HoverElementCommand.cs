@@ -11,7 +11,7 @@ internal sealed class HoverElementCommand : IUBotCommand
 
     public HoverElementCommand()
     {
-        this.parameters.Add(new UBotParameterDefinition("Selector", UBotType.String));
+        this.parameters.Add(new UBotParameterDefinition("Selector", 0));
     }
 
     public string Category
@@ -50,7 +50,7 @@ internal sealed class HoverElementCommand : IUBotCommand
     {
         get
         {
-            return UBotVersion.Standard;
+            return 0;
         }
     }
 
